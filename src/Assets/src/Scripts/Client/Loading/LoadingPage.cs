@@ -1,0 +1,53 @@
+using MM_Client;
+using UnityEngine;
+using UnityEngine.UI;
+
+
+namespace CockFighter.Client {
+	public class LoadingPage : UIElement {
+		GameObject _page;
+		Image _sliderLoading;
+
+		public LoadingPage() {
+        }
+
+        public void Init() {
+			_page = Utilites.Find("LoadingPage", false);
+			_sliderLoading = _page.transform.Find("Slider_Loading").GetComponent<Image>();
+			_sliderLoading.fillAmount = 0f;
+			if(StateManager.LoadingNum != 0) {
+				_sliderLoading.fillAmount = 1f / (PlayerManager.GetPlayerData.playerBirds.Count + 1 - Main.Instance.bm.BirdModels.Count);
+			}
+			Hide();
+		}
+
+		public void Update() {
+			if(StateManager.LoadingNum == 0) {
+				_sliderLoading.fillAmount = StateManager.GetAsyncProgress();
+			} else if(_sliderLoading.fillAmount <= 1f) {
+				int loadinAmount = PlayerManager.GetPlayerData.playerBirds.Count + 1 - Main.Instance.bm.BirdModels.Count;
+				int tmpLoadingAmount = (loadinAmount - 1) <= 0 ? 1 : (loadinAmount - 1);
+					if (_sliderLoading.fillAmount <= 1f / tmpLoadingAmount) {
+					_sliderLoading.fillAmount += Time.deltaTime;
+				}
+			}
+		}
+
+		public void Show() {
+			_page.SetActive(true);
+			MM_Client.SoundManager.StopAllMusicAndSound();
+			MM_Client.SoundManager.StopAllSoundsAdmin();
+			SoundManager.PlayMusic(Enumerators.MusicCode.LoadScreenJingle, false, 0f);
+		}
+
+		public void Hide() {
+			if(_page) {
+				_page.SetActive(false);
+			}
+		}
+
+		public void Dispose() {
+
+		}
+	}
+}

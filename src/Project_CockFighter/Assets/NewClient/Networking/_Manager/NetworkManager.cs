@@ -1,0 +1,2015 @@
+using JsonFx.Json;
+using RUDPNetworking;
+using RUDPNetworking.NetworkingUtilites;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Kochava;
+using static MM_Client;
+
+namespace CockFighter.Client
+{
+    //==================================================================
+
+    public class NetworkManager : INetworkManager, IService
+    {
+        //==================================================================
+
+        public event ClientNetworkDataEvent Event_LoggedIn;
+        public event ClientNetworkDataEvent Event_NameChecked;
+        public event ClientNetworkDataEvent Event_NameSetted;
+        public event ClientNetworkDataEvent Event_NameChanged;
+        public event ClientNetworkDataEvent Event_GetCode;
+        public event ClientNetworkDataEvent Event_GetFriends;
+        public event ClientNetworkDataEvent Event_FindPlayers;
+        public event ClientNetworkDataEvent Event_AddGlobalMsg;
+        public event ClientNetworkDataEvent Event_RefreshInviteAFight;
+        public event ClientNetworkDataEvent Event_NewChatMsg;
+        public event ClientNetworkDataEvent Event_UpdateAllPlayerData;
+        public event ClientNetworkDataEvent Event_GetInviteFilter;
+
+        public event ClientNetworkEvent Event_Connect_False;
+        public event ClientNetworkEvent Event_Connect_True;
+        public event ClientNetworkEvent Event_GetVersion;
+        public event ClientNetworkEvent Event_GetDataForNewDevice;
+        public event ClientNetworkEvent Event_FBIntergrated;
+        public event ClientNetworkEvent Event_SendWrongCode;
+        public event ClientNetworkEvent Event_CheckIsCanPlay;
+
+        EventBasedNetListener _listener = new EventBasedNetListener();
+        Networker _client;
+        NetPeer _serverPeer;
+        public bool IsConnected { get; set; }
+        public bool IsCanPlay { get; set; }
+        public bool IsUpdateAllPlayerData { get; set; }
+        List<Action> _requestsQueue = new List<Action>();
+        bool _isReconnectStart = false;
+        string _tmpNewName;
+        bool _isAlreadyLoad = false;
+        List<SyncData> _dataToSync = new List<SyncData>();
+        bool isIPv6 = true;
+        int connectCount;
+
+        public Networker Client
+        {
+            get { return _client; }
+        }
+
+
+        //==================================================================
+
+        public NetworkManager()
+        {
+        }
+
+        ~NetworkManager()
+        {
+            TimerManager.StopTimer(TimerToSendUnsendedRequests);
+        }
+
+        //==================================================================
+
+        public void Init()
+        {
+            IsConnected = false;
+
+            if (Main.IsUseSever)
+            {
+                TimerManager.AddTimer(TimerToSyncData, null, 0.1f, true);
+                PlayerManager.DataSynchonizedEvent += OnDataSynchonizedEvent;
+            }
+        }
+
+        public void RunNetworking()
+        {
+            SocialManager.LogIn();
+
+            if (Main.IsUseSever)
+            {
+                _client = new Networker(_listener, "Cockfighter");
+                TimerManager.AddTimer(TimerToSendUnsendedRequests, null, 0.2f, true);
+                StartClient();
+            }
+        }
+
+        void OnDataSynchonizedEvent(Enumerators.DataSyncType dataSyncType, object syncData)
+        {
+            SyncData tmpData = new SyncData(dataSyncType, syncData);
+            _dataToSync.Add(tmpData);
+        }
+
+        public void Update()
+        {
+            if (Main.IsUseSever)
+            {
+                if (_client != null)
+                {
+                    try
+                    {
+                        _client.PollEvents();
+                    }
+                    catch (Exception)
+                    {
+                    }
+
+
+                }
+            }
+        }
+
+        public void FixedUpdate()
+        {
+        }
+
+        //==================================================================
+
+        #region CLIENT
+        //==================================================================
+
+        void StartClient()
+        {
+            if (IsConnected)
+            {
+                DebugManager.Log("Already connected");
+                return;
+            }
+
+            DebugManager.Log("Start connecting");
+            _client.Start();
+            _client.UpdateTime = 15;
+            _client.Connect(Main.ResolveIPversion(Main.GetIP, true), Main.GetPort);
+
+            _listener.ConnectEvent += OnConnect;
+            _listener.DisconnectEvent += OnDisconnect;
+            _listener.NetworkReceiveEvent += OnGetMsg;
+        }
+
+        public void StopClient()
+        {
+            if (IsConnected)
+            {
+                DebugManager.Log("Client was stopped");
+            }
+            else
+            {
+                DebugManager.Log("Already stopped");
+                return;
+            }
+            _client.Stop();
+
+            _listener.ConnectEvent -= OnConnect;
+            _listener.DisconnectEvent -= OnDisconnect;
+            _listener.NetworkReceiveEvent -= OnGetMsg;
+        }
+
+        public void RestartClient()
+        {
+
+
+            if (Main.IsUseSever)
+            {
+                ClientWait(true);
+                Main.Instance.CheckInternetConnection();
+                if (_client != null)
+                {
+                    IsConnected = false;
+                    _client.Stop();
+
+                    _listener.ConnectEvent -= OnConnect;
+                    _listener.DisconnectEvent -= OnDisconnect;
+                    _listener.NetworkReceiveEvent -= OnGetMsg;
+
+                    _client = null;
+
+                    _client = new Networker(_listener, "Cockfighter");
+
+                    _client.Start();
+                    _client.UpdateTime = 15;
+
+                    connectCount++;
+                    if (connectCount >= int.MaxValue)
+                    {
+                        connectCount = 2;
+                    }
+                    if (connectCount < 2)
+                    {
+                        _client.Connect(Main.ResolveIPversion(Main.GetIP, true), Main.GetPort);
+                    }
+                    else
+                    {
+                        isIPv6 = !isIPv6;
+                        _client.Connect(Main.ResolveIPversion(Main.GetIP, isIPv6), Main.GetPort);
+                    }
+                    _listener.ConnectEvent += OnConnect;
+                    _listener.DisconnectEvent += OnDisconnect;
+                    _listener.NetworkReceiveEvent += OnGetMsg;
+
+                }
+            }
+        }
+
+        public void ClientWait(bool doesWait)
+        {
+            if (doesWait)
+            {
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_WAIT);
+            }
+            else
+            {
+                TimerManager.AddTimer(TimerToStopWait, null, 0.5f, false, true);
+            }
+        }
+
+        bool ConnectionLost(string error, Action request)
+        {
+            if (IsConnected)
+            {
+                return false;
+            }
+
+            DebugManager.Log(error + " No connection!");
+
+            foreach (var item in _requestsQueue)
+            {
+                if (request == item)
+                {
+                    return true;
+                }
+            }
+
+            if (request != null)
+            {
+                _requestsQueue.Add(request);
+            }
+
+            return true;
+        }
+        void UpdateAllPlayerData(string[] data)
+        {
+            if (PlayerManager.GetPlayerData != null)
+            {
+                if (PlayerManager.GetPlayerData.Colonies == null)
+                {
+                    DataManager.SetColonyData();
+                }
+
+                PlayerManager.SetPlayerUniqID(data[1]);
+                PlayerManager.ChangeFCCount(int.Parse(data[2]), true, true, false);
+                PlayerManager.ChangeDollarsCount(int.Parse(data[3]), true, true, false);
+                PlayerManager.SetPlayerFBid(data[4]);
+                PlayerManager.SetPlayerAndroidid(data[5]);
+                PlayerManager.SetPlayerIOSd(data[6]);
+                PlayerManager.GetPlayerData.playerBirds = Parser.DeParse<List<Bird>>(data[7]);
+                PlayerManager.ChangePlayerName(data[0], true);
+                PlayerManager.GetPlayerData.fightProgramms = Parser.DeParse<List<FightProgramm>>(data[8]);
+                PlayerManager.GetPlayerData.skins = Parser.DeParse<List<Skin>>(data[9]);
+                TimerManager.ServerTime = Parser.DeParse<DateTime>(data[10]);
+                PlayerManager.ChangeTournaments(Parser.DeParse<List<Tournament>>(data[11]), Parser.DeParse<List<DateTime>>(data[12]), Parser.DeParse<List<PlayerLight>>(data[17]));
+                Dictionary<int, List<PlayerLight>> titleHolders = Parser.DeParse<Dictionary<int, List<PlayerLight>>>(data[16]);
+                PlayerManager.ChangeTitleHolders(titleHolders);
+                List<List<string>> goldList = Parser.DeParse<List<List<string>>>(data[21]);
+                GameManager.CalculateGold(goldList);
+
+                // Clucks Train
+                for (int i = 0; i < PlayerManager.GetPlayerData.playerBirds.Count; i++)
+                {
+                    PlayerManager.GetPlayerData.playerBirds[i].CheckLoadedDataOfTraining();
+                }
+                #region GlobalMessage
+                if (!String.IsNullOrEmpty(data[13]))
+                {
+                    List<string> allMessages = Parser.DeParse<List<string>>(data[13]);
+                    List<string> tmp = new List<string>();
+                    if (allMessages != null)
+                    {
+                        List<int> msgTypes = new List<int>();
+                        foreach (string item in allMessages)
+                        {
+                            msgTypes.Add((int)Parser.FindeType<Enumerators.GlobalMessageType>(item, -3, 1));
+                        }
+                        for (int i = 0; i < allMessages.Count; i++)
+                        {
+                            string msgToDeParse = msgTypes[i] + "|" + allMessages[i];
+                            tmp.Add(msgToDeParse);
+                        }
+                    }
+
+                    List<GlobalMessage> messages = new List<GlobalMessage>();
+                    GlobalMessage globalMessage = null;
+                    for (int i = 0; i < tmp.Count; i++)
+                    {
+                        string[] msg = tmp[i].Split('|');
+                        Enumerators.GlobalMessageType globalMessageType = (Enumerators.GlobalMessageType)Enum.Parse(typeof(Enumerators.GlobalMessageType), msg[0]);
+
+                        switch (globalMessageType)
+                        {
+                            case Enumerators.GlobalMessageType.SYSTEM:
+                            case Enumerators.GlobalMessageType.SYSTEM_NOTIFICATION:
+                                globalMessage = Parser.DeParse<SystemNotificationMessage>(msg[1], 0);
+                                break;
+                            case Enumerators.GlobalMessageType.CHALENGE_INVITE:
+                                globalMessage = Parser.DeParse<GlobalInviteMessage>(msg[1], 0);
+                                break;
+                            case Enumerators.GlobalMessageType.CHALENGE_RESULT:
+                            case Enumerators.GlobalMessageType.COLONY_TITLE_FIGHT_RESULT:
+                                globalMessage = Parser.DeParse<GlobalInviteResult>(msg[1], 0);
+                                break;
+                            case Enumerators.GlobalMessageType.TURNAMENT_ROUND_RESULT:
+                                globalMessage = Parser.DeParse<TurnamentRoundResult>(msg[1], 0);
+                                break;
+                            case Enumerators.GlobalMessageType.SHARE_FIGHT_PROGRAM:
+                                globalMessage = Parser.DeParse<ShareFightProgramMessage>(msg[1], 0);
+                                break;
+                            case Enumerators.GlobalMessageType.FRIENDSHIP_REQUEST:
+                                globalMessage = Parser.DeParse<InviteFriendRequest>(msg[1], 0);
+                                break;
+                            case Enumerators.GlobalMessageType.DIRECT_MESSAGE:
+                                globalMessage = Parser.DeParse<GlobalDirectMessage>(msg[1], 0);
+                                break;
+                            case Enumerators.GlobalMessageType.TOURNAMENT_WAGER_RESULT:
+                                globalMessage = Parser.DeParse<TournamentWagerResultMessage>(msg[1], 0);
+                                break;
+                            default:
+                                break;
+                        }
+                        messages.Add(globalMessage);
+                    }
+
+                    PlayerManager.ChangeMessages(messages);
+                }
+                #endregion
+                #region SPONSOR
+                if (!String.IsNullOrEmpty(data[14]))
+                {
+                    List<Sponsor> sponsors = Parser.DeParse<List<Sponsor>>(data[14]);
+                    PlayerManager.ChangeSposorsList(sponsors, true);
+                }
+                #endregion
+                PlayerManager.GetPlayerData.CalctulateBirdsCount();
+                PlayerManager.CheckBirdsReserving();
+                PlayerManager.SetTournamentsBirds(Parser.DeParse<List<string>>(data[18]));
+                List<string> adsData1 = Parser.DeParse<List<string>>(data[19]);
+                List<string> adsData2 = Parser.DeParse<List<string>>(data[20]);
+                List<string> adsData3 = Parser.DeParse<List<string>>(data[22]);
+                long fcAds = long.Parse(data[23]);
+                PlayerManager.FCAdsTime = new DateTime(fcAds);
+                ADManager.InitAdsData(adsData1, adsData2, adsData3);
+                long purchase = long.Parse(data[24]);
+                PlayerManager.LastPurchasedTime = new DateTime(purchase);
+
+                PlayerManager.NeedSaving = true;
+
+                if (Event_UpdateAllPlayerData != null)
+                {
+                    Event_UpdateAllPlayerData.Invoke(null);
+                }
+
+                IsUpdateAllPlayerData = true;
+
+                if (Main.Instance.bm != null && (PlayerManager.GetPlayerData.playerBirds.Count + 1) > Main.Instance.bm.BirdModels.Count && Main.Instance.bm.BirdModels.Count < 8)
+                {
+                    int loadingNum = (PlayerManager.GetPlayerData.playerBirds.Count + 1) - (Main.Instance.bm.BirdModels.Count + 1);
+                    StateManager.LoadingNum = ((PlayerManager.GetPlayerData.playerBirds.Count + 1) - 4) - loadingNum;
+                }
+                else
+                {
+                    StateManager.LoadingNum = 0;
+                }
+
+                if (PlayerManager.GetPlayerData.isTutorComplete)
+                {
+                    PlayerManager.GetPlayerData.PushNotificationEnable = true;
+                }
+
+                if (PlayerManager.GetPlayerData.PushNotificationEnable)
+                {
+                    LocalNotification.CancelNotification(3);
+                    LocalNotification.SendNotification(3, Main.RePermissionPopUpMilliseconds, "Cockfighter", "Get back in the fight!", new Color32(0xff, 0x44, 0x44, 255), true, true, true, "app_icon", null, "default");
+                }
+            }
+        }
+        //==================================================================
+
+        public void NoInternetConnection()
+        {
+            if (!IsConnected)
+            {
+                DebugManager.Log("Reconnecting...");
+                TimerManager.AddTimer(TImerToShowNoInternet, null, 1.0f, false, true);
+            }
+        }
+        #endregion
+
+        #region SENDMSG
+        //==================================================================
+
+        void Request_GetVersion()
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t check version.", () => { Request_GetVersion(); }))
+            {
+                return;
+            }
+
+            ClientWait(true);
+
+            string id = string.Empty;
+            if (PlayerManager.GetPlayerData != null)
+            {
+                id = PlayerManager.GetPlayerData.uniqID;
+            }
+            DebugManager.Log("Try to get version.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_GetVersion, _serverPeer, id);
+        }
+
+
+        #region SOCIAL
+
+        //==================================================================
+        public void Request_LogIn
+        (
+        string Uid,
+        string FBId,
+        string AndroidId,
+        string IOSId
+        )
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Login.", () => { Request_LogIn(Uid, FBId, AndroidId, IOSId); }))
+            {
+                return;
+            }
+
+            ClientWait(true);
+
+            DebugManager.Log("Try to login.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_LogIn, _serverPeer, Uid, FBId, AndroidId, IOSId);
+        }
+        //==================================================================
+        public void Request_CheckName(string name)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Check name.", () => { Request_CheckName(name); }))
+            {
+                return;
+            }
+
+            ClientWait(true);
+
+            DebugManager.Log("Try to check is name avaliable.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_CheckName, _serverPeer, name);
+        }
+        //==================================================================
+        public void Request_SetName(string name, string FBAcc, string GPGID, string GCID)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Set name.", () => { Request_SetName(name, FBAcc, GPGID, GCID); }))
+            {
+                return;
+            }
+
+            ClientWait(true);
+
+            _tmpNewName = name;
+            DebugManager.Log("Try to set name: " + name);
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SetName, _serverPeer, name, FBAcc, GPGID, GCID);
+        }
+        //==================================================================
+        public void Request_PlatformIntegration(Enumerators.PlatformIntegrationType type, string id)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t PlatformIntegration.", () => { Request_PlatformIntegration(type, id); }))
+            {
+                return;
+            }
+
+            ClientWait(true);
+
+            DebugManager.Log("Platform integration to server.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_PlatformIntegration, _serverPeer, PlayerManager.GetPlayerData.uniqID, id, type.ToString());
+        }
+        //==================================================================
+        public void Request_SendSupportEmail(string message, string playerName, string playerTag, string playerMail)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t SendSupportEmail.", () => { Request_SendSupportEmail(message, playerName, playerTag, playerMail); }))
+            {
+                return;
+            }
+
+            string tmpMessage = message +
+                                "\n\nPlease Do Not Modify This\n\n" +
+                                "Player Mail: " + playerMail + "\n\n" +
+                                "Player Name: " + playerName + "\n\n" +
+                                "Player Tag: " + playerTag + "\n\n" +
+                                "Model: " + SystemInfo.deviceModel + "\n\n" +
+                                "OS: " + SystemInfo.operatingSystem + "\n\n" +
+                                "________";
+
+            DebugManager.Log("SendSupportEmail.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SendSupportEmail, _serverPeer, tmpMessage);
+        }
+        //==================================================================
+        public void Request_GenerateLinkCode()
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t GenerateLinkCode.", () => { Request_GenerateLinkCode(); }))
+            {
+                return;
+            }
+
+            ClientWait(true);
+
+            DebugManager.Log("GenerateLinkCode.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_GenerateLinkCode, _serverPeer, PlayerManager.GetPlayerData.uniqID);
+        }
+        //==================================================================
+        public void Request_SendCodeForLink(string code)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t SendCodeForLink.", () => { Request_SendCodeForLink(code); }))
+            {
+                return;
+            }
+
+            ClientWait(true);
+
+            DebugManager.Log("SendCodeForLink.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SendCodeForLink, _serverPeer, code);
+        }
+        //==================================================================
+        public void Request_CheckIsCanPlay()
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+
+            if (ConnectionLost("Can`t CheckIsForPlay.", () => { Request_CheckIsCanPlay(); }))
+            {
+                return;
+            }
+
+            ClientWait(true);
+            DebugManager.Log("Check Is Can Play.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_CheckIsForPlay, _serverPeer, PlayerManager.GetPlayerData.uniqID);
+        }
+        //==================================================================
+        #endregion
+        #region FRIENDS
+        //==================================================================
+        public void Request_GetFriends()
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_GetFriends.", () => { Request_GetFriends(); }))
+            {
+                return;
+            }
+            DebugManager.Log("Request_GetFriends. ");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_GetFriends, _serverPeer, PlayerManager.GetPlayerData.uniqID);
+        }
+        //==================================================================
+        public void Request_FindPlayerByName(string name)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t FindPlayerByName.", () => { Request_FindPlayerByName(name); }))
+            {
+                return;
+            }
+            DebugManager.Log("Request_FindPlayerByName. " + name);
+            NetMsg.SendMsg(NetMsg.MsgType.Request_FindPlayerByName, _serverPeer, name);
+        }
+        //==================================================================
+        public void Request_DoBid(int colonyIndex, int tournamentIndex, int[] wager)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_DoBid.", () => { Request_DoBid(colonyIndex, tournamentIndex, wager); }))
+            {
+                return;
+            }
+
+            string w = string.Empty;
+            for (int i = 0; i < wager.Length; i++)
+            {
+                w += (i < wager.Length - 1) ? wager[i] + "," : wager[i] + string.Empty;
+            }
+
+            DebugManager.Log("Request_DoBid.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_DoBid, _serverPeer, PlayerManager.GetPlayerData.uniqID, colonyIndex.ToString(), tournamentIndex.ToString(), w);
+        }
+        //==================================================================
+        public void Request_SendFriendInvite(string friendID)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_SendFriendInvite.", () => { Request_SendFriendInvite(friendID); }))
+            {
+                return;
+            }
+            DebugManager.Log("Request_SendFriendInvite.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SendFriendInvite, _serverPeer, PlayerManager.GetPlayerData.uniqID, friendID);
+        }
+        //==================================================================
+        public void Request_OnFriendInviteAction(string msgID, bool isAccept)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_OnFriendInviteAction.", () => { Request_OnFriendInviteAction(msgID, isAccept); }))
+            {
+                return;
+
+            }
+            DebugManager.Log("Request_OnFriendInviteAction.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_OnFriendInviteAction, _serverPeer, PlayerManager.GetPlayerData.uniqID, msgID, isAccept.ToString());
+        }
+        //==================================================================
+        public void Requst_InviteAFight(GlobalInviteMessage msg)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Requst_InviteAFight.", () => { Requst_InviteAFight(msg); }))
+            {
+                return;
+            }
+            DebugManager.Log("Requst_InviteAFight.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_InviteAFight, _serverPeer, Parser.Parse(msg));
+        }
+        //==================================================================
+        public void Requst_RefreshInviteAFight(string msgID)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Requst_RefreshInviteAFight.", () => { Requst_RefreshInviteAFight(msgID); }))
+            {
+                return;
+            }
+            DebugManager.Log("Requst_RefreshInviteAFight.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_RefreshInviteAFight, _serverPeer, PlayerManager.GetPlayerData.uniqID, msgID);
+        }
+        //==================================================================
+        public void Requst_ChangeInviteAFight(string msgID, int fc)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Requst_ChangeInviteAFight.", () => { Requst_ChangeInviteAFight(msgID, fc); }))
+            {
+                return;
+            }
+            DebugManager.Log("Requst_ChangeInviteAFight.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_ChangeInviteAFight, _serverPeer, PlayerManager.GetPlayerData.uniqID, msgID, fc.ToString());
+        }
+        //==================================================================
+        public void Request_DoInviteAFight(string msgID)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_DoInviteAFight.", () => { Request_DoInviteAFight(msgID); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_DoInviteAFight.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_DoInviteAFight, _serverPeer, PlayerManager.GetPlayerData.uniqID, msgID);
+        }
+        //==================================================================
+        public void RequestSendChatMsg(string chatID, string msg, string opponentID)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+
+            if (ConnectionLost("Can`t RequestSendChatMsg.", () => { RequestSendChatMsg(chatID, msg, opponentID); }))
+            {
+                return;
+            }
+            DebugManager.Log(" RequestSendChatMsg.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SendChatMsg, _serverPeer, PlayerManager.GetPlayerData.uniqID, chatID, msg, opponentID);
+        }
+        //==================================================================
+        public void Request_DeleteMessages(List<string> messagesIds)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_DeleteMessages.", () => { Request_DeleteMessages(messagesIds); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_DeleteMessages.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_DeleteMessages, _serverPeer, PlayerManager.GetPlayerData.uniqID, Parser.Parse(messagesIds));
+        }
+        //==================================================================
+        public void Request_SendDirectMessage(List<string> opponentsIDs, GlobalDirectMessage message)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_SendDirrectMessage.", () => { Request_SendDirectMessage(opponentsIDs, message); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_SendDirrectMessage.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SendDirrectMessage, _serverPeer, PlayerManager.GetPlayerData.uniqID, Parser.Parse(opponentsIDs), Parser.Parse(message));
+        }
+        //==================================================================
+        public void Request_GlobalMsgWasRead(string messageId, int param = 0)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_GlobalMsgWasRead.", () => { Request_GlobalMsgWasRead(messageId, 0); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_GlobalMsgWasRead.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_GlobalMsgWasRead, _serverPeer, PlayerManager.GetPlayerData.uniqID, messageId, (param == 0 ? string.Empty : param.ToString()));
+        }
+        //==================================================================
+        public void Request_GetTournament(int colonyIndex, int tournIndex)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_GetTournament.", () => { Request_GetTournament(colonyIndex, tournIndex); }))
+            {
+                return;
+            }
+
+            DebugManager.Log(" Request_GetTournament.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_GetTournament, _serverPeer, PlayerManager.GetPlayerData.uniqID, colonyIndex.ToString(), tournIndex.ToString());
+        }
+        //==================================================================
+        public void Request_ShareProgramm(string opponentID, FightProgramm program)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_ShareProgramm.", () => { Request_ShareProgramm(opponentID, program); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_ShareProgramm.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_ShareProgramm, _serverPeer, PlayerManager.GetPlayerData.uniqID, opponentID, Parser.Parse(program));
+        }
+        //==================================================================
+        public void Request_GetInviteAFightFilter(string opponentID)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_GetInviteAFightFilter.", () => { Request_GetInviteAFightFilter(opponentID); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_GetInviteAFightFilter.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_GetInviteAFightFilter, _serverPeer, PlayerManager.GetPlayerData.uniqID, opponentID);
+        }
+        //==================================================================
+        public void Request_OnGetProgramAction(string msgID, bool isAccept)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_OnGetProgramAction.", () => { Request_OnGetProgramAction(msgID, isAccept); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_OnGetProgramAction.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_OnGetProgramAction, _serverPeer, PlayerManager.GetPlayerData.uniqID, msgID, isAccept.ToString());
+        }
+        //==================================================================
+        #endregion
+        #region TOURNAMNET
+        //==================================================================
+        public void Request_EnterTournament(int colonyIndex, int tournamnetUniqIndex, Enumerators.BirdType birdType)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_EnterTournament.", () => { Request_EnterTournament(colonyIndex, tournamnetUniqIndex, birdType); }))
+            {
+                return;
+            }
+
+            ClientWait(true);
+
+            DebugManager.Log(" Request_EnterTournament.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_EnterTournament, _serverPeer, PlayerManager.GetPlayerData.uniqID, colonyIndex.ToString(), tournamnetUniqIndex.ToString(), ((int)birdType).ToString());
+        }
+        //==================================================================
+        public void Request_ExitTournament(int colonyIndex, int tournamnetUniqIndex)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_ExitTournament.", () => { Request_ExitTournament(colonyIndex, tournamnetUniqIndex); }))
+            {
+                return;
+            }
+
+            DebugManager.Log(" Request_ExitTournament.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_ExitTournament, _serverPeer, PlayerManager.GetPlayerData.uniqID, colonyIndex.ToString(), tournamnetUniqIndex.ToString());
+        }
+
+        //==================================================================
+        public void Request_BotFight(int colonyID, int titleID, BattleProgram battleProgram, PlayerLight defHolder, PlayerLight atackHolder)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_BotFight.", () => { Request_BotFight(colonyID, titleID, battleProgram, defHolder, atackHolder); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_BotFight.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_BotFight, _serverPeer, colonyID.ToString(), titleID.ToString(), Parser.Parse(battleProgram), Parser.Parse(defHolder), Parser.Parse(atackHolder));
+        }
+        //==================================================================
+        public void Request_TitleFight(int colonyID, int titleID, BattleProgram battleProgram, PlayerLight opponentHolder, PlayerLight playerHolder)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_TitleFight.", () => { Request_TitleFight(colonyID, titleID, battleProgram, opponentHolder, playerHolder); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_TitleFight.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_TitleFight, _serverPeer, colonyID.ToString(), titleID.ToString(),
+                           Parser.Parse(battleProgram), Parser.Parse(opponentHolder), Parser.Parse(playerHolder));
+        }
+
+        //==================================================================
+        public void Request_SetWager(int colonyID, int titleID, int wager)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_SetWager.", () => { Request_SetWager(colonyID, titleID, wager); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_SetWager.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SetWager, _serverPeer, PlayerManager.GetPlayerData.uniqID, colonyID.ToString(), titleID.ToString(), wager.ToString());
+        }
+
+        public void Request_Swap(int colonyID, int titleID, PlayerLight oldOpponent)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_Swap.", () => { Request_Swap(colonyID, titleID, oldOpponent); }))
+            {
+                return;
+            }
+            ClientWait(true);
+            DebugManager.Log(" Request_Swap.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_Swap, _serverPeer, PlayerManager.GetPlayerData.uniqID, colonyID.ToString(), titleID.ToString(), Parser.Parse(oldOpponent));
+        }
+
+        #endregion
+        #region OTHER
+        //==================================================================
+        public void Request_RemoveFriend(List<string> friendsIDsToRemove)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_RemoveFriend.", () => { Request_RemoveFriend(friendsIDsToRemove); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_RemoveFriend.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_RemoveFriend, _serverPeer, PlayerManager.GetPlayerData.uniqID, Parser.Parse(friendsIDsToRemove));
+        }
+
+        public void Request_SetReplanishADTime(int adIndex, string newTime)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_SetReplanishADTime.", () => { Request_SetReplanishADTime(adIndex, newTime); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_SetReplanishADTime.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SetReplanishADTime, _serverPeer, PlayerManager.GetPlayerData.uniqID, adIndex.ToString(), newTime);
+        }
+        //==================================================================
+        public void Request_SetTrainADTime(int adIndex, string newTime)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_SetTrainADTime.", () => { Request_SetTrainADTime(adIndex, newTime); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_SetTrainADTime.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SetTrainADTime, _serverPeer, PlayerManager.GetPlayerData.uniqID, adIndex.ToString(), newTime);
+        }
+        //==================================================================
+        //	Request_ADSReport = 39
+        public void Request_ADSReport(Enumerators.BirdType birdType, Enumerators.AdsCaller eventType)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_ADSReport.", () => { Request_ADSReport(birdType, eventType); }))
+            {
+                return;
+            }
+
+            if (eventType != Enumerators.AdsCaller.WATCH_FREE_ADS && eventType != Enumerators.AdsCaller.GET_DOLLARS_ADS && eventType != Enumerators.AdsCaller.GET_FC_ADS)
+            {
+                ClientWait(true);
+            }
+            DebugManager.Log(" Request_ADSReport.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_ADSReport, _serverPeer, PlayerManager.GetPlayerData.uniqID, birdType.ToString(), eventType.ToString());
+        }
+
+        public void Request_SetDollarsADTime(int adIndex, string newTime)
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_SetDollarsADTime.", () => { Request_SetDollarsADTime(adIndex, newTime); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_SetDollarsADTime.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SetDollarsADTime, _serverPeer, PlayerManager.GetPlayerData.uniqID, adIndex.ToString(), newTime);
+        }
+
+
+        //==================================================================
+        #endregion
+        #region PURCHASE
+        //==================================================================
+        public void Request_PurchaseComplete()
+        {
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+            if (ConnectionLost("Can`t Request_PurchaseComplete.", () => { Request_PurchaseComplete(); }))
+            {
+                return;
+            }
+            DebugManager.Log(" Request_PurchaseComplete.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_PurchaseComplete, _serverPeer, PlayerManager.GetPlayerData.uniqID);
+        }
+        #endregion
+        #endregion
+        #region RESPONCE
+        //==================================================================
+
+        void OnConnect(NetPeer peer)
+        {
+            connectCount = 0;
+            _serverPeer = peer;
+            IsConnected = true;
+            DebugManager.Log("Client Connected to server");
+            _isReconnectStart = false;
+            if (Event_Connect_True != null)
+            {
+                Event_Connect_True.Invoke();
+            }
+            DataManager.LoadingParts++;
+            DebugManager.Log("Event_Connect_True " + DataManager.LoadingParts);
+
+            if (!_isAlreadyLoad)
+            {
+                _isAlreadyLoad = true;
+                ADManager.Connect();
+            }
+
+            ClientWait(false);
+
+            Request_GetVersion();
+        }
+
+
+        void OnDisconnect(NetPeer peer, DisconnectInfo error)
+        {
+            IsConnected = false;
+            ClientWait(true);
+            DebugManager.Log("Client Disconnected from server");
+            RestartClient();
+        }
+
+        void OnGetMsg(NetPeer peer, NetDataReader reader)
+        {
+            DebugManager.Log("Try ReadMsg");
+            object[] netMsg = NetMsg.ReadMsg(reader);
+            DebugManager.Log("Try Get type");
+            NetMsg.MsgType netMsgType = (NetMsg.MsgType)Enum.Parse(typeof(NetMsg.MsgType), netMsg[0].ToString());
+            DebugManager.Log("Try Get msgData");
+            string[] data = netMsg[1] as string[];
+            DebugManager.Log("Try switch type");
+            switch (netMsgType)
+            {
+                case NetMsg.MsgType.NONE:
+                    break;
+
+                //====================================================
+                case NetMsg.MsgType.S_SendVersion_C:
+                    On_S_SendVersion_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_LogInResult_C:
+                    On_S_LogInResult_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_NameChecked_C:
+                    On_S_NameChecked_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_SetNameResult_C:
+                    On_S_SetNameResult_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_ChangeDataByIntegration_C:
+                    On_S_ChangeDataByIntegration_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_PlatformIntegrated_C:
+                    On_S_PlatformIntegrated_C_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_CodeWasGenerated_C:
+                    On_S_CodeWasGenerated_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_SendDataForNewDevice_C:
+                    On_S_SendDataForNewDevice_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_SendWrongCode_C:
+                    On_S_SendWrongCode_C();
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_SendFriends_C:
+                    On_S_SendFriends_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_PlayersFinded_C:
+                    On_S_PlayersFinded_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_AddGlobalMsg_C:
+                    On_S_AddGlobalMsg_C(data);
+                    break;
+                //==================================================== 
+                case NetMsg.MsgType.S_RefreshInviteAFightResult_C:
+                    On_S_RefreshInviteAFightResult_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_CheckIsCanPlay_C:
+                    On_S_CheckIsCanPlay_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_NewChatMsg_C:
+                    On_S_NewChatMsg_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_MessagesWasDeleted_C:
+                    On_S_MessagesWasDeleted_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_TournChangeDollars_C:
+                    On_S_TournChangeDollars_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_TournChangeFC_C:
+                    On_S_TournChangeFC_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_NeedUpdateTournament_C:
+                    On_S_NeedUpdateTournament_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_TournamentUpdated_C:
+                    On_S_TournamentUpdated_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_SendInviteFilter_C:
+                    On_S_SendInviteFilter_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_AddFightProgram_C:
+                    On_S_AddFightProgram_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_DataWasSync_C:
+                    On_S_DataWasSync_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_CanEnterAnotherTournament_C:
+                    On_S_CanEnterAnotherTournament_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_PlayerExitedTournament_S:
+                    On_S_PlayerExitedTournament_C(data);
+                    break;
+                //==================================================== 
+                case NetMsg.MsgType.S_TitleCheck_C:
+                    On_S_TitleCheck_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_WagerWasSetted_C:
+                    On_S_WagerWasSetted_C(data);
+                    break;
+                //====================================================
+                case NetMsg.MsgType.S_OpponentSwaped_C:
+                    On_S_OpponentSwaped_C(data);
+                    break;
+
+                //====================================================
+                default:
+                    break;
+            }
+        }
+
+        void On_S_SendVersion_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            ClientWait(false);
+            DebugManager.Log("Server version : " + data[0] + " | Client version : " + Main.ClientVersion);
+
+            if (PlayerManager.GetPlayerData != null)
+            {
+                string[] tmpData = new string[data.Length - 2];
+                for (int i = 2; i < data.Length; i++)
+                {
+                    tmpData[i - 2] = data[i];
+                }
+
+                if (!String.IsNullOrEmpty(tmpData[0]))
+                {
+                    UpdateAllPlayerData(tmpData);
+                }
+            }
+
+            IsCanPlay = bool.Parse(data[1]);
+
+            string[] serverVersionString = data[0].Split('b')[0].Split('.');
+            int srV0 = int.Parse(serverVersionString[0]) * 100;
+            int srV1 = int.Parse(serverVersionString[1]) * 10;
+            int srV2 = int.Parse(serverVersionString[2]);
+            int serverVersion = srV0 + srV1 + srV2;
+
+            string[] clientString = Main.ClientVersion.Split('b')[0].Split('.');
+            int cV0 = int.Parse(clientString[0]) * 100;
+            int cV1 = int.Parse(clientString[1]) * 10;
+            int cV2 = int.Parse(clientString[2]);
+            int clientVersion = cV0 + cV1 + cV2;
+            if (clientVersion < serverVersion)
+            {
+                MM_Client.UIManager.ShowPage(Enumerators.UIElementEnum.POPUP_FAIL_VERSION);
+            }
+            else
+            {
+                if (!IsCanPlay && StateManager.AppState != Enumerators.ApplicationState.STATE_START_LOADING && StateManager.AppState != Enumerators.ApplicationState.STATE_MENU_GLOBE)
+                {
+                    if (StateManager.AppState == Enumerators.ApplicationState.STATE_GAME)
+                    {
+                        PlayerManager.ShowBird();
+                        GameManager.IsFighting = false;
+                        GameManager.OffEvents();
+                        GameManager.OffParticles();
+                    }
+                    StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
+                }
+                if (Event_CheckIsCanPlay != null)
+                {
+                    Event_CheckIsCanPlay.Invoke();
+                }
+            }
+            if (Event_GetVersion != null)
+            {
+                Event_GetVersion.Invoke();
+            }
+            DataManager.LoadingParts++;
+            DebugManager.Log("Event_GetVersion " + DataManager.LoadingParts);
+        }
+
+        void On_S_LogInResult_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            bool result = bool.Parse(data[15]);
+            if (result)
+            {
+                UpdateAllPlayerData(data);
+                DebugManager.Log("Client successfully login on server!");
+            }
+            else
+            {
+                DebugManager.Log("Client failed login on server!");
+                DataManager.ResetPlayerData();
+            }
+
+            if (StateManager.AppState == Enumerators.ApplicationState.STATE_START_LOADING)
+            {
+                if (result)
+                {
+                    if (PlayerManager.GetPlayerData.isTutorComplete)
+                    {
+                        StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
+                    }
+                    else
+                    {
+                        StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_TUTORIAL);
+                    }
+                }
+                else
+                {
+                    StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_TUTORIAL);
+                }
+            }
+            else if (StateManager.AppState == Enumerators.ApplicationState.STATE_TUTORIAL && result)
+            {
+                PlayerManager.GetPlayerData.isTutorComplete = true;
+                StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
+                PlayerManager.NeedSaving = true;
+            }
+
+            ClientWait(false);
+        }
+
+        void On_S_NameChecked_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            DebugManager.Log("Is name avaliable: " + data[0]);
+            bool nameAvaliable = bool.Parse(data[0]);
+
+            if (Event_NameChecked != null)
+            {
+                Event_NameChecked.Invoke(nameAvaliable);
+            }
+
+            ClientWait(false);
+
+        }
+
+        void On_S_SetNameResult_C(string[] data)
+        {
+            DebugManager.Log("On_S_SetNameResult_C");
+            if (data == null)
+            {
+                return;
+            }
+
+            ClientWait(false);
+
+            bool result = bool.Parse(data[15]);
+            if (result)
+            {
+                DebugManager.Log("Client successfully set name!");
+                KochavaManager.SendEvent(Kochava.EventType.AccessRequested, data[0], data[1]);
+                UpdateAllPlayerData(data);
+            }
+            else
+            {
+                DebugManager.Log("Client failed set name on server! Name already taken.");
+            }
+
+            if (Event_NameSetted != null)
+            {
+                Event_NameSetted.Invoke(result);
+            }
+        }
+
+        void On_S_ChangeDataByIntegration_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+
+            DebugManager.Log("Got responce on Server change data.");
+            UpdateAllPlayerData(data);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_DATACHANGED);
+            ClientWait(false);
+            RetrieveDataPopUp popUp = (RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
+            popUp.isCanExit = true;
+            KochavaManager.SendEvent(Kochava.EventType.AccessProvided, data[0], data[1]);
+        }
+
+        void On_S_PlatformIntegrated_C_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+
+            switch ((Enumerators.PlatformIntegrationType)Enum.Parse(typeof(Enumerators.PlatformIntegrationType), data[0].ToString()))
+            {
+                case Enumerators.PlatformIntegrationType.IOS:
+                    PlayerManager.SetPlayerIOSd(data[1]);
+                    DebugManager.Log("Got responce:  IOSIntegrationSuccess.");
+                    ClientWait(false);
+                    KochavaManager.SendEvent(Kochava.EventType.IOSLinked, null);
+                    RetrieveDataPopUp popUp = (RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
+                    popUp.isCanExit = true;
+                    break;
+                case Enumerators.PlatformIntegrationType.ANDROID:
+                    PlayerManager.SetPlayerAndroidid(data[1]);
+                    DebugManager.Log("Got responce:  AndroidIntegrationSuccess.");
+                    ClientWait(false);
+                    RetrieveDataPopUp popUp1 = (RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
+                    popUp1.isCanExit = true;
+                    KochavaManager.SendEvent(Kochava.EventType.AndroidLinked, null);
+                    break;
+                case Enumerators.PlatformIntegrationType.FB:
+                    PlayerManager.SetPlayerFBid(data[2]);
+                    DebugManager.Log("Got responce:  FBIntegrationSuccess. Tokens recieved - " + data[3]);
+                    if (!bool.Parse(data[1]))
+                    {
+                        PlayerManager.ChangeFCCount(int.Parse(data[3]), true, true, false);
+                        if (Event_FBIntergrated != null)
+                        {
+                            Event_FBIntergrated.Invoke();
+                        }
+                    }
+                    KochavaManager.SendEvent(Kochava.EventType.FacebookLinked, null);
+                    ClientWait(false);
+                    RetrieveDataPopUp popUp2 = (RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
+                    popUp2.isCanExit = true;
+                    break;
+                default:
+                    break;
+            }
+
+            PlayerManager.NeedSaving = true;
+        }
+
+        void On_S_CodeWasGenerated_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+
+            DebugManager.Log("Got responce on Request_GenerateLinkCode.");
+            if (Event_GetCode != null)
+            {
+                Event_GetCode.Invoke(data[0]);
+            }
+            ClientWait(false);
+        }
+
+        void On_S_SendDataForNewDevice_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+
+            DebugManager.Log("Got responce on Request_SendCodeFromNewDevice.");
+
+            PlayerManager.GetPlayerData.isTutorComplete = true;
+            UpdateAllPlayerData(data);
+            PlayerManager.NeedSaving = true;
+            KochavaManager.SendEvent(Kochava.EventType.MergeCompleted, null);
+            if (Event_GetDataForNewDevice != null)
+            {
+                Event_GetDataForNewDevice.Invoke();
+            }
+            ClientWait(false);
+        }
+
+        void On_S_SendWrongCode_C()
+        {
+            DebugManager.Log("Got responce: WrongCode.");
+            if (Event_SendWrongCode != null)
+            {
+                Event_SendWrongCode.Invoke();
+            }
+            ClientWait(false);
+        }
+
+        void On_S_CheckIsCanPlay_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            IsCanPlay = bool.Parse(data[0]);
+
+            if (!IsCanPlay && StateManager.AppState != Enumerators.ApplicationState.STATE_START_LOADING && StateManager.AppState != Enumerators.ApplicationState.STATE_MENU_GLOBE)
+            {
+                if (StateManager.AppState == Enumerators.ApplicationState.STATE_GAME)
+                {
+                    PlayerManager.ShowBird();
+                    GameManager.IsFighting = false;
+                    GameManager.OffEvents();
+                    GameManager.OffParticles();
+                }
+                StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
+            }
+            if (Event_CheckIsCanPlay != null)
+            {
+                Event_CheckIsCanPlay.Invoke();
+            }
+            DebugManager.Log("Got responce:  Can Play. " + bool.Parse(data[0]));
+            ClientWait(false);
+        }
+        void On_S_SendFriends_C(string[] data)
+        {
+            Dictionary<string, string> findedPlayer = new Dictionary<string, string>();
+
+            if (!String.IsNullOrEmpty(data[0]))
+            {
+                for (int i = 0; i < data.Length; i++)
+                {
+                    string[] info = data[i].Split('►');
+                    findedPlayer.Add(info[0], info[1]);
+                }
+                if (Event_GetFriends != null)
+                {
+                    Event_GetFriends.Invoke(findedPlayer);
+                }
+            }
+            else
+            {
+                if (Event_GetFriends != null)
+                {
+                    Event_GetFriends.Invoke(null);
+                }
+            }
+            DebugManager.Log("Got friends.");
+        }
+
+        void On_S_PlayersFinded_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            Dictionary<string, string> findedPlayer = new Dictionary<string, string>();
+            if (data.Length == 0)
+            {
+                return;
+            }
+            for (int i = 0; i < data.Length; i++)
+            {
+                string[] info = data[i].Split('►');
+                findedPlayer.Add(info[0], info[1]);
+            }
+            if (Event_FindPlayers != null)
+            {
+                Event_FindPlayers.Invoke(findedPlayer);
+            }
+            DebugManager.Log("Got finded players.");
+        }
+
+        void On_S_AddGlobalMsg_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+
+            string[] header = data[0].Split('|');
+            Enumerators.GlobalMessageType msgType = (Enumerators.GlobalMessageType)Enum.Parse(typeof(Enumerators.GlobalMessageType), header[0]);
+
+            GlobalMessage msg = null;
+            switch (msgType)
+            {
+                case Enumerators.GlobalMessageType.SYSTEM:
+                case Enumerators.GlobalMessageType.SYSTEM_NOTIFICATION:
+                    msg = Parser.DeParse<SystemNotificationMessage>(header[1], 0);
+                    break;
+                case Enumerators.GlobalMessageType.CHALENGE_INVITE:
+                    msg = Parser.DeParse<GlobalInviteMessage>(header[1], 0);
+                    break;
+                case Enumerators.GlobalMessageType.CHALENGE_RESULT:
+                    KochavaManager.SendEvent(Kochava.EventType.ChallengeInstall, null);
+                    break;
+                case Enumerators.GlobalMessageType.COLONY_TITLE_FIGHT_RESULT:
+                    msg = Parser.DeParse<GlobalInviteResult>(header[1], 0);
+                    KochavaManager.SendEvent(Kochava.EventType.TitleFightInstall, null);
+                    break;
+                case Enumerators.GlobalMessageType.TURNAMENT_ROUND_RESULT:
+                    msg = Parser.DeParse<TurnamentRoundResult>(header[1], 0);
+                    if ((msg as TurnamentRoundResult).currentRound == 8 && (msg as TurnamentRoundResult).battleProgram.winer == PlayerManager.GetPlayerData.playerName && (msg as TurnamentRoundResult).battleProgram.birdOpponent.ownerName == PlayerManager.GetPlayerData.playerName)
+                    {
+                        KochavaManager.SendEvent(Kochava.EventType.TournamentoFinalWon, (msg as TurnamentRoundResult).colonyId);
+                    }
+                    KochavaManager.SendEvent(Kochava.EventType.TournamentoRound, null);
+                    break;
+                case Enumerators.GlobalMessageType.SHARE_FIGHT_PROGRAM:
+                    KochavaManager.SendEvent(Kochava.EventType.SharedProgram, null);
+                    msg = Parser.DeParse<ShareFightProgramMessage>(header[1], 0);
+                    break;
+                case Enumerators.GlobalMessageType.FRIENDSHIP_REQUEST:
+                    KochavaManager.SendEvent(Kochava.EventType.FriendshipRequest, null);
+                    msg = Parser.DeParse<InviteFriendRequest>(header[1], 0);
+                    break;
+                case Enumerators.GlobalMessageType.DIRECT_MESSAGE:
+                    msg = Parser.DeParse<GlobalDirectMessage>(header[1], 0);
+                    break;
+                case Enumerators.GlobalMessageType.TOURNAMENT_WAGER_RESULT:
+                    KochavaManager.SendEvent(Kochava.EventType.NewTournament, null);
+                    msg = Parser.DeParse<TournamentWagerResultMessage>(header[1], 0);
+                    break;
+                default:
+                    break;
+            }
+
+            if (Event_AddGlobalMsg != null)
+            {
+                Event_AddGlobalMsg.Invoke(msg);
+            }
+            DebugManager.Log("Got new global msg.");
+        }
+
+        void On_S_RefreshInviteAFightResult_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            List<Bird> opponentBirds = Parser.DeParse<List<Bird>>(data[0]);
+            NetChat netChat = Parser.DeParse<NetChat>(data[1]);
+            List<ChatMessage> cm = Parser.DeParse<List<ChatMessage>>(netChat.messages, 0);
+            Chat chat = new Chat();
+            chat.chatUniqId = netChat.uniqID;
+            chat.chatMessage = cm;
+            if (Event_RefreshInviteAFight != null)
+            {
+                Event_RefreshInviteAFight.Invoke(opponentBirds, chat);
+            }
+            DebugManager.Log("Got refreshed invite a fight.");
+        }
+
+        void On_S_NewChatMsg_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            ChatMessage msg = Parser.DeParse<ChatMessage>(data[0]);
+            if (Event_NewChatMsg != null)
+            {
+                Event_NewChatMsg.Invoke(msg);
+            }
+            DebugManager.Log("Got new chat msg.");
+        }
+
+        void On_S_MessagesWasDeleted_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            List<string> msgForRemove = Parser.DeParse<List<string>>(data[0]);
+            PlayerManager.GotListOfMessagesForRemove(msgForRemove);
+            DebugManager.Log("Need to clean msgs");
+        }
+
+        void On_S_TournChangeDollars_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            int[] dolars = Parser.DeParse<int[]>(data[0]);
+            PlayerManager.ChangeDollarsCount(dolars[0], true, true, false, dolars[1], dolars[2]);
+            DebugManager.Log("Dollars was changed");
+        }
+
+        void On_S_TournChangeFC_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            int tournFC = int.Parse(data[0]);
+            PlayerManager.ChangeFCCount(tournFC, true, true, false);
+            DebugManager.Log("FC was changed");
+        }
+
+        void On_S_NeedUpdateTournament_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            if (StateManager.AppState == Enumerators.ApplicationState.STATE_START_LOADING)
+            {
+                return;
+            }
+            if (!PlayerManager.GetPlayerData.isTutorComplete)
+            {
+                return;
+            }
+            int tournColInd = 0;
+            switch (data[0])
+            {
+                case "WESTMORE":
+                    tournColInd = 0;
+                    break;
+                case "DONNEGAUL":
+                    tournColInd = 1;
+                    break;
+                case "SLIGO":
+                    tournColInd = 2;
+                    break;
+                case "NEW CARLO":
+                    tournColInd = 3;
+                    break;
+                case "BREAKBEAK":
+                    tournColInd = 4;
+                    break;
+            }
+            Request_GetTournament(tournColInd, PlayerManager.GetPlayerData.Colonies[tournColInd].tournament.index);
+        }
+
+        void On_S_TournamentUpdated_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+
+            ClientWait(false);
+            int colIndex = int.Parse(data[0]);
+            TimerManager.ServerTime = Parser.DeParse<DateTime>(data[5]);
+            PlayerManager.SetTournamentsBirds(Parser.DeParse<List<string>>(data[4]));
+            PlayerManager.ChangeTournament(colIndex, Parser.DeParse<Tournament>(data[1]), Parser.DeParse<DateTime>(data[2]), Parser.DeParse<PlayerLight>(data[3]));
+
+            DebugManager.Log("Tournament was updated");
+        }
+
+        void On_S_SendInviteFilter_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            Dictionary<int, List<int>> colType = Parser.DeParse<Dictionary<int, List<int>>>(data[0]);
+            Dictionary<int, List<int>> titleType = Parser.DeParse<Dictionary<int, List<int>>>(data[1]);
+            List<Enumerators.BirdType> birdTypes = Parser.DeParse<List<Enumerators.BirdType>>(data[2]);
+
+            DebugManager.Log("Get Invite Filter");
+            if (Event_GetInviteFilter != null)
+            {
+                Event_GetInviteFilter.Invoke(colType, titleType, birdTypes);
+            }
+        }
+
+        void On_S_AddFightProgram_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            FightProgramm prog = Parser.DeParse<FightProgramm>(data[0]);
+            PlayerManager.GetPlayerData.fightProgramms.Add(prog);
+            DebugManager.Log("Get Fight prog");
+        }
+
+        void On_S_DataWasSync_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            string confirmId = data[0];
+
+            for (int i = 1; i < data.Length; i++)
+            {
+                string[] d = data[i].Split('┼');
+                Enumerators.DataSyncType dataSyncType = (Enumerators.DataSyncType)Enum.Parse(typeof(Enumerators.DataSyncType), d[0]);
+                string dataSyncObj = d[1];
+
+                switch (dataSyncType)
+                {
+                    case Enumerators.DataSyncType.Name:
+                        string[] nameChanged = dataSyncObj.Split('▄');
+                        bool result = bool.Parse(nameChanged[0]);
+                        if (result)
+                        {
+                            PlayerManager.ChangePlayerName(nameChanged[1], true);
+                            DataManager.GetData.isNameWasChanged = true;
+                            DebugManager.Log("Changing name successed!");
+                        }
+                        else
+                        {
+                            DebugManager.Log("Client failed change name on server! Name busy.");
+                        }
+                        if (Event_NameChanged != null)
+                        {
+                            Event_NameChanged.Invoke(result);
+                        }
+                        break;
+                    case Enumerators.DataSyncType.UniqID:
+                        break;
+                    case Enumerators.DataSyncType.FC:
+                        On_S_TournChangeFC_C(new string[] { dataSyncObj });
+                        break;
+                    case Enumerators.DataSyncType.Dollars:
+                        On_S_TournChangeDollars_C(new string[] { dataSyncObj });
+                        break;
+                    case Enumerators.DataSyncType.Bird:
+                        SyncBirdData syncBird = Parser.DeParse<SyncBirdData>(dataSyncObj);
+                        Enumerators.BirdType birdType = syncBird.dataSyncBirdType;
+                        List<StatsBirdData> datasBirds = syncBird.dataSyncBirdObj;
+                        PlayerManager.ChangeBirdData(birdType, datasBirds, true);
+                        DebugManager.Log(birdType.ToString());
+                        DebugManager.Log("Bird data was changed");
+                        break;
+                    case Enumerators.DataSyncType.List_Birds:
+                        break;
+                    case Enumerators.DataSyncType.Sponsor:
+                        break;
+                    case Enumerators.DataSyncType.List_Sponsors:
+                        PlayerManager.ChangeSposorsList(Parser.DeParse<List<Sponsor>>(dataSyncObj), true);
+                        DebugManager.Log("Sponsors was changed");
+                        break;
+                    case Enumerators.DataSyncType.FightProgram_Create:
+                        PlayerManager.Create_EditProgram(Parser.DeParse<FightProgramm>(dataSyncObj), true);
+                        DebugManager.Log("Fight Program Created");
+                        break;
+                    case Enumerators.DataSyncType.FightProgram_Edit:
+                        string[] editProgr = dataSyncObj.Split('┬');
+                        PlayerManager.Create_EditProgram(Parser.DeParse<FightProgramm>(editProgr[1]), true);
+                        DebugManager.Log("Fight Program Edited");
+                        break;
+                    case Enumerators.DataSyncType.FightProgram_Delete:
+                        PlayerManager.DeleteProgram(true);
+                        DebugManager.Log("Fight Program Deleted");
+                        break;
+                    case Enumerators.DataSyncType.FightProgram_Updated:
+                        PlayerManager.UpdateFightProgram(Parser.DeParse<FightProgramm>(dataSyncObj), true);
+                        DebugManager.Log("Fight Program Updated");
+                        break;
+                    case Enumerators.DataSyncType.Skin:
+                        PlayerManager.OpenSkin(int.Parse(dataSyncObj), true);
+                        DebugManager.Log("Skin was Updated");
+                        break;
+                    default:
+                        break;
+                }
+            }
+        }
+
+        void On_S_CanEnterAnotherTournament_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            int canType = int.Parse(data[0]);
+            PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournametCashID = canType;
+            DebugManager.Log("Can Enter Another tourn");
+            ClientWait(false);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FULL_TOURNAMENT);
+        }
+
+        void On_S_PlayerExitedTournament_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            int colID = int.Parse(data[0]);
+            PlayerManager.GetPlayerData.Colonies[colID].tournamentOpponent = null;
+            if (PlayerManager.GetPlayerData.PushNotificationEnable)
+            {
+                for (int j = 0; j < 8; j++)
+                {
+                    string idUnique = "1" + string.Empty + colID + string.Empty + j;
+                    LocalNotification.CancelNotification(Convert.ToInt32(idUnique));
+                }
+            }
+
+            if (StateManager.AppState == Enumerators.ApplicationState.STATE_MENU_TOURNAMENT)
+            {
+                ((ColonyChampionshipTournamentPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_COLONY_CHAMPIONSHIP_TOURNAMENT)).ActivateButtons();
+
+            }
+            DebugManager.Log("Player Exit tourn");
+        }
+
+        void On_S_TitleCheck_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            int colId = int.Parse(data[0]);
+            int tournamentId = int.Parse(data[1]);
+            BattleProgram battleResult = Parser.DeParse<BattleProgram>(data[2]);
+            PlayerLight opponent = Parser.DeParse<PlayerLight>(data[3]);
+            PlayerLight playerHolder = Parser.DeParse<PlayerLight>(data[4]);
+            DebugManager.Log("Player Get title");
+
+            PlayerManager.TitleFight(colId, tournamentId, battleResult, playerHolder, opponent, true);
+        }
+
+        void On_S_WagerWasSetted_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            int colId = int.Parse(data[0]);
+            int titleId = int.Parse(data[1]);
+            int wager = int.Parse(data[2]);
+            DebugManager.Log("Wager was setted");
+            PlayerManager.SetTitleWager(colId, titleId, wager, true);
+        }
+
+        void On_S_OpponentSwaped_C(string[] data)
+        {
+            if (data == null)
+            {
+                return;
+            }
+            ClientWait(false);
+
+            int colId = int.Parse(data[0]);
+            int titleId = int.Parse(data[1]);
+            PlayerLight opponent = Parser.DeParse<PlayerLight>(data[2]);
+            DebugManager.Log("Opponent swapped");
+            PlayerManager.ChangeTitleHolder(colId, titleId, opponent);
+
+        }
+
+        #endregion
+        #region TIMERS
+        //==================================================================
+
+        void TimerToStopWait(params object[] param)
+        {
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_WAIT);
+        }
+
+        void TImerToShowNoInternet(params object[] param)
+        {
+            if (Main.IsUseSever && !IsConnected)
+            {
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_NOINTERNET);
+            }
+        }
+
+        void TimerToSendUnsendedRequests(params object[] param)
+        {
+            if (_requestsQueue != null)
+            {
+                if (_requestsQueue.Count > 0)
+                {
+                    Action request = _requestsQueue[0];
+                    _requestsQueue.RemoveAt(0);
+                    request();
+                }
+            }
+        }
+
+        void TimerToSyncData(params object[] param)
+        {
+            if (_dataToSync.Count == 0)
+            {
+                return;
+            }
+
+            if (!Main.IsUseSever)
+            {
+                return;
+            }
+
+            if (ConnectionLost("Can`t SyncData.", null))
+            {
+                return;
+            }
+            DebugManager.Log("Synchronize Data");
+
+            string[] messages = new string[_dataToSync.Count + 1];
+            messages[0] = PlayerManager.GetPlayerData.uniqID;
+
+            for (int i = 0; i < _dataToSync.Count; i++)
+            {
+                switch (_dataToSync[i].dataSyncType)
+                {
+                    case Enumerators.DataSyncType.Name:
+                        break;
+                    case Enumerators.DataSyncType.UniqID:
+                        break;
+                    case Enumerators.DataSyncType.FC:
+                        break;
+                    case Enumerators.DataSyncType.Dollars:
+                        _dataToSync[i].dataSyncObj = Parser.Parse(_dataToSync[i].dataSyncObj);
+                        break;
+                    case Enumerators.DataSyncType.Bird:
+                        _dataToSync[i].dataSyncObj = Parser.Parse((SyncBirdData)_dataToSync[i].dataSyncObj);
+                        break;
+                    case Enumerators.DataSyncType.List_Birds:
+                        break;
+                    case Enumerators.DataSyncType.Sponsor:
+                        break;
+                    case Enumerators.DataSyncType.List_Sponsors:
+                        _dataToSync[i].dataSyncObj = Parser.Parse(_dataToSync[i].dataSyncObj);
+                        break;
+                    case Enumerators.DataSyncType.FightProgram_Create:
+                        _dataToSync[i].dataSyncObj = Parser.Parse(_dataToSync[i].dataSyncObj);
+                        break;
+                    case Enumerators.DataSyncType.FightProgram_Edit:
+                        break;
+                    case Enumerators.DataSyncType.FightProgram_Delete:
+                        break;
+                    case Enumerators.DataSyncType.FightProgram_Updated:
+                        break;
+                    case Enumerators.DataSyncType.Skin:
+                        break;
+                    default:
+                        break;
+                }
+                messages[i + 1] = _dataToSync[i].dataSyncType + "┼" + _dataToSync[i].dataSyncObj;
+            }
+
+            if (ConnectionLost("Can`t SyncData.", null))
+            {
+                return;
+            }
+            NetMsg.SendMsg(NetMsg.MsgType.Request_DataWasSync, _serverPeer, messages);
+            _dataToSync.Clear();
+        }
+        //==================================================================
+        #endregion
+    }
+}

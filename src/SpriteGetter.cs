@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SpriteGetter : MonoBehaviour{
+	
+	public Sprite[] SpriteWeapon;
+	public Sprite[] SpriteTarget;
+}
