@@ -1,4 +1,4 @@
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -84,11 +84,11 @@ namespace CockFighter.Client
 
         public void Show()
         {
-            if (!SoundManager.CheckIsMusicPlaying(Enumerators.MusicCode.fight_programming))
+            if (!MM_Client.SoundManager.CheckIsMusicPlaying(Enumerators.MusicCode.fight_programming))
             {
-                SoundManager.PlayMusic(Enumerators.MusicCode.fight_programming, true, 0.0f);
+                MM_Client.SoundManager.PlayMusic(Enumerators.MusicCode.fight_programming, true, 0.0f);
             }
-            PlayerManager.ChangeCurrentBirdEvent += OnChangeBird;
+            MM_Client.PlayerManager.ChangeCurrentBirdEvent += OnChangeBird;
 
             SetParametrs();
 
@@ -103,9 +103,9 @@ namespace CockFighter.Client
 
         void SetParametrs()
         {
-            _textBirdName.text = PlayerManager.GetCurrentBird.birdName;
+            _textBirdName.text = MM_Client.PlayerManager.GetCurrentBird.birdName;
 
-            _textOverallScore.text = PlayerManager.GetCurrentBird.overallRating.ToString();
+            _textOverallScore.text = MM_Client.PlayerManager.GetCurrentBird.overallRating.ToString();
 
 
             for (int i = 0; i < _parameter.Length; i++)
@@ -117,59 +117,59 @@ namespace CockFighter.Client
 
         void OnClickRepair()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
 
             Hide();
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_REPAIR);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_REPAIR);
         }
 
         void OnClickButtonTrain()
         {
 
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
             Hide();
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_TRAINING);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_TRAINING);
         }
 
         void OnClickButtonCustomize()
         {
 
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
 
-            StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_CUSTOMIZE);
+            MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_CUSTOMIZE);
         }
 
 
         void OnClickButtonHomeIcon()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation, false, null, 0f);
-            StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_WORKSHOP);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation, false, null, 0f);
+            MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_WORKSHOP);
         }
         
         void OnClickButtonProgramm()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
             _buttonProgram.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickButtonProgrammCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickButtonProgrammCont, null, 0.2f);
         }
         void OnClickButtonProgrammCont(object[] param)
         {
-            UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_BIRD_STATS);
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM);
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_BIRD_STATS);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM);
         }
 
 
         void OnClickButtonOKAY()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
             _buttonOKAY.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickButtonOKAYCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickButtonOKAYCont, null, 0.2f);
         }
         void OnClickButtonOKAYCont(object[] param)
         {
-            GameManager.GetLastPagesCount();
-            UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_BIRD_STATS);
-            StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
+            MM_Client.GameManager.GetLastPagesCount();
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_BIRD_STATS);
+            MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
         }
 
         void OnChangeBird(object param)
@@ -179,9 +179,9 @@ namespace CockFighter.Client
 
         public void Dispose()
         {
-            PlayerManager.ChangeCurrentBirdEvent -= OnChangeBird;
-            TimerManager.StopTimer(OnClickButtonOKAYCont);
-            TimerManager.StopTimer(OnClickButtonProgrammCont);
+            MM_Client.PlayerManager.ChangeCurrentBirdEvent -= OnChangeBird;
+            MM_Client.TimerManager.StopTimer(OnClickButtonOKAYCont);
+            MM_Client.TimerManager.StopTimer(OnClickButtonProgrammCont);
 
 
         }
@@ -204,7 +204,7 @@ namespace CockFighter.Client
 
             public void SetParametr(int i)
             {
-                Bird currentBird = PlayerManager.GetCurrentBird;
+                Bird currentBird = MM_Client.PlayerManager.GetCurrentBird;
 
                 float value = 0f;
                 float maxValue = -1f;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -93,10 +93,10 @@ namespace CockFighter.Client
         public void Show()
         {
 
-            _birdNewNameField.placeholder.GetComponent<Text>().text = PlayerManager.GetCurrentBird.birdName;
+            _birdNewNameField.placeholder.GetComponent<Text>().text = MM_Client.PlayerManager.GetCurrentBird.birdName;
             _buttonDone.interactable = false;
 
-            if (PlayerManager.GetCurrentBird.IsTrainingInProgress() || PlayerManager.GetCurrentBird.isReserved != CockFighter_Lib.Bird.ReservationState.NONE)
+            if (MM_Client.PlayerManager.GetCurrentBird.IsTrainingInProgress() || MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.Reserved.NONE)
             {
                 _textEnterNewBirdName.text = "THIS BIRD IS IN A TOURNAMENT OR TRAINING. TRY AGAIN LATER.";
                 _textEnterNewBirdName.color = Color.red;
@@ -120,45 +120,45 @@ namespace CockFighter.Client
 
         public void Dispose()
         {
-            TimerManager.StopTimer(OnClickButtonDoneCont);
+            MM_Client.TimerManager.StopTimer(OnClickButtonDoneCont);
 
         }
 
 
         public void OnClickButtonDone()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
             _buttonDone.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickButtonDoneCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickButtonDoneCont, null, 0.2f);
         }
         public void OnClickButtonDoneCont(object[] param)
         {
-            string current = Parser.Parse<Bird>(PlayerManager.GetCurrentBird, -1);
+            string current = Parser.Parse<Bird>(MM_Client.PlayerManager.GetCurrentBird, -1);
             Bird curr = Parser.DeParse<Bird>(current, -1);
-            if (curr.isReserved != CockFighter_Lib.Bird.ReservationState.NONE)
+            if (curr.isReserved != Enumerators.Reserved.NONE)
             {
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 return;
             }
 
-            foreach (Bird bird in PlayerManager.GetPlayerData.playerBirds)
+            foreach (Bird bird in MM_Client.PlayerManager.GetPlayerData.playerBirds)
             {
                 if (_birdNewNameField.text == bird.birdName)
                 {
-                    ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_NAME_IS_BUSY);
+                    ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_NAME_IS_BUSY);
                     return;
                 }
             }
 
             List<StatsBirdData> statsList = new List<StatsBirdData>();
             statsList.Add(new StatsBirdData(Enumerators.DataSyncBirdStatType.CHANGE_BIRD_NAME, _birdNewNameField.text));
-            PlayerManager.ChangeBirdData(curr.birdType, statsList);
+            MM_Client.PlayerManager.ChangeBirdData(curr.birdType, statsList);
             Hide();
         }
 
         public void OnClickButtonClose()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation, false, null, 0f);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation, false, null, 0f);
             Hide();
         }
 
@@ -172,14 +172,14 @@ namespace CockFighter.Client
             {
                 if (name.Contains(ch))
                 {
-                    ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                    ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                     return;
                 }
             }
 
             if (String.IsNullOrEmpty(name))
             {
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                 return;
             }
 

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -98,15 +98,15 @@ namespace CockFighter.Client
 
         public void Show()
         {
-            NetworkManager.Event_NameChanged += On_Event_NameChanged;
-            NetworkManager.Event_NameChecked += On_Event_NameChecked;
+            MM_Client.NetworkManager.Event_NameChanged += On_Event_NameChanged;
+            MM_Client.NetworkManager.Event_NameChecked += On_Event_NameChecked;
             _nameField.text = string.Empty;
             _imageSuccsess.enabled = false;
             _imageFail.enabled = false;
             _imageLoad.enabled = false;
             _buttonDone.interactable = false;
 
-            if (DataManager.GetData.isNameWasChanged)
+            if (MM_Client.DataManager.GetData.isNameWasChanged)
             {
                 _textEnterName.text = "NAME ALREADY WAS CHANGED";
                 _textEnterName.color = Color.red;
@@ -130,31 +130,31 @@ namespace CockFighter.Client
 
         public void Dispose()
         {
-            NetworkManager.Event_NameChanged -= On_Event_NameChanged;
-            NetworkManager.Event_NameChecked -= On_Event_NameChecked;
-            TimerManager.StopTimer(OnClickButtonDoneCont);
+            MM_Client.NetworkManager.Event_NameChanged -= On_Event_NameChanged;
+            MM_Client.NetworkManager.Event_NameChecked -= On_Event_NameChecked;
+            MM_Client.TimerManager.StopTimer(OnClickButtonDoneCont);
         }
 
 
         public void OnClickButtonDone()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0f);
             _buttonDone.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickButtonDoneCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickButtonDoneCont, null, 0.2f);
         }
         public void OnClickButtonDoneCont(object[] param)
         {
-            foreach (Bird bird in PlayerManager.GetPlayerData.playerBirds)
+            foreach (Bird bird in MM_Client.PlayerManager.GetPlayerData.playerBirds)
             {
-                if (bird.isReserved != CockFighter_Lib.Bird.ReservationState.NONE)
+                if (bird.isReserved != Enumerators.Reserved.NONE)
                 {
-                    ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.PLAYER_LOCK);
+                    ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.PLAYER_LOCK);
                     return;
                 }
             }
                
             
-            if (DataManager.GetData.isNameWasChanged)
+            if (MM_Client.DataManager.GetData.isNameWasChanged)
             {
                 _textEnterName.text = "NAME ALREADY WAS CHANGED";
                 _textEnterName.color = Color.red;
@@ -165,7 +165,7 @@ namespace CockFighter.Client
                 _imageFail.enabled = false;
                 _imageLoad.enabled = true;
                 _buttonDone.interactable = false;
-                PlayerManager.ChangePlayerName(_nameField.text);
+                MM_Client.PlayerManager.ChangePlayerName(_nameField.text);
             }
 
 
@@ -174,7 +174,7 @@ namespace CockFighter.Client
         public void OnClickButtonClose()
         {
             Hide();
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation, false, null, 0f);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation, false, null, 0f);
         }
 
         void OnEndEditNamed(string name)
@@ -191,33 +191,33 @@ namespace CockFighter.Client
             {
                 if(name.Contains(ch))
                 {
-                    ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                    ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                     return;
                 }
             }
 
             if (String.IsNullOrEmpty(name.ToString()))
             {
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                 return;
             }
 
             if (Main.botNames.Contains(name) || string.Equals(name, "BOSS"))
             {
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
                 _buttonDone.interactable = false;
                 return;
             }
 
             if (Utilites.IsDigitsOnly(name))
             {
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                 return;
             }
             long parsedNumber = 0;
             if (long.TryParse(name, out parsedNumber))
             {
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                 return;
             }
 
@@ -245,7 +245,7 @@ namespace CockFighter.Client
                 _textEnterName.color = Color.white;
                 _textEnterName.text = "ENTER NEW NAME";
                 _imageLoad.enabled = true;
-                NetworkManager.Request_CheckName(_nameField.text);
+                MM_Client.NetworkManager.Request_CheckName(_nameField.text);
 
             }
             else
@@ -265,7 +265,7 @@ namespace CockFighter.Client
                 _imageSuccsess.enabled = false;
                 _imageFail.enabled = true;
                 _imageLoad.enabled = false;
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
             }
             else if (isReserved == true)
             {
@@ -290,7 +290,7 @@ namespace CockFighter.Client
             {
                 _buttonDone.interactable = false;
                 _imageSuccsess.enabled = false;
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
                                               
                 _imageLoad.enabled = false;
             }

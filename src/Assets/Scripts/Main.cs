@@ -148,42 +148,43 @@ namespace CockFighter
         private void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene,
             UnityEngine.SceneManagement.LoadSceneMode mode)
         {
-            if (Instance != this || !StateManager.Load || !_firstSceneLoad)
+            if (IsServer) return;
+            if (Instance != this || !MM_Client.StateManager.Load || !_firstSceneLoad)
             {
                 _firstSceneLoad = true;
                 return;
             }
 
             _firstSceneLoad = true;
-            DebugManager.Log(scene.name + " # " + mode + " # " + StateManager.Scene);
-            if (StateManager.Scene != Enumerators.Scene.SCENE_LOADING)
+            MM_Client.DebugManager.Log(scene.name + " # " + mode + " # " + MM_Client.StateManager.Scene);
+            if (MM_Client.StateManager.Scene != Enumerators.Scene.SCENE_LOADING)
             {
-                StateManager.ChangeLoadState();
-                SoundManager.ReinitSounds();
+                MM_Client.StateManager.ChangeLoadState();
+                MM_Client.SoundManager.ReinitSounds();
             }
             else
             {
-                UIManager.DisposeUI();
-                StateManager.ChangeAppLoadScene();
-                TimerManager.AddTimer(WaitSound, null, 0.01f, false, false, 0, 0, false);
-                SoundManager.ReinitSounds();
+                MM_Client.UIManager.DisposeUI();
+                MM_Client.StateManager.ChangeAppLoadScene();
+                MM_Client.TimerManager.AddTimer(WaitSound, null, 0.01f, false, false, 0, 0, false);
+                MM_Client.SoundManager.ReinitSounds();
             }
         }
 
         private void WaitSound(object[] param)
         {
-            var playerBirdsCount = PlayerManager.GetPlayerData.playerBirds.Count;
+            var playerBirdsCount = MM_Client.PlayerManager.GetPlayerData.playerBirds.Count;
             var loadedModelsCount = Instance.bm.BirdModels.Count;
 
-            if (playerBirdsCount + 1 <= loadedModelsCount || PlayerManager.WaitGame || loadedModelsCount == 8)
+            if (playerBirdsCount + 1 <= loadedModelsCount || MM_Client.PlayerManager.WaitGame || loadedModelsCount == 8)
             {
-                StateManager.ChangeLoadScene();
+                MM_Client.StateManager.ChangeLoadScene();
             }
             else
             {
                 var missingModels = playerBirdsCount + 1 - (loadedModelsCount + 1);
-                StateManager.LoadingNum = playerBirdsCount + 1 - 4 - missingModels;
-                TimerManager.AddTimer(WaitChange, null, 1f, false, false, 0, 0, false);
+                MM_Client.StateManager.LoadingNum = playerBirdsCount + 1 - 4 - missingModels;
+                MM_Client.TimerManager.AddTimer(WaitChange, null, 1f, false, false, 0, 0, false);
             }
         }
 
@@ -200,73 +201,73 @@ namespace CockFighter
                     DontDestroyOnLoad(this);
                     if (IsUseSever) InitNet();
                     InitServices();
-                    StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_START_LOADING);
+                    MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_START_LOADING);
                     instantiateIndex = 4;
                     break;
                 case Enumerators.Scene.SCENE_TUTORIAL:
-                    StateManager.Scene = Enumerators.Scene.SCENE_TUTORIAL;
+                    MM_Client.StateManager.Scene = Enumerators.Scene.SCENE_TUTORIAL;
                     DontDestroyOnLoad(this);
                     if (IsUseSever) InitNet();
                     InitServices();
-                    StateManager.Load = true;
+                    MM_Client.StateManager.Load = true;
                     break;
                 case Enumerators.Scene.SCENE_LOADING:
                     DontDestroyOnLoad(this);
                     if (IsUseSever) InitNet();
                     InitServices();
-                    StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_LOADING);
+                    MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_LOADING);
                     break;
                 case Enumerators.Scene.SCENE_MENU_GLOBE:
-                    StateManager.Scene = Enumerators.Scene.SCENE_MENU_GLOBE;
+                    MM_Client.StateManager.Scene = Enumerators.Scene.SCENE_MENU_GLOBE;
                     DontDestroyOnLoad(this);
                     if (IsUseSever) InitNet();
                     InitServices();
-                    StateManager.Load = true;
+                    MM_Client.StateManager.Load = true;
                     break;
                 case Enumerators.Scene.SCENE_MENU_WORKSHOP:
-                    StateManager.Scene = Enumerators.Scene.SCENE_MENU_WORKSHOP;
+                    MM_Client.StateManager.Scene = Enumerators.Scene.SCENE_MENU_WORKSHOP;
                     DontDestroyOnLoad(this);
                     if (IsUseSever) InitNet();
                     InitServices();
-                    StateManager.Load = true;
+                    MM_Client.StateManager.Load = true;
                     break;
                 case Enumerators.Scene.SCENE_MENU_PROGRAM:
-                    StateManager.Scene = Enumerators.Scene.SCENE_MENU_PROGRAM;
+                    MM_Client.StateManager.Scene = Enumerators.Scene.SCENE_MENU_PROGRAM;
                     DontDestroyOnLoad(this);
                     if (IsUseSever) InitNet();
                     InitServices();
-                    StateManager.Load = true;
+                    MM_Client.StateManager.Load = true;
                     break;
                 case Enumerators.Scene.SCENE_MENU_MESSAGE:
-                    StateManager.Scene = Enumerators.Scene.SCENE_MENU_MESSAGE;
+                    MM_Client.StateManager.Scene = Enumerators.Scene.SCENE_MENU_MESSAGE;
                     DontDestroyOnLoad(this);
                     if (IsUseSever) InitNet();
                     InitServices();
-                    StateManager.Load = true;
+                    MM_Client.StateManager.Load = true;
                     break;
                 case Enumerators.Scene.SCENE_MENU_TOURNAMENT:
-                    StateManager.Scene = Enumerators.Scene.SCENE_MENU_TOURNAMENT;
+                    MM_Client.StateManager.Scene = Enumerators.Scene.SCENE_MENU_TOURNAMENT;
                     DontDestroyOnLoad(this);
                     if (IsUseSever) InitNet();
                     InitServices();
-                    TimerManager.AddTimer(WaitResourcesLoad,
+                    MM_Client.TimerManager.AddTimer(WaitResourcesLoad,
                         new object[] {Enumerators.ApplicationState.STATE_MENU_TOURNAMENT}, 1f, false, false, 0, 0,
                         false);
-                    StateManager.Load = true;
+                    MM_Client.StateManager.Load = true;
                     break;
                 case Enumerators.Scene.SCENE_MENU_CUSTOMIZE:
-                    StateManager.Scene = Enumerators.Scene.SCENE_MENU_CUSTOMIZE;
+                    MM_Client.StateManager.Scene = Enumerators.Scene.SCENE_MENU_CUSTOMIZE;
                     DontDestroyOnLoad(this);
                     if (IsUseSever) InitNet();
                     InitServices();
-                    StateManager.Load = true;
+                    MM_Client.StateManager.Load = true;
                     break;
                 case Enumerators.Scene.SCENE_GAME:
-                    StateManager.Scene = Enumerators.Scene.SCENE_GAME;
+                    MM_Client.StateManager.Scene = Enumerators.Scene.SCENE_GAME;
                     DontDestroyOnLoad(this);
                     if (IsUseSever) InitNet();
                     InitServices();
-                    StateManager.Load = true;
+                    MM_Client.StateManager.Load = true;
                     break;
                 case Enumerators.Scene.SCENE_SERVER:
                     isServer = true;
@@ -281,7 +282,7 @@ namespace CockFighter
         {
             if (instantiateIndex > 8)
             {
-                TimerManager.StopTimer(WaitResourcesLoad);
+                MM_Client.TimerManager.StopTimer(WaitResourcesLoad);
                 return;
             }
 
@@ -289,8 +290,8 @@ namespace CockFighter
             var birdPrefab = Resources.Load("Bird" + instantiateIndex) as GameObject;
             var birdObject = Instantiate(birdPrefab, modelsParent);
             modelsParent.GetComponent<BirdsModels>().BirdModels[instantiateIndex - 1] = birdObject;
-            DataManager.LoadingParts++;
-            Debug.Log(DataManager.LoadingParts);
+            MM_Client.DataManager.LoadingParts++;
+            Debug.Log(MM_Client.DataManager.LoadingParts);
             instantiateIndex++;
         }
 
@@ -383,7 +384,7 @@ namespace CockFighter
             {
                 try
                 {
-                    TimerManager.Th.Abort();
+                    MM_Client.TimerManager.Th.Abort();
                 }
                 catch (Exception e)
                 {
@@ -402,16 +403,16 @@ namespace CockFighter
 
             if (pauseStatus)
             {
-                if (NetworkManager != null) NetworkManager.StopClient();
+                if (MM_Client.NetworkManager != null) MM_Client.NetworkManager.StopClient();
             }
             else
             {
                 if (Screen.orientation != ScreenOrientation.LandscapeLeft)
                     Screen.orientation = ScreenOrientation.LandscapeLeft;
 
-                if (StateManager.AppState == Enumerators.ApplicationState.STATE_LOADING) return;
+                if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_LOADING) return;
 
-                NetworkManager.RestartClient();
+                MM_Client.NetworkManager.RestartClient();
             }
         }
 
@@ -4094,13 +4095,13 @@ namespace CockFighter
 
             if (www.error == null)
             {
-                if (!NetworkManager.IsConnected) NetworkManager.RestartClient();
-                UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_NOINTERNET);
+                if (!MM_Client.NetworkManager.IsConnected) MM_Client.NetworkManager.RestartClient();
+                MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_NOINTERNET);
                 InternetConnection = true;
             }
             else
             {
-                NetworkManager.NoInternetConnection();
+                MM_Client.NetworkManager.NoInternetConnection();
                 InternetConnection = false;
             }
 
@@ -4123,14 +4124,14 @@ namespace CockFighter
         {
             var IP_ADDR = string.Empty;
 
-            DebugManager.Log("hostName: " + hostName);
+            MM_Client.DebugManager.Log("hostName: " + hostName);
 
             if (isIPv6)
                 try
                 {
                     //DNS Query IPv6
                     IP_ADDR = getIPAddress(hostName, IPTYPE.PUBLIC_IP, ADDRESSFAM.IPv6);
-                    DebugManager.Log("IPv6: " + IP_ADDR);
+                    MM_Client.DebugManager.Log("IPv6: " + IP_ADDR);
                 }
                 catch (Exception e)
                 {
@@ -4141,7 +4142,7 @@ namespace CockFighter
             {
                 //DNS Query IPv4
                 IP_ADDR = getIPAddress(hostName, IPTYPE.PUBLIC_IP, ADDRESSFAM.IPv4);
-                DebugManager.Log("IPv4: " + IP_ADDR);
+                MM_Client.DebugManager.Log("IPv4: " + IP_ADDR);
             }
 
             return IP_ADDR;

@@ -1,4 +1,3 @@
-using Common;
 
 namespace CockFighter.Client
 {
@@ -6,7 +5,6 @@ namespace CockFighter.Client
     using System.Collections.Generic;
     using System.Linq;
 
-    using Common.JsonContracts;
 
     using JsonFx.Json;
 
@@ -1296,7 +1294,7 @@ namespace CockFighter.Client
 
         public GameObject GetCurrentBirdModel()
         {
-            if (!(GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL) as ChooseBirdSmallScrollPopUp))
+            if ((GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL) as ChooseBirdSmallScrollPopUp) == null)
             {
                 return null;
             }

@@ -111,10 +111,81 @@ namespace CockFighter
         S_CanEnterAnotherTournament_C,
         S_TitleCheck_C,
         S_WagerWasSetted_C,
-        S_OpponentSwaped_C
+        S_OpponentSwaped_C,
         #endregion
+
+        // the names each side sends, as the numbers the other side reads
+        Request_GetVersion = C_GetVersion_S,
+        Request_LogIn = C_LogInUid_S,
+        Request_CheckName = C_CheckName_S,
+        Request_SetName = C_SetName_S,
+        Request_PlatformIntegration = C_PlatformIntegration_S,
+        Request_SendSupportEmail = C_SendSupportEmail_S,
+        Request_GenerateLinkCode = C_GenerateLinkCode_S,
+        Request_SendCodeForLink = C_SendCodeForLink_S,
+        Request_CheckIsForPlay = C_CheckIsCanPlay_S,
+        Request_GetFriends = C_GetFriends_S,
+        Request_FindPlayerByName = C_FindPlayerByName_S,
+        Request_DoBid = C_DoBid_S,
+        Request_SendFriendInvite = C_SendFriendInvite_C,
+        Request_OnFriendInviteAction = C_OnFriendInviteAction_S,
+        Request_InviteAFight = C_InviteAFight_S,
+        Request_RefreshInviteAFight = C_RefreshInviteAFight_S,
+        Request_ChangeInviteAFight = C_ChangeInviteAFight_S,
+        Request_DoInviteAFight = C_DoInviteAFight_S,
+        Request_SendChatMsg = C_SendChatMsg_S,
+        Request_DeleteMessages = C_DeleteMessages_S,
+        Request_SendDirrectMessage = C_DirectMessage_S,
+        Request_GlobalMsgWasRead = C_GlobalMsgWasRead_S,
+        Request_GetTournament = C_GetTournament_S,
+        Request_ShareProgramm = C_ShareProgramm_S,
+        Request_GetInviteAFightFilter = C_GetInviteFilter_S,
+        Request_OnGetProgramAction = C_OnGetProgramAction_S,
+        Request_DataWasSync = C_SyncData_S,
+        Request_EnterTournament = C_EnterTournament_S,
+        Request_ExitTournament = C_ExitTournament_S,
+        Request_BotFight = C_BotFight_S,
+        Request_TitleFight = C_TitleFight_S,
+        Request_SetWager = C_SetWager_S,
+        Request_Swap = C_Swap_S,
+        Request_RemoveFriend = C_RemoveFriends_S,
+        Request_SetReplanishADTime = C_SetReplanishADTime_S,
+        Request_SetTrainADTime = C_SetTrainADTime_S,
+        Request_SetDollarsADTime = C_SetDollarsADTime_S,
+        Request_ADSReport = C_ADSReport_S,
+        Request_PurchaseComplete = C_PurchaseComplete_S,
+        SERVER_SET_CLIENT_VERSION = S_SendVersion_C,
+        SERVER_LOG_IN_UID = S_LogInResult_C,
+        SERVER_CHEK_NAME_RESPONSE = S_NameChecked_C,
+        SERVER_SET_CLIENT_DATA = S_SetNameResult_C,
+        SERVER_LOG_IN_FACEBOOK_SURCCESS = S_ChangeDataByIntegration_C,
+        SERVER_NETWORK_INTEGRATION = S_PlatformIntegrated_C,
+        SERVER_GENERATE_DEVICE_CODE = S_CodeWasGenerated_C,
+        SERVER_LOG_IN_AUTOREGOCNITION = S_SendDataForNewDevice_C,
+        SERVER_LOG_IN_AUTOREGOCNITION_WRONG_CODE = S_SendWrongCode_C,
+        SERVER_PLAYER_CAN_PLAY = S_CheckIsCanPlay_C,
+        SERVER_SEND_OPONENT_DATA = S_SendFriends_C,
+        SERVER_SEND_FINDED_PLAYERS = S_PlayersFinded_C,
+        SERVER_ADD_MESSAGE_TO_PLAYER = S_AddGlobalMsg_C,
+        SERVER_SEND_INVITE_UPDATE = S_RefreshInviteAFightResult_C,
+        SERVER_NEW_CHAT_MSG = S_NewChatMsg_C,
+        SERVER_DELETE_GM_MESSAGES = S_MessagesWasDeleted_C,
+        SERVER_SEND_DOLLARS = S_TournChangeDollars_C,
+        SERVER_SEND_FC = S_TournChangeFC_C,
+        SERVER_TOURNAMENT_INFO = S_TournamentUpdated_C,
+        SERVER_SEND_INFO_FOR_INVITE_FILTER = S_SendInviteFilter_C,
+        SERVER_GET_PROGRAM = S_AddFightProgram_C,
+        SERVER_SYNC_DATA = S_DataWasSync_C,
+        SERVER_EXIT_TOURNAMENT = S_PlayerExitedTournament_S,
+        SERVER_TOURNAMENT_INVALID = S_CanEnterAnotherTournament_C,
+        SERVER_SEND_COLONY_FIGHT_DATA = S_TitleCheck_C,
+        SERVER_SEND_NEW_TITLE_WAGER = S_WagerWasSetted_C,
+        SERVER_CHANGE_TITLE = S_OpponentSwaped_C,
+        COLONIE_FIGHT_END = S_NeedUpdateTournament_C,
+        SET_FC = S_TournChangeFC_C,
+        SET_MONEY = S_TournChangeDollars_C
     }
-        public static void SendMsg(NetMsg.MsgType msgType, RUDPNetworking.NetPeer reciever, string[] data)
+        public static void SendMsg(NetMsg.MsgType msgType, RUDPNetworking.NetPeer reciever, params string[] data)
         {
             NetMsg.Package pack = PrepearePackage(msgType, data);
 
@@ -143,7 +214,7 @@ namespace CockFighter
             }
     }
 
-     public static void SendMsg(NetMsg.MsgType msgType, NetPlayer player, string[] data)
+     public static void SendMsg(NetMsg.MsgType msgType, NetPlayer player, params string[] data)
      {
         if (player != null && player.isBot)
         {
@@ -195,7 +266,7 @@ namespace CockFighter
         }
     }
 
-    public static void SendMsg(NetMsg.MsgType msgType, RUDPNetworking.NetPeer block, NetPlayer player, string[] data)
+    public static void SendMsg(NetMsg.MsgType msgType, RUDPNetworking.NetPeer block, NetPlayer player, params string[] data)
     {
         if (player != null && player.isBot)
         {
@@ -247,7 +318,7 @@ namespace CockFighter
         }
     }
 
-     public static void SendMsg(NetMsg.MsgType msgType, string[] data)
+     public static void SendMsg(NetMsg.MsgType msgType, params string[] data)
      {
         NetMsg.Package pack = PrepearePackage(msgType, data);
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 using System.Linq;
 using System;
 using CockFighter.Client;
@@ -159,22 +159,22 @@ namespace CockFighter.Client
         #region public functions
         public void Show()
         {
-            OnServerTimeUpdate(TimerManager.ServerTime);
+            OnServerTimeUpdate(MM_Client.TimerManager.ServerTime);
             _page.SetActive(true);
-            TimerManager.ServerTimeUpdate += OnServerTimeUpdate;
+            MM_Client.TimerManager.ServerTimeUpdate += OnServerTimeUpdate;
         }
 
         public void Hide()
         {
             _page.SetActive(false);
-            TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
+            MM_Client.TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
         }
 
         public void Dispose()
         {
-            TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
-            TimerManager.StopTimer(OnClickWatchFightCont);
-			TimerManager.StopTimer(OnClickSkipToResultsCont);
+            MM_Client.TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
+            MM_Client.TimerManager.StopTimer(OnClickWatchFightCont);
+			MM_Client.TimerManager.StopTimer(OnClickSkipToResultsCont);
         }
         #endregion
 
@@ -184,28 +184,28 @@ namespace CockFighter.Client
         {
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
 			_buttonWatchFight.GetComponent<ButtonClickAnim>().enabled = true;
-			TimerManager.AddTimer(OnClickWatchFightCont, null, 0.2f);
+			MM_Client.TimerManager.AddTimer(OnClickWatchFightCont, null, 0.2f);
 		}
 
 		private void OnClickWatchFightCont(object[] param)
 		{
-			GameManager.BattleProgram = _battleProgramCache;
-			GameManager.IsReplay = true;
-			StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_GAME);
+			MM_Client.GameManager.BattleProgram = _battleProgramCache;
+			MM_Client.GameManager.IsReplay = true;
+			MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_GAME);
 		}
 
 		private void OnClickSkipToResults()
 		{
 			MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
 			_buttonSkipToResults.GetComponent<ButtonClickAnim>().enabled = true;
-			TimerManager.AddTimer(OnClickSkipToResultsCont, null, 0.2f);
+			MM_Client.TimerManager.AddTimer(OnClickSkipToResultsCont, null, 0.2f);
 		}
 
 		private void OnClickSkipToResultsCont(object[] param)
 		{
-			GameManager.BattleProgram = _battleProgramCache;
-			GameManager.IsReplay = true;
-			StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_VICTORY);
+			MM_Client.GameManager.BattleProgram = _battleProgramCache;
+			MM_Client.GameManager.IsReplay = true;
+			MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_VICTORY);
 		}
 
 		private void OnClickClose()
@@ -255,7 +255,7 @@ namespace CockFighter.Client
             SetBaseData(resultData.battleProgram, true);
             
             Colony colony = MM_Client.DataManager.GetData.Colonies[resultData.colonyId];
-            if (colony.tournament.holder.uniqID == DataManager.GetData.uniqID)
+            if (colony.tournament.holder.uniqID == MM_Client.DataManager.GetData.uniqID)
             {
                 _imageTurnamentBlueTitle.gameObject.SetActive(true);
                 _imageTurnamentRedTitle.gameObject.SetActive(false);
@@ -306,8 +306,8 @@ namespace CockFighter.Client
         void SetBaseData(BattleProgram battleProgram, bool isFullHP = false)
         {
             _battleProgramCache = battleProgram;
-			var birdPlayer = battleProgram.birdPlayer.ownerName == PlayerManager.GetPlayerData.playerName ? battleProgram.birdPlayer : battleProgram.birdOpponent;
-			var birdOpponent = battleProgram.birdPlayer.ownerName == PlayerManager.GetPlayerData.playerName ? battleProgram.birdOpponent : battleProgram.birdPlayer;
+			var birdPlayer = battleProgram.birdPlayer.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName ? battleProgram.birdPlayer : battleProgram.birdOpponent;
+			var birdOpponent = battleProgram.birdPlayer.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName ? battleProgram.birdOpponent : battleProgram.birdPlayer;
 
             Bird birdPlayerClone = Parser.DeParse<Bird>(Parser.Parse<Bird>(birdPlayer, -1), -1);
             Bird birdOpponentClone = Parser.DeParse<Bird>(Parser.Parse<Bird>(birdOpponent, -1), -1);
@@ -323,8 +323,8 @@ namespace CockFighter.Client
 			_textPlayerName.text = birdPlayer.ownerName;
 			_textOpponentName.text = birdOpponent.ownerName;
 
-            if (birdPlayer.ownerName == PlayerManager.GetPlayerData.playerName) { PlayerManager.GetPlayerData.currentBirdIndex = (int)birdPlayer.birdType; PlayerManager.RefreshBirds(); }
-            if (birdOpponent.ownerName == PlayerManager.GetPlayerData.playerName) { PlayerManager.GetPlayerData.currentBirdIndex = (int)birdOpponent.birdType; PlayerManager.RefreshBirds(); }
+            if (birdPlayer.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName) { MM_Client.PlayerManager.GetPlayerData.currentBirdIndex = (int)birdPlayer.birdType; MM_Client.PlayerManager.RefreshBirds(); }
+            if (birdOpponent.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName) { MM_Client.PlayerManager.GetPlayerData.currentBirdIndex = (int)birdOpponent.birdType; MM_Client.PlayerManager.RefreshBirds(); }
         }
 
         void SetTitleType(Enumerators.TitlesColorType titleType)

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 
 namespace CockFighter.Client
 {
@@ -63,7 +63,7 @@ namespace CockFighter.Client
                     }
                     _textPlayersNames[j].text = players[j].playerName;
 
-                    int curRound = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournament.round;
+                    int curRound = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournament.round;
                     _textPlayersNames[j].color = (players[j].isWin == 1) ? Color.green : Color.gray;
 
                     if (groupNum < 4)
@@ -131,18 +131,18 @@ namespace CockFighter.Client
             {
 				MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
 				_buttonViewMatchUpStats.GetComponent<ButtonClickAnim>().enabled = true;
-				TimerManager.AddTimer(OnClickViewMatchUpStatsCont, null, 0.2f);
+				MM_Client.TimerManager.AddTimer(OnClickViewMatchUpStatsCont, null, 0.2f);
 			}
 
 			public void OnClickViewMatchUpStatsCont(object[] param)
 			{
 				if (groupNum < 7)
 				{
-                    PlayerManager.ShowStandingMatchupStuts(_standingsPlayers[0], _standingsPlayers[1]);
+                    MM_Client.PlayerManager.ShowStandingMatchupStuts(_standingsPlayers[0], _standingsPlayers[1]);
                 }
 				else
 				{
-					PlayerManager.ShowMatchupStuts(_finalStandingsPlayers[0].holdingBirdExemplar, _finalStandingsPlayers[1].holdingBirdExemplar, true);
+					MM_Client.PlayerManager.ShowMatchupStuts(_finalStandingsPlayers[0].holdingBirdExemplar, _finalStandingsPlayers[1].holdingBirdExemplar, true);
 				}
 			}
 		}
@@ -224,7 +224,7 @@ namespace CockFighter.Client
             _buttonClose.onClick.AddListener(OnClickButtonClose);
 
             Hide();
-            PlayerManager.ChangeTournamentEvent += FillElements;
+            MM_Client.PlayerManager.ChangeTournamentEvent += FillElements;
         }
 
         #region MonoBehavior functions
@@ -241,16 +241,16 @@ namespace CockFighter.Client
         public void Show()
         {
             _topShadow.alpha = 0;
-            _textColonyName.text = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].name;
-            FillElements(GameManager.EnteredColonyID);
+            _textColonyName.text = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].name;
+            FillElements(MM_Client.GameManager.EnteredColonyID);
             _page.SetActive(true);
-            GameManager.isLockSwipeForGlobe = true;
+            MM_Client.GameManager.isLockSwipeForGlobe = true;
         }
 
         public void Hide()
         {
             ((GlobeViewPage)((UIManager)GameClient.Get<IUIManager>()).GetElement(Enumerators.UIElementEnum.PAGE_GLOBE_VIEW)).RotateToAngle();
-            GameManager.isLockSwipeForGlobe = false;
+            MM_Client.GameManager.isLockSwipeForGlobe = false;
             _page.SetActive(false);
         }
 
@@ -268,12 +268,12 @@ namespace CockFighter.Client
         {
             int colonyId = (int)param;
             // check if event belongs to current page
-            if (colonyId != GameManager.EnteredColonyID)
+            if (colonyId != MM_Client.GameManager.EnteredColonyID)
             {
                 return;
             }
 
-            Tournament curTournament = PlayerManager.GetPlayerData.Colonies[colonyId].tournament;
+            Tournament curTournament = MM_Client.PlayerManager.GetPlayerData.Colonies[colonyId].tournament;
             if (curTournament.round < 4 &&
                 _page.activeInHierarchy)
             {
@@ -312,10 +312,10 @@ namespace CockFighter.Client
 
         public void Dispose()
         {
-            PlayerManager.ChangeTournamentEvent -= FillElements;
+            MM_Client.PlayerManager.ChangeTournamentEvent -= FillElements;
             foreach (VSGroup vs in _vsGroups)
             {
-                TimerManager.StopTimer(vs.OnClickViewMatchUpStatsCont);
+                MM_Client.TimerManager.StopTimer(vs.OnClickViewMatchUpStatsCont);
             }
         }
         #endregion

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 
 
 namespace CockFighter.Client
@@ -33,12 +33,12 @@ namespace CockFighter.Client
 
 			_textPercents.text = "10%";
 
-			if (!StateManager.Load) {
+			if (!MM_Client.StateManager.Load) {
 				first = true;
 				if (Main.IsUseSever) {
 					
 				} else {
-					DataManager.LoadingParts = DataManager.LoadingParts + 2;
+					MM_Client.DataManager.LoadingParts = MM_Client.DataManager.LoadingParts + 2;
 				}
 
 			StartLoadTimer ();
@@ -78,8 +78,8 @@ namespace CockFighter.Client
 				_textTips.text = Main.tips[_tipIndex];
 			}
 
-			if (StateManager.Load && first) {
-				_loadProgress = (0.5f + StateManager.GetAsyncProgress () / 2) * 100;
+			if (MM_Client.StateManager.Load && first) {
+				_loadProgress = (0.5f + MM_Client.StateManager.GetAsyncProgress () / 2) * 100;
 
 				if (_loadProgress >= 100)
 					_loadProgress = 100;
@@ -89,10 +89,10 @@ namespace CockFighter.Client
 				}
 			}		
 			if (!first) {
-				StateManager.LoadingCount += Time.deltaTime * 15;
-				_loadProgress = 50 + StateManager.LoadingCount;
+				MM_Client.StateManager.LoadingCount += Time.deltaTime * 15;
+				_loadProgress = 50 + MM_Client.StateManager.LoadingCount;
 
-				if (_loadProgress <= 50 + ((StateManager.LoadingNum + 1) * 10)) {
+				if (_loadProgress <= 50 + ((MM_Client.StateManager.LoadingNum + 1) * 10)) {
 					if (_loadProgress > 97) {
 						_loadProgress = 100;
 					}
@@ -100,7 +100,7 @@ namespace CockFighter.Client
 						_textPercents.text = (int)_loadProgress + "%";
 					}
 				} else {
-					_textPercents.text = (50 + ((StateManager.LoadingNum + 1) * 10)) + "%";
+					_textPercents.text = (50 + ((MM_Client.StateManager.LoadingNum + 1) * 10)) + "%";
 				}
 			}
     	}
@@ -112,7 +112,7 @@ namespace CockFighter.Client
 
 		private void StartLoadTimer()
 		{
-			TimerManager.AddTimer(TimerUpdate, null,0.001f, true, false);
+			MM_Client.TimerManager.AddTimer(TimerUpdate, null,0.001f, true, false);
 		}
 
 		private void TimerUpdate(object[] param)
@@ -122,8 +122,8 @@ namespace CockFighter.Client
             
 			if (_loadProgress < 100)
             {
-				if ((DataManager.LoadingParts >= 0 && _loadProgress <= 10) || (DataManager.LoadingParts >= 1 && _loadProgress <= 20) || (DataManager.LoadingParts >= 2 && _loadProgress <= 30) ||
-                    (DataManager.LoadingParts >= 3 && _loadProgress <= 40) || (DataManager.LoadingParts >= 4 && _loadProgress <= 45) || (DataManager.LoadingParts >= 5 && _loadProgress <= 50))
+				if ((MM_Client.DataManager.LoadingParts >= 0 && _loadProgress <= 10) || (MM_Client.DataManager.LoadingParts >= 1 && _loadProgress <= 20) || (MM_Client.DataManager.LoadingParts >= 2 && _loadProgress <= 30) ||
+                    (MM_Client.DataManager.LoadingParts >= 3 && _loadProgress <= 40) || (MM_Client.DataManager.LoadingParts >= 4 && _loadProgress <= 45) || (MM_Client.DataManager.LoadingParts >= 5 && _loadProgress <= 50))
 				{
                 	_loadProgress++;
 					if (_loadProgress > 10) {
@@ -132,30 +132,30 @@ namespace CockFighter.Client
             	}
         	}
 			if (_loadProgress >= 50) {
-				TimerManager.StopTimer(TimerUpdate);
-				StateManager.Load = true;
+				MM_Client.TimerManager.StopTimer(TimerUpdate);
+				MM_Client.StateManager.Load = true;
 
 				if (Main.IsUseSever) {
 					Login ();
 				} else {
-					if (PlayerManager.GetPlayerData.isTutorComplete)
-						StateManager.ChangeApplicationState (Enumerators.ApplicationState.STATE_MENU_GLOBE);
+					if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
+						MM_Client.StateManager.ChangeApplicationState (Enumerators.ApplicationState.STATE_MENU_GLOBE);
 					else
-						StateManager.ChangeApplicationState (Enumerators.ApplicationState.STATE_TUTORIAL);
+						MM_Client.StateManager.ChangeApplicationState (Enumerators.ApplicationState.STATE_TUTORIAL);
 				}
 			}
     	}
 
 		private void Login()
 		{		
-			if (string.IsNullOrEmpty(PlayerManager.GetPlayerData.uniqID) && string.IsNullOrEmpty (PlayerManager.GetPlayerData.FBAcc) && string.IsNullOrEmpty (PlayerManager.GetPlayerData.androidID)) {
-				if (PlayerManager.GetPlayerData.isTutorComplete)
-					StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
+			if (string.IsNullOrEmpty(MM_Client.PlayerManager.GetPlayerData.uniqID) && string.IsNullOrEmpty (MM_Client.PlayerManager.GetPlayerData.FBAcc) && string.IsNullOrEmpty (MM_Client.PlayerManager.GetPlayerData.androidID)) {
+				if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
+					MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
 				else
-					StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_TUTORIAL);
+					MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_TUTORIAL);
 			}else{
-				DebugManager.Log(PlayerManager.GetPlayerData.uniqID + "||||||" + PlayerManager.GetPlayerData.FBAcc + "||||||" + PlayerManager.GetPlayerData.androidID + "||||||null");
-				NetworkManager.Request_LogIn (PlayerManager.GetPlayerData.uniqID, PlayerManager.GetPlayerData.FBAcc, PlayerManager.GetPlayerData.androidID , null);
+				MM_Client.DebugManager.Log(MM_Client.PlayerManager.GetPlayerData.uniqID + "||||||" + MM_Client.PlayerManager.GetPlayerData.FBAcc + "||||||" + MM_Client.PlayerManager.GetPlayerData.androidID + "||||||null");
+				MM_Client.NetworkManager.Request_LogIn (MM_Client.PlayerManager.GetPlayerData.uniqID, MM_Client.PlayerManager.GetPlayerData.FBAcc, MM_Client.PlayerManager.GetPlayerData.androidID , null);
 			}
 		}
 	}

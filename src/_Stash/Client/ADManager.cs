@@ -370,7 +370,7 @@ namespace CockFighter.Client
             return string.Empty;
         }
 
-        public void InitAdsData(object[] obj)
+        public void InitAdsData(params object[] obj)
         {            
             var listREPLENISH = (obj[0] as List<string>);
             var listTRAIN = (obj[1] as List<string>);

@@ -2,8 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using CockFighter.Client;
-using MM_Core;
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 
 namespace CockFighter.Client
 {

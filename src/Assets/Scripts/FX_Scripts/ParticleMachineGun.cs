@@ -1,7 +1,9 @@
 using System;
 using UnityEngine;
+using CockFighter.Anim.BirdAnimations.JaderBirdControllers;
 using CockFighter;
-using CockFighter.Client.MM_Client;
+using Enumerators = CockFighter.Enumerators;
+using static CockFighter.Client.MM_Client;
 
 [Serializable]
 public class ParticleMachineGun : Shell

@@ -174,13 +174,13 @@ namespace CockFighter.Client
                 _wagerPanel.SetActive(true);
             }
 
-            var serializedBird = Parser.Parse(titleHolder.holdingBirdExemplar, Enumerators.FlowName.BATTLE);
+            var serializedBird = Parser.Parse(titleHolder.holdingBirdExemplar, -1);
 
-            var bird = Parser.DeParse<Bird>(serializedBird, Enumerators.FlowName.BATTLE);
+            var bird = Parser.DeParse<Bird>(serializedBird, -1);
 
             bird.currentHealth = bird.maxHealth;
 
-            _panelBird.SetBirdStat(bird, Enumerators.FlowName.BATTLE, true);
+            _panelBird.SetBirdStat(bird, -1, true);
         }
 
         private void SetTargetTitleLogo()

@@ -107,7 +107,7 @@ namespace CockFighter.Client
             _colonyPicture[i].SetActive(true);
         }
 
-        public void SetInformation(int i, bool isGlobe)
+        public void SetInformation(int i, bool isGlobe = false)
         {
             if (i > 4)
             {
@@ -141,7 +141,7 @@ namespace CockFighter.Client
                 }
                 _incomeValue.text = Utilites.GetComaFormat((int)incomeValue * 24);
                 Bird bird = MM_Client.PlayerManager.GetCurrentBird;
-                PanelBirdPlayer.SetBirdStat(bird, Enumerators.FlowName.BATTLE, false, true);
+                PanelBirdPlayer.SetBirdStat(bird, -1, false, true);
                 PanelBirdPlayer.SetActive(true);
                 _birdBack.SetActive(true);
                 _panelColonyPicture.SetActive(false);

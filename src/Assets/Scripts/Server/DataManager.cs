@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using CockFighter.Shared;
 using System.Threading;
 
 namespace CockFighter.Server{
@@ -184,7 +183,7 @@ namespace CockFighter.Server{
 			}
 			return GenerateBotByOverall(overall, colonyID + 3);
 		}
-		public string CreateUniqueID<T>(bool isLowerCase, DataBaseManager.dbType dbType, string idField, int lenght = 0){
+		public string CreateUniqueID<T>(bool isLowerCase, DataBaseManager.dbType dbType, string idField, int lenght = 0) where T : new() {
 			while(true){
 				var guid = Guid.NewGuid();
 				string id = Convert.ToBase64String(guid.ToByteArray());
@@ -351,20 +350,20 @@ namespace CockFighter.Server{
 											player.dollars += temporaryBattleProgram.battleReward.dollars;
 											player.fc += temporaryBattleProgram.battleReward.FCDollars;
 											MM_Server.NetworkManager.AddSponsorCard(player, temporaryBattleProgram);
-											NetMsg.SendMsg((NetMsg.MsgType)(byte)(NetMsgServer.MsgType.SyncDataMsg), player, new string[] {
+											NetMsg.SendMsg(NetMsg.MsgType.S_DataWasSync_C, player, new string[] {
 												player.uniqID,
 												Enumerators.DataSyncType.List_Sponsors + "┼" + player.sponsors,
 											});	
 										}
 									}
 									MM_Server.NetworkManager.ChangePlayerTitle(player.uniqID, j, k, currentBattleWinner);
-									NetMsg.SendMsg((NetMsg.MsgType)(byte)(NetMsgServer.MsgType.UpdateDollarsMsg), player, new string[]{
+									NetMsg.SendMsg(NetMsg.MsgType.S_TournChangeDollars_C, player, new string[]{
 										Parser.Parse<int[]>(new int[]{player.dollars, -1, -1})
 									});
-									NetMsg.SendMsg((NetMsg.MsgType)(byte)(NetMsgServer.MsgType.UpdateFCMsg), player, new string[]{
+									NetMsg.SendMsg(NetMsg.MsgType.S_TournChangeFC_C, player, new string[]{
 										player.fc.ToString()								
 									});
-									NetMsg.SendMsg((NetMsg.MsgType)(byte)(NetMsgServer.MsgType.ChampBattleMsg), player, new string[]{
+									NetMsg.SendMsg(NetMsg.MsgType.S_TitleCheck_C, player, new string[]{
 										j.ToString(),
 										k.ToString(),
 										Parser.Parse<BattleProgram>(temporaryBattleProgram),

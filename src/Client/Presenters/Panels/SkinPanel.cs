@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Client;
+using CockFighter.Client;
 
 namespace CockFighter.Client
 {

@@ -1,4 +1,4 @@
-using CockFighter.MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -100,8 +100,8 @@ namespace CockFighter.Client
                 eventID = EventTriggerType.PointerDown
             };
             entry.callback.AddListener((eventData) => {
-                TimerManager.StopTimer(WaitActivate);
-                TimerManager.AddTimer(TimerToChangeScaleDown, null, 0f, true);
+                MM_Client.TimerManager.StopTimer(WaitActivate);
+                MM_Client.TimerManager.AddTimer(TimerToChangeScaleDown, null, 0f, true);
             });
 
             trigger.triggers.Add(entry);
@@ -137,9 +137,9 @@ namespace CockFighter.Client
 
         public void Dispose()
         {
-            TimerManager.StopTimer(TimerToChangeScaleUp);
-            TimerManager.StopTimer(TimerToChangeScaleDown);
-            TimerManager.StopTimer(ShowWatchVideoForDollors);
+            MM_Client.TimerManager.StopTimer(TimerToChangeScaleUp);
+            MM_Client.TimerManager.StopTimer(TimerToChangeScaleDown);
+            MM_Client.TimerManager.StopTimer(ShowWatchVideoForDollors);
         }
 
         public void ShowError(ErrorType type)
@@ -154,12 +154,12 @@ namespace CockFighter.Client
 
                     if (type == ErrorType.NO_DOLLORS)
                     {
-                        TimerManager.AddTimer(ShowWatchVideoForDollors, null, 1.0f);
+                        MM_Client.TimerManager.AddTimer(ShowWatchVideoForDollors, null, 1.0f);
                     }
 
                     break;
                 case ErrorType.NOT_ENOUGH_FC:
-                    TimerManager.AddTimer(WaitActivate, null, 1.0f);
+                    MM_Client.TimerManager.AddTimer(WaitActivate, null, 1.0f);
                     _panelArrow.SetActive(true);
                     break;
                 case ErrorType.NAME_TAKEN:
@@ -190,29 +190,29 @@ namespace CockFighter.Client
             {
                 try
                 {
-                    (UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MENU) as MenuPopUp).OnClickShowMenu();
+                    (MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MENU) as MenuPopUp).OnClickShowMenu();
                 }
                 catch { }
             }
 
-            TimerManager.StopTimer(TimerToChangeScaleUp);
-            TimerManager.StopTimer(TimerToChangeScaleDown);
+            MM_Client.TimerManager.StopTimer(TimerToChangeScaleUp);
+            MM_Client.TimerManager.StopTimer(TimerToChangeScaleDown);
 
             _panel.transform.localScale = new Vector3(1, 0, 1);
             _panel.GetComponent<RectTransform>().anchoredPosition = positions[(int)type];
 
             _textError.text = _errors[(int)type];
 
-            TimerManager.AddTimer(TimerToChangeScaleUp, null, 0f, true);
+            MM_Client.TimerManager.AddTimer(TimerToChangeScaleUp, null, 0f, true);
 
             _parentRT.sizeDelta = new Vector2(960, sizes[(int)type]);
         }
 
         public void WaitActivate(object[] param)
         {
-            TimerManager.AddTimer(TimerToChangeScaleDown, null, 0f, true);
+            MM_Client.TimerManager.AddTimer(TimerToChangeScaleDown, null, 0f, true);
 
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FC_STORE);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FC_STORE);
         }
 
         public void HideArrow()
@@ -232,7 +232,7 @@ namespace CockFighter.Client
             {
                 _panel.transform.localScale = Vector3.one;
 
-                TimerManager.StopTimer(TimerToChangeScaleUp);
+                MM_Client.TimerManager.StopTimer(TimerToChangeScaleUp);
             }
         }
 
@@ -248,7 +248,7 @@ namespace CockFighter.Client
             {
                 _panel.transform.localScale = new Vector3(1, 0, 1);
 
-                TimerManager.StopTimer(TimerToChangeScaleDown);
+                MM_Client.TimerManager.StopTimer(TimerToChangeScaleDown);
 
                 Hide();
             }
@@ -256,7 +256,7 @@ namespace CockFighter.Client
 
         void ShowWatchVideoForDollors(object obj)
         {
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD);
         }
     }
 }

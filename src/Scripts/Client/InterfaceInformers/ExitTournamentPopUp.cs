@@ -1,4 +1,4 @@
-using CockFighter.MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -76,10 +76,10 @@ namespace CockFighter.Client
         }
         void OnClickCancel()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
             _buttonCancel.GetComponent<ButtonClickAnim>().enabled = true;
 
-            TimerManager.AddTimer(OnClickCancelCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickCancelCont, null, 0.2f);
         }
         void OnClickCancelCont(object[] param)
         {
@@ -88,23 +88,23 @@ namespace CockFighter.Client
 
         void OnClickButtonExit()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
 
             _buttonExit.GetComponent<ButtonClickAnim>().enabled = true;
 
-            TimerManager.AddTimer(OnClickButtonExitCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickButtonExitCont, null, 0.2f);
         }
 
         void OnClickButtonExitCont(object[] param)
         {
-            NetworkManager.Request_ExitTournament(GameManager.EnteredColonyID, PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournament.index);
+            MM_Client.NetworkManager.Request_ExitTournament(MM_Client.GameManager.EnteredColonyID, MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournament.index);
             Hide();
         }
 
         public void Dispose()
         {
-            TimerManager.StopTimer(OnClickCancelCont);
-            TimerManager.StopTimer(OnClickButtonExitCont);
+            MM_Client.TimerManager.StopTimer(OnClickCancelCont);
+            MM_Client.TimerManager.StopTimer(OnClickButtonExitCont);
         }
     }
 }

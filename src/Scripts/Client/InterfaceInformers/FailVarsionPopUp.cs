@@ -1,4 +1,4 @@
-using CockFighter.MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -44,15 +44,15 @@ namespace CockFighter.Client
 
         public void DestroyPopUp()
         {
-            UIManager.DestroyPage(_popup, Enumerators.UIElementEnum.POPUP_FAIL_VERSION);
+            MM_Client.UIManager.DestroyPage(_popup, Enumerators.UIElementEnum.POPUP_FAIL_VERSION);
         }
 
         public void OnClickButtonCollect()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonCollect.GetComponent<ButtonClickAnim>().enabled = true;
 
-            TimerManager.AddTimer(OnClickButtonCollectCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickButtonCollectCont, null, 0.2f);
         }
 
         public void OnClickButtonCollectCont(object[] param)
@@ -62,7 +62,7 @@ namespace CockFighter.Client
 
         public void Dispose()
         {
-            TimerManager.StopTimer(OnClickButtonCollectCont);
+            MM_Client.TimerManager.StopTimer(OnClickButtonCollectCont);
         }
     }
 }

@@ -1,4 +1,4 @@
-using CockFighter.MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -71,13 +71,13 @@ namespace CockFighter.Client
 
         public void Show()
         {
-            GameManager.isLockSwipeForGlobe = true;
+            MM_Client.GameManager.isLockSwipeForGlobe = true;
             _popup.SetActive(true);
         }
 
         public void Hide()
         {
-            GameManager.isLockSwipeForGlobe = false;
+            MM_Client.GameManager.isLockSwipeForGlobe = false;
 
             _listControl.ResetPositions();
             _popup.SetActive(false);
@@ -85,7 +85,7 @@ namespace CockFighter.Client
 
         void OnClickClose()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
             Hide();
         }
 

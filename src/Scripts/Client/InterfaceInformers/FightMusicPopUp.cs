@@ -1,4 +1,4 @@
-using CockFighter.MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -80,24 +80,24 @@ namespace CockFighter.Client
 
         void OnClickHomeIcon()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
             Hide();
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CUSTOMIZE_YOUR_BIRD);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CUSTOMIZE_YOUR_BIRD);
         }
 
         void OnClickButtonChange()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
         }
 
         void OnClickButtonPlay()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
         }
 
         void OnClickButtonSelect()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
         }
 
         public void Dispose()

@@ -1,5 +1,5 @@
 using CockFighter.Client;
-using Client;
+using CockFighter.Client;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-using Client;
+using CockFighter.Client;
 using System;
 
 namespace CockFighter

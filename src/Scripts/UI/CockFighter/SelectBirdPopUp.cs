@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using Enumerators;
-using MM2;
-using MM_Client;
+using CockFighter.Enumerators;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -129,12 +128,12 @@ namespace CockFighter.Client
 			SetOffPanels();
 			
 			var birdCounter = 0;
-			for (int i = 0; i < PlayerManager.GetPlayerData.playerBirds.Count; i++)
+			for (int i = 0; i < MM_Client.PlayerManager.GetPlayerData.playerBirds.Count; i++)
 			{
-				if (opponentBirds.Contains(PlayerManager.GetPlayerData.playerBirds[i].birdType))
+				if (opponentBirds.Contains(MM_Client.PlayerManager.GetPlayerData.playerBirds[i].birdType))
 				{
 					birdCounter++;
-					SelectBirdPanels[(int) PlayerManager.GetPlayerData.playerBirds[i].birdType].SetActive(true);
+					SelectBirdPanels[(int) MM_Client.PlayerManager.GetPlayerData.playerBirds[i].birdType].SetActive(true);
 				}
 			}
 
@@ -180,19 +179,19 @@ namespace CockFighter.Client
 
 		private void OnClickClose()
 		{
-			SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+			MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
 			Hide();
 		}
 
 		private void OnClickRight()
 		{
-			SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
 			scroll.SnapToNext();
 		}
 
 		private void OnClickLeft()
 		{
-			SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
 			scroll.SnapToPrev();
 		}
 
@@ -202,14 +201,14 @@ namespace CockFighter.Client
 
 		private void OnClickSelectButtonHandler()
 		{
-			SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
 			var selectBirdPanels = SelectBirdPanels.Where(x => x.IsActive() == true).ToList();
 			if (selectBirdPanels == null || selectBirdPanels.Count==0)
 				return;
 			
 			if (selectBirdPanels.Count < scroll.CurrentIndex)
 			{
-				DebugManager.Log("CURRENT INDEX IS INCORRECT! ! !");
+				MM_Client.DebugManager.Log("CURRENT INDEX IS INCORRECT! ! !");
 				return;
 			}
 			

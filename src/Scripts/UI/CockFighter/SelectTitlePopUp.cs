@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using Enumerators;
-using MM2;
-using MM_Client;
+using CockFighter.Enumerators;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -194,24 +193,24 @@ namespace CockFighter.Client
 
 		private void OnClickClose()
 		{
-			SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+			MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
 			Hide();
 		}
 
 		private void OnClickRight()
 		{
-			SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
 			scroll.SnapToNext();
 		}
 
 		private void OnClickLeft()
 		{
-			SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
 			scroll.SnapToPrev();
 		}
 		private void OnClickSelectButtonHandler()
 		{
-			SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
 			var titlePanels = _titlePanels.Where(x => x.IsActive() == true).ToList();
 			if (titlePanels.Count == 0)
 				titlePanels = null;
@@ -221,7 +220,7 @@ namespace CockFighter.Client
 			
 			if (titlePanels.Count < scroll.CurrentIndex)
 			{
-				DebugManager.Log("CURRENT INDEX IS INCORRECT! ! !");
+				MM_Client.DebugManager.Log("CURRENT INDEX IS INCORRECT! ! !");
 				return;
 			}
 			

@@ -167,7 +167,7 @@ namespace CockFighter.Server
 			}
 
 			//RUDP
-			_server = new Networker(_listener, 10000, "CONNECTION_KEY_PLACEHOLDER");
+			_server = new Networker(_listener, 10000, "Cockfighter");
 			_server.Start(Main.GetPort);
 			_server.DiscoveryEnabled = true;
 			_server.UpdateTime = 15;
@@ -980,8 +980,8 @@ namespace CockFighter.Server
 								ChangePlayerTitle(player.uniqID, (int)colonieID, titleID, playerHolderJSON);
 								ChangePlayerTitle(anotherPlayer.uniqID, (int)colonieID, titleID, anotherHolderJSON);
 
-								NetMsg.SendMsg(NetMsg.MsgType.SERVER_CHANGE_TITLE, player, colonieID.ToString(), titleID.ToString(), playerHolderJSON);
-								NetMsg.SendMsg(NetMsg.MsgType.SERVER_CHANGE_TITLE, anotherPlayer, colonieID.ToString(), titleID.ToString(), anotherHolderJSON);
+								NetMsg.SendMsg(NetMsg.MsgType.SERVER_CHANGE_TITLE, player, ((int)colonieID).ToString(), titleID.ToString(), playerHolderJSON);
+								NetMsg.SendMsg(NetMsg.MsgType.SERVER_CHANGE_TITLE, anotherPlayer, ((int)colonieID).ToString(), titleID.ToString(), anotherHolderJSON);
 							}
 
 							break;
@@ -2201,7 +2201,7 @@ namespace CockFighter.Server
 
 				MM_Server.DebugManager.Log("Send FindedPlayers.");
 
-				NetMsg.SendMsg(NetMsg.MsgType.SERVER_SEND_FINDED_PLAYERS, peer, sendData);
+				if (sendData.Length > 0) NetMsg.SendMsg(NetMsg.MsgType.SERVER_SEND_FINDED_PLAYERS, peer, sendData); // an empty list would arrive as one empty entry
 			}, System.Threading.ThreadPriority.Normal);
 		}
 

@@ -7,7 +7,6 @@ using System.Net;
 using System.Net.Mail;
 using System.Net.Security;
 using System.Net.Sockets;
-using System.Runtime.Remoting.Messaging;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -78,7 +77,7 @@ namespace CockFighter
         }
 
         public static string GetTimersFormat(TimeSpan time, int size,
-            string mainColorCode, string secondaryColorCode, bool isUseBold = true)
+            string mainColorCode = "#FFFFFFFF", string secondaryColorCode = "#FFFFFFFF", bool isUseBold = true)
         {
             var format = string.Empty;
 
@@ -340,6 +339,12 @@ namespace CockFighter
                 someString = someString.Remove(0, 1);
             }
         }
+    }
+
+    public static class UtilitesExtensions
+    {
+        public static string Encrypt(this string value, string key) { return Utilites.Encrypt(value, key); }
+        public static string Decrypt(this string value, string key) { return Utilites.Decrypt(value, key); }
     }
 
     public class RectsMoover

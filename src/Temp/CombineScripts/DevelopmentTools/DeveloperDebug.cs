@@ -1,5 +1,5 @@
 using CockFighter;
-using CockFighter.Client.MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 
 public class DeveloperDebug : MonoBehaviour

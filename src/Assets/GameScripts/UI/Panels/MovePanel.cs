@@ -131,7 +131,7 @@ namespace CockFighter.Client
                 _imageWeapon.sprite = move.SpriteWeapon();
                 _imageWeapon.SetNativeSize();
 
-                if (move.targetType != Enumerators.MoveTargetType.None)
+                if (move.targetType != Enumerators.TargetType.NONE)
                 {
                     _textTargetTypeName.text = move.targetType.ToString();
                     _imageTargetType.sprite = move.SpriteType();

@@ -2,7 +2,7 @@ namespace CockFighter.Client
 {
     using System.Collections.Generic;
     using System.Linq;
-    using MM_Client;
+    using static CockFighter.Client.MM_Client;
     using UnityEngine;
     using UnityEngine.UI;
 
@@ -40,8 +40,8 @@ namespace CockFighter.Client
 
                 _toggleProgramName.onValueChanged.AddListener(delegate (bool a) 
                 {
-                    PlayerManager.SelectProgram = fightProgram;
-                    PlayerManager.SelectProgramNum = num;
+                    MM_Client.PlayerManager.SelectProgram = fightProgram;
+                    MM_Client.PlayerManager.SelectProgramNum = num;
                     SetProgramForShare();
                 });
 
@@ -65,7 +65,7 @@ namespace CockFighter.Client
 
             public void SetToggle(bool isOn)
             {
-                SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0, false);
+                MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0, false);
                 _toggleProgramName.isOn = isOn;
             }
 
@@ -73,8 +73,8 @@ namespace CockFighter.Client
             {
                 if (_toggleProgramName.isOn)
                 {
-                    if (((FightProgramPopUp)((UIManager)UIManager).GetElement(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM)).IsShareActive())
-                        ((FightProgramPopUp)((UIManager)UIManager).GetElement(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM)).OpenFriendsPanel(_fightProgramCache);                
+                    if (((FightProgramPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM)).IsShareActive())
+                        ((FightProgramPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM)).OpenFriendsPanel(_fightProgramCache);                
                 }
             }
         }
@@ -173,7 +173,7 @@ namespace CockFighter.Client
 
             _dotsMoover = new RectsMoover(_imagesDots, _dotsMovesPoint);
 
-            if (!PlayerManager.GetPlayerData.isTutorComplete)
+            if (!MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
             {
                 _buttonNew.interactable = false;
                 _buttonEdit.interactable = false;
@@ -196,9 +196,9 @@ namespace CockFighter.Client
         {
              if (_page.activeSelf && _buttonLoad != null)
              {
-                  if (PlayerManager.SelectProgram != null && PlayerManager.SelectProgram.fpName != PlayerManager.GetCurrentBird.program.fpName)
+                  if (MM_Client.PlayerManager.SelectProgram != null && MM_Client.PlayerManager.SelectProgram.fpName != MM_Client.PlayerManager.GetCurrentBird.program.fpName)
                   {
-                       if (PlayerManager.GetPlayerData.isTutorComplete) { _buttonLoad.interactable = true; }
+                       if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete) { _buttonLoad.interactable = true; }
                        if (!_colorBackLoad)
                        {
                             _buttonLoad.targetGraphic.color += new Color(0, 0, Time.unscaledDeltaTime * 2, 0);
@@ -212,11 +212,11 @@ namespace CockFighter.Client
                        _colorBackNEW = false;
                        _buttonNew.targetGraphic.color = new Color(1, 1, 1, 1);
 
-                  } else if (PlayerManager.SelectProgram != null && PlayerManager.SelectProgram.fpName == PlayerManager.GetCurrentBird.program.fpName)
+                  } else if (MM_Client.PlayerManager.SelectProgram != null && MM_Client.PlayerManager.SelectProgram.fpName == MM_Client.PlayerManager.GetCurrentBird.program.fpName)
                   {
                        _buttonLoad.targetGraphic.color = new Color(1, 1, 1, 1);
                        _colorBackLoad = false;
-                       if (PlayerManager.GetPlayerData.isTutorComplete)
+                       if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
                        {
                             _buttonLoad.interactable = false;
                             if (!_colorBackNEW)
@@ -241,16 +241,16 @@ namespace CockFighter.Client
             particleLoadLeft.SetActive(false);
             _particleLoadRight.SetActive(false);
 
-            if (!SoundManager.CheckIsMusicPlaying(Enumerators.MusicCode.fight_programming))
-                SoundManager.PlayMusic(Enumerators.MusicCode.fight_programming, true, 0);
+            if (!MM_Client.SoundManager.CheckIsMusicPlaying(Enumerators.MusicCode.fight_programming))
+                MM_Client.SoundManager.PlayMusic(Enumerators.MusicCode.fight_programming, true, 0);
 
-            PlayerManager.ChangeSelectFightProgram += SetSelectFightProgram;
-            NetworkManager.Event_GetFriends += OnShowFriendsEventHandler;
-            PlayerManager.ChangeCurrentBirdEvent += CheckPrograms;
+            MM_Client.PlayerManager.ChangeSelectFightProgram += SetSelectFightProgram;
+            MM_Client.NetworkManager.Event_GetFriends += OnShowFriendsEventHandler;
+            MM_Client.PlayerManager.ChangeCurrentBirdEvent += CheckPrograms;
             CheckPrograms(null);
             ClearFriendsPanels();
 
-            if (PlayerManager.GetPlayerData.fightProgramms.Count > 0)
+            if (MM_Client.PlayerManager.GetPlayerData.fightProgramms.Count > 0)
             {
                 _programsMask.SetActive(true);
 
@@ -264,9 +264,9 @@ namespace CockFighter.Client
 
         public void Hide()
         {
-            PlayerManager.ChangeSelectFightProgram -= SetSelectFightProgram;
-            NetworkManager.Event_GetFriends -= OnShowFriendsEventHandler;
-            PlayerManager.ChangeCurrentBirdEvent -= CheckPrograms;
+            MM_Client.PlayerManager.ChangeSelectFightProgram -= SetSelectFightProgram;
+            MM_Client.NetworkManager.Event_GetFriends -= OnShowFriendsEventHandler;
+            MM_Client.PlayerManager.ChangeCurrentBirdEvent -= CheckPrograms;
             ClearFriendsPanels();
             _programsMask.SetActive(true);
             _page.SetActive(false);
@@ -275,7 +275,7 @@ namespace CockFighter.Client
         private void CheckPrograms(object obj)
 
         {
-            if (PlayerManager.GetPlayerData.fightProgramms.Count > 0)
+            if (MM_Client.PlayerManager.GetPlayerData.fightProgramms.Count > 0)
             {
                 _buttonNew.transform.localPosition = new Vector2(_buttonNew.transform.localPosition.x, _posNewButton[0]);
                 _panelOpenProgramm.gameObject.SetActive(true);
@@ -297,14 +297,14 @@ namespace CockFighter.Client
 
             _programs.Clear();
 
-            for (int i = 0; i < PlayerManager.GetPlayerData.fightProgramms.Count; i++)
+            for (int i = 0; i < MM_Client.PlayerManager.GetPlayerData.fightProgramms.Count; i++)
             {
-                _programs.Add(new Programs(GameObject.Instantiate( _programObject), _programObject.transform.parent, PlayerManager.GetPlayerData.fightProgramms[i], i));
+                _programs.Add(new Programs(GameObject.Instantiate( _programObject), _programObject.transform.parent, MM_Client.PlayerManager.GetPlayerData.fightProgramms[i], i));
                 _programs[i].SetToggle(false);
             }
 
-            if (PlayerManager.SelectProgramNum < _programs.Count)
-                _programs[PlayerManager.SelectProgramNum].SetToggle(true);
+            if (MM_Client.PlayerManager.SelectProgramNum < _programs.Count)
+                _programs[MM_Client.PlayerManager.SelectProgramNum].SetToggle(true);
             else
                 _programs[0].SetToggle(true);
         }
@@ -330,17 +330,17 @@ namespace CockFighter.Client
 
         private void CheckEnergy()
         {           
-            if (0 > PlayerManager.GetCurrentBird.power)
-                _textCrovnValue.text = "<size=50><color=#FF0000FF>" + 0 + "</color></size>/" + PlayerManager.GetCurrentBird.power;
+            if (0 > MM_Client.PlayerManager.GetCurrentBird.power)
+                _textCrovnValue.text = "<size=50><color=#FF0000FF>" + 0 + "</color></size>/" + MM_Client.PlayerManager.GetCurrentBird.power;
             else
-                _textCrovnValue.text = "<size=38><color=#FFFFFFFF>" + 0 + "</color></size>/" + PlayerManager.GetCurrentBird.power;
+                _textCrovnValue.text = "<size=38><color=#FFFFFFFF>" + 0 + "</color></size>/" + MM_Client.PlayerManager.GetCurrentBird.power;
 
-            if (PlayerManager.SelectProgram == null)
+            if (MM_Client.PlayerManager.SelectProgram == null)
                 return;
 
-            FightProgramm newProgram = new FightProgramm(PlayerManager.SelectProgram);
+            FightProgramm newProgram = new FightProgramm(MM_Client.PlayerManager.SelectProgram);
 
-            if (PlayerManager.GetCurrentBird.birdType <= Enumerators.BirdType.Stork)
+            if (MM_Client.PlayerManager.GetCurrentBird.birdType <= Enumerators.BirdType.Stork)
             {
                 for (int i = 0; i < newProgram.moves.Count; i++)
                 {
@@ -352,27 +352,27 @@ namespace CockFighter.Client
                 }
             }
 
-            newProgram.CalculateProgram(PlayerManager.GetCurrentBird.birdType);
+            newProgram.CalculateProgram(MM_Client.PlayerManager.GetCurrentBird.birdType);
 
-            if (newProgram.totalEnergyCost > PlayerManager.GetCurrentBird.power)
-                _textCrovnValue.text = "<size=50><color=#FF0000FF>" + newProgram.totalEnergyCost + "</color></size>/" + PlayerManager.GetCurrentBird.power;
+            if (newProgram.totalEnergyCost > MM_Client.PlayerManager.GetCurrentBird.power)
+                _textCrovnValue.text = "<size=50><color=#FF0000FF>" + newProgram.totalEnergyCost + "</color></size>/" + MM_Client.PlayerManager.GetCurrentBird.power;
             else
-                _textCrovnValue.text = "<size=38><color=#FFFFFFFF>" + newProgram.totalEnergyCost + "</color></size>/" + PlayerManager.GetCurrentBird.power;
+                _textCrovnValue.text = "<size=38><color=#FFFFFFFF>" + newProgram.totalEnergyCost + "</color></size>/" + MM_Client.PlayerManager.GetCurrentBird.power;
         }
 
         private void SetSelectFightProgram(object param)
         {
-            _panelProgramSelect.SetProgram(PlayerManager.SelectProgram, true, -1);
+            _panelProgramSelect.SetProgram(MM_Client.PlayerManager.SelectProgram, true, -1);
             CheckEnergy();            
         }
 
         private void OnClickHomeIcon()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation, false, null, 0, false);
-            if (!PlayerManager.GetPlayerData.isTutorComplete) { return; }
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation, false, null, 0, false);
+            if (!MM_Client.PlayerManager.GetPlayerData.isTutorComplete) { return; }
             if (_share)
             {             
-                PlayerManager.ChangeCurrentBirdEvent += CheckPrograms;
+                MM_Client.PlayerManager.ChangeCurrentBirdEvent += CheckPrograms;
                 SharedOff();
                 CheckPrograms(null);
                 _textInfo.text = "SELECT A FIGHT PROGRAM FROM YOUR\nLIBARY OR CREATE A NEW ONE";
@@ -380,9 +380,9 @@ namespace CockFighter.Client
             }
             else
             {
-                PlayerManager.GetCurrentBirdModel().GetComponentInChildren<ParticlesTransform>().DisActivate();
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_LOADING);
-                StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_WORKSHOP);
+                MM_Client.PlayerManager.GetCurrentBirdModel().GetComponentInChildren<ParticlesTransform>().DisActivate();
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_LOADING);
+                MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_WORKSHOP);
             }
         }
 
@@ -392,50 +392,50 @@ namespace CockFighter.Client
 
         private void OnClickButtonNew()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0, false);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0, false);
             _buttonNew.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickButtonNewCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickButtonNewCont, null, 0.2f);
         }
 
         private void OnClickButtonNewCont(object[] param)
         {
-            if (PlayerManager.GetPlayerData.fightProgramms.Count >= Main.maxFightPrograms)
+            if (MM_Client.PlayerManager.GetPlayerData.fightProgramms.Count >= Main.maxFightPrograms)
             {
-                ((UIManager)UIManager).ShowErrorPopup(MM_Client.ErrorPopUp.ErrorType.MAX_FIGHT_PROGRAMS);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.MAX_FIGHT_PROGRAMS);
                 return;
             }
-            PlayerManager.SelectProgram = null;
-            PlayerManager.EditProgram = false;           
+            MM_Client.PlayerManager.SelectProgram = null;
+            MM_Client.PlayerManager.EditProgram = false;           
 
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW);
-            UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW);
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM);
             SharedOff();
         }
 
         private void OnClickButtonLoad()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.load_fight_prog, false, null, 0, false);     
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.load_fight_prog, false, null, 0, false);     
             _buttonLoad.GetComponent<ButtonClickAnim>().enableAfterFinish = false;
             _buttonLoad.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickButtonLoadCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickButtonLoadCont, null, 0.2f);
         }
 
         private void OnClickButtonLoadCont(object[] param)
         {
-            if (PlayerManager.GetCurrentBird.isReserved != MM_Client.Enumerators.BirdReservedBy.None)
+            if (MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.Reserved.NONE)
             {
-                ((UIManager)UIManager).ShowErrorPopup(MM_Client.ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 return;
             }
 
-            if (PlayerManager.GetCurrentBird.power < PlayerManager.SelectProgram.totalEnergyCost && PlayerManager.GetPlayerData.isTutorComplete)
+            if (MM_Client.PlayerManager.GetCurrentBird.power < MM_Client.PlayerManager.SelectProgram.totalEnergyCost && MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
             {
-                ((UIManager)UIManager).ShowErrorPopup(MM_Client.ErrorPopUp.ErrorType.DO_NOT_HAVE_ENOUGH_POWER_UNITS);                
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.DO_NOT_HAVE_ENOUGH_POWER_UNITS);                
 
                 return;
             }
 
-            PlayerManager.LoadProgram();
+            MM_Client.PlayerManager.LoadProgram();
             particleLoadLeft.SetActive(false);
             _particleLoadRight.SetActive(false);
             particleLoadLeft.SetActive(true);
@@ -443,37 +443,37 @@ namespace CockFighter.Client
                 
             _buttonLoad.interactable = false;
             
-            if (!PlayerManager.GetPlayerData.isTutorComplete) { ((TutorialPopUp)((UIManager)UIManager).GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL)).AfterLoadProgramTutor(); }
+            if (!MM_Client.PlayerManager.GetPlayerData.isTutorComplete) { ((TutorialPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL)).AfterLoadProgramTutor(); }
         }
 
         private void OnClickButtonEdit()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0, false);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0, false);
             _buttonEdit.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickButtonEditCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickButtonEditCont, null, 0.2f);
         }
 
         private void OnClickButtonEditCont(object[] param)
         {           
             if (CheckAvalibilityToEditProgram())
             {
-                PlayerManager.EditProgram = true;
+                MM_Client.PlayerManager.EditProgram = true;
 
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW);
-                UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW);
+                MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM);
             }
             else
             {
-                ((UIManager)UIManager).ShowErrorPopup(MM_Client.ErrorPopUp.ErrorType.THE_PROGRAM_IS_RESERVED);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.THE_PROGRAM_IS_RESERVED);
             }            
         }
 
         private void OnClickButtonShare()
         {
-            PlayerManager.ChangeCurrentBirdEvent -= CheckPrograms;
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0, false);
+            MM_Client.PlayerManager.ChangeCurrentBirdEvent -= CheckPrograms;
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false, null, 0, false);
             _buttonShare.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickButtonShareCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickButtonShareCont, null, 0.2f);
         }
 
         private void OnClickButtonShareCont(object[] param)
@@ -499,21 +499,21 @@ namespace CockFighter.Client
 
         private void OnClickButtonDelete()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation, false, null, 0, false);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation, false, null, 0, false);
             _buttonDelete.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickButtonDeleteCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickButtonDeleteCont, null, 0.2f);
         }
 
         private void OnClickButtonDeleteCont(object[] param)
         {
             if (CheckAvalibilityToEditProgram())
             {
-                if (PlayerManager.GetPlayerData.fightProgramms.Count > 0)
-                    UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_DELETE_PROGRAMM);
+                if (MM_Client.PlayerManager.GetPlayerData.fightProgramms.Count > 0)
+                    MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_DELETE_PROGRAMM);
             }
             else
             {
-                ((UIManager)UIManager).ShowErrorPopup(MM_Client.ErrorPopUp.ErrorType.THE_PROGRAM_IS_RESERVED);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.THE_PROGRAM_IS_RESERVED);
             }            
         }
 
@@ -524,15 +524,15 @@ namespace CockFighter.Client
 
         public void Dispose()
         {
-            PlayerManager.ChangeSelectFightProgram -= SetSelectFightProgram;
-            NetworkManager.Event_GetFriends -= OnShowFriendsEventHandler;
-            PlayerManager.ChangeCurrentBirdEvent -= CheckPrograms;
+            MM_Client.PlayerManager.ChangeSelectFightProgram -= SetSelectFightProgram;
+            MM_Client.NetworkManager.Event_GetFriends -= OnShowFriendsEventHandler;
+            MM_Client.PlayerManager.ChangeCurrentBirdEvent -= CheckPrograms;
 
-            TimerManager.StopTimer(OnClickButtonDeleteCont);
-            TimerManager.StopTimer(OnClickButtonEditCont);
-            TimerManager.StopTimer(OnClickButtonLoadCont);
-            TimerManager.StopTimer(OnClickButtonNewCont);
-            TimerManager.StopTimer(OnClickButtonShareCont);
+            MM_Client.TimerManager.StopTimer(OnClickButtonDeleteCont);
+            MM_Client.TimerManager.StopTimer(OnClickButtonEditCont);
+            MM_Client.TimerManager.StopTimer(OnClickButtonLoadCont);
+            MM_Client.TimerManager.StopTimer(OnClickButtonNewCont);
+            MM_Client.TimerManager.StopTimer(OnClickButtonShareCont);
         }
 
         public bool IsShareActive()
@@ -558,7 +558,7 @@ namespace CockFighter.Client
             if (!Main.IsUseSever)
                 return;
 
-            NetworkManager.Request_GetFriends();
+            MM_Client.NetworkManager.Request_GetFriends();
         }
 
         private void OnShowFriendsEventHandler(object[] obj) {
@@ -614,24 +614,24 @@ namespace CockFighter.Client
 
         public void SendFightProgramToServer(string opponentId)
         {
-            NetworkManager.Request_ShareProgramm(opponentId, _fightProgramCache);
+            MM_Client.NetworkManager.Request_ShareProgramm(opponentId, _fightProgramCache);
             OnClickHomeIcon();
         }
 
         private bool CheckAvalibilityToEditProgram ()
         {
             List<string> listPrograms = new List<string>();            
-            for (int i = 0; i < PlayerManager.GetPlayerData.playerBirds.Count; i++)
+            for (int i = 0; i < MM_Client.PlayerManager.GetPlayerData.playerBirds.Count; i++)
             {
-                if (PlayerManager.GetPlayerData.playerBirds[i].isReserved != MM_Client.Enumerators.BirdReservedBy.None)
-                    listPrograms.Add(PlayerManager.GetPlayerData.playerBirds[i].program.fpName);
+                if (MM_Client.PlayerManager.GetPlayerData.playerBirds[i].isReserved != Enumerators.Reserved.NONE)
+                    listPrograms.Add(MM_Client.PlayerManager.GetPlayerData.playerBirds[i].program.fpName);
             }
 
             bool isAvailable = true;
 
             for (int i = 0; i < listPrograms.Count; i++)
             {
-                if (listPrograms[i] == PlayerManager.SelectProgram.fpName)
+                if (listPrograms[i] == MM_Client.PlayerManager.SelectProgram.fpName)
                     isAvailable = false;
             }
             return isAvailable;

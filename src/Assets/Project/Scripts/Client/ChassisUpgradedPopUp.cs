@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 
 namespace CockFighter.Client
 {
@@ -121,7 +121,7 @@ namespace CockFighter.Client
 
         public void Dispose()
         {
-            TimerManager.StopTimer(OnClickButtonOkayCont);
+            MM_Client.TimerManager.StopTimer(OnClickButtonOkayCont);
         }
     }
 }

@@ -1,5 +1,5 @@
 using System;
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -71,10 +71,10 @@ namespace CockFighter.Client
             GameObject bird = GameObject.Find("Main").transform.Find("3DModels/Birds").gameObject;
             _birdModels = new GameObject[bird.transform.childCount];
 
-            PlayerManager.SponsorCardSettedEvent += UpdateSponsors;
+            MM_Client.PlayerManager.SponsorCardSettedEvent += UpdateSponsors;
 
-            PlayerManager.RefreshBidsScrollEvent += RefreshBirds;
-            NetworkManager.Event_UpdateAllPlayerData += InitPanelBird;
+            MM_Client.PlayerManager.RefreshBidsScrollEvent += RefreshBirds;
+            MM_Client.NetworkManager.Event_UpdateAllPlayerData += InitPanelBird;
 
             for (int i = 0; i < _birdModels.Length; i++)
             {
@@ -164,7 +164,7 @@ namespace CockFighter.Client
             if (_particleInstantClick != null)
             {
                 _particleInstantClick.SetActive(true);
-                TimerManager.AddTimer(DisactivateParticleTimer, null, 1.5f);
+                MM_Client.TimerManager.AddTimer(DisactivateParticleTimer, null, 1.5f);
             }
         }
 
@@ -231,9 +231,9 @@ namespace CockFighter.Client
         {
             MM_Client.PlayerManager.CameraBActive(false);
             MM_Client.PlayerManager.RefreshBidsScrollEvent -= RefreshBirds;
-            PlayerManager.SponsorCardSettedEvent -= UpdateSponsors;
-            NetworkManager.Event_UpdateAllPlayerData -= InitPanelBird;
-            TimerManager.StopTimer(DisactivateParticleTimer);
+            MM_Client.PlayerManager.SponsorCardSettedEvent -= UpdateSponsors;
+            MM_Client.NetworkManager.Event_UpdateAllPlayerData -= InitPanelBird;
+            MM_Client.TimerManager.StopTimer(DisactivateParticleTimer);
         }
 
         public void RefreshBirds(System.Object param = null)

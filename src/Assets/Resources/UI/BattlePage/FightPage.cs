@@ -337,7 +337,7 @@ namespace CockFighter.Client
 			}
 		}
 
-		public void DisableFireParticle(bool state)
+		public void DisableFireParticle(bool state = false)
 		{
 			this._particleFireMain.gameObject.SetActive(state);
 		}

@@ -1,10 +1,9 @@
-using CockFighter.SDK;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static CockFighter.Client.Enumerators;
+using CockFighter.Enumerators;
 using static CockFighter.Client.ErrorPopUp;
 
 namespace CockFighter.Client

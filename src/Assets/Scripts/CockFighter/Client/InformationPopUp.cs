@@ -1,9 +1,6 @@
-using EventsSystem;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils_;
-using MM_Client;
-using OrderGame_Json_Holders;
+using static CockFighter.Client.MM_Client;
 using UnityEngine.EventSystems;
 
 namespace CockFighter.Client
@@ -113,7 +110,7 @@ namespace CockFighter.Client
 
         public void DestroyPopUp()
         {
-            UIManager.DestroyPage(_popup, Enumerators.UIElementEnum.POPUP_NOINTERNET);
+            MM_Client.UIManager.DestroyPage(_popup, Enumerators.UIElementEnum.POPUP_NOINTERNET);
         }
 
         public void SetSibling()
@@ -135,17 +132,17 @@ namespace CockFighter.Client
                     break;
 
                 case CallerType.FRIENDSHIP:
-                    NetworkManager.Request_OnFriendInviteAction(_msgId, true);
+                    MM_Client.NetworkManager.Request_OnFriendInviteAction(_msgId, true);
                     break;
                 case CallerType.FIGHT_PROGRAM:
-                    if (PlayerManager.GetPlayerData.fightProgramms.Count >= Main.maxFightPrograms)
+                    if (MM_Client.PlayerManager.GetPlayerData.fightProgramms.Count >= Main.maxFightPrograms)
                     {
-                        ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.MAX_FIGHT_PROGRAMS);
+                        ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.MAX_FIGHT_PROGRAMS);
                         return;
                     }
                     else
                     {
-                        NetworkManager.Request_OnGetProgramAction(_msgId, true);
+                        MM_Client.NetworkManager.Request_OnGetProgramAction(_msgId, true);
                     }
                     break;
             }
@@ -162,10 +159,10 @@ namespace CockFighter.Client
                     break;
 
                 case CallerType.FRIENDSHIP:
-                    NetworkManager.Request_OnFriendInviteAction(_msgId, false);
+                    MM_Client.NetworkManager.Request_OnFriendInviteAction(_msgId, false);
                     break;
                 case CallerType.FIGHT_PROGRAM:
-                    NetworkManager.Request_OnGetProgramAction(_msgId, false);
+                    MM_Client.NetworkManager.Request_OnGetProgramAction(_msgId, false);
                     break;
             }
 

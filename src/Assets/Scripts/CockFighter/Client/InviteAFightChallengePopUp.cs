@@ -1,11 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using EventsSystem;
-using Utils_;
-using DalderiaProtocol;
-using Enumerators;
-using MM_Client;
-using OrderGame_Json_Holders;
+using CockFighter.Enumerators;
+using static CockFighter.Client.MM_Client;
 
 namespace CockFighter.Client
 {
@@ -88,25 +84,25 @@ namespace CockFighter.Client
 
         private void OnClickClose()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
             Hide();
         }
 
         private void OnClickFight()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.FightButton);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.FightButton);
             _buttonFight.GetComponent<ButtonClickAnim>().enabled = true;
         }
 
         private void OnClickViewMatchupStats()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonViewMatchupStats.GetComponent<ButtonClickAnim>().enabled = true;
         }
 
         private void OnClickChangeBird()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonChangeBird.GetComponent<ButtonClickAnim>().enabled = true;
         }
 

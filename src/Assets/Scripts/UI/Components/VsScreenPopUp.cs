@@ -134,13 +134,13 @@ namespace CockFighter.Client{
 
             entryFade.callback.AddListener((eventData) =>
             {
-                if (PlayerManager.GetPlayerData.isTutorComplete)
+                if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
                 {
                     Hide();
 
-                    if (GameManager.enemyBirdForFight.ownerName != "BOSS")
+                    if (MM_Client.GameManager.enemyBirdForFight.ownerName != "BOSS")
                     {
-                        UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_COLONY_SPONSORSHIP_FIGHT);
+                        MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_COLONY_SPONSORSHIP_FIGHT);
                     }
                 }
             });
@@ -186,7 +186,7 @@ namespace CockFighter.Client{
 
         private void SetTargetTitleLogo()
         {
-            Bird birdEnemy = GameManager.enemyBirdForFight;
+            Bird birdEnemy = MM_Client.GameManager.enemyBirdForFight;
 
             if (birdEnemy.ownerName != "BOSS")
             {
@@ -199,7 +199,7 @@ namespace CockFighter.Client{
                 
                 for (int i = 0; i < _titlesLogos.Count; i++)
                 {
-                    if (GameManager.EnteredColonyID == i)
+                    if (MM_Client.GameManager.EnteredColonyID == i)
                     {
                         _titlesLogos[i].SetActive(true);
                     }
@@ -218,7 +218,7 @@ namespace CockFighter.Client{
                 _bossColonyLogo.SetActive(true);
                 _titleLogoHolder.gameObject.SetActive(false);
 
-                _textBossLogoText.text = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].name;
+                _textBossLogoText.text = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].name;
 
                 for (int i = 0; i < _titlesLogos.Count; i++)
                 {
@@ -242,22 +242,22 @@ namespace CockFighter.Client{
             
             SetGemsAndDollorPrize();
 
-            TimerManager.AddTimer(PlaySoundDelay, null, 0.5f);
+            MM_Client.TimerManager.AddTimer(PlaySoundDelay, null, 0.5f);
         }
 
         private void PlaySoundDelay(object[] obj)
         {
-            if (SoundManager.CheckIsMusicPlaying(Enumerators.MusicCode.None) == false)
+            if (MM_Client.SoundManager.CheckIsMusicPlaying(Enumerators.MusicCode.None) == false)
             {
-                SoundManager.PlayMusic(Enumerators.MusicCode.None, true);
+                MM_Client.SoundManager.PlayMusic(Enumerators.MusicCode.None, true);
             }
         }
 
         private void CheckInfo()
         {
-            if (PlayerManager.GetPlayerData.isTutorComplete)
+            if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
             {
-                if (PlayerManager.GetCurrentBird.program == null)
+                if (MM_Client.PlayerManager.GetCurrentBird.program == null)
                 {
                     _buttonFight.interactable = false;
                 }
@@ -269,7 +269,7 @@ namespace CockFighter.Client{
 
             _panelSetRisk.SetActive(false);
 
-            Bird birdEnemy = GameManager.enemyBirdForFight;
+            Bird birdEnemy = MM_Client.GameManager.enemyBirdForFight;
 
             if (birdEnemy.ownerName == "BOSS")
             {
@@ -281,11 +281,11 @@ namespace CockFighter.Client{
             {
                 _panelWager.SetActive(true);
                 _textTitle.text = "SPONSORSHIP TITLE FIGHT!";
-                Title title = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[GameManager.EnteredTitle];
+                Title title = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[MM_Client.GameManager.EnteredTitle];
 
                 _incomeValue.text = title.income.ToString();
 
-                _buttonAcceptWager.interactable = title.titleHolder.wager > PlayerManager.GetPlayerData.FC ? false : true ;
+                _buttonAcceptWager.interactable = title.titleHolder.wager > MM_Client.PlayerManager.GetPlayerData.FC ? false : true ;
 
                 _textFcScore.text = title.titleHolder.wager.ToString();
 
@@ -308,19 +308,19 @@ namespace CockFighter.Client{
                 _textOpponentName.text = title.titleHolder.playerName;
             }
 
-            if (PlayerManager.GetPlayerData.isTutorComplete == false)
+            if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete == false)
             {
-                PlayerManager.GetCurrentBird.currentHealth = PlayerManager.GetCurrentBird.maxHealth;
+                MM_Client.PlayerManager.GetCurrentBird.currentHealth = MM_Client.PlayerManager.GetCurrentBird.maxHealth;
             }
 
             birdEnemy.currentHealth = birdEnemy.maxHealth;
 
-            _panelBirdPlayer.SetBirdStat(PlayerManager.GetCurrentBird);
+            _panelBirdPlayer.SetBirdStat(MM_Client.PlayerManager.GetCurrentBird);
             _panelBirdOpponent.SetBirdStat(birdEnemy);
 
-            _textPlayerName.text = PlayerManager.GetPlayerData.playerName;
+            _textPlayerName.text = MM_Client.PlayerManager.GetPlayerData.playerName;
 
-            if (PlayerManager.GetPlayerData.isTutorComplete)
+            if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
             {
                 _buttonChangeBird.interactable = true;
                 _buttonViewMatchupStats.interactable = true;
@@ -336,7 +336,7 @@ namespace CockFighter.Client{
 
         public void Hide()
         {
-            TimerManager.StopTimer(PlaySoundDelay);
+            MM_Client.TimerManager.StopTimer(PlaySoundDelay);
 
             _page.SetActive(false);
         }
@@ -344,25 +344,25 @@ namespace CockFighter.Client{
         private void SetGemsAndDollorPrize()
         {
 
-            if (GameManager.enemyBirdForFight.ownerName != "BOSS")
+            if (MM_Client.GameManager.enemyBirdForFight.ownerName != "BOSS")
             {
                 SetGemIcon();
 
                 _textSponsorCardScore.text = "X" + 1;
 
-                int income = (int)PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[GameManager.EnteredTitle].income * 3;
+                int income = (int)MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[MM_Client.GameManager.EnteredTitle].income * 3;
 
                 _textDollarScore.text = income * 2  > 999 ? (income*2/1000) + "K" : (income*2).ToString();
 
                 textDollarScoreEntryFee.text = income > 999 ? (income/1000).ToString() + "K" : income.ToString();
 
-                _textFcScore.text = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[GameManager.EnteredTitle].titleHolder.wager.ToString();
+                _textFcScore.text = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[MM_Client.GameManager.EnteredTitle].titleHolder.wager.ToString();
             }
             else
             {
                 SetGemIcon();
 
-                int income = (int)PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[GameManager.EnteredTitle].income * 12;
+                int income = (int)MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[MM_Client.GameManager.EnteredTitle].income * 12;
 
                 _textDollarScore.text = income > 999 ? (income / 1000).ToString() + "K" : income.ToString();
 
@@ -378,7 +378,7 @@ namespace CockFighter.Client{
         {
             for (int i = 0; i < _sponsorsGems.Count; i++)
             {
-                if (GameManager.EnteredColonyID == i)
+                if (MM_Client.GameManager.EnteredColonyID == i)
                 {
                     _sponsorsGems[i].SetActive(true);
                 }
@@ -391,15 +391,15 @@ namespace CockFighter.Client{
 
         private void OnClickChangeBird()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonChangeBird.GetComponent<ButtonClickAnim>().enabled = true;
 
-            TimerManager.AddTimer(OnClickChangeBirdCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickChangeBirdCont, null, 0.2f);
         }
 
         private void OnClickChangeBirdCont(object[] param)
         {
-            GameManager.SetLastPages(new List<Enumerators.UIElementEnum>
+            MM_Client.GameManager.SetLastPages(new List<Enumerators.UIElementEnum>
             {
                 Enumerators.UIElementEnum.POPUP_VS_SCREEN,
                 Enumerators.UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN,
@@ -407,131 +407,131 @@ namespace CockFighter.Client{
                 Enumerators.UIElementEnum.POPUP_MENU,
             }, Enumerators.ApplicationState.STATE_MENU_GLOBE);
 
-            StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_WORKSHOP_BIRDSTATS);
+            MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_WORKSHOP_BIRDSTATS);
         }
 
         private void OnClickViewMatchupStats()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonViewMatchupStats.GetComponent<ButtonClickAnim>().enabled = true;
 
-            TimerManager.AddTimer(OnClickViewMatchupStatsCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickViewMatchupStatsCont, null, 0.2f);
         }
 
         private void OnClickViewMatchupStatsCont(object[] param)
         {
-            PlayerManager.ShowMatchupStuts(PlayerManager.GetCurrentBird, GameManager.enemyBirdForFight);
+            MM_Client.PlayerManager.ShowMatchupStuts(MM_Client.PlayerManager.GetCurrentBird, MM_Client.GameManager.enemyBirdForFight);
         }
         
         private void OnClickFight()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.FightButton);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.FightButton);
             _buttonFight.GetComponent<ButtonClickAnim>().enabled = true;
 
-            TimerManager.AddTimer(OnClickFightCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickFightCont, null, 0.2f);
         }
 
         private void OnClickFightCont(object[] param)
         {
-            if (PlayerManager.GetPlayerData.isTutorComplete)
+            if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
             {
-                if (PlayerManager.GetCurrentBird.currentHealth != PlayerManager.GetCurrentBird.maxHealth)
+                if (MM_Client.PlayerManager.GetCurrentBird.currentHealth != MM_Client.PlayerManager.GetCurrentBird.maxHealth)
                 {
-                    UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NEED_REPAIR);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NEED_REPAIR);
                     return;
                 }
 
-                if (PlayerManager.GetCurrentBird.IsTrainingInProgress()
-                    || PlayerManager.GetCurrentBird.isReserved !=
-                    Bird.ReservedStatus.NOT_RESERVED)
+                if (MM_Client.PlayerManager.GetCurrentBird.IsTrainingInProgress()
+                    || MM_Client.PlayerManager.GetCurrentBird.isReserved !=
+                    Enumerators.Reserved.NONE)
                 {
-                    UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                     return;
                 }
 
-                if (PlayerManager.GetCurrentBird.birdType >= (Bird.BirdTypeEnum)(4 + GameManager.EnteredColonyID))
+                if (MM_Client.PlayerManager.GetCurrentBird.birdType >= (Enumerators.BirdType)(4 + MM_Client.GameManager.EnteredColonyID))
                 {
-                    UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.THIS_BIRD_IS_TOO_STRONG);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.THIS_BIRD_IS_TOO_STRONG);
                     return;
                 }
 
-                if (PlayerManager.GetCurrentBird.power < PlayerManager.GetCurrentBird.program.totalEnergyCost)
+                if (MM_Client.PlayerManager.GetCurrentBird.power < MM_Client.PlayerManager.GetCurrentBird.program.totalEnergyCost)
                 {
-                    UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.CREATE_NEW_FIGHT_PROGRAM);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.CREATE_NEW_FIGHT_PROGRAM);
                     return;
                 }
 
-                if (PlayerManager.GetCurrentBird.currentPower < PlayerManager.GetCurrentBird.program.totalEnergyCost)
+                if (MM_Client.PlayerManager.GetCurrentBird.currentPower < MM_Client.PlayerManager.GetCurrentBird.program.totalEnergyCost)
                 {
-                    UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LOW_POWER_UNITS);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LOW_POWER_UNITS);
                     return;
                 }
 
-                if (GameManager.enemyBirdForFight.ownerName != "BOSS")
+                if (MM_Client.GameManager.enemyBirdForFight.ownerName != "BOSS")
                 {
-                    int income = (int)PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[GameManager.EnteredTitle].income * 3;
+                    int income = (int)MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[MM_Client.GameManager.EnteredTitle].income * 3;
 
-                    if (PlayerManager.GetPlayerData.Dollars < income)
+                    if (MM_Client.PlayerManager.GetPlayerData.Dollars < income)
                     {
-                        UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NO_DOLLORS);
+                        MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NO_DOLLORS);
 
                         return;
                     }
-                    PlayerManager.ChangeDollarsCount(-income);
+                    MM_Client.PlayerManager.ChangeDollarsCount(-income);
                 }
                 else
                 {
-                    int income = (int)PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[GameManager.EnteredTitle].income * 6;
+                    int income = (int)MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[MM_Client.GameManager.EnteredTitle].income * 6;
 
-                    if (PlayerManager.GetPlayerData.Dollars < income)
+                    if (MM_Client.PlayerManager.GetPlayerData.Dollars < income)
                     {
-                        UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NO_DOLLORS);
+                        MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NO_DOLLORS);
 
                         return;
                     }
-                    PlayerManager.ChangeDollarsCount(-income);
+                    MM_Client.PlayerManager.ChangeDollarsCount(-income);
                 }
 
-                PlayerManager.DecreaseEnergy(PlayerManager.GetCurrentBird.program.totalEnergyCost);
+                MM_Client.PlayerManager.DecreaseEnergy(MM_Client.PlayerManager.GetCurrentBird.program.totalEnergyCost);
 
-                PlayerManager.WaitGame = true;
-                StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_GAME);
-                GameManager.CalculationOfTheWinner();
+                MM_Client.PlayerManager.WaitGame = true;
+                MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_GAME);
+                MM_Client.GameManager.CalculationOfTheWinner();
             }
             else
             {
-                if (PlayerManager.GetPlayerData.tutorPart == 6)
+                if (MM_Client.PlayerManager.GetPlayerData.tutorPart == 6)
                 {
-                    StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_GAME);
-                    GameManager.CalculationOfTheWinner();
-                    GameManager.lastCoordinates = Vector2.zero;
+                    MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_GAME);
+                    MM_Client.GameManager.CalculationOfTheWinner();
+                    MM_Client.GameManager.lastCoordinates = Vector2.zero;
 
-                    SoundManager.StopAllMusicAndSound();
-                    SoundManager.StopAllSoundsAdmin();
+                    MM_Client.SoundManager.StopAllMusicAndSound();
+                    MM_Client.SoundManager.StopAllSoundsAdmin();
 
-                    SoundManager.StopAllMusicAndSound();
-                    SoundManager.StopAllSoundsAdmin();
+                    MM_Client.SoundManager.StopAllMusicAndSound();
+                    MM_Client.SoundManager.StopAllSoundsAdmin();
                 }
                 else
                 {
-                    ((TutorialPopUp)UIManager.GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL)).AfterFirstPressFight();
+                    ((TutorialPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL)).AfterFirstPressFight();
                 }
             }
         }
         
         private void OnClickAcceptWager()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonAcceptWager.GetComponent<ButtonClickAnim>().enabled = true;
 
-            TimerManager.AddTimer(OnClickAcceptWagerCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickAcceptWagerCont, null, 0.2f);
         }
 
         private void OnClickAcceptWagerCont(object[] param)
         {
-            if (GameManager.enemyBirdForFight.ownerName != "BOSS")
+            if (MM_Client.GameManager.enemyBirdForFight.ownerName != "BOSS")
             {
-                textAcceptFCRiskValue.text = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[GameManager.EnteredTitle].titleHolder.wager.ToString();
+                textAcceptFCRiskValue.text = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[MM_Client.GameManager.EnteredTitle].titleHolder.wager.ToString();
             }
             else
             {
@@ -543,27 +543,27 @@ namespace CockFighter.Client{
 
         private void OnClicButtonkAcceptRisk()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonAcceptRisk.GetComponent<ButtonClickAnim>().enabled = true;
 
-            TimerManager.AddTimer(OnClicButtonkAcceptRiskCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClicButtonkAcceptRiskCont, null, 0.2f);
         }
 
         private void OnClicButtonkAcceptRiskCont(object[] param)
         {
-            Title title = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[GameManager.EnteredTitle];
+            Title title = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[MM_Client.GameManager.EnteredTitle];
 
-            if (PlayerManager.GetPlayerData.FC < title.titleHolder.wager)
+            if (MM_Client.PlayerManager.GetPlayerData.FC < title.titleHolder.wager)
             {
-                UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
                 return;
             }
 
-            if (GameManager.enemyBirdForFight.ownerName != "BOSS" )
+            if (MM_Client.GameManager.enemyBirdForFight.ownerName != "BOSS" )
             {
-                if (PlayerManager.GetPlayerData.FC < title.titleHolder.wager)
+                if (MM_Client.PlayerManager.GetPlayerData.FC < title.titleHolder.wager)
                 {
-                    UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
 
                     return;
                 }
@@ -571,7 +571,7 @@ namespace CockFighter.Client{
 
             title.isWagerAccepted = true;
 
-            PlayerManager.ChangeFCCount( GameManager.enemyBirdForFight.ownerName != "BOSS" ? -title.titleHolder.wager : 0 );
+            MM_Client.PlayerManager.ChangeFCCount( MM_Client.GameManager.enemyBirdForFight.ownerName != "BOSS" ? -title.titleHolder.wager : 0 );
 
             _panelSetRisk.SetActive(false);
             _buttonAcceptWager.gameObject.SetActive(false);
@@ -579,10 +579,10 @@ namespace CockFighter.Client{
         }
         private void OnClicButtonkCancel()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
             _buttonCancel.GetComponent<ButtonClickAnim>().enabled = true;
 
-            TimerManager.AddTimer(OnClicButtonkCancelCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClicButtonkCancelCont, null, 0.2f);
         }
 
         private void OnClicButtonkCancelCont(object[] param)
@@ -592,18 +592,18 @@ namespace CockFighter.Client{
         
         public void Dispose()
         {
-            TimerManager.StopTimer(OnClicButtonkCancelCont);
-            TimerManager.StopTimer(OnClicButtonkAcceptRiskCont);
+            MM_Client.TimerManager.StopTimer(OnClicButtonkCancelCont);
+            MM_Client.TimerManager.StopTimer(OnClicButtonkAcceptRiskCont);
 
-            TimerManager.StopTimer(OnClickAcceptWagerCont);
+            MM_Client.TimerManager.StopTimer(OnClickAcceptWagerCont);
 
-            TimerManager.StopTimer(OnClickChangeBirdCont);
+            MM_Client.TimerManager.StopTimer(OnClickChangeBirdCont);
 
-            TimerManager.StopTimer(OnClickFightCont);
+            MM_Client.TimerManager.StopTimer(OnClickFightCont);
 
-            TimerManager.StopTimer(OnClickViewMatchupStatsCont);
+            MM_Client.TimerManager.StopTimer(OnClickViewMatchupStatsCont);
 
-            TimerManager.StopTimer(PlaySoundDelay);
+            MM_Client.TimerManager.StopTimer(PlaySoundDelay);
         }
     }
 }

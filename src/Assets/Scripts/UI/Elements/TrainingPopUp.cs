@@ -615,7 +615,7 @@ namespace CockFighter.Client
 
         private void OnClickUpgradeCont(object[] param)
         {
-            if (MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.ReservationBirdStatus.NonReserved)
+            if (MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.Reserved.NONE)
             {
                 ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 OnClickClear();
@@ -720,7 +720,7 @@ namespace CockFighter.Client
                 ActivateCertainLightParticle(false, false);
             }
 
-            if (MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.ReservationBirdStatus.NonReserved)
+            if (MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.Reserved.NONE)
             {
                 ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 OnClickClear();
@@ -773,7 +773,7 @@ namespace CockFighter.Client
                 return;
             }
 
-            if (MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.ReservationBirdStatus.NonReserved)
+            if (MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.Reserved.NONE)
             {
                 ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 return;
@@ -828,7 +828,7 @@ namespace CockFighter.Client
                 return;
             }
 
-            if (MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.ReservationBirdStatus.NonReserved)
+            if (MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.Reserved.NONE)
             {
                 return;
             }

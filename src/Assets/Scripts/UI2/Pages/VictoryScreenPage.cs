@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CockFighter.Client.GameCache;
-using CockFighter.Client.GameCache.Constants;
-using CockFighter.Client.Global;
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -156,12 +153,12 @@ namespace CockFighter.Client
                 return;
             }
 
-            if (!PlayerManager.GetPlayerData.isTutorComplete)
+            if (!MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
             {
                 return;
             }
 
-            if (GameManager.BattleProgram.battleReward != null)
+            if (MM_Client.GameManager.BattleProgram.battleReward != null)
             {
                 if (incomeSponsor == 0)
                 {
@@ -188,18 +185,18 @@ namespace CockFighter.Client
 
         public void Show()
         {
-            PlayerManager.WaitGame = false;
+            MM_Client.PlayerManager.WaitGame = false;
 
             _buttonRepair.gameObject.SetActive(false);
-            OnServerTimeUpdate(TimerManager.ServerTime);
+            OnServerTimeUpdate(MM_Client.TimerManager.ServerTime);
             _buttonRematch.gameObject.SetActive(false);
 
             CheckInfo();
 
-            GameManager.IsReplay = false;
+            MM_Client.GameManager.IsReplay = false;
             _page.SetActive(true);
 
-            if (PlayerManager.GetPlayerData.isTutorComplete)
+            if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
             {
                 _buttonReplayFight.interactable = true;
 
@@ -214,7 +211,7 @@ namespace CockFighter.Client
                 _buttonDone.interactable = false;
             }
 
-            if (!PlayerManager.GetPlayerData.isTutorComplete)
+            if (!MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
             {
                 _buttonRepair.interactable = false;
             }
@@ -226,17 +223,17 @@ namespace CockFighter.Client
             Transform backGraundObject = GameObject.Find("Main/3DModels/BackGround_Sprite").transform;
             backGraundObject.localPosition = new Vector3(-11.8f, 1.7f, -38.0f);
 
-            TimerManager.ServerTimeUpdate += OnServerTimeUpdate;
+            MM_Client.TimerManager.ServerTimeUpdate += OnServerTimeUpdate;
 
-            PlayerManager.CameraBActive(true);
+            MM_Client.PlayerManager.CameraBActive(true);
         }
 
         void MusicDaley(object obj)
         {
-            if (!SoundManager.CheckIsMusicPlaying(Enumerators.MusicCode.None))
+            if (!MM_Client.SoundManager.CheckIsMusicPlaying(Enumerators.MusicCode.None))
             {
-                SoundManager.PlayMusic(Enumerators.MusicCode.None, true, 0f);
-                TimerManager.StopTimer(MusicDaley);
+                MM_Client.SoundManager.PlayMusic(Enumerators.MusicCode.None, true, 0f);
+                MM_Client.TimerManager.StopTimer(MusicDaley);
             }
         }
 
@@ -244,36 +241,36 @@ namespace CockFighter.Client
         {
             _page.SetActive(false);
 
-            TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
+            MM_Client.TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
 
-            TimerManager.StopTimer(MusicDaley);
+            MM_Client.TimerManager.StopTimer(MusicDaley);
             incomeSponsor = -1;
 
-            PlayerManager.CameraBActive(false);
+            MM_Client.PlayerManager.CameraBActive(false);
         }
 
         public void Dispose()
         {
-            TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
+            MM_Client.TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
 
-            TimerManager.StopTimer(MusicDaley);
+            MM_Client.TimerManager.StopTimer(MusicDaley);
 
-            PlayerManager.CameraBActive(false);
+            MM_Client.PlayerManager.CameraBActive(false);
 
-            TimerManager.StopTimer(OnClickFightStatsCont);
-            TimerManager.StopTimer(OnClickReplayFightCont);
-            TimerManager.StopTimer(OnClickButtonDoneCont);
-            TimerManager.StopTimer(OnClickButtonRepairCont);
-            TimerManager.StopTimer(OnClickSponsorsCont);
+            MM_Client.TimerManager.StopTimer(OnClickFightStatsCont);
+            MM_Client.TimerManager.StopTimer(OnClickReplayFightCont);
+            MM_Client.TimerManager.StopTimer(OnClickButtonDoneCont);
+            MM_Client.TimerManager.StopTimer(OnClickButtonRepairCont);
+            MM_Client.TimerManager.StopTimer(OnClickSponsorsCont);
 
             incomeSponsor = -1;
         }
 
         private void CheckInfo()
         {
-            if (GameManager.BattleProgram.winer == PlayerManager.GetPlayerData.playerName && !GameManager.BattleProgram.draw)
+            if (MM_Client.GameManager.BattleProgram.winer == MM_Client.PlayerManager.GetPlayerData.playerName && !MM_Client.GameManager.BattleProgram.draw)
             {
-                if (GameManager.BattleProgram.birdOpponent.ownerName == PlayerManager.GetPlayerData.playerName)
+                if (MM_Client.GameManager.BattleProgram.birdOpponent.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName)
                 {
                     _textTitle.text = "YOU DEFENDED THIS TITLE!";
                 }
@@ -292,12 +289,12 @@ namespace CockFighter.Client
                 _text_Income.text = "INCOME";
                 _textDollarScoreIncome.color = Color.white;
 
-                if (PlayerManager.GetPlayerData.NewOpenedBirdsIndexes.Count > 0)
+                if (MM_Client.PlayerManager.GetPlayerData.NewOpenedBirdsIndexes.Count > 0)
                 {
-                    UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_NEW_BIRD);
+                    MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_NEW_BIRD);
                 }
             }
-            else if (GameManager.BattleProgram.birdOpponent.ownerName == PlayerManager.GetPlayerData.playerName)
+            else if (MM_Client.GameManager.BattleProgram.birdOpponent.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName)
             {
                 _textTitle.text = "<color=#ff0000ff>SPONSORSHIP TITLE LOST!</color>";
                 _text_PerHour.gameObject.SetActive(true);
@@ -310,11 +307,11 @@ namespace CockFighter.Client
                 _text_Income.color = Color.red;
                 _textDollarScoreIncome.color = Color.red;
 
-                if ((GameManager.BattleProgram.battleReward != null) && (GameManager.BattleProgram.battleReward.colonyTitle.titleIndex >= 0))
+                if ((MM_Client.GameManager.BattleProgram.battleReward != null) && (MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.titleIndex >= 0))
                 {
-                    Title currentTitle = PlayerManager.GetPlayerData.Colonies[GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].titles[GameManager.BattleProgram.battleReward.colonyTitle.titleIndex];
+                    Title currentTitle = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].titles[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.titleIndex];
 
-                    if (!string.Equals(currentTitle.titleHolder.playerName, PlayerManager.GetPlayerData.playerName))
+                    if (!string.Equals(currentTitle.titleHolder.playerName, MM_Client.PlayerManager.GetPlayerData.playerName))
                     {
                         _buttonRematch.gameObject.SetActive(true);
                     }
@@ -322,7 +319,7 @@ namespace CockFighter.Client
             }
             else
             {
-                if (GameManager.BattleProgram.birdOpponent.ownerName == "BOSS")
+                if (MM_Client.GameManager.BattleProgram.birdOpponent.ownerName == "BOSS")
                 {
                     _textTitle.text = "<color=#ff0000ff>YOU LOST!</color>";
                     _text_PerHour.gameObject.SetActive(false);
@@ -343,35 +340,35 @@ namespace CockFighter.Client
                     _textDollarScoreIncome.gameObject.SetActive(false);
                 }
 
-                if ((GameManager.BattleProgram.battleReward != null) && (GameManager.BattleProgram.birdOpponent.ownerName != "BOSS") && (GameManager.BattleProgram.battleReward.colonyTitle.titleIndex >= 0))
+                if ((MM_Client.GameManager.BattleProgram.battleReward != null) && (MM_Client.GameManager.BattleProgram.birdOpponent.ownerName != "BOSS") && (MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.titleIndex >= 0))
                 {
-                    Title currentTitle = PlayerManager.GetPlayerData.Colonies[GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].titles[GameManager.BattleProgram.battleReward.colonyTitle.titleIndex];
+                    Title currentTitle = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].titles[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.titleIndex];
 
-                    if (!string.Equals(currentTitle.titleHolder.playerName, PlayerManager.GetPlayerData.playerName))
+                    if (!string.Equals(currentTitle.titleHolder.playerName, MM_Client.PlayerManager.GetPlayerData.playerName))
                     {
                         _buttonRematch.gameObject.SetActive(true);
                     }
                 }
             }
 
-            if (GameManager.BattleProgram.birdPlayer.ownerName == PlayerManager.GetPlayerData.playerName)
+            if (MM_Client.GameManager.BattleProgram.birdPlayer.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName)
             {
-                if (GameManager.BattleProgram.birdPlayer.currentHealth == GameManager.BattleProgram.birdPlayer.maxHealth)
+                if (MM_Client.GameManager.BattleProgram.birdPlayer.currentHealth == MM_Client.GameManager.BattleProgram.birdPlayer.maxHealth)
                 {
                     _buttonRepair.gameObject.SetActive(false);
                 }
-                else if (GameManager.BattleProgram.birdPlayer.currentHealth == PlayerManager.GetCurrentBird.currentHealth)
+                else if (MM_Client.GameManager.BattleProgram.birdPlayer.currentHealth == MM_Client.PlayerManager.GetCurrentBird.currentHealth)
                 {
                     _buttonRepair.gameObject.SetActive(true);
                 }
             }
-            else if (GameManager.BattleProgram.birdOpponent.ownerName == PlayerManager.GetPlayerData.playerName)
+            else if (MM_Client.GameManager.BattleProgram.birdOpponent.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName)
             {
-                if (GameManager.BattleProgram.birdOpponent.currentHealth == GameManager.BattleProgram.birdOpponent.maxHealth)
+                if (MM_Client.GameManager.BattleProgram.birdOpponent.currentHealth == MM_Client.GameManager.BattleProgram.birdOpponent.maxHealth)
                 {
                     _buttonRepair.gameObject.SetActive(false);
                 }
-                else if (GameManager.BattleProgram.birdOpponent.currentHealth == PlayerManager.GetCurrentBird.currentHealth)
+                else if (MM_Client.GameManager.BattleProgram.birdOpponent.currentHealth == MM_Client.PlayerManager.GetCurrentBird.currentHealth)
                 {
                     _buttonRepair.gameObject.SetActive(true);
                 }
@@ -387,38 +384,38 @@ namespace CockFighter.Client
                 _birds.transform.GetChild(i).gameObject.SetActive(false);
             }
 
-            if (GameManager.BattleProgram.birdPlayer.ownerName == PlayerManager.GetPlayerData.playerName)
+            if (MM_Client.GameManager.BattleProgram.birdPlayer.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName)
             {
-                GameObject bird = _birds.transform.GetChild((int)GameManager.BattleProgram.birdPlayer.birdType).gameObject;
+                GameObject bird = _birds.transform.GetChild((int)MM_Client.GameManager.BattleProgram.birdPlayer.birdType).gameObject;
                 bird.SetActive(true);
                 bird.transform.localRotation = Quaternion.identity;
-                if (GameManager.BattleProgram.birdPlayer.currentHealth != GameManager.BattleProgram.birdPlayer.maxHealth)
+                if (MM_Client.GameManager.BattleProgram.birdPlayer.currentHealth != MM_Client.GameManager.BattleProgram.birdPlayer.maxHealth)
                 {
-                    bird.GetComponentInChildren<ParticlesTransform>().damaged.Show(GameManager.BattleProgram.birdPlayer.currentHealth, GameManager.BattleProgram.birdPlayer.maxHealth);
+                    bird.GetComponentInChildren<ParticlesTransform>().damaged.Show(MM_Client.GameManager.BattleProgram.birdPlayer.currentHealth, MM_Client.GameManager.BattleProgram.birdPlayer.maxHealth);
                     bird.GetComponentInChildren<ParticlesTransform>().GetComponent<Animator>().speed = 0;
                 }
 
-                _textWBirdValuePlayer.text = (GameManager.BattleProgram.birdPlayer.win).ToString();
-                _textLBirdValuePlayer.text = (GameManager.BattleProgram.birdPlayer.lose).ToString();
-                _textDBirdValuePlayer.text = (GameManager.BattleProgram.birdPlayer.kos).ToString();
+                _textWBirdValuePlayer.text = (MM_Client.GameManager.BattleProgram.birdPlayer.win).ToString();
+                _textLBirdValuePlayer.text = (MM_Client.GameManager.BattleProgram.birdPlayer.lose).ToString();
+                _textDBirdValuePlayer.text = (MM_Client.GameManager.BattleProgram.birdPlayer.kos).ToString();
             }
             else
             {
-                GameObject bird = _birds.transform.GetChild((int)GameManager.BattleProgram.birdOpponent.birdType).gameObject;
+                GameObject bird = _birds.transform.GetChild((int)MM_Client.GameManager.BattleProgram.birdOpponent.birdType).gameObject;
                 bird.SetActive(true);
                 bird.transform.localRotation = Quaternion.identity;
-                if (GameManager.BattleProgram.birdOpponent.currentHealth != GameManager.BattleProgram.birdOpponent.maxHealth)
+                if (MM_Client.GameManager.BattleProgram.birdOpponent.currentHealth != MM_Client.GameManager.BattleProgram.birdOpponent.maxHealth)
                 {
-                    bird.GetComponentInChildren<ParticlesTransform>().damaged.Show(GameManager.BattleProgram.birdOpponent.currentHealth, GameManager.BattleProgram.birdOpponent.maxHealth);
+                    bird.GetComponentInChildren<ParticlesTransform>().damaged.Show(MM_Client.GameManager.BattleProgram.birdOpponent.currentHealth, MM_Client.GameManager.BattleProgram.birdOpponent.maxHealth);
                     bird.GetComponentInChildren<ParticlesTransform>().GetComponent<Animator>().speed = 0;
                 }
 
-                _textWBirdValuePlayer.text = (GameManager.BattleProgram.birdOpponent.win).ToString();
-                _textLBirdValuePlayer.text = (GameManager.BattleProgram.birdOpponent.lose).ToString();
-                _textDBirdValuePlayer.text = (GameManager.BattleProgram.birdOpponent.kos).ToString();
+                _textWBirdValuePlayer.text = (MM_Client.GameManager.BattleProgram.birdOpponent.win).ToString();
+                _textLBirdValuePlayer.text = (MM_Client.GameManager.BattleProgram.birdOpponent.lose).ToString();
+                _textDBirdValuePlayer.text = (MM_Client.GameManager.BattleProgram.birdOpponent.kos).ToString();
             }
 
-            if (GameManager.BattleProgram.battleReward != null)
+            if (MM_Client.GameManager.BattleProgram.battleReward != null)
             {
                 SetDollors();
                 SetEnergy();
@@ -428,27 +425,27 @@ namespace CockFighter.Client
                 SetColonyTitleAndIncomeOrTurnamentTimer();
             }
 
-            if (GameManager.BattleProgram.winer == PlayerManager.GetPlayerData.playerName)
+            if (MM_Client.GameManager.BattleProgram.winer == MM_Client.PlayerManager.GetPlayerData.playerName)
             {
-                if (GameManager.BattleProgram.birdOpponent.ownerName == "BOSS")
+                if (MM_Client.GameManager.BattleProgram.birdOpponent.ownerName == "BOSS")
                 {
-                    TimerManager.AddTimer(MusicDaley, null, 2.5f, true);
+                    MM_Client.TimerManager.AddTimer(MusicDaley, null, 2.5f, true);
                 }
                 else
                 {
-                    switch (GameManager.BattleProgram.battleReward.battleType)
+                    switch (MM_Client.GameManager.BattleProgram.battleReward.battleType)
                     {
                         case Enumerators.BattleType.PVP:
                         case Enumerators.BattleType.INVITE:
                             {
-                                SoundManager.PlaySound(Enumerators.SFXCode.SmallVictoryMusic);
-                                TimerManager.AddTimer(MusicDaley, null, 1.5f, true);
+                                MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.SmallVictoryMusic);
+                                MM_Client.TimerManager.AddTimer(MusicDaley, null, 1.5f, true);
                                 break;
                             }
                         case Enumerators.BattleType.TURNAMENT:
                             {
-                                SoundManager.PlaySound(Enumerators.SFXCode.MediumVictoryMusic);
-                                TimerManager.AddTimer(MusicDaley, null, 1.5f, true);
+                                MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.MediumVictoryMusic);
+                                MM_Client.TimerManager.AddTimer(MusicDaley, null, 1.5f, true);
                                 break;
                             }
                     }
@@ -456,174 +453,174 @@ namespace CockFighter.Client
             }
             else
             {
-                TimerManager.AddTimer(MusicDaley, null, 1.5f, true);
-                SoundManager.PlaySound(Enumerators.SFXCode.LosingFight);
+                MM_Client.TimerManager.AddTimer(MusicDaley, null, 1.5f, true);
+                MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.LosingFight);
             }
         }
 
         private void OnClickReplayFight()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
-            GameManager.IsReplay = true;
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.GameManager.IsReplay = true;
             _buttonReplayFight.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickReplayFightCont, null, 0.2f, false);
+            MM_Client.TimerManager.AddTimer(OnClickReplayFightCont, null, 0.2f, false);
         }
 
         private void OnClickReplayFightCont(object[] param)
         {
-            StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_GAME);
+            MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_GAME);
         }
 
         private void OnClickFightStats()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonFightStats.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickFightStatsCont, null, 0.2f, false);
+            MM_Client.TimerManager.AddTimer(OnClickFightStatsCont, null, 0.2f, false);
         }
 
         private void OnClickSponsors()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonSponsors.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickSponsorsCont, null, 0.2f, false);
+            MM_Client.TimerManager.AddTimer(OnClickSponsorsCont, null, 0.2f, false);
         }
 
         private void OnClickSponsorsCont(object[] param)
         {
-            StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_SPONSORS);
+            MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_SPONSORS);
         }
 
         private void OnClickFightStatsCont(object[] param)
         {
-            if (GameManager.BattleProgram.birdPlayer.ownerName == PlayerManager.GetPlayerData.playerName)
+            if (MM_Client.GameManager.BattleProgram.birdPlayer.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName)
             {
-                int drfX = (GameManager.BattleProgram.winer == GameManager.BattleProgram.birdPlayer.ownerName) ? -260 : 240;
+                int drfX = (MM_Client.GameManager.BattleProgram.winer == MM_Client.GameManager.BattleProgram.birdPlayer.ownerName) ? -260 : 240;
 
-                GameManager.BattleProgram.birdPlayer.isReserved = Enumerators.Reserved.NONE;
-                GameManager.BattleProgram.birdOpponent.isReserved = Enumerators.Reserved.NONE;
+                MM_Client.GameManager.BattleProgram.birdPlayer.isReserved = Enumerators.Reserved.NONE;
+                MM_Client.GameManager.BattleProgram.birdOpponent.isReserved = Enumerators.Reserved.NONE;
 
-                PlayerManager.ShowMatchupStuts(GameManager.BattleProgram.birdPlayer, GameManager.BattleProgram.birdOpponent, false, GameManager.BattleProgram.battleStats.birdPlayer, GameManager.BattleProgram.battleStats.birdOpponent, (int)GameManager.BattleProgram.battleTime, drfX, GameManager.BattleProgram.draw, false);
+                MM_Client.PlayerManager.ShowMatchupStuts(MM_Client.GameManager.BattleProgram.birdPlayer, MM_Client.GameManager.BattleProgram.birdOpponent, false, MM_Client.GameManager.BattleProgram.battleStats.birdPlayer, MM_Client.GameManager.BattleProgram.battleStats.birdOpponent, (int)MM_Client.GameManager.BattleProgram.battleTime, drfX, MM_Client.GameManager.BattleProgram.draw, false);
             }
             else
             {
-                int drfX = (GameManager.BattleProgram.winer == GameManager.BattleProgram.birdOpponent.ownerName) ? -260 : 240;
+                int drfX = (MM_Client.GameManager.BattleProgram.winer == MM_Client.GameManager.BattleProgram.birdOpponent.ownerName) ? -260 : 240;
 
-                PlayerManager.ShowMatchupStuts(GameManager.BattleProgram.birdOpponent, GameManager.BattleProgram.birdPlayer, false, GameManager.BattleProgram.battleStats.birdOpponent, GameManager.BattleProgram.battleStats.birdPlayer, (int)GameManager.BattleProgram.battleTime, drfX, GameManager.BattleProgram.draw, false);
+                MM_Client.PlayerManager.ShowMatchupStuts(MM_Client.GameManager.BattleProgram.birdOpponent, MM_Client.GameManager.BattleProgram.birdPlayer, false, MM_Client.GameManager.BattleProgram.battleStats.birdOpponent, MM_Client.GameManager.BattleProgram.battleStats.birdPlayer, (int)MM_Client.GameManager.BattleProgram.battleTime, drfX, MM_Client.GameManager.BattleProgram.draw, false);
             }
         }
 
         private void OnClickButtonDone()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
 
-            if (!SoundManager.CheckIsMusicPlaying(Enumerators.MusicCode.None))
-                SoundManager.PlayMusic(Enumerators.MusicCode.None, true, 0f);
-            GameManager.IsFight = false;
+            if (!MM_Client.SoundManager.CheckIsMusicPlaying(Enumerators.MusicCode.None))
+                MM_Client.SoundManager.PlayMusic(Enumerators.MusicCode.None, true, 0f);
+            MM_Client.GameManager.IsFight = false;
             _buttonDone.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickButtonDoneCont, null, 0.2f, false);
+            MM_Client.TimerManager.AddTimer(OnClickButtonDoneCont, null, 0.2f, false);
         }
 
         private void OnClickButtonDoneCont(object[] param)
         {
             Hide();
-            switch (GameManager.BattleProgram.battleReward.battleType)
+            switch (MM_Client.GameManager.BattleProgram.battleReward.battleType)
             {
                 case Enumerators.BattleType.INVITE:
                 case Enumerators.BattleType.TURNAMENT:
                     {
-                        StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_MESSAGE);
+                        MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_MESSAGE);
                         break;
                     }
                 case Enumerators.BattleType.NONE:
                 case Enumerators.BattleType.PVP:
                     {
-                        ((InformationAboutColonyChosenPopUp)UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN)).SetInformation(GameManager.EnteredColonyID);
+                        ((InformationAboutColonyChosenPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN)).SetInformation(MM_Client.GameManager.EnteredColonyID);
 
-                        if (GameManager.BattleProgram.winer == PlayerManager.GetPlayerData.playerName)
+                        if (MM_Client.GameManager.BattleProgram.winer == MM_Client.PlayerManager.GetPlayerData.playerName)
                         {
-                            if (GameManager.BattleProgram.birdOpponent.ownerName == "BOSS")
+                            if (MM_Client.GameManager.BattleProgram.birdOpponent.ownerName == "BOSS")
                             {
-                                GameManager.lastCoordinates = Vector3.zero;
+                                MM_Client.GameManager.lastCoordinates = Vector3.zero;
                             }
                             else
                             {
-                                ((ColonyViewPage)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.PAGE_COLONY_VIEW)).SetLastCoordinates(GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex, GameManager.BattleProgram.battleReward.colonyTitle.titleIndex);
-                                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_INCOME_PER_HOUR);
+                                ((ColonyViewPage)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.PAGE_COLONY_VIEW)).SetLastCoordinates(MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex, MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.titleIndex);
+                                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_INCOME_PER_HOUR);
                             }
                         }
                         else
                         {
-                            GameManager.lastCoordinates = Vector3.zero;
+                            MM_Client.GameManager.lastCoordinates = Vector3.zero;
                         }
-                        UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN);
-                        UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
+                        MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN);
+                        MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
                         break;
                     }
             }
 
-            GameManager.ClearLastState();
+            MM_Client.GameManager.ClearLastState();
         }
 
         private void OnClickButtonRepair()
         {
             _buttonRepair.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickButtonRepairCont, null, 0.2f, false);
+            MM_Client.TimerManager.AddTimer(OnClickButtonRepairCont, null, 0.2f, false);
         }
 
         private void OnClickButtonRematch()
         {
             Hide();
-            switch (GameManager.BattleProgram.battleReward.battleType)
+            switch (MM_Client.GameManager.BattleProgram.battleReward.battleType)
             {
                 case Enumerators.BattleType.INVITE:
                 case Enumerators.BattleType.TURNAMENT:
                     {
-                        StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_MESSAGE);
+                        MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_MESSAGE);
                         break;
                     }
                 case Enumerators.BattleType.NONE:
                 case Enumerators.BattleType.PVP:
                     {
-                        ((InformationAboutColonyChosenPopUp)UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN)).SetInformation(GameManager.EnteredColonyID);
+                        ((InformationAboutColonyChosenPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN)).SetInformation(MM_Client.GameManager.EnteredColonyID);
 
-                        UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN);
+                        MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN);
 
-                        if (GameManager.BattleProgram.birdOpponent.ownerName != "BOSS")
+                        if (MM_Client.GameManager.BattleProgram.birdOpponent.ownerName != "BOSS")
                         {
-                            ((ColonyViewPage)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.PAGE_COLONY_VIEW)).SetLastCoordinates(GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex, GameManager.BattleProgram.battleReward.colonyTitle.titleIndex);
-                            UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
-                            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_COLONY_SPONSORSHIP_FIGHT);
+                            ((ColonyViewPage)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.PAGE_COLONY_VIEW)).SetLastCoordinates(MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex, MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.titleIndex);
+                            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
+                            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_COLONY_SPONSORSHIP_FIGHT);
                         }
                         else
                         {
-                            UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
-                            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_VS_SCREEN);
+                            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
+                            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_VS_SCREEN);
                         }
 
                         break;
                     }
             }
 
-            GameManager.ClearLastState();
+            MM_Client.GameManager.ClearLastState();
         }
 
         private void OnClickButtonRepairCont(object[] param)
         {
-            GameManager.ClearLastState();
-            StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_WORKSHOP_REPAIR);
+            MM_Client.GameManager.ClearLastState();
+            MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_WORKSHOP_REPAIR);
         }
 
         private void SetDollors()
         {
             _prizeString.text = "prizes";
 
-            if (GameManager.BattleProgram.battleReward.dollars != 0)
+            if (MM_Client.GameManager.BattleProgram.battleReward.dollars != 0)
             {
                 _dollarsPanel.SetActive(true);
                 _imageDollars.gameObject.SetActive(true);
-                _textDollarScore.text = Utilites.GetComaFormat(GameManager.BattleProgram.battleReward.dollars);
+                _textDollarScore.text = Utilites.GetComaFormat(MM_Client.GameManager.BattleProgram.battleReward.dollars);
 
-                if (GameManager.BattleProgram.winer != PlayerManager.GetPlayerData.playerName)
+                if (MM_Client.GameManager.BattleProgram.winer != MM_Client.PlayerManager.GetPlayerData.playerName)
                 {
                     _dollarsPanel.SetActive(false);
                     _imageDollars.gameObject.SetActive(false);
@@ -641,13 +638,13 @@ namespace CockFighter.Client
 
         private void SetEnergy()
         {
-            if (GameManager.BattleProgram.winer == PlayerManager.GetPlayerData.playerName)
+            if (MM_Client.GameManager.BattleProgram.winer == MM_Client.PlayerManager.GetPlayerData.playerName)
             {
                 _energyPanel.SetActive(true);
-                _textEnergyScore.text = GameManager.BattleProgram.battleReward.energy.ToString();
+                _textEnergyScore.text = MM_Client.GameManager.BattleProgram.battleReward.energy.ToString();
                 _imagePower.gameObject.SetActive(true);
 
-                if (GameManager.BattleProgram.battleReward.energy == 0)
+                if (MM_Client.GameManager.BattleProgram.battleReward.energy == 0)
                 {
                     _energyPanel.SetActive(false);
                 }
@@ -662,17 +659,17 @@ namespace CockFighter.Client
 
         private void SetSponsorGem()
         {
-            if (GameManager.BattleProgram.battleReward.sponsor != null)
+            if (MM_Client.GameManager.BattleProgram.battleReward.sponsor != null)
             {
                 _gemsPanel.SetActive(true);
 
-                if (GameManager.BattleProgram.battleReward.sponsor.count != 0)
+                if (MM_Client.GameManager.BattleProgram.battleReward.sponsor.count != 0)
                 {
                     _sponsorGemHolder.SetActive(true);
 
                     for (int i = 0; i < _sponsorGemsTypeObjects.Count; i++)
                     {
-                        if (i == (int)GameManager.BattleProgram.battleReward.sponsor.type)
+                        if (i == (int)MM_Client.GameManager.BattleProgram.battleReward.sponsor.type)
                         {
                             _sponsorGemsTypeObjects[i].SetActive(true);
                         }
@@ -682,9 +679,9 @@ namespace CockFighter.Client
                         }
                     }
 
-                    _textSponsorCardScore.text = GameManager.BattleProgram.battleReward.sponsor.count.ToString();
+                    _textSponsorCardScore.text = MM_Client.GameManager.BattleProgram.battleReward.sponsor.count.ToString();
 
-                    if (GameManager.BattleProgram.winer != PlayerManager.GetPlayerData.playerName)
+                    if (MM_Client.GameManager.BattleProgram.winer != MM_Client.PlayerManager.GetPlayerData.playerName)
                     {
                         _gemsPanel.SetActive(false);
                         _sponsorGemHolder.SetActive(false);
@@ -709,15 +706,15 @@ namespace CockFighter.Client
 
         private void SetWager()
         {
-            if (GameManager.BattleProgram.winer == PlayerManager.GetPlayerData.playerName)
+            if (MM_Client.GameManager.BattleProgram.winer == MM_Client.PlayerManager.GetPlayerData.playerName)
             {
                 _wagerWon.text = "WAGER WON!";
-                _textFbScore.text = (GameManager.BattleProgram.battleReward.FCDollars / 2).ToString();
+                _textFbScore.text = (MM_Client.GameManager.BattleProgram.battleReward.FCDollars / 2).ToString();
             }
             else
             {
                 _wagerWon.text = "<color=#ff0000ff>WAGER LOST!</color>";
-                _textFbScore.text = (GameManager.BattleProgram.battleReward.FCDollars / 2).ToString();
+                _textFbScore.text = (MM_Client.GameManager.BattleProgram.battleReward.FCDollars / 2).ToString();
             }
         }
 
@@ -726,13 +723,13 @@ namespace CockFighter.Client
             incomeSponsor = -1;
             int selectedDollars = 0;
 
-            if (GameManager.BattleProgram.winer == PlayerManager.GetPlayerData.playerName && !GameManager.BattleProgram.draw)
+            if (MM_Client.GameManager.BattleProgram.winer == MM_Client.PlayerManager.GetPlayerData.playerName && !MM_Client.GameManager.BattleProgram.draw)
             {
-                selectedDollars = GameManager.BattleProgram.battleReward.winnerSponsorReward;
+                selectedDollars = MM_Client.GameManager.BattleProgram.battleReward.winnerSponsorReward;
             }
             else
             {
-                selectedDollars = GameManager.BattleProgram.battleReward.loserSponsorReward;
+                selectedDollars = MM_Client.GameManager.BattleProgram.battleReward.loserSponsorReward;
             }
 
             _textEquippedDollarIncomeScore.text = Utilites.GetComaFormat(selectedDollars);
@@ -741,21 +738,21 @@ namespace CockFighter.Client
 
         private void SetColonyTitleAndIncomeOrTurnamentTimer()
         {
-            if (GameManager.BattleProgram.battleReward.battleType == Enumerators.BattleType.PVP)
+            if (MM_Client.GameManager.BattleProgram.battleReward.battleType == Enumerators.BattleType.PVP)
             {
                 _tournamentLogo.SetActive(false);
                 _panelTime.SetActive(false);
 
-                if (GameManager.BattleProgram.battleReward.colonyTitle != null)
+                if (MM_Client.GameManager.BattleProgram.battleReward.colonyTitle != null)
                 {
                     _panelIncome.SetActive(true);
 
-                    if ((GameManager.BattleProgram.battleReward.colonyTitle.titleIndex > -1) && (GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex > -1))
+                    if ((MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.titleIndex > -1) && (MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex > -1))
                     {
-                        _textDollarScoreIncome.text = PlayerManager.GetPlayerData.Colonies[GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].titles[GameManager.BattleProgram.battleReward.colonyTitle.titleIndex].income.ToString();
+                        _textDollarScoreIncome.text = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].titles[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.titleIndex].income.ToString();
                     }
 
-                    if (GameManager.BattleProgram.battleReward.colonyTitle.titleIndex == -1)
+                    if (MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.titleIndex == -1)
                     {
                         for (int i = 0; i < _sponsorTitleMark.Count; i++)
                         {
@@ -764,13 +761,13 @@ namespace CockFighter.Client
 
                         _panelIncome.SetActive(false);
                         _tournamentLogo.SetActive(true);
-                        _tournamentColonyName.text = PlayerManager.GetPlayerData.Colonies[GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].name;
+                        _tournamentColonyName.text = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].name;
                     }
                     else
                     {
                         for (int i = 0; i < _sponsorTitleMark.Count; i++)
                         {
-                            if (GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex == i)
+                            if (MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex == i)
                                 _sponsorTitleMark[i].SetActive(true);
                             else
                                 _sponsorTitleMark[i].SetActive(false);
@@ -778,14 +775,14 @@ namespace CockFighter.Client
                     }
                 }
             }
-            else if (GameManager.BattleProgram.battleReward.battleType == Enumerators.BattleType.TURNAMENT)
+            else if (MM_Client.GameManager.BattleProgram.battleReward.battleType == Enumerators.BattleType.TURNAMENT)
             {
                 _panelTime.SetActive(false);
                 _buttonRepair.gameObject.SetActive(false);
-                _textRound.text = "ROUND " + PlayerManager.GetPlayerData.Colonies[GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].tournament.round + " STARTS IN";
-                if ((PlayerManager.GetPlayerData.Colonies[GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].nextRoundStartTime - TimerManager.ServerTime).TotalSeconds > 0)
+                _textRound.text = "ROUND " + MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].tournament.round + " STARTS IN";
+                if ((MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].nextRoundStartTime - MM_Client.TimerManager.ServerTime).TotalSeconds > 0)
                 {
-                    _textTime.text = Utilites.GetTimersFormat(PlayerManager.GetPlayerData.Colonies[GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].nextRoundStartTime - TimerManager.ServerTime, 27);
+                    _textTime.text = Utilites.GetTimersFormat(MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].nextRoundStartTime - MM_Client.TimerManager.ServerTime, 27);
                 }
                 else
                 {
@@ -795,13 +792,13 @@ namespace CockFighter.Client
                 _panelIncome.SetActive(false);
                 _sponsorshipTitleHolder.SetActive(false);
                 _tournamentLogo.SetActive(true);
-                _tournamentColonyName.text = PlayerManager.GetPlayerData.Colonies[GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].name;
+                _tournamentColonyName.text = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].name;
 
-                if (!string.IsNullOrEmpty(GameManager.MessageTournamentCache))
+                if (!string.IsNullOrEmpty(MM_Client.GameManager.MessageTournamentCache))
                 {
-                    TurnamentRoundResult _message = PlayerManager.GetPlayerData.globalMassagesPack.GetMessageById(GameManager.MessageTournamentCache) as TurnamentRoundResult;
+                    TurnamentRoundResult _message = MM_Client.PlayerManager.GetPlayerData.globalMassagesPack.GetMessageById(MM_Client.GameManager.MessageTournamentCache) as TurnamentRoundResult;
 
-                    if (GameManager.BattleProgram.winer == PlayerManager.GetPlayerData.playerName)
+                    if (MM_Client.GameManager.BattleProgram.winer == MM_Client.PlayerManager.GetPlayerData.playerName)
                     {
                         if (_message != null)
                         {
@@ -819,25 +816,25 @@ namespace CockFighter.Client
 
                 _buttonRematch.gameObject.SetActive(false);
             }
-            else if (GameManager.BattleProgram.battleReward.battleType == Enumerators.BattleType.INVITE)
+            else if (MM_Client.GameManager.BattleProgram.battleReward.battleType == Enumerators.BattleType.INVITE)
             {
                 _tournamentLogo.SetActive(false);
                 _panelTime.SetActive(false);
 
-                if (GameManager.BattleProgram.battleReward.colonyTitle != null)
+                if (MM_Client.GameManager.BattleProgram.battleReward.colonyTitle != null)
                 {
                     _panelIncome.SetActive(true);
 
-                    if ((GameManager.BattleProgram.battleReward.colonyTitle.titleIndex > -1) && (GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex > -1))
+                    if ((MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.titleIndex > -1) && (MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex > -1))
                     {
-                        _textDollarScoreIncome.text = PlayerManager.GetPlayerData.Colonies[GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].titles[GameManager.BattleProgram.battleReward.colonyTitle.titleIndex].income.ToString();
+                        _textDollarScoreIncome.text = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].titles[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.titleIndex].income.ToString();
                     }
 
                     for (int i = 0; i < _sponsorTitleMark.Count; i++)
                     {
-                        if (GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex == i)
+                        if (MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex == i)
                         {
-                            if (GameManager.BattleProgram.battleReward.colonyTitle.titleIndex != -1)
+                            if (MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.titleIndex != -1)
                             {
                                 _sponsorTitleMark[i].SetActive(true);
                             }
@@ -851,7 +848,7 @@ namespace CockFighter.Client
                             _sponsorTitleMark[i].SetActive(false);
                         }
                     }
-                    if (GameManager.BattleProgram.battleReward.colonyTitle.titleIndex != -1)
+                    if (MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.titleIndex != -1)
                     {
                         _panelIncome.SetActive(true);
                         _text_PerHour.gameObject.SetActive(true);
@@ -870,7 +867,7 @@ namespace CockFighter.Client
                     _panelIncome.SetActive(false);
                 }
 
-                if (GameManager.BattleProgram.winer == PlayerManager.GetPlayerData.playerName)
+                if (MM_Client.GameManager.BattleProgram.winer == MM_Client.PlayerManager.GetPlayerData.playerName)
                 {
                     _textTitle.text = "INVITE-A-FIGHT CHALLENGE WON!";
                     _text_PerHour.color = Color.white;
@@ -895,9 +892,9 @@ namespace CockFighter.Client
         {
             if (_panelTime.activeInHierarchy)
             {
-                if ((PlayerManager.GetPlayerData.Colonies[GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].nextRoundStartTime - serverTime).TotalSeconds > 0)
+                if ((MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].nextRoundStartTime - serverTime).TotalSeconds > 0)
                 {
-                    _textTime.text = Utilites.GetTimersFormat(PlayerManager.GetPlayerData.Colonies[GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].nextRoundStartTime - serverTime, 27);
+                    _textTime.text = Utilites.GetTimersFormat(MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.BattleProgram.battleReward.colonyTitle.colonyIndex].nextRoundStartTime - serverTime, 27);
                 }
                 else
                 {

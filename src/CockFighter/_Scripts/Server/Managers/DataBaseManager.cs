@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using SQLite;
-using MM_Server;
 
 namespace CockFighter.Server
 { 
@@ -76,6 +75,16 @@ namespace CockFighter.Server
 
         public void Init()
         {
+            // First start: no DB ships, so make the tables (kept if present) and the support-counter row.
+            System.IO.Directory.CreateDirectory(Application.dataPath);
+            CreateTable<NetPlayer>(dbType.MAIN);
+            CreateTable<SupportMessagesCounter>(dbType.MAIN);
+            CreateTable<NetTitles>(dbType.COLONIES);
+            CreateTable<NetCash>(dbType.COLONIES);
+            CreateTable<NetColony>(dbType.COLONIES);
+            CreateTable<NetChat>(dbType.MESSAGES);
+            if (GetTableCount<SupportMessagesCounter>(dbType.MAIN) == 0)
+                InsertInTable(dbType.MAIN, new SupportMessagesCounter { counter = 1, value = 0 });
         }
 
         public void Update()
@@ -93,7 +102,7 @@ namespace CockFighter.Server
         {
             using (var db = new SQLiteConnection(GetDB(dbType), false))
             {
-                DebugManager.Log ("Try lock DB");
+                MM_Server.DebugManager.Log("Try lock DB");
 
                 lock (Lock(dbType))
                 {
@@ -103,24 +112,24 @@ namespace CockFighter.Server
                     }
                     catch (Exception err)
                     {
-                        DebugManager.Log("ERROR: " + err);
+                        MM_Server.DebugManager.Log("ERROR: " + err);
                     }
                     finally
                     {
                     }
                     
                     db.Close ();
-                    DebugManager.Log ("Release DB");
+                    MM_Server.DebugManager.Log("Release DB");
                 }
             }
         }
 
-        public void CreateTable<T>(dbType dbType)
+        public void CreateTable<T>(dbType dbType) where T : new()
         {
             Run(dbType, (db) => { db.CreateTable<T>(); });
         }
 
-        public int GetTableCount<T>(dbType dbType)
+        public int GetTableCount<T>(dbType dbType) where T : new()
         {
             int count = -1;
             Run(dbType, (db) => { count = db.Table<T>().Count(); });
@@ -147,7 +156,7 @@ namespace CockFighter.Server
             );
         }
 
-        public bool IsTableContain<T>(dbType dbType, string column, object value)
+        public bool IsTableContain<T>(dbType dbType, string column, object value) where T : new()
         {
             List<T> temp = new List<T>();
 
@@ -160,7 +169,7 @@ namespace CockFighter.Server
             return (temp.Count > 0) ? true : false;
         }
 
-        public List<T> GetAllFromTable<T>(dbType dbType)
+        public List<T> GetAllFromTable<T>(dbType dbType) where T : new()
         {
             List<T> data = new List<T>();
 
@@ -169,7 +178,7 @@ namespace CockFighter.Server
             return data;
         }
 
-        public T GetFromTable<T>(dbType dbType, string[] columsNames, object[] conditionValues = null)
+        public T GetFromTable<T>(dbType dbType, string[] columsNames, object[] conditionValues = null) where T : new()
         {
             T data = default(T);
 
@@ -200,7 +209,7 @@ namespace CockFighter.Server
             return data;
         }
 
-        public List<T> GetListFromTable<T>(dbType dbType, string[] columsNames, object[] conditionValues = null)
+        public List<T> GetListFromTable<T>(dbType dbType, string[] columsNames, object[] conditionValues = null) where T : new()
         {
             List<T> data = new List<T>();
 
@@ -445,7 +454,7 @@ namespace CockFighter.Server
             Run(dbType, (db) => { db.Delete(data); });
         }
 
-        public void DeleteAllInTable<T>(dbType dbType)
+        public void DeleteAllInTable<T>(dbType dbType) where T : new()
         {
             Run(dbType, (db) => { db.DeleteAll<T>(); });
         }

@@ -2,7 +2,7 @@ namespace CockFighter.Client
 {
     #region Using
 
-    using MM_Client;
+    using static CockFighter.Client.MM_Client;
     using UnityEngine;
     using UnityEngine.EventSystems;
     using UnityEngine.UI;
@@ -96,9 +96,9 @@ namespace CockFighter.Client
             _buttonClose.onClick.AddListener(OnClickClose);
 
 
-            NetworkManager.Event_GetCode += OnEvent_GetCode;
-            NetworkManager.Event_GetDataForNewDevice += OnEvent_GetDataForNewDevice;
-            NetworkManager.Event_SendWrongCode += OnEvent_SendWrongCode;
+            MM_Client.NetworkManager.Event_GetCode += OnEvent_GetCode;
+            MM_Client.NetworkManager.Event_GetDataForNewDevice += OnEvent_GetDataForNewDevice;
+            MM_Client.NetworkManager.Event_SendWrongCode += OnEvent_SendWrongCode;
 
             // Anim dots init
             _imagesDots[0] = _popup.transform.Find("Image_Points/Image_BluePoint").GetComponent<RectTransform>();
@@ -125,12 +125,12 @@ namespace CockFighter.Client
             _timerTime = 90;
             if (_panelOld.activeSelf)
             {
-                NetworkManager.Request_GenerateLinkCode();
+                MM_Client.NetworkManager.Request_GenerateLinkCode();
             }
             else
             {
                 _textNewTimer.text = _timerTime.ToString();
-                TimerManager.AddTimer(TimerNewMinus, null, 1, true);
+                MM_Client.TimerManager.AddTimer(TimerNewMinus, null, 1, true);
                 _buttonNewDone.interactable = false;
             }
         }
@@ -139,26 +139,26 @@ namespace CockFighter.Client
         {
             _popup.SetActive(false);
 
-            TimerManager.StopTimer(TimerOldMinus);
-            TimerManager.StopTimer(TimerNewMinus);
+            MM_Client.TimerManager.StopTimer(TimerOldMinus);
+            MM_Client.TimerManager.StopTimer(TimerNewMinus);
             _inputFieldNewCode.text = string.Empty;
-            TimerManager.StopTimer(TimerOldMinus);
-            TimerManager.StopTimer(TimerNewMinus);
+            MM_Client.TimerManager.StopTimer(TimerOldMinus);
+            MM_Client.TimerManager.StopTimer(TimerNewMinus);
         }
 
         public void Dispose()
         {
             
-            TimerManager.StopTimer(TimerOldMinus);
-            TimerManager.StopTimer(TimerNewMinus);
+            MM_Client.TimerManager.StopTimer(TimerOldMinus);
+            MM_Client.TimerManager.StopTimer(TimerNewMinus);
             _inputFieldNewCode.text = string.Empty;
-            TimerManager.StopTimer(TimerOldMinus);
-            TimerManager.StopTimer(TimerNewMinus);
-            TimerManager.StopTimer(OnClickNewDoneCont);
-            TimerManager.StopTimer(OnClickOldDoneCont);
-            NetworkManager.Event_GetCode -= OnEvent_GetCode;
-            NetworkManager.Event_GetDataForNewDevice -= OnEvent_GetDataForNewDevice;
-            NetworkManager.Event_SendWrongCode -= OnEvent_SendWrongCode;
+            MM_Client.TimerManager.StopTimer(TimerOldMinus);
+            MM_Client.TimerManager.StopTimer(TimerNewMinus);
+            MM_Client.TimerManager.StopTimer(OnClickNewDoneCont);
+            MM_Client.TimerManager.StopTimer(OnClickOldDoneCont);
+            MM_Client.NetworkManager.Event_GetCode -= OnEvent_GetCode;
+            MM_Client.NetworkManager.Event_GetDataForNewDevice -= OnEvent_GetDataForNewDevice;
+            MM_Client.NetworkManager.Event_SendWrongCode -= OnEvent_SendWrongCode;
         }
 
         public void ShowForOldDevice()
@@ -179,9 +179,9 @@ namespace CockFighter.Client
 
         private void OnClickOldDone()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonOldDone.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickOldDoneCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickOldDoneCont, null, 0.2f);
         }
 
         private void OnClickOldDoneCont(object[] param)
@@ -191,22 +191,22 @@ namespace CockFighter.Client
 
         private void OnClickNewDone()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonNewDone.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickNewDoneCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickNewDoneCont, null, 0.2f);
         }
 
         private void OnClickNewDoneCont(object[] param)
         {
             if (_inputFieldNewCode.text.Length == 10)
             {
-                NetworkManager.Request_SendCodeForLink(_inputFieldNewCode.text);
+                MM_Client.NetworkManager.Request_SendCodeForLink(_inputFieldNewCode.text);
             }
         }
 
         private void OnClickClose()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
             Hide();
         }
 
@@ -226,14 +226,14 @@ namespace CockFighter.Client
         {
             _textOldCode.text = param[0].ToString();
             _textOldTimer.text = _timerTime.ToString();
-            TimerManager.AddTimer(TimerOldMinus, null, 1, true);
+            MM_Client.TimerManager.AddTimer(TimerOldMinus, null, 1, true);
         }
 
         private void OnEvent_GetDataForNewDevice()
         {
-            PlayerManager.GetPlayerData.isTutorComplete = true;
-            PlayerManager.NeedSaving = true;
-            StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
+            MM_Client.PlayerManager.GetPlayerData.isTutorComplete = true;
+            MM_Client.PlayerManager.NeedSaving = true;
+            MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
         }
 
         private void OnEvent_SendWrongCode()
@@ -250,7 +250,7 @@ namespace CockFighter.Client
             {
                 Hide();
                 _timerTime = 90;
-                TimerManager.StopTimer(TimerOldMinus);
+                MM_Client.TimerManager.StopTimer(TimerOldMinus);
             }
         }
 
@@ -262,7 +262,7 @@ namespace CockFighter.Client
             {
                 Hide();
                 _timerTime = 90;
-                TimerManager.StopTimer(TimerNewMinus);
+                MM_Client.TimerManager.StopTimer(TimerNewMinus);
             }
         }
 

@@ -2,7 +2,7 @@ namespace CockFighter.Client
 {
     #region Using
 
-    using MM_Client;
+    using static CockFighter.Client.MM_Client;
     using System;
     using UnityEngine;
     using UnityEngine.EventSystems;
@@ -117,7 +117,7 @@ namespace CockFighter.Client
             {
                 _dollarScore[i - 1] = _page.transform.Find("Panel_Right/Grid_Prizes/Panel_Prize" + i + "/Text_DollarScore").GetComponent<Text>();
             }
-            GameManager.onChangeBird += OnChangeBird;
+            MM_Client.GameManager.onChangeBird += OnChangeBird;
 
             // Anim dots init
             _imagesDots[0] = _page.transform.Find("Panel_Right/Image_BluePoint").GetComponent<RectTransform>();
@@ -138,9 +138,9 @@ namespace CockFighter.Client
 
         public void Show()
         {
-            OnServerTimeUpdate(TimerManager.ServerTime);
-            PlayerManager.ChangeTournamentEvent += CheckExit;
-            TimerManager.ServerTimeUpdate += OnServerTimeUpdate;
+            OnServerTimeUpdate(MM_Client.TimerManager.ServerTime);
+            MM_Client.PlayerManager.ChangeTournamentEvent += CheckExit;
+            MM_Client.TimerManager.ServerTimeUpdate += OnServerTimeUpdate;
             ActivateButtons();
             for (int i = 1; i < 7; i++)
             {
@@ -148,69 +148,69 @@ namespace CockFighter.Client
             }
             _page.SetActive(true);
 
-            _textColonyName.text = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].name;
-            TimerManager.AddTimer(MusicDaley, null, .5f);
+            _textColonyName.text = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].name;
+            MM_Client.TimerManager.AddTimer(MusicDaley, null, .5f);
         }
 
         private void MusicDaley(object obj)
         {
-            if (!SoundManager.CheckIsMusicPlaying(Enumerators.MusicCode.None))
+            if (!MM_Client.SoundManager.CheckIsMusicPlaying(Enumerators.MusicCode.None))
             {
-                SoundManager.PlayMusic(Enumerators.MusicCode.None);
+                MM_Client.SoundManager.PlayMusic(Enumerators.MusicCode.None);
             }
         }
 
         private void CheckExit(object param)
         {
             int id = (int)param;
-            if (id != GameManager.EnteredColonyID)
+            if (id != MM_Client.GameManager.EnteredColonyID)
             {
                 return;
             }
 
-            if (PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournamentOpponent != null
-                && PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournament.round == 1)
+            if (MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournamentOpponent != null
+                && MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournament.round == 1)
             {
-                if ((PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].nextRoundStartTime - TimerManager.ServerTime).TotalSeconds > 0)
+                if ((MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].nextRoundStartTime - MM_Client.TimerManager.ServerTime).TotalSeconds > 0)
                 {
                     return;
                 }
             }
 
-            SoundManager.StopAllMusicAndSound();
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
-            if (StateManager.AppState != Enumerators.ApplicationState.STATE_MENU_GLOBE)
+            MM_Client.SoundManager.StopAllMusicAndSound();
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            if (MM_Client.StateManager.AppState != Enumerators.ApplicationState.STATE_MENU_GLOBE)
             {
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_LOADING);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_LOADING);
 
-                TimerManager.AddTimer(WaitLoad, null, 0.1f);
+                MM_Client.TimerManager.AddTimer(WaitLoad, null, 0.1f);
             }
         }
 
         private void WaitLoad(object[] param)
         {
-            GameManager.ChangeLastState();
-            UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_LOADING);
+            MM_Client.GameManager.ChangeLastState();
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_LOADING);
         }
 
         public void ActivateButtons()
         {
-            bool isOpponentDataExists = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournamentOpponent != null;
+            bool isOpponentDataExists = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournamentOpponent != null;
 
             if (isOpponentDataExists)
             {
-                string birdStr = Parser.Parse<Bird>(PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournamentOpponent.holdingBirdExemplar);
+                string birdStr = Parser.Parse<Bird>(MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournamentOpponent.holdingBirdExemplar);
                 Bird newBird = Parser.DeParse<Bird>(birdStr);
                 newBird.currentHealth = newBird.maxHealth;
                 _panelBirdOpponent.SetBirdStat(newBird);
 
-                _textNameOpponent.text = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournamentOpponent.playerName;
+                _textNameOpponent.text = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournamentOpponent.playerName;
 
-                _panelBirdPlayer.SetBirdStat(PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].reservedTournamentBird);
+                _panelBirdPlayer.SetBirdStat(MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].reservedTournamentBird);
             }
             else
             {
-                _panelBirdPlayer.SetBirdStat(PlayerManager.GetCurrentBird);
+                _panelBirdPlayer.SetBirdStat(MM_Client.PlayerManager.GetCurrentBird);
             }
 
             _buttonExitTournament.gameObject.SetActive(isOpponentDataExists);
@@ -225,14 +225,14 @@ namespace CockFighter.Client
 
         public void OnChangeBird(Bird bird)
         {
-            if (PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournamentOpponent != null)
+            if (MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournamentOpponent != null)
             {
                 return;
             }
             _particleBirdsShow.SetActive(true);
 
-            _panelBirdPlayer.SetBirdStat(PlayerManager.GetCurrentBird);
-            TimerManager.AddTimer(DisableParticle, null, 1.5f);
+            _panelBirdPlayer.SetBirdStat(MM_Client.PlayerManager.GetCurrentBird);
+            MM_Client.TimerManager.AddTimer(DisableParticle, null, 1.5f);
         }
 
         public void DisableParticle(object param)
@@ -245,9 +245,9 @@ namespace CockFighter.Client
 
         public void Hide()
         {
-            TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
-            PlayerManager.ChangeTournamentEvent -= CheckExit;
-            TimerManager.StopTimer(MusicDaley);
+            MM_Client.TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
+            MM_Client.PlayerManager.ChangeTournamentEvent -= CheckExit;
+            MM_Client.TimerManager.StopTimer(MusicDaley);
             _page.SetActive(false);
         }
 
@@ -255,111 +255,111 @@ namespace CockFighter.Client
 
         private void OnClickChangeBird()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonChangeBird.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickChangeBirdCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickChangeBirdCont, null, 0.2f);
         }
 
         private void OnClickChangeBirdCont(object[] param)
         {
-            GameManager.SetLastPages(new System.Collections.Generic.List<Enumerators.UIElementEnum>() { Enumerators.UIElementEnum.POPUP_COLONY_CHAMPIONSHIP_TOURNAMENT, Enumerators.UIElementEnum.PAGE_COLONY_VIEW });
-            StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_WORKSHOP_BIRDSTATS);
+            MM_Client.GameManager.SetLastPages(new System.Collections.Generic.List<Enumerators.UIElementEnum>() { Enumerators.UIElementEnum.POPUP_COLONY_CHAMPIONSHIP_TOURNAMENT, Enumerators.UIElementEnum.PAGE_COLONY_VIEW });
+            MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_WORKSHOP_BIRDSTATS);
         }
         
         private void OnClickViewMatchupStats()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonViewMatchupStats.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickViewMatchupStatsCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickViewMatchupStatsCont, null, 0.2f);
         }
 
         private void OnClickViewMatchupStatsCont(object[] param)
         {
-            PlayerManager.ShowMatchupStuts(PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].reservedTournamentBird, PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournamentOpponent.holdingBirdExemplar, true);
+            MM_Client.PlayerManager.ShowMatchupStuts(MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].reservedTournamentBird, MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournamentOpponent.holdingBirdExemplar, true);
         }
         
         private void OnClickEnter()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonEnter.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickEnterCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickEnterCont, null, 0.2f);
         }
 
         private void OnClickEnterCont(object[] param)
         {
-            if (PlayerManager.GetCurrentBird.IsTrainingInProgress() || PlayerManager.GetCurrentBird.isReserved != Enumerators.BirdReserveStatus.NONE)
+            if (MM_Client.PlayerManager.GetCurrentBird.IsTrainingInProgress() || MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.Reserved.NONE)
             {
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 return;
             }
-            if ((int)PlayerManager.GetCurrentBird.birdType >= GameManager.EnteredColonyID + 4)
+            if ((int)MM_Client.PlayerManager.GetCurrentBird.birdType >= MM_Client.GameManager.EnteredColonyID + 4)
             {
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.THIS_BIRD_IS_TOO_STRONG);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.THIS_BIRD_IS_TOO_STRONG);
 
                 return;
             }
-            if (PlayerManager.GetPlayerData.FC < 5f)
+            if (MM_Client.PlayerManager.GetPlayerData.FC < 5f)
             {
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
                 return;
             }
-            if(PlayerManager.GetCurrentBird.program == null)
+            if(MM_Client.PlayerManager.GetCurrentBird.program == null)
             {
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.PROGRAMM_NOT_LOADED);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.PROGRAMM_NOT_LOADED);
                 return;
             }
-            if(PlayerManager.GetCurrentBird.currentHealth != PlayerManager.GetCurrentBird.maxHealth)
+            if(MM_Client.PlayerManager.GetCurrentBird.currentHealth != MM_Client.PlayerManager.GetCurrentBird.maxHealth)
             {
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NEED_REPAIR);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NEED_REPAIR);
                 return;
             }
-            if(PlayerManager.GetCurrentBird.currentPower < PlayerManager.GetCurrentBird.program.totalEnergyCost)
+            if(MM_Client.PlayerManager.GetCurrentBird.currentPower < MM_Client.PlayerManager.GetCurrentBird.program.totalEnergyCost)
             {
-                ((UIManager)UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LOW_POWER_UNITS);
+                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LOW_POWER_UNITS);
                 return;
             }
 
-            NetworkManager.Request_EnterTournament(GameManager.EnteredColonyID, PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournament.index, PlayerManager.GetCurrentBird.birdType);
+            MM_Client.NetworkManager.Request_EnterTournament(MM_Client.GameManager.EnteredColonyID, MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournament.index, MM_Client.PlayerManager.GetCurrentBird.birdType);
         }
 
         private void OnClickExitTournament()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
             _buttonExitTournament.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickExitTournamentCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickExitTournamentCont, null, 0.2f);
         }
 
         private void OnClickExitTournamentCont(object[] param)
         {
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_EXIT_TOURNAMENT);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_EXIT_TOURNAMENT);
         }
 
         private void OnClosePopupButtonHandler()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
-            StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_COLONY_VIEW_PAGE);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+            MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_COLONY_VIEW_PAGE);
         }
 
         public void Dispose()
         {
-            GameManager.onChangeBird -= OnChangeBird;
-            TimerManager.StopTimer(DisableParticle);
-            TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
-            PlayerManager.ChangeTournamentEvent -= CheckExit;
-            TimerManager.StopTimer(OnClickChangeBirdCont);
-            TimerManager.StopTimer(OnClickEnterCont);
-            TimerManager.StopTimer(OnClickExitTournamentCont);
-            TimerManager.StopTimer(OnClickViewMatchupStatsCont);
-            TimerManager.StopTimer(MusicDaley);
+            MM_Client.GameManager.onChangeBird -= OnChangeBird;
+            MM_Client.TimerManager.StopTimer(DisableParticle);
+            MM_Client.TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
+            MM_Client.PlayerManager.ChangeTournamentEvent -= CheckExit;
+            MM_Client.TimerManager.StopTimer(OnClickChangeBirdCont);
+            MM_Client.TimerManager.StopTimer(OnClickEnterCont);
+            MM_Client.TimerManager.StopTimer(OnClickExitTournamentCont);
+            MM_Client.TimerManager.StopTimer(OnClickViewMatchupStatsCont);
+            MM_Client.TimerManager.StopTimer(MusicDaley);
         }
 
         private void OnServerTimeUpdate(DateTime serverTime)
         {
-            _textTime.text = Utilites.GetTimersFormat(PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].nextRoundStartTime - serverTime, 30, "#FFFFFFFF", "#FFFFFFFF");
+            _textTime.text = Utilites.GetTimersFormat(MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].nextRoundStartTime - serverTime, 30, "#FFFFFFFF", "#FFFFFFFF");
 
-            if ((PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].nextRoundStartTime - serverTime).TotalSeconds <= 0)
+            if ((MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].nextRoundStartTime - serverTime).TotalSeconds <= 0)
             {
-                CheckExit(GameManager.EnteredColonyID);
+                CheckExit(MM_Client.GameManager.EnteredColonyID);
             }
         }
 

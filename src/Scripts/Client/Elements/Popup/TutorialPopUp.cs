@@ -9,7 +9,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.SocialPlatforms;
 using Ionic.Zip;
 
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 using Facebook.Unity;
 using UnityEngine.Advertisements;
 
@@ -159,22 +159,22 @@ namespace CockFighter.Client
             {
                 _isSkip = true;
 
-                if (PlayerManager.GetPlayerData.tutorPart == 8)
+                if (MM_Client.PlayerManager.GetPlayerData.tutorPart == 8)
                 {
                     FightTutorSecondPart();
                 }
-                else if (PlayerManager.GetPlayerData.tutorPart == 10)
+                else if (MM_Client.PlayerManager.GetPlayerData.tutorPart == 10)
                 {
                     EndFightTutor();
                 }
-                else if (PlayerManager.GetPlayerData.tutorPart == 23)
+                else if (MM_Client.PlayerManager.GetPlayerData.tutorPart == 23)
                 {
-                    PlayerManager.GetPlayerData.isTutorComplete = true;
-                    PlayerManager.NeedSaving = true;
+                    MM_Client.PlayerManager.GetPlayerData.isTutorComplete = true;
+                    MM_Client.PlayerManager.NeedSaving = true;
                     
-                    KochavaManager.SendEvent(Kochava.EventType.TutorialComplete, PlayerManager.GetPlayerData.playerName, PlayerManager.GetPlayerData.uniqID);
+                    MM_Client.KochavaManager.SendEvent(Kochava.EventType.TutorialComplete, MM_Client.PlayerManager.GetPlayerData.playerName, MM_Client.PlayerManager.GetPlayerData.uniqID);
                     
-                    StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
+                    MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
                 }
             }
         }
@@ -182,9 +182,9 @@ namespace CockFighter.Client
         public void Show()
         {
             _popup.SetActive(true);
-            SoundManager.PlayMusic(Enumerators.MusicCode.None, true);
+            MM_Client.SoundManager.PlayMusic(Enumerators.MusicCode.None, true);
 
-            switch (PlayerManager.GetPlayerData.tutorPart)
+            switch (MM_Client.PlayerManager.GetPlayerData.tutorPart)
             {
                 case 0:
                     StartTutor();
@@ -210,7 +210,7 @@ namespace CockFighter.Client
                 case 7:
                 case 8:
                 case 9:
-                    if (DataManager.isTutorFightStart)
+                    if (MM_Client.DataManager.isTutorFightStart)
                     {
                         StartFightTutor();
                     }
@@ -220,7 +220,7 @@ namespace CockFighter.Client
                     }
                     break;
                 case 10:
-                    if (DataManager.isTutorFightComplete)
+                    if (MM_Client.DataManager.isTutorFightComplete)
                     {
                         VictoryTutor();
                     }
@@ -260,8 +260,8 @@ namespace CockFighter.Client
 
             _buttonOk.interactable = _inputFieldName.text == string.Empty ? false : true;
 
-            NetworkManager.Event_NameChecked += On_Event_NameChecked;
-            NetworkManager.Event_NameSetted += On_Event_NameSetted;
+            MM_Client.NetworkManager.Event_NameChecked += On_Event_NameChecked;
+            MM_Client.NetworkManager.Event_NameSetted += On_Event_NameSetted;
             _isCanEnterName = true;
         }
 
@@ -274,20 +274,20 @@ namespace CockFighter.Client
 
         public void Dispose()
         {
-            NetworkManager.Event_NameChecked -= On_Event_NameChecked;
-            NetworkManager.Event_NameSetted -= On_Event_NameSetted;
+            MM_Client.NetworkManager.Event_NameChecked -= On_Event_NameChecked;
+            MM_Client.NetworkManager.Event_NameSetted -= On_Event_NameSetted;
 
-            TimerManager.StopTimer(TimerToStartTutor);
-            TimerManager.StopTimer(TimerToMoveImage);
-            TimerManager.StopTimer(TimerToFillTextField);
-            TimerManager.StopTimer(TimerToWaitProgrammLoad);
-            TimerManager.StopTimer(TimerToStartFightTutor);
-            TimerManager.StopTimer(TimerToSlowMotion);
-            TimerManager.StopTimer(TimerToStartSecondPart);
-            TimerManager.StopTimer(TimerToStartThidtPart);
-            TimerManager.StopTimer(TimerToEndDollarsParticle);
-            TimerManager.StopTimer(TimerIfYouBitHimTutor);
-            TimerManager.StopTimer(TimerTutorEnd);
+            MM_Client.TimerManager.StopTimer(TimerToStartTutor);
+            MM_Client.TimerManager.StopTimer(TimerToMoveImage);
+            MM_Client.TimerManager.StopTimer(TimerToFillTextField);
+            MM_Client.TimerManager.StopTimer(TimerToWaitProgrammLoad);
+            MM_Client.TimerManager.StopTimer(TimerToStartFightTutor);
+            MM_Client.TimerManager.StopTimer(TimerToSlowMotion);
+            MM_Client.TimerManager.StopTimer(TimerToStartSecondPart);
+            MM_Client.TimerManager.StopTimer(TimerToStartThidtPart);
+            MM_Client.TimerManager.StopTimer(TimerToEndDollarsParticle);
+            MM_Client.TimerManager.StopTimer(TimerIfYouBitHimTutor);
+            MM_Client.TimerManager.StopTimer(TimerTutorEnd);
         }
 
         public void OnEndEditName(string name)
@@ -300,27 +300,27 @@ namespace CockFighter.Client
             {
                 if (_inputFieldName.text.Contains(letter))
                 {
-                    UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                     return;
                 }
             }
 
             if (string.IsNullOrEmpty(name.ToString()))
             {
-                UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                 return;
             }
 
             if (Main.botNames.Contains(name) || string.Equals(name, "BOSS"))
             {
-                UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
                 _buttonOk.interactable = false;
                 return;
             }
 
             if (Utilites.IsDigitsOnly(name))
             {
-                UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                 return;
             }
 
@@ -328,7 +328,7 @@ namespace CockFighter.Client
 
             if (long.TryParse(name, out tempLong))
             {
-                UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                 return;
             }
 
@@ -352,7 +352,7 @@ namespace CockFighter.Client
             {
                 if (Main.IsUseSever)
                 {
-                    NetworkManager.Request_CheckName(_inputFieldName.text);
+                    MM_Client.NetworkManager.Request_CheckName(_inputFieldName.text);
                 }
                 else
                 {
@@ -361,7 +361,7 @@ namespace CockFighter.Client
             }
             else
             {
-                UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
             }
         }
 
@@ -369,12 +369,12 @@ namespace CockFighter.Client
 
         private void StartTutor()
         {
-            TimerManager.AddTimer(TimerToStartTutor, null, 2.5f);
+            MM_Client.TimerManager.AddTimer(TimerToStartTutor, null, 2.5f);
         }
 
         private void AfterEnterNameTutor()
         {
-            PlayerManager.GetPlayerData.tutorPart = 1;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 1;
 
             _imageJuliet.rectTransform.anchoredPosition = Vector2.zero;
             _imageCloud.gameObject.SetActive(true);
@@ -393,14 +393,14 @@ namespace CockFighter.Client
 
         public void ColonyViewTutor()
         {
-            UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
             panelArrowTutorial.SetActive(false);
             _imageCloud.gameObject.SetActive(false);
             _textInfoTutorial[1].gameObject.SetActive(false);
 
             _imageFadeLeft.rectTransform.anchoredPosition = new Vector2(-273f, _imageFadeLeft.rectTransform.anchoredPosition.y);
 
-            if (PlayerManager.GetPlayerData.tutorPart == 2)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart == 2)
             {
                 _imageFadeTop.rectTransform.anchoredPosition = new Vector2(0f, 140f);
                 _imageFadeTop.rectTransform.sizeDelta = new Vector2(0f, -280f);
@@ -417,7 +417,7 @@ namespace CockFighter.Client
             }
             else
             {
-                PlayerManager.GetPlayerData.tutorPart = 2;
+                MM_Client.PlayerManager.GetPlayerData.tutorPart = 2;
 
                 _textInfoTutorial[1].gameObject.SetActive(false);
 
@@ -438,14 +438,14 @@ namespace CockFighter.Client
 
         public void VSTutor()
         {
-            if (PlayerManager.GetPlayerData.tutorPart == 3)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart == 3)
             {
                 _imageFadeTop.rectTransform.anchoredPosition = new Vector2(0f, 140f);
                 _imageFadeTop.rectTransform.sizeDelta = new Vector2(0f, -280f);
                 isRotate = false;
             }
 
-            PlayerManager.GetPlayerData.tutorPart = 3;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 3;
 
             panelArrowTutorial.gameObject.SetActive(true);
             _imageJuliet.gameObject.SetActive(false);
@@ -454,21 +454,21 @@ namespace CockFighter.Client
             panelArrowTutorial.GetComponent<RectTransform>().anchoredPosition = new Vector2(-265f, -404f);
 
             _imageFadeLeft.rectTransform.anchoredPosition = new Vector2(-500f, _imageFadeLeft.rectTransform.anchoredPosition.y);
-            GameManager.enemyBirdForFight = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[GameManager.EnteredTitle].titleHolder.holdingBirdExemplar;
+            MM_Client.GameManager.enemyBirdForFight = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[MM_Client.GameManager.EnteredTitle].titleHolder.holdingBirdExemplar;
 
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_VS_SCREEN);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_VS_SCREEN);
         }
 
         public void AfterFirstPressFight()
         {
-            if (PlayerManager.GetPlayerData.tutorPart == 4)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart == 4)
             {
-                GameManager.enemyBirdForFight = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[GameManager.EnteredTitle].titleHolder.holdingBirdExemplar;
+                MM_Client.GameManager.enemyBirdForFight = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[MM_Client.GameManager.EnteredTitle].titleHolder.holdingBirdExemplar;
 
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_VS_SCREEN);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_VS_SCREEN);
             }
 
-            PlayerManager.GetPlayerData.tutorPart = 4;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 4;
 
             _panelTutorial4.SetActive(true);
             _imageTutorialPers2.gameObject.SetActive(true);
@@ -478,8 +478,8 @@ namespace CockFighter.Client
 
             FillTextField(_textInfoTutorial[3], _robotText1, () =>
             {
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_MENU);
-                ((MenuPopUp)UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MENU)).OnClickShowMenu();
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_MENU);
+                ((MenuPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MENU)).OnClickShowMenu();
                 panelArrowTutorial.transform.SetAsLastSibling();
                 panelArrowTutorial.SetActive(true);
                 panelArrowTutorial.GetComponent<RectTransform>().anchorMin = new Vector2(1, 0);
@@ -490,27 +490,27 @@ namespace CockFighter.Client
 
         public void BeforeLoadProgrammTutor()
         {
-            if (PlayerManager.GetPlayerData.tutorPart == 5)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart == 5)
             {
                 _imageTutorialPers2.gameObject.SetActive(true);
             }
 
-            PlayerManager.GetPlayerData.tutorPart = 5;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 5;
 
             var pos = _imageFadeLeft.rectTransform.anchoredPosition; 
             pos.x = -575f;
             _imageFadeLeft.rectTransform.anchoredPosition = pos;
 
-            UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM);
 
-            UIManager.HidePopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
-            UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_VS_SCREEN);
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_VS_SCREEN);
 
             _panelTutorial4.SetActive(false);
 
-            UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_MENU);
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_MENU);
             _imageCloud.gameObject.SetActive(true);
             _imageCloud.rectTransform.anchoredPosition = new Vector2(-627f, 450f);
             _imageCloud.rectTransform.anchorMin = new Vector2(1, 0);
@@ -536,7 +536,7 @@ namespace CockFighter.Client
 
         public void AfterLoadProgramTutor()
         {
-            if (PlayerManager.GetPlayerData.tutorPart == 6)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart == 6)
             {
                 TimerToWaitProgrammLoad(null);
             }
@@ -544,13 +544,13 @@ namespace CockFighter.Client
             {
                 panelArrowTutorial.gameObject.SetActive(false);
 
-                TimerManager.AddTimer(TimerToWaitProgrammLoad, null, 4.5f);
+                MM_Client.TimerManager.AddTimer(TimerToWaitProgrammLoad, null, 4.5f);
             }
         }
 
         private void TimerToWaitProgrammLoad(object[] param)
         {
-            if (PlayerManager.GetPlayerData.tutorPart == 6)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart == 6)
             {
                 _imageFadeTop.gameObject.SetActive(false);
                 _imageCloud.gameObject.SetActive(true);
@@ -564,15 +564,15 @@ namespace CockFighter.Client
                 _imageTutorialPers2.rectTransform.anchoredPosition = new Vector2(-265.5f, 273.5f);
             }
 
-            PlayerManager.GetPlayerData.tutorPart = 6;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 6;
 
-            UIManager.HidePopup(Enumerators.UIElementEnum.PAGE_BIRD);
-            UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
-            UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM);
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.PAGE_BIRD);
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM);
 
-            GameManager.enemyBirdForFight = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[GameManager.EnteredTitle].titleHolder.holdingBirdExemplar;
-            UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_VS_SCREEN);
+            MM_Client.GameManager.enemyBirdForFight = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[MM_Client.GameManager.EnteredTitle].titleHolder.holdingBirdExemplar;
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_VS_SCREEN);
 
             panelArrowTutorial.SetActive(false);
 
@@ -587,12 +587,12 @@ namespace CockFighter.Client
 
         public void SetFightTutor()
         {
-            PlayerManager.GetPlayerData.tutorPart = 7;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 7;
         }
 
         private void StartFightTutor()
         {
-            TimerManager.AddTimer(TimerToStartFightTutor, null, 8f);
+            MM_Client.TimerManager.AddTimer(TimerToStartFightTutor, null, 8f);
         }
 
         private void TimerToStartFightTutor(object[] param)
@@ -607,11 +607,11 @@ namespace CockFighter.Client
             _imageCloud.rectTransform.anchoredPosition = new Vector2(-630f, 450f);
             _imageCloud.gameObject.SetActive(true);
 
-            TimerManager.AddTimer(TimerToSlowMotion, null, 0.001f, true, true);
+            MM_Client.TimerManager.AddTimer(TimerToSlowMotion, null, 0.001f, true, true);
 
             FillTextField(_textInfoTutorial[6], _robotText4, () =>
             {
-                PlayerManager.GetPlayerData.tutorPart = 8;
+                MM_Client.PlayerManager.GetPlayerData.tutorPart = 8;
                 _textTap.gameObject.SetActive(true);
             });
         }
@@ -620,21 +620,21 @@ namespace CockFighter.Client
         {
             Time.timeScale -= 0.03f;
 
-            if (PlayerManager.GetPlayerData.tutorPart == 8 || PlayerManager.GetPlayerData.tutorPart == 10)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart == 8 || MM_Client.PlayerManager.GetPlayerData.tutorPart == 10)
             {
-                TimerManager.StopTimer(TimerToSlowMotion);
+                MM_Client.TimerManager.StopTimer(TimerToSlowMotion);
             }
 
             if (Time.timeScale <= 0.1)
             {
                 Time.timeScale = 0f;
-                TimerManager.StopTimer(TimerToSlowMotion);
+                MM_Client.TimerManager.StopTimer(TimerToSlowMotion);
             }
         }
 
         private void FightTutorSecondPart()
         {
-            PlayerManager.GetPlayerData.tutorPart = 9;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 9;
 
             _imageTutorialPers2.gameObject.SetActive(false);
             _textInfoTutorial[6].gameObject.SetActive(false);
@@ -642,9 +642,9 @@ namespace CockFighter.Client
             _textTap.gameObject.SetActive(false);
 
             Time.timeScale = 1f;
-            SoundManager.SetCurrentPitch(Time.timeScale);
+            MM_Client.SoundManager.SetCurrentPitch(Time.timeScale);
 
-            TimerManager.AddTimer(TimerToStartSecondPart, null, 4f);
+            MM_Client.TimerManager.AddTimer(TimerToStartSecondPart, null, 4f);
         }
 
         private void TimerToStartSecondPart(object[] param)
@@ -652,7 +652,7 @@ namespace CockFighter.Client
             _imageTutorialPers2.gameObject.SetActive(true);
             _imageCloud.gameObject.SetActive(true);
 
-            TimerManager.AddTimer(TimerToSlowMotion, null, 0.001f, true, true);
+            MM_Client.TimerManager.AddTimer(TimerToSlowMotion, null, 0.001f, true, true);
 
             FillTextField(_textInfoTutorial[7], _robotText5, () =>
             {
@@ -661,7 +661,7 @@ namespace CockFighter.Client
 
                 _textInfoTutorial[7].gameObject.SetActive(true);
 
-                TimerManager.AddTimer(TimerToStartThidtPart, null, 1f, false, true);
+                MM_Client.TimerManager.AddTimer(TimerToStartThidtPart, null, 1f, false, true);
             });
         }
 
@@ -672,7 +672,7 @@ namespace CockFighter.Client
 
             FillTextField(_textInfoTutorial[8], _robotText6, () =>
             {
-                PlayerManager.GetPlayerData.tutorPart = 10;
+                MM_Client.PlayerManager.GetPlayerData.tutorPart = 10;
                 _textTap.gameObject.SetActive(true);
             });
         }
@@ -680,7 +680,7 @@ namespace CockFighter.Client
         private void EndFightTutor()
         {
             Time.timeScale = 1f;
-            SoundManager.SetCurrentPitch(Time.timeScale);
+            MM_Client.SoundManager.SetCurrentPitch(Time.timeScale);
 
             _imageTutorialPers2.gameObject.SetActive(false);
             _imageCloud.gameObject.SetActive(false);
@@ -690,12 +690,12 @@ namespace CockFighter.Client
 
         public void VictoryTutor()
         {
-            PlayerManager.GetPlayerData.tutorPart = 10;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 10;
 
-            UIManager.ShowPage(Enumerators.UIElementEnum.PAGE_VICTORY_SCREEN);
+            MM_Client.UIManager.ShowPage(Enumerators.UIElementEnum.PAGE_VICTORY_SCREEN);
             
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_MENU);
-            ((MenuPopUp)UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MENU)).OnClickShowMenu();
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_MENU);
+            ((MenuPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MENU)).OnClickShowMenu();
             
             panelArrowTutorial.SetActive(true);
             panelArrowTutorial.GetComponent<RectTransform>().anchorMin = new Vector2(1, 0);
@@ -705,23 +705,23 @@ namespace CockFighter.Client
 
         public void WorkShopTutor()
         {
-            if (PlayerManager.GetCurrentBird.currentHealth != PlayerManager.GetCurrentBird.maxHealth)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentHealth != MM_Client.PlayerManager.GetCurrentBird.maxHealth)
             {
-                PlayerManager.SetCurrentBirdHealth(PlayerManager.GetCurrentBird.maxHealth - PlayerManager.GetCurrentBird.currentHealth);
+                MM_Client.PlayerManager.SetCurrentBirdHealth(MM_Client.PlayerManager.GetCurrentBird.maxHealth - MM_Client.PlayerManager.GetCurrentBird.currentHealth);
             }
 
-            PlayerManager.GetPlayerData.tutorPart = 11;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 11;
 
             panelArrowTutorial.SetActive(false);
 
-            ((MenuPopUp)UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MENU)).OnClickHideMenu();
+            ((MenuPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MENU)).OnClickHideMenu();
 
-            UIManager.HidePopup(Enumerators.UIElementEnum.PAGE_VICTORY_SCREEN);
-            UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_MENU);
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.PAGE_VICTORY_SCREEN);
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_MENU);
 
-            UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_WORKSHOP);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_WORKSHOP);
 
             _imageTutorialPers2.GetComponent<RectTransform>().anchorMin = new Vector2(0, 0);
             _imageTutorialPers2.GetComponent<RectTransform>().anchorMax = new Vector2(0, 0);
@@ -750,11 +750,11 @@ namespace CockFighter.Client
 
         public void TraningTutor()
         {
-            if (PlayerManager.GetPlayerData.tutorPart >= 12)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart >= 12)
             {
-                UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_TRAINING);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_TRAINING);
 
                 panelArrowTutorial.SetActive(true);
 
@@ -779,17 +779,17 @@ namespace CockFighter.Client
                 _imageCloud.gameObject.SetActive(true);
             }
 
-            if (PlayerManager.GetCurrentBird.currentHealth != PlayerManager.GetCurrentBird.maxHealth)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentHealth != MM_Client.PlayerManager.GetCurrentBird.maxHealth)
             {
-                PlayerManager.SetCurrentBirdHealth(PlayerManager.GetCurrentBird.maxHealth - PlayerManager.GetCurrentBird.currentHealth);
+                MM_Client.PlayerManager.SetCurrentBirdHealth(MM_Client.PlayerManager.GetCurrentBird.maxHealth - MM_Client.PlayerManager.GetCurrentBird.currentHealth);
             }
 
-            if (PlayerManager.GetCurrentBird.currentPower != PlayerManager.GetCurrentBird.power)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentPower != MM_Client.PlayerManager.GetCurrentBird.power)
             {
-                PlayerManager.IncreaseEnergy(PlayerManager.GetCurrentBird.power - PlayerManager.GetCurrentBird.currentPower);
+                MM_Client.PlayerManager.IncreaseEnergy(MM_Client.PlayerManager.GetCurrentBird.power - MM_Client.PlayerManager.GetCurrentBird.currentPower);
             }
 
-            PlayerManager.GetPlayerData.tutorPart = 12;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 12;
 
             panelArrowTutorial.SetActive(false);
 
@@ -805,11 +805,11 @@ namespace CockFighter.Client
 
         public void StartClickSkillsTutor()
         {
-            if (PlayerManager.GetPlayerData.tutorPart >= 13)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart >= 13)
             {
-                UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_TRAINING);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_TRAINING);
 
                 panelArrowTutorial.SetActive(true);
 
@@ -833,7 +833,7 @@ namespace CockFighter.Client
                 _imageCloud.gameObject.SetActive(true);
             }
 
-            PlayerManager.GetPlayerData.tutorPart = 13;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 13;
 
             var text10 = _robotText9;
             FillTextField(_textInfoTutorial[11], text10, () =>
@@ -844,23 +844,23 @@ namespace CockFighter.Client
 
         public void StartUpgradeSkillsTutor()
         {
-            if (PlayerManager.GetCurrentBird.currentHealth != PlayerManager.GetCurrentBird.maxHealth)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentHealth != MM_Client.PlayerManager.GetCurrentBird.maxHealth)
             {
-                PlayerManager.SetCurrentBirdHealth(PlayerManager.GetCurrentBird.maxHealth - PlayerManager.GetCurrentBird.currentHealth);
+                MM_Client.PlayerManager.SetCurrentBirdHealth(MM_Client.PlayerManager.GetCurrentBird.maxHealth - MM_Client.PlayerManager.GetCurrentBird.currentHealth);
             }
 
-            if (PlayerManager.GetCurrentBird.currentPower != PlayerManager.GetCurrentBird.power)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentPower != MM_Client.PlayerManager.GetCurrentBird.power)
             {
-                PlayerManager.IncreaseEnergy(PlayerManager.GetCurrentBird.power - PlayerManager.GetCurrentBird.currentPower);
+                MM_Client.PlayerManager.IncreaseEnergy(MM_Client.PlayerManager.GetCurrentBird.power - MM_Client.PlayerManager.GetCurrentBird.currentPower);
             }
 
-            if (PlayerManager.GetPlayerData.tutorPart >= 14)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart >= 14)
             {
                 StartClickSkillsTutor();
             }
             else
             {
-                PlayerManager.GetPlayerData.tutorPart = 14;
+                MM_Client.PlayerManager.GetPlayerData.tutorPart = 14;
 
                 panelArrowTutorial.gameObject.SetActive(false);
 
@@ -879,11 +879,11 @@ namespace CockFighter.Client
 
         public void ContinueUpgrageSkillsTutor()
         {
-            if (PlayerManager.GetPlayerData.tutorPart >= 15)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart >= 15)
             {
-                UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_TRAINING);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_TRAINING);
 
                 panelArrowTutorial.SetActive(true);
 
@@ -906,7 +906,7 @@ namespace CockFighter.Client
                 _imageCloud.gameObject.SetActive(true);
             }
 
-            PlayerManager.GetPlayerData.tutorPart = 15;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 15;
             panelArrowTutorial.gameObject.SetActive(false);
 
             var text12 = _robotText12;
@@ -921,11 +921,11 @@ namespace CockFighter.Client
 
         public void ClickInstantTutor()
         {
-            if (PlayerManager.GetPlayerData.tutorPart == 16)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart == 16)
             {
-                UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_TRAINING);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_TRAINING);
 
                 panelArrowTutorial.SetActive(true);
 
@@ -951,17 +951,17 @@ namespace CockFighter.Client
                 _imageCloud.gameObject.SetActive(true);
             }
 
-            if (PlayerManager.GetCurrentBird.currentHealth != PlayerManager.GetCurrentBird.maxHealth)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentHealth != MM_Client.PlayerManager.GetCurrentBird.maxHealth)
             {
-                PlayerManager.SetCurrentBirdHealth(PlayerManager.GetCurrentBird.maxHealth - PlayerManager.GetCurrentBird.currentHealth);
+                MM_Client.PlayerManager.SetCurrentBirdHealth(MM_Client.PlayerManager.GetCurrentBird.maxHealth - MM_Client.PlayerManager.GetCurrentBird.currentHealth);
             }
 
-            if (PlayerManager.GetCurrentBird.currentPower != PlayerManager.GetCurrentBird.power)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentPower != MM_Client.PlayerManager.GetCurrentBird.power)
             {
-                PlayerManager.IncreaseEnergy(PlayerManager.GetCurrentBird.power - PlayerManager.GetCurrentBird.currentPower);
+                MM_Client.PlayerManager.IncreaseEnergy(MM_Client.PlayerManager.GetCurrentBird.power - MM_Client.PlayerManager.GetCurrentBird.currentPower);
             }
 
-            PlayerManager.GetPlayerData.tutorPart = 16;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 16;
             panelArrowTutorial.gameObject.SetActive(false);
 
             var text13 = _robotText13;
@@ -976,19 +976,19 @@ namespace CockFighter.Client
 
         public void ClickUpgradeChasisTutor()
         {
-            if (PlayerManager.GetPlayerData.tutorPart == 17)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart == 17)
             {
-                UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_TRAINING);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_BIRD);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_TRAINING);
 
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHASSIS_UPGRADE);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_CHASSIS_UPGRADE);
 
                 _imageFadeTop.gameObject.SetActive(false);
                 _imageFadeRight.gameObject.SetActive(false);
             }
 
-            PlayerManager.GetPlayerData.tutorPart = 17;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 17;
 
             _imageCloud.gameObject.SetActive(false);
             _textInfoTutorial[14].gameObject.SetActive(false);
@@ -999,23 +999,23 @@ namespace CockFighter.Client
 
         public void ClickCloseChasisTutor()
         {
-            if (PlayerManager.GetCurrentBird.currentHealth != PlayerManager.GetCurrentBird.maxHealth)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentHealth != MM_Client.PlayerManager.GetCurrentBird.maxHealth)
             {
-                PlayerManager.SetCurrentBirdHealth(PlayerManager.GetCurrentBird.maxHealth - PlayerManager.GetCurrentBird.currentHealth);
+                MM_Client.PlayerManager.SetCurrentBirdHealth(MM_Client.PlayerManager.GetCurrentBird.maxHealth - MM_Client.PlayerManager.GetCurrentBird.currentHealth);
             }
 
-            if (PlayerManager.GetCurrentBird.currentPower != PlayerManager.GetCurrentBird.power)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentPower != MM_Client.PlayerManager.GetCurrentBird.power)
             {
-                PlayerManager.IncreaseEnergy(PlayerManager.GetCurrentBird.power - PlayerManager.GetCurrentBird.currentPower);
+                MM_Client.PlayerManager.IncreaseEnergy(MM_Client.PlayerManager.GetCurrentBird.power - MM_Client.PlayerManager.GetCurrentBird.currentPower);
             }
 
-            PlayerManager.GetPlayerData.tutorPart = 18;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 18;
 
-            UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_TRAINING);
-            UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
-            UIManager.HidePopup(Enumerators.UIElementEnum.PAGE_BIRD);
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_TRAINING);
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
+            MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.PAGE_BIRD);
 
-            UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
 
             _imageFadeTop.gameObject.SetActive(true);
             _imageFadeTop.rectTransform.anchoredPosition = new Vector2(0f, 144f);
@@ -1055,19 +1055,19 @@ namespace CockFighter.Client
 
         public void ClickCashTutor()
         {
-            if (PlayerManager.GetCurrentBird.currentHealth != PlayerManager.GetCurrentBird.maxHealth)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentHealth != MM_Client.PlayerManager.GetCurrentBird.maxHealth)
             {
-                PlayerManager.SetCurrentBirdHealth(PlayerManager.GetCurrentBird.maxHealth - PlayerManager.GetCurrentBird.currentHealth);
+                MM_Client.PlayerManager.SetCurrentBirdHealth(MM_Client.PlayerManager.GetCurrentBird.maxHealth - MM_Client.PlayerManager.GetCurrentBird.currentHealth);
             }
 
-            if (PlayerManager.GetCurrentBird.currentPower != PlayerManager.GetCurrentBird.power)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentPower != MM_Client.PlayerManager.GetCurrentBird.power)
             {
-                PlayerManager.IncreaseEnergy(PlayerManager.GetCurrentBird.power - PlayerManager.GetCurrentBird.currentPower);
+                MM_Client.PlayerManager.IncreaseEnergy(MM_Client.PlayerManager.GetCurrentBird.power - MM_Client.PlayerManager.GetCurrentBird.currentPower);
             }
 
-            if (PlayerManager.GetPlayerData.tutorPart >= 19)
+            if (MM_Client.PlayerManager.GetPlayerData.tutorPart >= 19)
             {
-                UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_COLONY_VIEW);
 
                 _imageJuliet.gameObject.SetActive(true);
                 _imageJuliet.rectTransform.anchoredPosition = new Vector2(174f, -204f);
@@ -1085,20 +1085,20 @@ namespace CockFighter.Client
                 _textInfoTutorial[15].rectTransform.anchorMin = new Vector2(1, 0);
                 _textInfoTutorial[15].rectTransform.anchoredPosition = new Vector2(-460f, 500f);
 
-                TimerManager.AddTimer(TimerToEndDollarsParticle, null, 0f);
+                MM_Client.TimerManager.AddTimer(TimerToEndDollarsParticle, null, 0f);
             }
             else
             {
                 panelArrowTutorial.gameObject.SetActive(false);
-                PlayerManager.GetPlayerData.tutorPart = 19;
-                TimerManager.AddTimer(TimerToEndDollarsParticle, null, 3f);
+                MM_Client.PlayerManager.GetPlayerData.tutorPart = 19;
+                MM_Client.TimerManager.AddTimer(TimerToEndDollarsParticle, null, 3f);
             }
         }
 
         private void TimerToEndDollarsParticle(object[] param)
         {
             _imageCloud.gameObject.SetActive(false);
-            PlayerManager.GetPlayerData.tutorPart = 20;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 20;
             panelArrowTutorial.gameObject.SetActive(false);
 
             _imageCloud.gameObject.SetActive(true);
@@ -1106,42 +1106,42 @@ namespace CockFighter.Client
             FillTextField(_textInfoTutorial[16], _julietText5, () =>
             {
                 _panel_Arrow.SetActive(true);
-                TimerManager.AddTimer(TimerIfYouBitHimTutor, null, 1);
+                MM_Client.TimerManager.AddTimer(TimerIfYouBitHimTutor, null, 1);
             });
         }
 
         public void TimerIfYouBitHimTutor(object[] param)
         {
-            PlayerManager.GetPlayerData.tutorPart = 21;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 21;
             _imageCloud.gameObject.SetActive(true);
 
             FillTextField(_textInfoTutorial[17], _julietText6, () =>
             {
                 _panel_Arrow.SetActive(false);
-                TimerManager.AddTimer(TimerTutorEnd, null, 1);
+                MM_Client.TimerManager.AddTimer(TimerTutorEnd, null, 1);
             });
         }
 
         public void TimerTutorEnd(object[] param)
         {
-            if (PlayerManager.GetCurrentBird.currentHealth != PlayerManager.GetCurrentBird.maxHealth)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentHealth != MM_Client.PlayerManager.GetCurrentBird.maxHealth)
             {
-                PlayerManager.SetCurrentBirdHealth(PlayerManager.GetCurrentBird.maxHealth - PlayerManager.GetCurrentBird.currentHealth);
+                MM_Client.PlayerManager.SetCurrentBirdHealth(MM_Client.PlayerManager.GetCurrentBird.maxHealth - MM_Client.PlayerManager.GetCurrentBird.currentHealth);
             }
 
-            if (PlayerManager.GetCurrentBird.currentPower != PlayerManager.GetCurrentBird.power)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentPower != MM_Client.PlayerManager.GetCurrentBird.power)
             {
-                PlayerManager.IncreaseEnergy(PlayerManager.GetCurrentBird.power - PlayerManager.GetCurrentBird.currentPower);
+                MM_Client.PlayerManager.IncreaseEnergy(MM_Client.PlayerManager.GetCurrentBird.power - MM_Client.PlayerManager.GetCurrentBird.currentPower);
             }
 
             _panel_Arrow.SetActive(false);
             _imageCloud.gameObject.SetActive(true);
-            PlayerManager.GetPlayerData.tutorPart = 22;
+            MM_Client.PlayerManager.GetPlayerData.tutorPart = 22;
 
             FillTextField(_textInfoTutorial[18], _julietText7, () =>
             {
                 _textTap.gameObject.SetActive(true);
-                PlayerManager.GetPlayerData.tutorPart = 23;
+                MM_Client.PlayerManager.GetPlayerData.tutorPart = 23;
             });
         }
 
@@ -1154,7 +1154,7 @@ namespace CockFighter.Client
             _timersIndex++;
             var indexToSend = _timersIndex;
 
-            TimerManager.AddTimer(TimerToMoveImage, new object[]
+            MM_Client.TimerManager.AddTimer(TimerToMoveImage, new object[]
                 {
                     imageToMove,
                     positionToMove,
@@ -1166,7 +1166,7 @@ namespace CockFighter.Client
 
         private void FillTextField(Text textField, string text, Action onComplete)
         {
-            TimerManager.StopTimer(TimerToFillTextField);
+            MM_Client.TimerManager.StopTimer(TimerToFillTextField);
             textField.text = string.Empty;
             _letterNum = 0;
             _isSkip = false;
@@ -1183,7 +1183,7 @@ namespace CockFighter.Client
                 }
             }
 
-            TimerManager.AddTimer(TimerToFillTextField, new object[]
+            MM_Client.TimerManager.AddTimer(TimerToFillTextField, new object[]
             {
                 textField,
                 text,
@@ -1193,7 +1193,7 @@ namespace CockFighter.Client
 
         private void OnClickButtonOkay()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
 
             if (_isCanEnterName)
             {
@@ -1204,14 +1204,14 @@ namespace CockFighter.Client
                 {
                     if (Social.localUser.userName == _inputFieldName.text)
                     {
-                        PlayerManager.SetPlayerAndroidid(Social.localUser.id);
+                        MM_Client.PlayerManager.SetPlayerAndroidid(Social.localUser.id);
                     }
 
-                    NetworkManager.Request_SetName(_inputFieldName.text, PlayerManager.GetPlayerData.FBAcc, PlayerManager.GetPlayerData.androidID);
+                    MM_Client.NetworkManager.Request_SetName(_inputFieldName.text, MM_Client.PlayerManager.GetPlayerData.FBAcc, MM_Client.PlayerManager.GetPlayerData.androidID);
                 }
                 else
                 {
-                    PlayerManager.ChangePlayerName(_inputFieldName.text, false);
+                    MM_Client.PlayerManager.ChangePlayerName(_inputFieldName.text, false);
                     AfterEnterNameTutor();
                 }
             }
@@ -1219,8 +1219,8 @@ namespace CockFighter.Client
 
         public void OnClickReturningPlayer()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
-            UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+            MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
         }
 
         #endregion
@@ -1231,7 +1231,7 @@ namespace CockFighter.Client
 
         private void TimerToStartTutor(object[] param)
         {
-            TimerManager.StopTimer(TimerToStartTutor);
+            MM_Client.TimerManager.StopTimer(TimerToStartTutor);
 
             MoveImage(_imageJuliet, Vector2.zero, 8f, () =>
             {
@@ -1273,7 +1273,7 @@ namespace CockFighter.Client
             {
                 if (imageToMove.rectTransform.anchoredPosition.y == positionToMove.y)
                 {
-                    TimerManager.StopTimer(TimerToMoveImage, indexToSend);
+                    MM_Client.TimerManager.StopTimer(TimerToMoveImage, indexToSend);
                     imageToMove.rectTransform.anchoredPosition = positionToMove;
 
                     if (onComplete != null)
@@ -1306,7 +1306,7 @@ namespace CockFighter.Client
             if (_isSkip)
             {
                 textField.text = text;
-                TimerManager.StopTimer(TimerToFillTextField);
+                MM_Client.TimerManager.StopTimer(TimerToFillTextField);
                 onComplete();
             }
             else
@@ -1315,7 +1315,7 @@ namespace CockFighter.Client
 
                 if (_letterNum >= text.Length)
                 {
-                    TimerManager.StopTimer(TimerToFillTextField);
+                    MM_Client.TimerManager.StopTimer(TimerToFillTextField);
                     onComplete();
                 }
             }
@@ -1343,7 +1343,7 @@ namespace CockFighter.Client
             {
                 _buttonOk.interactable = false;
                 _isCanEnterName = true;
-                UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
             }
         }
 
@@ -1363,7 +1363,7 @@ namespace CockFighter.Client
             {
                 _buttonOk.interactable = false;
                 _isCanEnterName = true;
-                UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
             }
         }
 

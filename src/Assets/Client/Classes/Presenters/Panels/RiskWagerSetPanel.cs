@@ -1,4 +1,4 @@
-using Client;
+using CockFighter.Client;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -18,7 +18,7 @@ namespace CockFighter.Client
 
         }
 
-        public void SendEvent(Kochava.EventType eventType, object[] param) {
+        public void SendEvent(Kochava.EventType eventType, params object[] param) {
             switch(eventType)
             {
                 case Kochava.EventType.login:

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CockFighter.Storage;
 using System;
-using CockFighter.Utility;
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 
 namespace CockFighter.Client {
 	public class BirdIconsPanel {

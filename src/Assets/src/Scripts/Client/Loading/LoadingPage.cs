@@ -1,4 +1,4 @@
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,17 +15,17 @@ namespace CockFighter.Client {
 			_page = Utilites.Find("LoadingPage", false);
 			_sliderLoading = _page.transform.Find("Slider_Loading").GetComponent<Image>();
 			_sliderLoading.fillAmount = 0f;
-			if(StateManager.LoadingNum != 0) {
-				_sliderLoading.fillAmount = 1f / (PlayerManager.GetPlayerData.playerBirds.Count + 1 - Main.Instance.bm.BirdModels.Count);
+			if(MM_Client.StateManager.LoadingNum != 0) {
+				_sliderLoading.fillAmount = 1f / (MM_Client.PlayerManager.GetPlayerData.playerBirds.Count + 1 - Main.Instance.bm.BirdModels.Count);
 			}
 			Hide();
 		}
 
 		public void Update() {
-			if(StateManager.LoadingNum == 0) {
-				_sliderLoading.fillAmount = StateManager.GetAsyncProgress();
+			if(MM_Client.StateManager.LoadingNum == 0) {
+				_sliderLoading.fillAmount = MM_Client.StateManager.GetAsyncProgress();
 			} else if(_sliderLoading.fillAmount <= 1f) {
-				int loadinAmount = PlayerManager.GetPlayerData.playerBirds.Count + 1 - Main.Instance.bm.BirdModels.Count;
+				int loadinAmount = MM_Client.PlayerManager.GetPlayerData.playerBirds.Count + 1 - Main.Instance.bm.BirdModels.Count;
 				int tmpLoadingAmount = (loadinAmount - 1) <= 0 ? 1 : (loadinAmount - 1);
 					if (_sliderLoading.fillAmount <= 1f / tmpLoadingAmount) {
 					_sliderLoading.fillAmount += Time.deltaTime;
@@ -37,7 +37,7 @@ namespace CockFighter.Client {
 			_page.SetActive(true);
 			MM_Client.SoundManager.StopAllMusicAndSound();
 			MM_Client.SoundManager.StopAllSoundsAdmin();
-			SoundManager.PlayMusic(Enumerators.MusicCode.LoadScreenJingle, false, 0f);
+			MM_Client.SoundManager.PlayMusic(Enumerators.MusicCode.LoadScreenJingle, false, 0f);
 		}
 
 		public void Hide() {

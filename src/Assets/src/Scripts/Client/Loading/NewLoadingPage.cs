@@ -1,4 +1,4 @@
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Kochava;
-using static MM_Client;
+using static CockFighter.Client.MM_Client;
 
 namespace CockFighter.Client
 {
@@ -64,7 +64,7 @@ namespace CockFighter.Client
 
         ~NetworkManager()
         {
-            TimerManager.StopTimer(TimerToSendUnsendedRequests);
+            MM_Client.TimerManager.StopTimer(TimerToSendUnsendedRequests);
         }
 
         //==================================================================
@@ -75,19 +75,19 @@ namespace CockFighter.Client
 
             if (Main.IsUseSever)
             {
-                TimerManager.AddTimer(TimerToSyncData, null, 0.1f, true);
-                PlayerManager.DataSynchonizedEvent += OnDataSynchonizedEvent;
+                MM_Client.TimerManager.AddTimer(TimerToSyncData, null, 0.1f, true);
+                MM_Client.PlayerManager.DataSynchonizedEvent += OnDataSynchonizedEvent;
             }
         }
 
         public void RunNetworking()
         {
-            SocialManager.LogIn();
+            MM_Client.SocialManager.LogIn();
 
             if (Main.IsUseSever)
             {
                 _client = new Networker(_listener, "Cockfighter");
-                TimerManager.AddTimer(TimerToSendUnsendedRequests, null, 0.2f, true);
+                MM_Client.TimerManager.AddTimer(TimerToSendUnsendedRequests, null, 0.2f, true);
                 StartClient();
             }
         }
@@ -130,11 +130,11 @@ namespace CockFighter.Client
         {
             if (IsConnected)
             {
-                DebugManager.Log("Already connected");
+                MM_Client.DebugManager.Log("Already connected");
                 return;
             }
 
-            DebugManager.Log("Start connecting");
+            MM_Client.DebugManager.Log("Start connecting");
             _client.Start();
             _client.UpdateTime = 15;
             _client.Connect(Main.ResolveIPversion(Main.GetIP, true), Main.GetPort);
@@ -148,11 +148,11 @@ namespace CockFighter.Client
         {
             if (IsConnected)
             {
-                DebugManager.Log("Client was stopped");
+                MM_Client.DebugManager.Log("Client was stopped");
             }
             else
             {
-                DebugManager.Log("Already stopped");
+                MM_Client.DebugManager.Log("Already stopped");
                 return;
             }
             _client.Stop();
@@ -216,7 +216,7 @@ namespace CockFighter.Client
             }
             else
             {
-                TimerManager.AddTimer(TimerToStopWait, null, 0.5f, false, true);
+                MM_Client.TimerManager.AddTimer(TimerToStopWait, null, 0.5f, false, true);
             }
         }
 
@@ -227,7 +227,7 @@ namespace CockFighter.Client
                 return false;
             }
 
-            DebugManager.Log(error + " No connection!");
+            MM_Client.DebugManager.Log(error + " No connection!");
 
             foreach (var item in _requestsQueue)
             {
@@ -246,34 +246,34 @@ namespace CockFighter.Client
         }
         void UpdateAllPlayerData(string[] data)
         {
-            if (PlayerManager.GetPlayerData != null)
+            if (MM_Client.PlayerManager.GetPlayerData != null)
             {
-                if (PlayerManager.GetPlayerData.Colonies == null)
+                if (MM_Client.PlayerManager.GetPlayerData.Colonies == null)
                 {
-                    DataManager.SetColonyData();
+                    MM_Client.DataManager.SetColonyData();
                 }
 
-                PlayerManager.SetPlayerUniqID(data[1]);
-                PlayerManager.ChangeFCCount(int.Parse(data[2]), true, true, false);
-                PlayerManager.ChangeDollarsCount(int.Parse(data[3]), true, true, false);
-                PlayerManager.SetPlayerFBid(data[4]);
-                PlayerManager.SetPlayerAndroidid(data[5]);
-                PlayerManager.SetPlayerIOSd(data[6]);
-                PlayerManager.GetPlayerData.playerBirds = Parser.DeParse<List<Bird>>(data[7]);
-                PlayerManager.ChangePlayerName(data[0], true);
-                PlayerManager.GetPlayerData.fightProgramms = Parser.DeParse<List<FightProgramm>>(data[8]);
-                PlayerManager.GetPlayerData.skins = Parser.DeParse<List<Skin>>(data[9]);
-                TimerManager.ServerTime = Parser.DeParse<DateTime>(data[10]);
-                PlayerManager.ChangeTournaments(Parser.DeParse<List<Tournament>>(data[11]), Parser.DeParse<List<DateTime>>(data[12]), Parser.DeParse<List<PlayerLight>>(data[17]));
+                MM_Client.PlayerManager.SetPlayerUniqID(data[1]);
+                MM_Client.PlayerManager.ChangeFCCount(int.Parse(data[2]), true, true, false);
+                MM_Client.PlayerManager.ChangeDollarsCount(int.Parse(data[3]), true, true, false);
+                MM_Client.PlayerManager.SetPlayerFBid(data[4]);
+                MM_Client.PlayerManager.SetPlayerAndroidid(data[5]);
+                MM_Client.PlayerManager.SetPlayerIOSd(data[6]);
+                MM_Client.PlayerManager.GetPlayerData.playerBirds = Parser.DeParse<List<Bird>>(data[7]);
+                MM_Client.PlayerManager.ChangePlayerName(data[0], true);
+                MM_Client.PlayerManager.GetPlayerData.fightProgramms = Parser.DeParse<List<FightProgramm>>(data[8]);
+                MM_Client.PlayerManager.GetPlayerData.skins = Parser.DeParse<List<Skin>>(data[9]);
+                MM_Client.TimerManager.ServerTime = Parser.DeParse<DateTime>(data[10]);
+                MM_Client.PlayerManager.ChangeTournaments(Parser.DeParse<List<Tournament>>(data[11]), Parser.DeParse<List<DateTime>>(data[12]), Parser.DeParse<List<PlayerLight>>(data[17]));
                 Dictionary<int, List<PlayerLight>> titleHolders = Parser.DeParse<Dictionary<int, List<PlayerLight>>>(data[16]);
-                PlayerManager.ChangeTitleHolders(titleHolders);
+                MM_Client.PlayerManager.ChangeTitleHolders(titleHolders);
                 List<List<string>> goldList = Parser.DeParse<List<List<string>>>(data[21]);
-                GameManager.CalculateGold(goldList);
+                MM_Client.GameManager.CalculateGold(goldList);
 
                 // Clucks Train
-                for (int i = 0; i < PlayerManager.GetPlayerData.playerBirds.Count; i++)
+                for (int i = 0; i < MM_Client.PlayerManager.GetPlayerData.playerBirds.Count; i++)
                 {
-                    PlayerManager.GetPlayerData.playerBirds[i].CheckLoadedDataOfTraining();
+                    MM_Client.PlayerManager.GetPlayerData.playerBirds[i].CheckLoadedDataOfTraining();
                 }
                 #region GlobalMessage
                 if (!String.IsNullOrEmpty(data[13]))
@@ -335,29 +335,29 @@ namespace CockFighter.Client
                         messages.Add(globalMessage);
                     }
 
-                    PlayerManager.ChangeMessages(messages);
+                    MM_Client.PlayerManager.ChangeMessages(messages);
                 }
                 #endregion
                 #region SPONSOR
                 if (!String.IsNullOrEmpty(data[14]))
                 {
                     List<Sponsor> sponsors = Parser.DeParse<List<Sponsor>>(data[14]);
-                    PlayerManager.ChangeSposorsList(sponsors, true);
+                    MM_Client.PlayerManager.ChangeSposorsList(sponsors, true);
                 }
                 #endregion
-                PlayerManager.GetPlayerData.CalctulateBirdsCount();
-                PlayerManager.CheckBirdsReserving();
-                PlayerManager.SetTournamentsBirds(Parser.DeParse<List<string>>(data[18]));
+                MM_Client.PlayerManager.GetPlayerData.CalctulateBirdsCount();
+                MM_Client.PlayerManager.CheckBirdsReserving();
+                MM_Client.PlayerManager.SetTournamentsBirds(Parser.DeParse<List<string>>(data[18]));
                 List<string> adsData1 = Parser.DeParse<List<string>>(data[19]);
                 List<string> adsData2 = Parser.DeParse<List<string>>(data[20]);
                 List<string> adsData3 = Parser.DeParse<List<string>>(data[22]);
                 long fcAds = long.Parse(data[23]);
-                PlayerManager.FCAdsTime = new DateTime(fcAds);
-                ADManager.InitAdsData(adsData1, adsData2, adsData3);
+                MM_Client.PlayerManager.FCAdsTime = new DateTime(fcAds);
+                MM_Client.ADManager.InitAdsData(adsData1, adsData2, adsData3);
                 long purchase = long.Parse(data[24]);
-                PlayerManager.LastPurchasedTime = new DateTime(purchase);
+                MM_Client.PlayerManager.LastPurchasedTime = new DateTime(purchase);
 
-                PlayerManager.NeedSaving = true;
+                MM_Client.PlayerManager.NeedSaving = true;
 
                 if (Event_UpdateAllPlayerData != null)
                 {
@@ -366,22 +366,22 @@ namespace CockFighter.Client
 
                 IsUpdateAllPlayerData = true;
 
-                if (Main.Instance.bm != null && (PlayerManager.GetPlayerData.playerBirds.Count + 1) > Main.Instance.bm.BirdModels.Count && Main.Instance.bm.BirdModels.Count < 8)
+                if (Main.Instance.bm != null && (MM_Client.PlayerManager.GetPlayerData.playerBirds.Count + 1) > Main.Instance.bm.BirdModels.Count && Main.Instance.bm.BirdModels.Count < 8)
                 {
-                    int loadingNum = (PlayerManager.GetPlayerData.playerBirds.Count + 1) - (Main.Instance.bm.BirdModels.Count + 1);
-                    StateManager.LoadingNum = ((PlayerManager.GetPlayerData.playerBirds.Count + 1) - 4) - loadingNum;
+                    int loadingNum = (MM_Client.PlayerManager.GetPlayerData.playerBirds.Count + 1) - (Main.Instance.bm.BirdModels.Count + 1);
+                    MM_Client.StateManager.LoadingNum = ((MM_Client.PlayerManager.GetPlayerData.playerBirds.Count + 1) - 4) - loadingNum;
                 }
                 else
                 {
-                    StateManager.LoadingNum = 0;
+                    MM_Client.StateManager.LoadingNum = 0;
                 }
 
-                if (PlayerManager.GetPlayerData.isTutorComplete)
+                if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
                 {
-                    PlayerManager.GetPlayerData.PushNotificationEnable = true;
+                    MM_Client.PlayerManager.GetPlayerData.PushNotificationEnable = true;
                 }
 
-                if (PlayerManager.GetPlayerData.PushNotificationEnable)
+                if (MM_Client.PlayerManager.GetPlayerData.PushNotificationEnable)
                 {
                     LocalNotification.CancelNotification(3);
                     LocalNotification.SendNotification(3, Main.RePermissionPopUpMilliseconds, "Cockfighter", "Get back in the fight!", new Color32(0xff, 0x44, 0x44, 255), true, true, true, "app_icon", null, "default");
@@ -394,8 +394,8 @@ namespace CockFighter.Client
         {
             if (!IsConnected)
             {
-                DebugManager.Log("Reconnecting...");
-                TimerManager.AddTimer(TImerToShowNoInternet, null, 1.0f, false, true);
+                MM_Client.DebugManager.Log("Reconnecting...");
+                MM_Client.TimerManager.AddTimer(TImerToShowNoInternet, null, 1.0f, false, true);
             }
         }
         #endregion
@@ -417,11 +417,11 @@ namespace CockFighter.Client
             ClientWait(true);
 
             string id = string.Empty;
-            if (PlayerManager.GetPlayerData != null)
+            if (MM_Client.PlayerManager.GetPlayerData != null)
             {
-                id = PlayerManager.GetPlayerData.uniqID;
+                id = MM_Client.PlayerManager.GetPlayerData.uniqID;
             }
-            DebugManager.Log("Try to get version.");
+            MM_Client.DebugManager.Log("Try to get version.");
             NetMsg.SendMsg(NetMsg.MsgType.Request_GetVersion, _serverPeer, id);
         }
 
@@ -448,7 +448,7 @@ namespace CockFighter.Client
 
             ClientWait(true);
 
-            DebugManager.Log("Try to login.");
+            MM_Client.DebugManager.Log("Try to login.");
             NetMsg.SendMsg(NetMsg.MsgType.Request_LogIn, _serverPeer, Uid, FBId, AndroidId, IOSId);
         }
         //==================================================================
@@ -465,7 +465,7 @@ namespace CockFighter.Client
 
             ClientWait(true);
 
-            DebugManager.Log("Try to check is name avaliable.");
+            MM_Client.DebugManager.Log("Try to check is name avaliable.");
             NetMsg.SendMsg(NetMsg.MsgType.Request_CheckName, _serverPeer, name);
         }
         //==================================================================
@@ -483,7 +483,7 @@ namespace CockFighter.Client
             ClientWait(true);
 
             _tmpNewName = name;
-            DebugManager.Log("Try to set name: " + name);
+            MM_Client.DebugManager.Log("Try to set name: " + name);
             NetMsg.SendMsg(NetMsg.MsgType.Request_SetName, _serverPeer, name, FBAcc, GPGID, GCID);
         }
         //==================================================================
@@ -500,8 +500,8 @@ namespace CockFighter.Client
 
             ClientWait(true);
 
-            DebugManager.Log("Platform integration to server.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_PlatformIntegration, _serverPeer, PlayerManager.GetPlayerData.uniqID, id, type.ToString());
+            MM_Client.DebugManager.Log("Platform integration to server.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_PlatformIntegration, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, id, type.ToString());
         }
         //==================================================================
         public void Request_SendSupportEmail(string message, string playerName, string playerTag, string playerMail)
@@ -524,7 +524,7 @@ namespace CockFighter.Client
                                 "OS: " + SystemInfo.operatingSystem + "\n\n" +
                                 "________";
 
-            DebugManager.Log("SendSupportEmail.");
+            MM_Client.DebugManager.Log("SendSupportEmail.");
             NetMsg.SendMsg(NetMsg.MsgType.Request_SendSupportEmail, _serverPeer, tmpMessage);
         }
         //==================================================================
@@ -541,8 +541,8 @@ namespace CockFighter.Client
 
             ClientWait(true);
 
-            DebugManager.Log("GenerateLinkCode.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_GenerateLinkCode, _serverPeer, PlayerManager.GetPlayerData.uniqID);
+            MM_Client.DebugManager.Log("GenerateLinkCode.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_GenerateLinkCode, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID);
         }
         //==================================================================
         public void Request_SendCodeForLink(string code)
@@ -558,7 +558,7 @@ namespace CockFighter.Client
 
             ClientWait(true);
 
-            DebugManager.Log("SendCodeForLink.");
+            MM_Client.DebugManager.Log("SendCodeForLink.");
             NetMsg.SendMsg(NetMsg.MsgType.Request_SendCodeForLink, _serverPeer, code);
         }
         //==================================================================
@@ -575,8 +575,8 @@ namespace CockFighter.Client
             }
 
             ClientWait(true);
-            DebugManager.Log("Check Is Can Play.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_CheckIsForPlay, _serverPeer, PlayerManager.GetPlayerData.uniqID);
+            MM_Client.DebugManager.Log("Check Is Can Play.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_CheckIsForPlay, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID);
         }
         //==================================================================
         #endregion
@@ -592,8 +592,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log("Request_GetFriends. ");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_GetFriends, _serverPeer, PlayerManager.GetPlayerData.uniqID);
+            MM_Client.DebugManager.Log("Request_GetFriends. ");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_GetFriends, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID);
         }
         //==================================================================
         public void Request_FindPlayerByName(string name)
@@ -606,7 +606,7 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log("Request_FindPlayerByName. " + name);
+            MM_Client.DebugManager.Log("Request_FindPlayerByName. " + name);
             NetMsg.SendMsg(NetMsg.MsgType.Request_FindPlayerByName, _serverPeer, name);
         }
         //==================================================================
@@ -627,8 +627,8 @@ namespace CockFighter.Client
                 w += (i < wager.Length - 1) ? wager[i] + "," : wager[i] + string.Empty;
             }
 
-            DebugManager.Log("Request_DoBid.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_DoBid, _serverPeer, PlayerManager.GetPlayerData.uniqID, colonyIndex.ToString(), tournamentIndex.ToString(), w);
+            MM_Client.DebugManager.Log("Request_DoBid.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_DoBid, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, colonyIndex.ToString(), tournamentIndex.ToString(), w);
         }
         //==================================================================
         public void Request_SendFriendInvite(string friendID)
@@ -641,8 +641,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log("Request_SendFriendInvite.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_SendFriendInvite, _serverPeer, PlayerManager.GetPlayerData.uniqID, friendID);
+            MM_Client.DebugManager.Log("Request_SendFriendInvite.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SendFriendInvite, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, friendID);
         }
         //==================================================================
         public void Request_OnFriendInviteAction(string msgID, bool isAccept)
@@ -656,8 +656,8 @@ namespace CockFighter.Client
                 return;
 
             }
-            DebugManager.Log("Request_OnFriendInviteAction.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_OnFriendInviteAction, _serverPeer, PlayerManager.GetPlayerData.uniqID, msgID, isAccept.ToString());
+            MM_Client.DebugManager.Log("Request_OnFriendInviteAction.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_OnFriendInviteAction, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, msgID, isAccept.ToString());
         }
         //==================================================================
         public void Requst_InviteAFight(GlobalInviteMessage msg)
@@ -670,7 +670,7 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log("Requst_InviteAFight.");
+            MM_Client.DebugManager.Log("Requst_InviteAFight.");
             NetMsg.SendMsg(NetMsg.MsgType.Request_InviteAFight, _serverPeer, Parser.Parse(msg));
         }
         //==================================================================
@@ -684,8 +684,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log("Requst_RefreshInviteAFight.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_RefreshInviteAFight, _serverPeer, PlayerManager.GetPlayerData.uniqID, msgID);
+            MM_Client.DebugManager.Log("Requst_RefreshInviteAFight.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_RefreshInviteAFight, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, msgID);
         }
         //==================================================================
         public void Requst_ChangeInviteAFight(string msgID, int fc)
@@ -698,8 +698,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log("Requst_ChangeInviteAFight.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_ChangeInviteAFight, _serverPeer, PlayerManager.GetPlayerData.uniqID, msgID, fc.ToString());
+            MM_Client.DebugManager.Log("Requst_ChangeInviteAFight.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_ChangeInviteAFight, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, msgID, fc.ToString());
         }
         //==================================================================
         public void Request_DoInviteAFight(string msgID)
@@ -712,8 +712,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_DoInviteAFight.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_DoInviteAFight, _serverPeer, PlayerManager.GetPlayerData.uniqID, msgID);
+            MM_Client.DebugManager.Log(" Request_DoInviteAFight.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_DoInviteAFight, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, msgID);
         }
         //==================================================================
         public void RequestSendChatMsg(string chatID, string msg, string opponentID)
@@ -727,8 +727,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" RequestSendChatMsg.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_SendChatMsg, _serverPeer, PlayerManager.GetPlayerData.uniqID, chatID, msg, opponentID);
+            MM_Client.DebugManager.Log(" RequestSendChatMsg.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SendChatMsg, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, chatID, msg, opponentID);
         }
         //==================================================================
         public void Request_DeleteMessages(List<string> messagesIds)
@@ -741,8 +741,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_DeleteMessages.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_DeleteMessages, _serverPeer, PlayerManager.GetPlayerData.uniqID, Parser.Parse(messagesIds));
+            MM_Client.DebugManager.Log(" Request_DeleteMessages.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_DeleteMessages, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, Parser.Parse(messagesIds));
         }
         //==================================================================
         public void Request_SendDirectMessage(List<string> opponentsIDs, GlobalDirectMessage message)
@@ -755,8 +755,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_SendDirrectMessage.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_SendDirrectMessage, _serverPeer, PlayerManager.GetPlayerData.uniqID, Parser.Parse(opponentsIDs), Parser.Parse(message));
+            MM_Client.DebugManager.Log(" Request_SendDirrectMessage.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SendDirrectMessage, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, Parser.Parse(opponentsIDs), Parser.Parse(message));
         }
         //==================================================================
         public void Request_GlobalMsgWasRead(string messageId, int param = 0)
@@ -769,8 +769,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_GlobalMsgWasRead.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_GlobalMsgWasRead, _serverPeer, PlayerManager.GetPlayerData.uniqID, messageId, (param == 0 ? string.Empty : param.ToString()));
+            MM_Client.DebugManager.Log(" Request_GlobalMsgWasRead.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_GlobalMsgWasRead, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, messageId, (param == 0 ? string.Empty : param.ToString()));
         }
         //==================================================================
         public void Request_GetTournament(int colonyIndex, int tournIndex)
@@ -784,8 +784,8 @@ namespace CockFighter.Client
                 return;
             }
 
-            DebugManager.Log(" Request_GetTournament.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_GetTournament, _serverPeer, PlayerManager.GetPlayerData.uniqID, colonyIndex.ToString(), tournIndex.ToString());
+            MM_Client.DebugManager.Log(" Request_GetTournament.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_GetTournament, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, colonyIndex.ToString(), tournIndex.ToString());
         }
         //==================================================================
         public void Request_ShareProgramm(string opponentID, FightProgramm program)
@@ -798,8 +798,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_ShareProgramm.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_ShareProgramm, _serverPeer, PlayerManager.GetPlayerData.uniqID, opponentID, Parser.Parse(program));
+            MM_Client.DebugManager.Log(" Request_ShareProgramm.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_ShareProgramm, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, opponentID, Parser.Parse(program));
         }
         //==================================================================
         public void Request_GetInviteAFightFilter(string opponentID)
@@ -812,8 +812,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_GetInviteAFightFilter.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_GetInviteAFightFilter, _serverPeer, PlayerManager.GetPlayerData.uniqID, opponentID);
+            MM_Client.DebugManager.Log(" Request_GetInviteAFightFilter.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_GetInviteAFightFilter, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, opponentID);
         }
         //==================================================================
         public void Request_OnGetProgramAction(string msgID, bool isAccept)
@@ -826,8 +826,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_OnGetProgramAction.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_OnGetProgramAction, _serverPeer, PlayerManager.GetPlayerData.uniqID, msgID, isAccept.ToString());
+            MM_Client.DebugManager.Log(" Request_OnGetProgramAction.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_OnGetProgramAction, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, msgID, isAccept.ToString());
         }
         //==================================================================
         #endregion
@@ -846,8 +846,8 @@ namespace CockFighter.Client
 
             ClientWait(true);
 
-            DebugManager.Log(" Request_EnterTournament.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_EnterTournament, _serverPeer, PlayerManager.GetPlayerData.uniqID, colonyIndex.ToString(), tournamnetUniqIndex.ToString(), ((int)birdType).ToString());
+            MM_Client.DebugManager.Log(" Request_EnterTournament.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_EnterTournament, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, colonyIndex.ToString(), tournamnetUniqIndex.ToString(), ((int)birdType).ToString());
         }
         //==================================================================
         public void Request_ExitTournament(int colonyIndex, int tournamnetUniqIndex)
@@ -861,8 +861,8 @@ namespace CockFighter.Client
                 return;
             }
 
-            DebugManager.Log(" Request_ExitTournament.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_ExitTournament, _serverPeer, PlayerManager.GetPlayerData.uniqID, colonyIndex.ToString(), tournamnetUniqIndex.ToString());
+            MM_Client.DebugManager.Log(" Request_ExitTournament.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_ExitTournament, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, colonyIndex.ToString(), tournamnetUniqIndex.ToString());
         }
 
         //==================================================================
@@ -876,7 +876,7 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_BotFight.");
+            MM_Client.DebugManager.Log(" Request_BotFight.");
             NetMsg.SendMsg(NetMsg.MsgType.Request_BotFight, _serverPeer, colonyID.ToString(), titleID.ToString(), Parser.Parse(battleProgram), Parser.Parse(defHolder), Parser.Parse(atackHolder));
         }
         //==================================================================
@@ -890,7 +890,7 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_TitleFight.");
+            MM_Client.DebugManager.Log(" Request_TitleFight.");
             NetMsg.SendMsg(NetMsg.MsgType.Request_TitleFight, _serverPeer, colonyID.ToString(), titleID.ToString(),
                            Parser.Parse(battleProgram), Parser.Parse(opponentHolder), Parser.Parse(playerHolder));
         }
@@ -906,8 +906,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_SetWager.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_SetWager, _serverPeer, PlayerManager.GetPlayerData.uniqID, colonyID.ToString(), titleID.ToString(), wager.ToString());
+            MM_Client.DebugManager.Log(" Request_SetWager.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SetWager, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, colonyID.ToString(), titleID.ToString(), wager.ToString());
         }
 
         public void Request_Swap(int colonyID, int titleID, PlayerLight oldOpponent)
@@ -921,8 +921,8 @@ namespace CockFighter.Client
                 return;
             }
             ClientWait(true);
-            DebugManager.Log(" Request_Swap.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_Swap, _serverPeer, PlayerManager.GetPlayerData.uniqID, colonyID.ToString(), titleID.ToString(), Parser.Parse(oldOpponent));
+            MM_Client.DebugManager.Log(" Request_Swap.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_Swap, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, colonyID.ToString(), titleID.ToString(), Parser.Parse(oldOpponent));
         }
 
         #endregion
@@ -938,8 +938,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_RemoveFriend.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_RemoveFriend, _serverPeer, PlayerManager.GetPlayerData.uniqID, Parser.Parse(friendsIDsToRemove));
+            MM_Client.DebugManager.Log(" Request_RemoveFriend.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_RemoveFriend, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, Parser.Parse(friendsIDsToRemove));
         }
 
         public void Request_SetReplanishADTime(int adIndex, string newTime)
@@ -952,8 +952,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_SetReplanishADTime.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_SetReplanishADTime, _serverPeer, PlayerManager.GetPlayerData.uniqID, adIndex.ToString(), newTime);
+            MM_Client.DebugManager.Log(" Request_SetReplanishADTime.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SetReplanishADTime, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, adIndex.ToString(), newTime);
         }
         //==================================================================
         public void Request_SetTrainADTime(int adIndex, string newTime)
@@ -966,8 +966,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_SetTrainADTime.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_SetTrainADTime, _serverPeer, PlayerManager.GetPlayerData.uniqID, adIndex.ToString(), newTime);
+            MM_Client.DebugManager.Log(" Request_SetTrainADTime.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SetTrainADTime, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, adIndex.ToString(), newTime);
         }
         //==================================================================
         //	Request_ADSReport = 39
@@ -986,8 +986,8 @@ namespace CockFighter.Client
             {
                 ClientWait(true);
             }
-            DebugManager.Log(" Request_ADSReport.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_ADSReport, _serverPeer, PlayerManager.GetPlayerData.uniqID, birdType.ToString(), eventType.ToString());
+            MM_Client.DebugManager.Log(" Request_ADSReport.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_ADSReport, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, birdType.ToString(), eventType.ToString());
         }
 
         public void Request_SetDollarsADTime(int adIndex, string newTime)
@@ -1000,8 +1000,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_SetDollarsADTime.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_SetDollarsADTime, _serverPeer, PlayerManager.GetPlayerData.uniqID, adIndex.ToString(), newTime);
+            MM_Client.DebugManager.Log(" Request_SetDollarsADTime.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_SetDollarsADTime, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID, adIndex.ToString(), newTime);
         }
 
 
@@ -1019,8 +1019,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log(" Request_PurchaseComplete.");
-            NetMsg.SendMsg(NetMsg.MsgType.Request_PurchaseComplete, _serverPeer, PlayerManager.GetPlayerData.uniqID);
+            MM_Client.DebugManager.Log(" Request_PurchaseComplete.");
+            NetMsg.SendMsg(NetMsg.MsgType.Request_PurchaseComplete, _serverPeer, MM_Client.PlayerManager.GetPlayerData.uniqID);
         }
         #endregion
         #endregion
@@ -1032,19 +1032,19 @@ namespace CockFighter.Client
             connectCount = 0;
             _serverPeer = peer;
             IsConnected = true;
-            DebugManager.Log("Client Connected to server");
+            MM_Client.DebugManager.Log("Client Connected to server");
             _isReconnectStart = false;
             if (Event_Connect_True != null)
             {
                 Event_Connect_True.Invoke();
             }
-            DataManager.LoadingParts++;
-            DebugManager.Log("Event_Connect_True " + DataManager.LoadingParts);
+            MM_Client.DataManager.LoadingParts++;
+            MM_Client.DebugManager.Log("Event_Connect_True " + MM_Client.DataManager.LoadingParts);
 
             if (!_isAlreadyLoad)
             {
                 _isAlreadyLoad = true;
-                ADManager.Connect();
+                MM_Client.ADManager.Connect();
             }
 
             ClientWait(false);
@@ -1057,19 +1057,19 @@ namespace CockFighter.Client
         {
             IsConnected = false;
             ClientWait(true);
-            DebugManager.Log("Client Disconnected from server");
+            MM_Client.DebugManager.Log("Client Disconnected from server");
             RestartClient();
         }
 
         void OnGetMsg(NetPeer peer, NetDataReader reader)
         {
-            DebugManager.Log("Try ReadMsg");
+            MM_Client.DebugManager.Log("Try ReadMsg");
             object[] netMsg = NetMsg.ReadMsg(reader);
-            DebugManager.Log("Try Get type");
+            MM_Client.DebugManager.Log("Try Get type");
             NetMsg.MsgType netMsgType = (NetMsg.MsgType)Enum.Parse(typeof(NetMsg.MsgType), netMsg[0].ToString());
-            DebugManager.Log("Try Get msgData");
+            MM_Client.DebugManager.Log("Try Get msgData");
             string[] data = netMsg[1] as string[];
-            DebugManager.Log("Try switch type");
+            MM_Client.DebugManager.Log("Try switch type");
             switch (netMsgType)
             {
                 case NetMsg.MsgType.NONE:
@@ -1201,9 +1201,9 @@ namespace CockFighter.Client
                 return;
             }
             ClientWait(false);
-            DebugManager.Log("Server version : " + data[0] + " | Client version : " + Main.ClientVersion);
+            MM_Client.DebugManager.Log("Server version : " + data[0] + " | Client version : " + Main.ClientVersion);
 
-            if (PlayerManager.GetPlayerData != null)
+            if (MM_Client.PlayerManager.GetPlayerData != null)
             {
                 string[] tmpData = new string[data.Length - 2];
                 for (int i = 2; i < data.Length; i++)
@@ -1236,16 +1236,16 @@ namespace CockFighter.Client
             }
             else
             {
-                if (!IsCanPlay && StateManager.AppState != Enumerators.ApplicationState.STATE_START_LOADING && StateManager.AppState != Enumerators.ApplicationState.STATE_MENU_GLOBE)
+                if (!IsCanPlay && MM_Client.StateManager.AppState != Enumerators.ApplicationState.STATE_START_LOADING && MM_Client.StateManager.AppState != Enumerators.ApplicationState.STATE_MENU_GLOBE)
                 {
-                    if (StateManager.AppState == Enumerators.ApplicationState.STATE_GAME)
+                    if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_GAME)
                     {
-                        PlayerManager.ShowBird();
-                        GameManager.IsFighting = false;
-                        GameManager.OffEvents();
-                        GameManager.OffParticles();
+                        MM_Client.PlayerManager.ShowBird();
+                        MM_Client.GameManager.IsFighting = false;
+                        MM_Client.GameManager.OffEvents();
+                        MM_Client.GameManager.OffParticles();
                     }
-                    StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
+                    MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
                 }
                 if (Event_CheckIsCanPlay != null)
                 {
@@ -1256,8 +1256,8 @@ namespace CockFighter.Client
             {
                 Event_GetVersion.Invoke();
             }
-            DataManager.LoadingParts++;
-            DebugManager.Log("Event_GetVersion " + DataManager.LoadingParts);
+            MM_Client.DataManager.LoadingParts++;
+            MM_Client.DebugManager.Log("Event_GetVersion " + MM_Client.DataManager.LoadingParts);
         }
 
         void On_S_LogInResult_C(string[] data)
@@ -1270,37 +1270,37 @@ namespace CockFighter.Client
             if (result)
             {
                 UpdateAllPlayerData(data);
-                DebugManager.Log("Client successfully login on server!");
+                MM_Client.DebugManager.Log("Client successfully login on server!");
             }
             else
             {
-                DebugManager.Log("Client failed login on server!");
-                DataManager.ResetPlayerData();
+                MM_Client.DebugManager.Log("Client failed login on server!");
+                MM_Client.DataManager.ResetPlayerData();
             }
 
-            if (StateManager.AppState == Enumerators.ApplicationState.STATE_START_LOADING)
+            if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_START_LOADING)
             {
                 if (result)
                 {
-                    if (PlayerManager.GetPlayerData.isTutorComplete)
+                    if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
                     {
-                        StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
+                        MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
                     }
                     else
                     {
-                        StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_TUTORIAL);
+                        MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_TUTORIAL);
                     }
                 }
                 else
                 {
-                    StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_TUTORIAL);
+                    MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_TUTORIAL);
                 }
             }
-            else if (StateManager.AppState == Enumerators.ApplicationState.STATE_TUTORIAL && result)
+            else if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_TUTORIAL && result)
             {
-                PlayerManager.GetPlayerData.isTutorComplete = true;
-                StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
-                PlayerManager.NeedSaving = true;
+                MM_Client.PlayerManager.GetPlayerData.isTutorComplete = true;
+                MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
+                MM_Client.PlayerManager.NeedSaving = true;
             }
 
             ClientWait(false);
@@ -1312,7 +1312,7 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log("Is name avaliable: " + data[0]);
+            MM_Client.DebugManager.Log("Is name avaliable: " + data[0]);
             bool nameAvaliable = bool.Parse(data[0]);
 
             if (Event_NameChecked != null)
@@ -1326,7 +1326,7 @@ namespace CockFighter.Client
 
         void On_S_SetNameResult_C(string[] data)
         {
-            DebugManager.Log("On_S_SetNameResult_C");
+            MM_Client.DebugManager.Log("On_S_SetNameResult_C");
             if (data == null)
             {
                 return;
@@ -1337,13 +1337,13 @@ namespace CockFighter.Client
             bool result = bool.Parse(data[15]);
             if (result)
             {
-                DebugManager.Log("Client successfully set name!");
-                KochavaManager.SendEvent(Kochava.EventType.AccessRequested, data[0], data[1]);
+                MM_Client.DebugManager.Log("Client successfully set name!");
+                MM_Client.KochavaManager.SendEvent(Kochava.EventType.AccessRequested, data[0], data[1]);
                 UpdateAllPlayerData(data);
             }
             else
             {
-                DebugManager.Log("Client failed set name on server! Name already taken.");
+                MM_Client.DebugManager.Log("Client failed set name on server! Name already taken.");
             }
 
             if (Event_NameSetted != null)
@@ -1359,13 +1359,13 @@ namespace CockFighter.Client
                 return;
             }
 
-            DebugManager.Log("Got responce on Server change data.");
+            MM_Client.DebugManager.Log("Got responce on Server change data.");
             UpdateAllPlayerData(data);
             MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_DATACHANGED);
             ClientWait(false);
             RetrieveDataPopUp popUp = (RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
             popUp.isCanExit = true;
-            KochavaManager.SendEvent(Kochava.EventType.AccessProvided, data[0], data[1]);
+            MM_Client.KochavaManager.SendEvent(Kochava.EventType.AccessProvided, data[0], data[1]);
         }
 
         void On_S_PlatformIntegrated_C_C(string[] data)
@@ -1378,33 +1378,33 @@ namespace CockFighter.Client
             switch ((Enumerators.PlatformIntegrationType)Enum.Parse(typeof(Enumerators.PlatformIntegrationType), data[0].ToString()))
             {
                 case Enumerators.PlatformIntegrationType.IOS:
-                    PlayerManager.SetPlayerIOSd(data[1]);
-                    DebugManager.Log("Got responce:  IOSIntegrationSuccess.");
+                    MM_Client.PlayerManager.SetPlayerIOSd(data[1]);
+                    MM_Client.DebugManager.Log("Got responce:  IOSIntegrationSuccess.");
                     ClientWait(false);
-                    KochavaManager.SendEvent(Kochava.EventType.IOSLinked, null);
+                    MM_Client.KochavaManager.SendEvent(Kochava.EventType.IOSLinked, null);
                     RetrieveDataPopUp popUp = (RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
                     popUp.isCanExit = true;
                     break;
                 case Enumerators.PlatformIntegrationType.ANDROID:
-                    PlayerManager.SetPlayerAndroidid(data[1]);
-                    DebugManager.Log("Got responce:  AndroidIntegrationSuccess.");
+                    MM_Client.PlayerManager.SetPlayerAndroidid(data[1]);
+                    MM_Client.DebugManager.Log("Got responce:  AndroidIntegrationSuccess.");
                     ClientWait(false);
                     RetrieveDataPopUp popUp1 = (RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
                     popUp1.isCanExit = true;
-                    KochavaManager.SendEvent(Kochava.EventType.AndroidLinked, null);
+                    MM_Client.KochavaManager.SendEvent(Kochava.EventType.AndroidLinked, null);
                     break;
                 case Enumerators.PlatformIntegrationType.FB:
-                    PlayerManager.SetPlayerFBid(data[2]);
-                    DebugManager.Log("Got responce:  FBIntegrationSuccess. Tokens recieved - " + data[3]);
+                    MM_Client.PlayerManager.SetPlayerFBid(data[2]);
+                    MM_Client.DebugManager.Log("Got responce:  FBIntegrationSuccess. Tokens recieved - " + data[3]);
                     if (!bool.Parse(data[1]))
                     {
-                        PlayerManager.ChangeFCCount(int.Parse(data[3]), true, true, false);
+                        MM_Client.PlayerManager.ChangeFCCount(int.Parse(data[3]), true, true, false);
                         if (Event_FBIntergrated != null)
                         {
                             Event_FBIntergrated.Invoke();
                         }
                     }
-                    KochavaManager.SendEvent(Kochava.EventType.FacebookLinked, null);
+                    MM_Client.KochavaManager.SendEvent(Kochava.EventType.FacebookLinked, null);
                     ClientWait(false);
                     RetrieveDataPopUp popUp2 = (RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
                     popUp2.isCanExit = true;
@@ -1413,7 +1413,7 @@ namespace CockFighter.Client
                     break;
             }
 
-            PlayerManager.NeedSaving = true;
+            MM_Client.PlayerManager.NeedSaving = true;
         }
 
         void On_S_CodeWasGenerated_C(string[] data)
@@ -1423,7 +1423,7 @@ namespace CockFighter.Client
                 return;
             }
 
-            DebugManager.Log("Got responce on Request_GenerateLinkCode.");
+            MM_Client.DebugManager.Log("Got responce on Request_GenerateLinkCode.");
             if (Event_GetCode != null)
             {
                 Event_GetCode.Invoke(data[0]);
@@ -1438,12 +1438,12 @@ namespace CockFighter.Client
                 return;
             }
 
-            DebugManager.Log("Got responce on Request_SendCodeFromNewDevice.");
+            MM_Client.DebugManager.Log("Got responce on Request_SendCodeFromNewDevice.");
 
-            PlayerManager.GetPlayerData.isTutorComplete = true;
+            MM_Client.PlayerManager.GetPlayerData.isTutorComplete = true;
             UpdateAllPlayerData(data);
-            PlayerManager.NeedSaving = true;
-            KochavaManager.SendEvent(Kochava.EventType.MergeCompleted, null);
+            MM_Client.PlayerManager.NeedSaving = true;
+            MM_Client.KochavaManager.SendEvent(Kochava.EventType.MergeCompleted, null);
             if (Event_GetDataForNewDevice != null)
             {
                 Event_GetDataForNewDevice.Invoke();
@@ -1453,7 +1453,7 @@ namespace CockFighter.Client
 
         void On_S_SendWrongCode_C()
         {
-            DebugManager.Log("Got responce: WrongCode.");
+            MM_Client.DebugManager.Log("Got responce: WrongCode.");
             if (Event_SendWrongCode != null)
             {
                 Event_SendWrongCode.Invoke();
@@ -1469,22 +1469,22 @@ namespace CockFighter.Client
             }
             IsCanPlay = bool.Parse(data[0]);
 
-            if (!IsCanPlay && StateManager.AppState != Enumerators.ApplicationState.STATE_START_LOADING && StateManager.AppState != Enumerators.ApplicationState.STATE_MENU_GLOBE)
+            if (!IsCanPlay && MM_Client.StateManager.AppState != Enumerators.ApplicationState.STATE_START_LOADING && MM_Client.StateManager.AppState != Enumerators.ApplicationState.STATE_MENU_GLOBE)
             {
-                if (StateManager.AppState == Enumerators.ApplicationState.STATE_GAME)
+                if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_GAME)
                 {
-                    PlayerManager.ShowBird();
-                    GameManager.IsFighting = false;
-                    GameManager.OffEvents();
-                    GameManager.OffParticles();
+                    MM_Client.PlayerManager.ShowBird();
+                    MM_Client.GameManager.IsFighting = false;
+                    MM_Client.GameManager.OffEvents();
+                    MM_Client.GameManager.OffParticles();
                 }
-                StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
+                MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
             }
             if (Event_CheckIsCanPlay != null)
             {
                 Event_CheckIsCanPlay.Invoke();
             }
-            DebugManager.Log("Got responce:  Can Play. " + bool.Parse(data[0]));
+            MM_Client.DebugManager.Log("Got responce:  Can Play. " + bool.Parse(data[0]));
             ClientWait(false);
         }
         void On_S_SendFriends_C(string[] data)
@@ -1510,7 +1510,7 @@ namespace CockFighter.Client
                     Event_GetFriends.Invoke(null);
                 }
             }
-            DebugManager.Log("Got friends.");
+            MM_Client.DebugManager.Log("Got friends.");
         }
 
         void On_S_PlayersFinded_C(string[] data)
@@ -1533,7 +1533,7 @@ namespace CockFighter.Client
             {
                 Event_FindPlayers.Invoke(findedPlayer);
             }
-            DebugManager.Log("Got finded players.");
+            MM_Client.DebugManager.Log("Got finded players.");
         }
 
         void On_S_AddGlobalMsg_C(string[] data)
@@ -1557,33 +1557,33 @@ namespace CockFighter.Client
                     msg = Parser.DeParse<GlobalInviteMessage>(header[1], 0);
                     break;
                 case Enumerators.GlobalMessageType.CHALENGE_RESULT:
-                    KochavaManager.SendEvent(Kochava.EventType.ChallengeInstall, null);
+                    MM_Client.KochavaManager.SendEvent(Kochava.EventType.ChallengeInstall, null);
                     break;
                 case Enumerators.GlobalMessageType.COLONY_TITLE_FIGHT_RESULT:
                     msg = Parser.DeParse<GlobalInviteResult>(header[1], 0);
-                    KochavaManager.SendEvent(Kochava.EventType.TitleFightInstall, null);
+                    MM_Client.KochavaManager.SendEvent(Kochava.EventType.TitleFightInstall, null);
                     break;
                 case Enumerators.GlobalMessageType.TURNAMENT_ROUND_RESULT:
                     msg = Parser.DeParse<TurnamentRoundResult>(header[1], 0);
-                    if ((msg as TurnamentRoundResult).currentRound == 8 && (msg as TurnamentRoundResult).battleProgram.winer == PlayerManager.GetPlayerData.playerName && (msg as TurnamentRoundResult).battleProgram.birdOpponent.ownerName == PlayerManager.GetPlayerData.playerName)
+                    if ((msg as TurnamentRoundResult).currentRound == 8 && (msg as TurnamentRoundResult).battleProgram.winer == MM_Client.PlayerManager.GetPlayerData.playerName && (msg as TurnamentRoundResult).battleProgram.birdOpponent.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName)
                     {
-                        KochavaManager.SendEvent(Kochava.EventType.TournamentoFinalWon, (msg as TurnamentRoundResult).colonyId);
+                        MM_Client.KochavaManager.SendEvent(Kochava.EventType.TournamentoFinalWon, (msg as TurnamentRoundResult).colonyId);
                     }
-                    KochavaManager.SendEvent(Kochava.EventType.TournamentoRound, null);
+                    MM_Client.KochavaManager.SendEvent(Kochava.EventType.TournamentoRound, null);
                     break;
                 case Enumerators.GlobalMessageType.SHARE_FIGHT_PROGRAM:
-                    KochavaManager.SendEvent(Kochava.EventType.SharedProgram, null);
+                    MM_Client.KochavaManager.SendEvent(Kochava.EventType.SharedProgram, null);
                     msg = Parser.DeParse<ShareFightProgramMessage>(header[1], 0);
                     break;
                 case Enumerators.GlobalMessageType.FRIENDSHIP_REQUEST:
-                    KochavaManager.SendEvent(Kochava.EventType.FriendshipRequest, null);
+                    MM_Client.KochavaManager.SendEvent(Kochava.EventType.FriendshipRequest, null);
                     msg = Parser.DeParse<InviteFriendRequest>(header[1], 0);
                     break;
                 case Enumerators.GlobalMessageType.DIRECT_MESSAGE:
                     msg = Parser.DeParse<GlobalDirectMessage>(header[1], 0);
                     break;
                 case Enumerators.GlobalMessageType.TOURNAMENT_WAGER_RESULT:
-                    KochavaManager.SendEvent(Kochava.EventType.NewTournament, null);
+                    MM_Client.KochavaManager.SendEvent(Kochava.EventType.NewTournament, null);
                     msg = Parser.DeParse<TournamentWagerResultMessage>(header[1], 0);
                     break;
                 default:
@@ -1594,7 +1594,7 @@ namespace CockFighter.Client
             {
                 Event_AddGlobalMsg.Invoke(msg);
             }
-            DebugManager.Log("Got new global msg.");
+            MM_Client.DebugManager.Log("Got new global msg.");
         }
 
         void On_S_RefreshInviteAFightResult_C(string[] data)
@@ -1613,7 +1613,7 @@ namespace CockFighter.Client
             {
                 Event_RefreshInviteAFight.Invoke(opponentBirds, chat);
             }
-            DebugManager.Log("Got refreshed invite a fight.");
+            MM_Client.DebugManager.Log("Got refreshed invite a fight.");
         }
 
         void On_S_NewChatMsg_C(string[] data)
@@ -1627,7 +1627,7 @@ namespace CockFighter.Client
             {
                 Event_NewChatMsg.Invoke(msg);
             }
-            DebugManager.Log("Got new chat msg.");
+            MM_Client.DebugManager.Log("Got new chat msg.");
         }
 
         void On_S_MessagesWasDeleted_C(string[] data)
@@ -1637,8 +1637,8 @@ namespace CockFighter.Client
                 return;
             }
             List<string> msgForRemove = Parser.DeParse<List<string>>(data[0]);
-            PlayerManager.GotListOfMessagesForRemove(msgForRemove);
-            DebugManager.Log("Need to clean msgs");
+            MM_Client.PlayerManager.GotListOfMessagesForRemove(msgForRemove);
+            MM_Client.DebugManager.Log("Need to clean msgs");
         }
 
         void On_S_TournChangeDollars_C(string[] data)
@@ -1648,8 +1648,8 @@ namespace CockFighter.Client
                 return;
             }
             int[] dolars = Parser.DeParse<int[]>(data[0]);
-            PlayerManager.ChangeDollarsCount(dolars[0], true, true, false, dolars[1], dolars[2]);
-            DebugManager.Log("Dollars was changed");
+            MM_Client.PlayerManager.ChangeDollarsCount(dolars[0], true, true, false, dolars[1], dolars[2]);
+            MM_Client.DebugManager.Log("Dollars was changed");
         }
 
         void On_S_TournChangeFC_C(string[] data)
@@ -1659,8 +1659,8 @@ namespace CockFighter.Client
                 return;
             }
             int tournFC = int.Parse(data[0]);
-            PlayerManager.ChangeFCCount(tournFC, true, true, false);
-            DebugManager.Log("FC was changed");
+            MM_Client.PlayerManager.ChangeFCCount(tournFC, true, true, false);
+            MM_Client.DebugManager.Log("FC was changed");
         }
 
         void On_S_NeedUpdateTournament_C(string[] data)
@@ -1669,11 +1669,11 @@ namespace CockFighter.Client
             {
                 return;
             }
-            if (StateManager.AppState == Enumerators.ApplicationState.STATE_START_LOADING)
+            if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_START_LOADING)
             {
                 return;
             }
-            if (!PlayerManager.GetPlayerData.isTutorComplete)
+            if (!MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
             {
                 return;
             }
@@ -1696,7 +1696,7 @@ namespace CockFighter.Client
                     tournColInd = 4;
                     break;
             }
-            Request_GetTournament(tournColInd, PlayerManager.GetPlayerData.Colonies[tournColInd].tournament.index);
+            Request_GetTournament(tournColInd, MM_Client.PlayerManager.GetPlayerData.Colonies[tournColInd].tournament.index);
         }
 
         void On_S_TournamentUpdated_C(string[] data)
@@ -1708,11 +1708,11 @@ namespace CockFighter.Client
 
             ClientWait(false);
             int colIndex = int.Parse(data[0]);
-            TimerManager.ServerTime = Parser.DeParse<DateTime>(data[5]);
-            PlayerManager.SetTournamentsBirds(Parser.DeParse<List<string>>(data[4]));
-            PlayerManager.ChangeTournament(colIndex, Parser.DeParse<Tournament>(data[1]), Parser.DeParse<DateTime>(data[2]), Parser.DeParse<PlayerLight>(data[3]));
+            MM_Client.TimerManager.ServerTime = Parser.DeParse<DateTime>(data[5]);
+            MM_Client.PlayerManager.SetTournamentsBirds(Parser.DeParse<List<string>>(data[4]));
+            MM_Client.PlayerManager.ChangeTournament(colIndex, Parser.DeParse<Tournament>(data[1]), Parser.DeParse<DateTime>(data[2]), Parser.DeParse<PlayerLight>(data[3]));
 
-            DebugManager.Log("Tournament was updated");
+            MM_Client.DebugManager.Log("Tournament was updated");
         }
 
         void On_S_SendInviteFilter_C(string[] data)
@@ -1725,7 +1725,7 @@ namespace CockFighter.Client
             Dictionary<int, List<int>> titleType = Parser.DeParse<Dictionary<int, List<int>>>(data[1]);
             List<Enumerators.BirdType> birdTypes = Parser.DeParse<List<Enumerators.BirdType>>(data[2]);
 
-            DebugManager.Log("Get Invite Filter");
+            MM_Client.DebugManager.Log("Get Invite Filter");
             if (Event_GetInviteFilter != null)
             {
                 Event_GetInviteFilter.Invoke(colType, titleType, birdTypes);
@@ -1739,8 +1739,8 @@ namespace CockFighter.Client
                 return;
             }
             FightProgramm prog = Parser.DeParse<FightProgramm>(data[0]);
-            PlayerManager.GetPlayerData.fightProgramms.Add(prog);
-            DebugManager.Log("Get Fight prog");
+            MM_Client.PlayerManager.GetPlayerData.fightProgramms.Add(prog);
+            MM_Client.DebugManager.Log("Get Fight prog");
         }
 
         void On_S_DataWasSync_C(string[] data)
@@ -1764,13 +1764,13 @@ namespace CockFighter.Client
                         bool result = bool.Parse(nameChanged[0]);
                         if (result)
                         {
-                            PlayerManager.ChangePlayerName(nameChanged[1], true);
-                            DataManager.GetData.isNameWasChanged = true;
-                            DebugManager.Log("Changing name successed!");
+                            MM_Client.PlayerManager.ChangePlayerName(nameChanged[1], true);
+                            MM_Client.DataManager.GetData.isNameWasChanged = true;
+                            MM_Client.DebugManager.Log("Changing name successed!");
                         }
                         else
                         {
-                            DebugManager.Log("Client failed change name on server! Name busy.");
+                            MM_Client.DebugManager.Log("Client failed change name on server! Name busy.");
                         }
                         if (Event_NameChanged != null)
                         {
@@ -1789,38 +1789,38 @@ namespace CockFighter.Client
                         SyncBirdData syncBird = Parser.DeParse<SyncBirdData>(dataSyncObj);
                         Enumerators.BirdType birdType = syncBird.dataSyncBirdType;
                         List<StatsBirdData> datasBirds = syncBird.dataSyncBirdObj;
-                        PlayerManager.ChangeBirdData(birdType, datasBirds, true);
-                        DebugManager.Log(birdType.ToString());
-                        DebugManager.Log("Bird data was changed");
+                        MM_Client.PlayerManager.ChangeBirdData(birdType, datasBirds, true);
+                        MM_Client.DebugManager.Log(birdType.ToString());
+                        MM_Client.DebugManager.Log("Bird data was changed");
                         break;
                     case Enumerators.DataSyncType.List_Birds:
                         break;
                     case Enumerators.DataSyncType.Sponsor:
                         break;
                     case Enumerators.DataSyncType.List_Sponsors:
-                        PlayerManager.ChangeSposorsList(Parser.DeParse<List<Sponsor>>(dataSyncObj), true);
-                        DebugManager.Log("Sponsors was changed");
+                        MM_Client.PlayerManager.ChangeSposorsList(Parser.DeParse<List<Sponsor>>(dataSyncObj), true);
+                        MM_Client.DebugManager.Log("Sponsors was changed");
                         break;
                     case Enumerators.DataSyncType.FightProgram_Create:
-                        PlayerManager.Create_EditProgram(Parser.DeParse<FightProgramm>(dataSyncObj), true);
-                        DebugManager.Log("Fight Program Created");
+                        MM_Client.PlayerManager.Create_EditProgram(Parser.DeParse<FightProgramm>(dataSyncObj), true);
+                        MM_Client.DebugManager.Log("Fight Program Created");
                         break;
                     case Enumerators.DataSyncType.FightProgram_Edit:
                         string[] editProgr = dataSyncObj.Split('┬');
-                        PlayerManager.Create_EditProgram(Parser.DeParse<FightProgramm>(editProgr[1]), true);
-                        DebugManager.Log("Fight Program Edited");
+                        MM_Client.PlayerManager.Create_EditProgram(Parser.DeParse<FightProgramm>(editProgr[1]), true);
+                        MM_Client.DebugManager.Log("Fight Program Edited");
                         break;
                     case Enumerators.DataSyncType.FightProgram_Delete:
-                        PlayerManager.DeleteProgram(true);
-                        DebugManager.Log("Fight Program Deleted");
+                        MM_Client.PlayerManager.DeleteProgram(true);
+                        MM_Client.DebugManager.Log("Fight Program Deleted");
                         break;
                     case Enumerators.DataSyncType.FightProgram_Updated:
-                        PlayerManager.UpdateFightProgram(Parser.DeParse<FightProgramm>(dataSyncObj), true);
-                        DebugManager.Log("Fight Program Updated");
+                        MM_Client.PlayerManager.UpdateFightProgram(Parser.DeParse<FightProgramm>(dataSyncObj), true);
+                        MM_Client.DebugManager.Log("Fight Program Updated");
                         break;
                     case Enumerators.DataSyncType.Skin:
-                        PlayerManager.OpenSkin(int.Parse(dataSyncObj), true);
-                        DebugManager.Log("Skin was Updated");
+                        MM_Client.PlayerManager.OpenSkin(int.Parse(dataSyncObj), true);
+                        MM_Client.DebugManager.Log("Skin was Updated");
                         break;
                     default:
                         break;
@@ -1835,8 +1835,8 @@ namespace CockFighter.Client
                 return;
             }
             int canType = int.Parse(data[0]);
-            PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournametCashID = canType;
-            DebugManager.Log("Can Enter Another tourn");
+            MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournametCashID = canType;
+            MM_Client.DebugManager.Log("Can Enter Another tourn");
             ClientWait(false);
             MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FULL_TOURNAMENT);
         }
@@ -1848,8 +1848,8 @@ namespace CockFighter.Client
                 return;
             }
             int colID = int.Parse(data[0]);
-            PlayerManager.GetPlayerData.Colonies[colID].tournamentOpponent = null;
-            if (PlayerManager.GetPlayerData.PushNotificationEnable)
+            MM_Client.PlayerManager.GetPlayerData.Colonies[colID].tournamentOpponent = null;
+            if (MM_Client.PlayerManager.GetPlayerData.PushNotificationEnable)
             {
                 for (int j = 0; j < 8; j++)
                 {
@@ -1858,12 +1858,12 @@ namespace CockFighter.Client
                 }
             }
 
-            if (StateManager.AppState == Enumerators.ApplicationState.STATE_MENU_TOURNAMENT)
+            if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_MENU_TOURNAMENT)
             {
                 ((ColonyChampionshipTournamentPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_COLONY_CHAMPIONSHIP_TOURNAMENT)).ActivateButtons();
 
             }
-            DebugManager.Log("Player Exit tourn");
+            MM_Client.DebugManager.Log("Player Exit tourn");
         }
 
         void On_S_TitleCheck_C(string[] data)
@@ -1877,9 +1877,9 @@ namespace CockFighter.Client
             BattleProgram battleResult = Parser.DeParse<BattleProgram>(data[2]);
             PlayerLight opponent = Parser.DeParse<PlayerLight>(data[3]);
             PlayerLight playerHolder = Parser.DeParse<PlayerLight>(data[4]);
-            DebugManager.Log("Player Get title");
+            MM_Client.DebugManager.Log("Player Get title");
 
-            PlayerManager.TitleFight(colId, tournamentId, battleResult, playerHolder, opponent, true);
+            MM_Client.PlayerManager.TitleFight(colId, tournamentId, battleResult, playerHolder, opponent, true);
         }
 
         void On_S_WagerWasSetted_C(string[] data)
@@ -1891,8 +1891,8 @@ namespace CockFighter.Client
             int colId = int.Parse(data[0]);
             int titleId = int.Parse(data[1]);
             int wager = int.Parse(data[2]);
-            DebugManager.Log("Wager was setted");
-            PlayerManager.SetTitleWager(colId, titleId, wager, true);
+            MM_Client.DebugManager.Log("Wager was setted");
+            MM_Client.PlayerManager.SetTitleWager(colId, titleId, wager, true);
         }
 
         void On_S_OpponentSwaped_C(string[] data)
@@ -1906,8 +1906,8 @@ namespace CockFighter.Client
             int colId = int.Parse(data[0]);
             int titleId = int.Parse(data[1]);
             PlayerLight opponent = Parser.DeParse<PlayerLight>(data[2]);
-            DebugManager.Log("Opponent swapped");
-            PlayerManager.ChangeTitleHolder(colId, titleId, opponent);
+            MM_Client.DebugManager.Log("Opponent swapped");
+            MM_Client.PlayerManager.ChangeTitleHolder(colId, titleId, opponent);
 
         }
 
@@ -1957,10 +1957,10 @@ namespace CockFighter.Client
             {
                 return;
             }
-            DebugManager.Log("Synchronize Data");
+            MM_Client.DebugManager.Log("Synchronize Data");
 
             string[] messages = new string[_dataToSync.Count + 1];
-            messages[0] = PlayerManager.GetPlayerData.uniqID;
+            messages[0] = MM_Client.PlayerManager.GetPlayerData.uniqID;
 
             for (int i = 0; i < _dataToSync.Count; i++)
             {

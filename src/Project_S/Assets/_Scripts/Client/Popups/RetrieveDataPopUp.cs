@@ -1,8 +1,6 @@
 namespace CockFighter.Client
 {
 
-    using CockFighter.Client.Logic;
-    using CockFighter.Client.Message.Client;
     using UnityEngine;
     using UnityEngine.EventSystems;
     using UnityEngine.UI;

@@ -1,6 +1,5 @@
 namespace CockFighter.Client
 {
-    using CockFighter.Client.Logic;
     using UnityEngine;
     using UnityEngine.EventSystems;
     using UnityEngine.UI;

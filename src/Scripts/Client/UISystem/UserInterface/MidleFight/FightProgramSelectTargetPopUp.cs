@@ -1,4 +1,4 @@
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -99,19 +99,19 @@ namespace CockFighter.Client
 
         private void OnClickClose()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
             Hide();
         }
         private void OnClickHead()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             MM_Client.PlayerManager.SelectProgram.SetTargetType(MM_Client.PlayerManager.SelectProgramMoveNum, Enumerators.TargetType.HEAD, _buttonHead.transform.Find("Image_Coco").GetComponent<Image>().sprite);
             MM_Client.PlayerManager.AddMoveToFightProgram();
             Hide();
         }
         private void OnClickBody()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             MM_Client.PlayerManager.SelectProgram.SetTargetType(MM_Client.PlayerManager.SelectProgramMoveNum, Enumerators.TargetType.BODY, _buttonBody.transform.Find("Image_Coco").GetComponent<Image>().sprite);
             MM_Client.PlayerManager.AddMoveToFightProgram();
             Hide();

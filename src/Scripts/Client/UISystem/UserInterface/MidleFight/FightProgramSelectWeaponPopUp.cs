@@ -1,4 +1,4 @@
-using MM_Client;
+using static CockFighter.Client.MM_Client;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -92,7 +92,7 @@ namespace CockFighter.Client
                 }
             }
 
-            if ((int)PlayerManager.GetCurrentBird.birdType > 2)
+            if ((int)MM_Client.PlayerManager.GetCurrentBird.birdType > 2)
             {
                 _toggleSpecial.gameObject.SetActive(true);
             }
@@ -108,7 +108,7 @@ namespace CockFighter.Client
             OnClickAttack();
             if (_toggleSpecial.gameObject.activeSelf)
             {
-                _textSpecialCost.text = Move.GetMoveType(Enumerators.MoveType.Special.ToString(), PlayerManager.GetCurrentBird.birdType).EnergyCost.ToString();
+                _textSpecialCost.text = Move.GetMoveType(Enumerators.MoveType.Special.ToString(), MM_Client.PlayerManager.GetCurrentBird.birdType).EnergyCost.ToString();
             }
             _popup.SetActive(true);
         }
@@ -120,9 +120,9 @@ namespace CockFighter.Client
 
         private void OnClickSelect()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonSelect.GetComponent<ButtonClickAnim>().enabled = true;
-            TimerManager.AddTimer(OnClickSelectCont, null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickSelectCont, null, 0.2f);
         }
         private void OnClickSelectCont(object[] param)
         {
@@ -144,36 +144,36 @@ namespace CockFighter.Client
             {
                 Hide();
                 MM_Client.PlayerManager.SelectProgram.moves[MM_Client.PlayerManager.SelectProgramMoveNum].targetType = Enumerators.TargetType.BODY;
-                UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM_SELECT_TARGET);
+                MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM_SELECT_TARGET);
             }
         }
         private void OnChangeToggle(Toggle toggle)
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _selectFlashingImage = toggle.transform.GetChild(0).GetComponent<Image>();
             _selectFlashingImage.color = new Color(1, 1, 1, 1);
 
             if (toggle.transform.Find("Panel_Weapon/Image_Weapon") != null)
             {
-                _panelWapon.SetWeapon(Move.GetMoveType(toggle.name.Split('_')[1].ToString(), PlayerManager.GetCurrentBird.birdType), 
+                _panelWapon.SetWeapon(Move.GetMoveType(toggle.name.Split('_')[1].ToString(), MM_Client.PlayerManager.GetCurrentBird.birdType), 
                     toggle.transform.Find("Panel_Weapon/Image_Weapon").GetComponent<Image>().sprite);
             }
             else
             {
-                _panelWapon.SetWeapon(Move.GetMoveType(toggle.name.Split('_')[1].ToString(), PlayerManager.GetCurrentBird.birdType), 
+                _panelWapon.SetWeapon(Move.GetMoveType(toggle.name.Split('_')[1].ToString(), MM_Client.PlayerManager.GetCurrentBird.birdType), 
                     toggle.transform.Find("Panel_Defend/Image_Defend").GetComponent<Image>().sprite, true);
             }
         }
 
         private void OnClickClose()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
             Hide();
         }
 
         private void OnClickAttack()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _imageAttackOff.SetActive(false);
             _imageDefendOn.SetActive(false);
             _imageAttackOn.SetActive(true);
@@ -187,12 +187,12 @@ namespace CockFighter.Client
             _cgDefend.GetComponent<ScrollRect>().enabled = false;
             _cgWeapon.transform.SetAsLastSibling();
             ToggleOnWeapon(Enumerators.MoveType.MachineGun);
-            _panelWapon.SetWeapon(Move.GetMoveType(_toggleMachineGun.name.Split('_')[1].ToString(), PlayerManager.GetCurrentBird.birdType), 
+            _panelWapon.SetWeapon(Move.GetMoveType(_toggleMachineGun.name.Split('_')[1].ToString(), MM_Client.PlayerManager.GetCurrentBird.birdType), 
                 _toggleMachineGun.transform.Find("Panel_Weapon/Image_Weapon").GetComponent<Image>().sprite);
         }
         private void OnClickDefend()
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _imageAttackOff.SetActive(true);
             _imageDefendOn.SetActive(true);
             _imageAttackOn.SetActive(false);
@@ -207,13 +207,13 @@ namespace CockFighter.Client
             _cgDefend.GetComponent<ScrollRect>().enabled = true;
             _cgDefend.transform.SetAsLastSibling();
             ToggleOnShield(Enumerators.MoveType.Shield);
-            _panelWapon.SetWeapon(Move.GetMoveType(_toggleShield.name.Split('_')[1].ToString(), PlayerManager.GetCurrentBird.birdType), 
+            _panelWapon.SetWeapon(Move.GetMoveType(_toggleShield.name.Split('_')[1].ToString(), MM_Client.PlayerManager.GetCurrentBird.birdType), 
                 _toggleShield.transform.Find("Panel_Defend/Image_Defend").GetComponent<Image>().sprite, true);
         }
 
         private void ToggleOnWeapon(Enumerators.MoveType type)
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _toggleMachineGun.isOn = false;
             _toggleGarlingGun.isOn = false;
             _toggleMissiles.isOn = false;
@@ -255,7 +255,7 @@ namespace CockFighter.Client
         }
         private void ToggleOnShield(Enumerators.MoveType type)
         {
-            SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _toggleMachineGun.isOn = false;
             _toggleGarlingGun.isOn = false;
             _toggleMissiles.isOn = false;
@@ -380,12 +380,12 @@ namespace CockFighter.Client
             {
                 if (isDef)
                 {
-                    SoundManager.PlaySound(Enumerators.SFXCode.SelectDefensiveMove);
+                    MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.SelectDefensiveMove);
                     _panelShots.SetActive(false);
                 }
                 else
                 {
-                    SoundManager.PlaySound(Enumerators.SFXCode.SelectOffensiveMove);
+                    MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.SelectOffensiveMove);
                     _panelShots.SetActive(true);
                     _textShotScore.text = weapon.HitCount.ToString();
                     _textHpShot.text = weapon.DamagePerHit.ToString();

@@ -77,9 +77,9 @@ namespace CockFighter.Client
 
     private void OnClickNo()
     {
-      SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+      MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
       _buttonNo.GetComponent<ButtonClickAnim>().enabled = true;
-      TimerManager.AddTimer(OnClickNoCont, null, 0.2f, false, false, 0, 0, false);
+      MM_Client.TimerManager.AddTimer(OnClickNoCont, null, 0.2f, false, false, 0, 0, false);
     }
 
     private void OnClickNoCont()
@@ -94,18 +94,18 @@ namespace CockFighter.Client
 
     private void OnClickYes()
     {
-      SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+      MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
       _buttonYes.GetComponent<ButtonClickAnim>().enabled = true;
-      TimerManager.AddTimer(OnClickYesCont, null, 0.2f, false, false, 0, 0, false);
+      MM_Client.TimerManager.AddTimer(OnClickYesCont, null, 0.2f, false, false, 0, 0, false);
     }
 
     private void OnClickYesCont(object[] param)
     {
-      PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournament.index = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournametCashID;
+      MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournament.index = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournametCashID;
 
-      NetworkManager.Request_EnterTournament(                   GameManager.EnteredColonyID,
-                                                                PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].tournament.index,
-                                                                PlayerManager.GetCurrentBird.birdType);
+      MM_Client.NetworkManager.Request_EnterTournament(                   MM_Client.GameManager.EnteredColonyID,
+                                                                MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournament.index,
+                                                                MM_Client.PlayerManager.GetCurrentBird.birdType);
 
       Hide();
     }

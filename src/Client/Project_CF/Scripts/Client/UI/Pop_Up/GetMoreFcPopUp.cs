@@ -65,8 +65,8 @@ namespace CockFighter.Client
 
     public void Show()
     {
-      _panelFC.SetActive(GameManager.IsOpenCash == false ? true : false);
-      _panelCash.SetActive(GameManager.IsOpenCash == true ? true : false);
+      _panelFC.SetActive(MM_Client.GameManager.IsOpenCash == false ? true : false);
+      _panelCash.SetActive(MM_Client.GameManager.IsOpenCash == true ? true : false);
       _popup.SetActive(true);
     }
 
@@ -78,25 +78,25 @@ namespace CockFighter.Client
     private void OnClickClose()
     {
       Hide();
-      SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+      MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
     }
 
     private void OnClickEnterShop()
     {
-      SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+      MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
       _buttonEnterShop.GetComponent<ButtonClickAnim>().enabled = false;
-      TimerManager.AddTimer(OnClickEnterShopCont, null, 0.2f, false, false, 0, 0, false);
+      MM_Client.TimerManager.AddTimer(OnClickEnterShopCont, null, 0.2f, false, false, 0, 0, false);
     }
 
     private void OnClickEnterShopCont(object[] param)
     {
-      UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FC_STORE);
+      MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FC_STORE);
       Hide();
     }
 
     public void Dispose()
     {
-      TimerManager.StopTimer(OnClickEnterShopCont);
+      MM_Client.TimerManager.StopTimer(OnClickEnterShopCont);
     }
   }
 }

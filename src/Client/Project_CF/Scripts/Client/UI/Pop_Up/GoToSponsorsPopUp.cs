@@ -68,25 +68,25 @@ namespace CockFighter.Client
 
     public void Dispose()
     {
-      TimerManager.StopTimer(OnClickButtonOkayCont);
+      MM_Client.TimerManager.StopTimer(OnClickButtonOkayCont);
     }
 
     public void OnClickButtonOkay()
     {
-      SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+      MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
       _buttonOk.GetComponent<ButtonClickAnim>().enabled = true;
-      TimerManager.AddTimer(OnClickButtonOkayCont, null, 0.2f, false, false, 0, 0, false);
+      MM_Client.TimerManager.AddTimer(OnClickButtonOkayCont, null, 0.2f, false, false, 0, 0, false);
     }
 
     public void OnClickButtonClose()
     {
-      SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+      MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
       Hide();
     }
 
     public void OnClickButtonOkayCont(object[] param)
     {
-      StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_SPONSORS);
+      MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_SPONSORS);
     }
   }
 }

@@ -75,8 +75,8 @@ namespace CockFighter.Client
     public void Show()
     {
       int titleCount = 0;
-      for(int i = 0; i < PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles.Length; i++)
-        if (PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[i].titleHolder.playerName == PlayerManager.GetPlayerData.playerName)
+      for(int i = 0; i < MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles.Length; i++)
+        if (MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[i].titleHolder.playerName == MM_Client.PlayerManager.GetPlayerData.playerName)
           titleCount++;
 
       _textReqouiresScore.text = "5/5";
@@ -94,7 +94,7 @@ namespace CockFighter.Client
     {
       for(int i = 0; i < _titlesLogos.Count; i++)
       {
-        if (GameManager.EnteredColonyID == i)
+        if (MM_Client.GameManager.EnteredColonyID == i)
           _titlesLogos[i].SetActive(true);
         else
           _titlesLogos[i].SetActive(false);
@@ -103,14 +103,14 @@ namespace CockFighter.Client
 
     private void OnClickButtonOkay()
     {
-      SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
+      MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
       _buttonOkay.GetComponent<ButtonClickAnim>().enabled = true;
-      TimerManager.AddTimer(OnClickButtonOkayCont, null, 0.2f, false, false, 0, 0, false);
+      MM_Client.TimerManager.AddTimer(OnClickButtonOkayCont, null, 0.2f, false, false, 0, 0, false);
     }
 
     private void OnClickButtonOkayCont(object[] param)
     {
-      UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_HOLD_ON);
+      MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_HOLD_ON);
     }
 
     public void Dispose()

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CockFighter.UIActions;
 using System;
 using JsonFx.Json;
 using System.IO;
@@ -24,8 +23,8 @@ namespace CockFighter.Client
         float _timer = 0;
         string allText = string.Empty;
         public List<StandingsData> tournamentsPlayers = new List<StandingsData>();
-        public bool isTutorFightComplete = false;
-        public bool isTutorFightStart = false;
+        public bool isTutorFightComplete { get; set; }
+        public bool isTutorFightStart { get; set; }
         int _loadingParts = 0;
         #endregion
 

@@ -1,6 +1,6 @@
 using UnityEngine;
-using MM_Client;
-using Enumerators;
+using static CockFighter.Client.MM_Client;
+using CockFighter.Enumerators;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -91,19 +91,19 @@ namespace CockFighter.Client
 
 		public void Show()
 		{
-            OnServerTimeUpdate(TimerManager.ServerTime);
+            OnServerTimeUpdate(MM_Client.TimerManager.ServerTime);
 
-            TimerManager.ServerTimeUpdate += this.OnServerTimeUpdate;
+            MM_Client.TimerManager.ServerTimeUpdate += this.OnServerTimeUpdate;
 
-			PlayerManager.ChangeCashEvent += this.ChangeChashCount;
-			PlayerManager.onChangeCashSingle += this.AddValueTimer;
+			MM_Client.PlayerManager.ChangeCashEvent += this.ChangeChashCount;
+			MM_Client.PlayerManager.onChangeCashSingle += this.AddValueTimer;
 
-			PlayerManager.ChangeCurrentBirdEvent += this.ChangeBirdEventHandler;
+			MM_Client.PlayerManager.ChangeCurrentBirdEvent += this.ChangeBirdEventHandler;
 
-			PlayerManager.AddedNewMessageEvent += this.NewMessageAdded;
+			MM_Client.PlayerManager.AddedNewMessageEvent += this.NewMessageAdded;
 
-			PlayerManager.MessagesRemoved += this.NewMessageAdded;
-			NetworkManager.Event_NewChatMsg += this.NewMessageAdded;
+			MM_Client.PlayerManager.MessagesRemoved += this.NewMessageAdded;
+			MM_Client.NetworkManager.Event_NewChatMsg += this.NewMessageAdded;
 
 			CheckScene();
 
@@ -121,8 +121,8 @@ namespace CockFighter.Client
 
 		public void ChangeChashCount(object data)
 		{
-			_textCashValue.text = Utilites.GetComaFormat(PlayerManager.GetPlayerData.Dollars);
-			_textFCValue.text = Utilites.GetComaFormat(Mathf.RoundToInt(PlayerManager.GetPlayerData.FC));
+			_textCashValue.text = Utilites.GetComaFormat(MM_Client.PlayerManager.GetPlayerData.Dollars);
+			_textFCValue.text = Utilites.GetComaFormat(Mathf.RoundToInt(MM_Client.PlayerManager.GetPlayerData.FC));
 		}
 
 		public void Hide()
@@ -132,35 +132,35 @@ namespace CockFighter.Client
 
 			_popUp.SetActive(false);
 
-			PlayerManager.ChangeCashEvent -= this.ChangeChashCount;
-			PlayerManager.ChangeCurrentBirdEvent -= this.ChangeBirdEventHandler;
-			PlayerManager.onChangeCashSingle -= this.AddValueTimer;
-			PlayerManager.AddedNewMessageEvent -= this.NewMessageAdded;
+			MM_Client.PlayerManager.ChangeCashEvent -= this.ChangeChashCount;
+			MM_Client.PlayerManager.ChangeCurrentBirdEvent -= this.ChangeBirdEventHandler;
+			MM_Client.PlayerManager.onChangeCashSingle -= this.AddValueTimer;
+			MM_Client.PlayerManager.AddedNewMessageEvent -= this.NewMessageAdded;
 
-			TimerManager.ServerTimeUpdate -= this.OnServerTimeUpdate;
+			MM_Client.TimerManager.ServerTimeUpdate -= this.OnServerTimeUpdate;
 
-            PlayerManager.MessagesRemoved -= this.NewMessageAdded;
-            NetworkManager.Event_NewChatMsg -= this.NewMessageAdded;
+            MM_Client.PlayerManager.MessagesRemoved -= this.NewMessageAdded;
+            MM_Client.NetworkManager.Event_NewChatMsg -= this.NewMessageAdded;
 		}
 
 		private void AddValueTimer(bool isFC, int FinishValue)
 		{
-            TimerManager.StopTimer(this.MoveFnCPanel);
-            TimerManager.StopTimer(this.DrawValue);
-            TimerManager.StopTimer(this.Delay);
+            MM_Client.TimerManager.StopTimer(this.MoveFnCPanel);
+            MM_Client.TimerManager.StopTimer(this.DrawValue);
+            MM_Client.TimerManager.StopTimer(this.Delay);
 
             if (!isFC)
 			{
-                if (currentCashValue <= PlayerManager.GetPlayerData.Dollars)
+                if (currentCashValue <= MM_Client.PlayerManager.GetPlayerData.Dollars)
                 {
-                    currentCashValue = PlayerManager.GetPlayerData.Dollars;
+                    currentCashValue = MM_Client.PlayerManager.GetPlayerData.Dollars;
                 }
 			}
 			else
 			{
-				if (currentCashValue <= PlayerManager.GetPlayerData.FC)
+				if (currentCashValue <= MM_Client.PlayerManager.GetPlayerData.FC)
 				{
-					currentCashValue = PlayerManager.GetPlayerData.FC;
+					currentCashValue = MM_Client.PlayerManager.GetPlayerData.FC;
 				}
             }
 
@@ -190,7 +190,7 @@ namespace CockFighter.Client
 			soundValue = currentCashValue;
 			timeShow = 0;
 
-            TimerManager.AddTimer(this.MoveFnCPanel, new object[] { true, input, number, CountingTime});
+            MM_Client.TimerManager.AddTimer(this.MoveFnCPanel, new object[] { true, input, number, CountingTime});
 		}
 
 		private void MoveFnCPanel(object[] param)
@@ -213,8 +213,8 @@ namespace CockFighter.Client
 					}
 					else
 					{
-                        TimerManager.StopTimer(this.MoveFnCPanel);
-                        TimerManager.AddTimer(this.DrawValue, param);
+                        MM_Client.TimerManager.StopTimer(this.MoveFnCPanel);
+                        MM_Client.TimerManager.AddTimer(this.DrawValue, param);
 					}
 				}
 			}
@@ -230,7 +230,7 @@ namespace CockFighter.Client
 					{
 						panelFCnCashRect.anchoredPosition = new Vector3(0, 360, 0);
 
-                        TimerManager.StopTimer(this.MoveFnCPanel);
+                        MM_Client.TimerManager.StopTimer(this.MoveFnCPanel);
 					}
 				}
 			}
@@ -243,7 +243,7 @@ namespace CockFighter.Client
 			if (currentCashValue >= buf)
 			{
 				soundValue = currentCashValue;
-				SoundManager.PlaySound(SFXCode.IncomeTallyingUp);
+				MM_Client.SoundManager.PlaySound(SFXCode.IncomeTallyingUp);
 			}
 
 			currentCashValue += ((float)param[3] * Time.unscaledDeltaTime) * 50;
@@ -256,19 +256,19 @@ namespace CockFighter.Client
 
 				((Text)param[1]).text = Utilites.GetComaFormat((int)currentCashValue);
 
-                TimerManager.StopTimer(this.DrawValue);
-                TimerManager.AddTimer(this.Delay, null, 2f, false);
+                MM_Client.TimerManager.StopTimer(this.DrawValue);
+                MM_Client.TimerManager.AddTimer(this.Delay, null, 2f, false);
 			}
 		}
 
 		private void Delay(object[] param)
 		{
-            TimerManager.AddTimer(this.MoveFnCPanel, new object[] { false });
+            MM_Client.TimerManager.AddTimer(this.MoveFnCPanel, new object[] { false });
 		}
 
 		private void CheckScene()
 		{
-			if (StateManager.Scene == Scene.SCENE_TUTORIAL)
+			if (MM_Client.StateManager.Scene == Scene.SCENE_TUTORIAL)
 			{
 				_buttonGlobe.interactable = false;
 			}
@@ -289,7 +289,7 @@ namespace CockFighter.Client
 				}
 				else
 				{
-					TimerManager.StopTimer(this.TransformMenuShowHide);
+					MM_Client.TimerManager.StopTimer(this.TransformMenuShowHide);
 					_menuShowHide.localPosition = new Vector3(_hideTransform, 0, 0);
 					_imageFade.color = new Color(0, 0, 0, 0);
 					_imageFade.gameObject.SetActive(false);
@@ -304,7 +304,7 @@ namespace CockFighter.Client
 				}
 				else
 				{
-					TimerManager.StopTimer(this.TransformMenuShowHide);
+					MM_Client.TimerManager.StopTimer(this.TransformMenuShowHide);
 					_menuShowHide.localPosition = new Vector3(_showTransform, 0, 0);
 					_imageFade.color = new Color(0, 0, 0, 0.8f);
 				}
@@ -312,7 +312,7 @@ namespace CockFighter.Client
 
 			_redPointAnimation.SetActive(false);
 
-			if (PlayerManager.GetPlayerData.isTutorComplete)
+			if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
 			{
 				_buttonMessage.interactable = true;
 				_buttonFcIcon.interactable = true;
@@ -336,30 +336,30 @@ namespace CockFighter.Client
 
 		private void OnClickMessage()
 		{
-            SoundManager.StopAllMusicAndSound();
-			SoundManager.PlaySound(SFXCode.NavigationButtonV1);
+            MM_Client.SoundManager.StopAllMusicAndSound();
+			MM_Client.SoundManager.PlaySound(SFXCode.NavigationButtonV1);
 
-            StateManager.ChangeApplicationState(ApplicationState.STATE_MENU_MESSAGE);
+            MM_Client.StateManager.ChangeApplicationState(ApplicationState.STATE_MENU_MESSAGE);
 		}
 
 		public void OnClickGlobe(bool state)
 		{
-			SoundManager.StopAllMusicAndSound();
-			SoundManager.PlaySound(SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.StopAllMusicAndSound();
+			MM_Client.SoundManager.PlaySound(SFXCode.NavigationButtonV1);
 
 			if (state)
 			{
-				GameManager.lastCoordinates = Vector2.zero;
+				MM_Client.GameManager.lastCoordinates = Vector2.zero;
 			}
 
-			switch (StateManager.AppState)
+			switch (MM_Client.StateManager.AppState)
 			{
 				case ApplicationState.STATE_MENU_GLOBE:
 				case ApplicationState.STATE_MENU_COLONY_VIEW_PAGE:
 					{
-						UIManager.ShowPage(UIElementEnum.PAGE_GLOBE_VIEW);
-						UIManager.ShowPopup(UIElementEnum.POPUP_MENU);
-						UIManager.ShowPopup(UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN);
+						MM_Client.UIManager.ShowPage(UIElementEnum.PAGE_GLOBE_VIEW);
+						MM_Client.UIManager.ShowPopup(UIElementEnum.POPUP_MENU);
+						MM_Client.UIManager.ShowPopup(UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN);
 
 						this.OnClickHideMenu();
 					}
@@ -367,12 +367,12 @@ namespace CockFighter.Client
 
 				default:
 					{
-						if (StateManager.AppState == ApplicationState.STATE_MENU_PROGRAM)
+						if (MM_Client.StateManager.AppState == ApplicationState.STATE_MENU_PROGRAM)
 						{
-							PlayerManager.GetCurrentBirdModel().GetComponentInChildren<ParticlesTransform>().DisActivate();
+							MM_Client.PlayerManager.GetCurrentBirdModel().GetComponentInChildren<ParticlesTransform>().DisActivate();
 						}
-						UIManager.ShowPopup(UIElementEnum.POPUP_LOADING);
-						TimerManager.AddTimer(this.WaitLoad, null, 0.1f, false);
+						MM_Client.UIManager.ShowPopup(UIElementEnum.POPUP_LOADING);
+						MM_Client.TimerManager.AddTimer(this.WaitLoad, null, 0.1f, false);
 					}
 					break;
 			}
@@ -380,21 +380,21 @@ namespace CockFighter.Client
 
 		private void WaitLoad(object[] param)
 		{
-			StateManager.ChangeApplicationState(ApplicationState.STATE_MENU_GLOBE);
+			MM_Client.StateManager.ChangeApplicationState(ApplicationState.STATE_MENU_GLOBE);
 		}
 
 		private void OnClickHome()
 		{
-			if (PlayerManager.GetPlayerData.isTutorComplete)
+			if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
 			{
 				
-				if (StateManager.AppState != ApplicationState.STATE_MENU_WORKSHOP)
+				if (MM_Client.StateManager.AppState != ApplicationState.STATE_MENU_WORKSHOP)
 				{
-					SoundManager.StopAllMusicAndSound();
+					MM_Client.SoundManager.StopAllMusicAndSound();
 
 					if (GameObject.Find("VsScreenPopUp"))
 					{
-						GameManager.SetLastPages(
+						MM_Client.GameManager.SetLastPages(
 							new List<UIElementEnum>(){
 								UIElementEnum.POPUP_MENU,
 								UIElementEnum.POPUP_VS_SCREEN,
@@ -406,102 +406,102 @@ namespace CockFighter.Client
 					}
 					else
 					{
-						GameManager.lastCoordinates = Vector2.zero;
+						MM_Client.GameManager.lastCoordinates = Vector2.zero;
 					}
 
-					StateManager.ChangeApplicationState(ApplicationState.STATE_MENU_WORKSHOP);
+					MM_Client.StateManager.ChangeApplicationState(ApplicationState.STATE_MENU_WORKSHOP);
 				}
 				else
 				{
-                    SoundManager.StopAllMusicAndSound();
-					UIManager.ShowPage(UIElementEnum.POPUP_WORKSHOP);
-					UIManager.ShowPopup(UIElementEnum.POPUP_MENU);
-					UIManager.ShowPopup(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
-					UIManager.ShowPopup(UIElementEnum.PAGE_BIRD);
+                    MM_Client.SoundManager.StopAllMusicAndSound();
+					MM_Client.UIManager.ShowPage(UIElementEnum.POPUP_WORKSHOP);
+					MM_Client.UIManager.ShowPopup(UIElementEnum.POPUP_MENU);
+					MM_Client.UIManager.ShowPopup(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
+					MM_Client.UIManager.ShowPopup(UIElementEnum.PAGE_BIRD);
 
 					this.OnClickHideMenu();
 				}
 			}
 			else
 			{
-				if (PlayerManager.GetPlayerData.tutorPart == (int)TutorialStep.PROGRAM_HOW_TO)
+				if (MM_Client.PlayerManager.GetPlayerData.tutorPart == (int)TutorialStep.PROGRAM_HOW_TO)
 				{
-					((TutorialPopUp)UIManager.GetElement(UIElementEnum.POPUP_TUTORIAL)).BeforeLoadProgrammTutor();
+					((TutorialPopUp)MM_Client.UIManager.GetElement(UIElementEnum.POPUP_TUTORIAL)).BeforeLoadProgrammTutor();
 				}
-				else if (PlayerManager.GetPlayerData.tutorPart == (int)TutorialStep.TUTOR_WORKSHOP)
+				else if (MM_Client.PlayerManager.GetPlayerData.tutorPart == (int)TutorialStep.TUTOR_WORKSHOP)
 				{
-					((TutorialPopUp)UIManager.GetElement(UIElementEnum.POPUP_TUTORIAL)).WorkShopTutor();
+					((TutorialPopUp)MM_Client.UIManager.GetElement(UIElementEnum.POPUP_TUTORIAL)).WorkShopTutor();
 				}
 			}
 		}
 
 		public void OnClickShowMenu()
 		{
-			SoundManager.PlaySound(SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.PlaySound(SFXCode.NavigationButtonV1);
 
-            OnServerTimeUpdate(TimerManager.ServerTime);
+            OnServerTimeUpdate(MM_Client.TimerManager.ServerTime);
 
 			_buttonShow.gameObject.SetActive(false);
 			_imageFade.gameObject.SetActive(true);
 
-            TimerManager.StopTimer(this.TransformMenuShowHide);
-            TimerManager.AddTimer(this.TransformMenuShowHide, new object[] { true }, 0.001f);
+            MM_Client.TimerManager.StopTimer(this.TransformMenuShowHide);
+            MM_Client.TimerManager.AddTimer(this.TransformMenuShowHide, new object[] { true }, 0.001f);
 			
 		}
 
 		public void OnClickHideMenu()
 		{
-			SoundManager.PlaySound(SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.PlaySound(SFXCode.NavigationButtonV1);
 
 			_buttonShow.gameObject.SetActive(true);
 
-            TimerManager.StopTimer(this.TransformMenuShowHide);
-            TimerManager.AddTimer(this.TransformMenuShowHide, new object[] { false }, 0.001f);
+            MM_Client.TimerManager.StopTimer(this.TransformMenuShowHide);
+            MM_Client.TimerManager.AddTimer(this.TransformMenuShowHide, new object[] { false }, 0.001f);
 		}
 
 		private void OnClickFcIcon()
 		{
-			SoundManager.PlaySound(SFXCode.NavigationButtonV1);
-			UIManager.ShowPopup(UIElementEnum.POPUP_FC_STORE);
+			MM_Client.SoundManager.PlaySound(SFXCode.NavigationButtonV1);
+			MM_Client.UIManager.ShowPopup(UIElementEnum.POPUP_FC_STORE);
 		}
 
 		private void OnClickDollarIcon()
 		{
-			SoundManager.PlaySound(SFXCode.NavigationButtonV1);
-			UIManager.ShowPopup(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD);
+			MM_Client.SoundManager.PlaySound(SFXCode.NavigationButtonV1);
+			MM_Client.UIManager.ShowPopup(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD);
 		}
 
 		private void OnClickPlusEnergy()
 		{
-			SoundManager.PlaySound(SFXCode.NavigationButtonV1);
-			UIManager.ShowPopup(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH);
+			MM_Client.SoundManager.PlaySound(SFXCode.NavigationButtonV1);
+			MM_Client.UIManager.ShowPopup(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH);
 		}
 
 		private void OnClickCrownIcon()
 		{
-			SoundManager.PlaySound(SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.PlaySound(SFXCode.NavigationButtonV1);
 		}
 
 		private void OnClickFcPlus()
 		{
-			SoundManager.PlaySound(SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.PlaySound(SFXCode.NavigationButtonV1);
 		}
 
 		private void OnClickSettings()
 		{
-			SoundManager.PlaySound(SFXCode.NavigationButtonV1);
-			UIManager.ShowPopup(UIElementEnum.POPUP_SETTINGS);
+			MM_Client.SoundManager.PlaySound(SFXCode.NavigationButtonV1);
+			MM_Client.UIManager.ShowPopup(UIElementEnum.POPUP_SETTINGS);
 		}
 
 		private void OnClickGoToColony()
 		{
-			GameManager.lastCoordinates = Vector2.zero;
-			StateManager.ChangeApplicationState(ApplicationState.STATE_MENU_COLONY_VIEW_PAGE);
+			MM_Client.GameManager.lastCoordinates = Vector2.zero;
+			MM_Client.StateManager.ChangeApplicationState(ApplicationState.STATE_MENU_COLONY_VIEW_PAGE);
 		}
 
 		public void CheckButtons()
 		{
-			switch (StateManager.AppState)
+			switch (MM_Client.StateManager.AppState)
 			{
 				case ApplicationState.NONE:
 				case ApplicationState.STATE_START_LOADING:
@@ -530,7 +530,7 @@ namespace CockFighter.Client
 				case ApplicationState.STATE_MENU_TRAINING_UPGRADE:
 				case ApplicationState.STATE_MENU_SPONSORS:
 					{
-						if (GameManager.EnteredColonyID == -1)
+						if (MM_Client.GameManager.EnteredColonyID == -1)
 						{
 							_buttonColony.gameObject.SetActive(false);
 							_buttonBackColony.gameObject.SetActive(false);
@@ -542,8 +542,8 @@ namespace CockFighter.Client
 							_buttonBackColony.gameObject.SetActive(true);
 							_buttonHome.gameObject.SetActive(false);
 
-							_textColonyIndex.text = (GameManager.EnteredColonyID + 1).ToString();
-							_textColonyIndexOtherBtn.text = (GameManager.EnteredColonyID + 1).ToString();
+							_textColonyIndex.text = (MM_Client.GameManager.EnteredColonyID + 1).ToString();
+							_textColonyIndexOtherBtn.text = (MM_Client.GameManager.EnteredColonyID + 1).ToString();
 						}
 						
 					}
@@ -621,7 +621,7 @@ namespace CockFighter.Client
 			_newMessagePoint = _popUp.transform.Find("Panel_Menu/Panel_Transform/VerticalGroup_MenusButton/Panel_MenuButtonsMessageIcon/Image_YellowPoint").gameObject;
 			_messageCountText = _popUp.transform.Find("Panel_Menu/Panel_Transform/VerticalGroup_MenusButton/Panel_MenuButtonsMessageIcon/Text_NewMessageScore").GetComponent<Text>();
 
-			if (PlayerManager.GetPlayerData.globalMassagesPack != null)
+			if (MM_Client.PlayerManager.GetPlayerData.globalMassagesPack != null)
 			{
 				UpdateMessages();
 			}
@@ -629,11 +629,11 @@ namespace CockFighter.Client
 
         private void ChangeBirdEventHandler(object newData)
 		{
-            OnServerTimeUpdate(TimerManager.ServerTime);
-            _textEnergyCount.text = (PlayerManager.GetCurrentBird.currentPower >= 1000 ? ((float)PlayerManager.GetCurrentBird.currentPower / 1000.0f).ToString() + 'K' : PlayerManager.GetCurrentBird.currentPower.ToString()) +
-                                    '/' + (PlayerManager.GetCurrentBird.power >= 1000 ? ((float)PlayerManager.GetCurrentBird.power / 1000.0f).ToString() + 'K' : PlayerManager.GetCurrentBird.power.ToString());
+            OnServerTimeUpdate(MM_Client.TimerManager.ServerTime);
+            _textEnergyCount.text = (MM_Client.PlayerManager.GetCurrentBird.currentPower >= 1000 ? ((float)MM_Client.PlayerManager.GetCurrentBird.currentPower / 1000.0f).ToString() + 'K' : MM_Client.PlayerManager.GetCurrentBird.currentPower.ToString()) +
+                                    '/' + (MM_Client.PlayerManager.GetCurrentBird.power >= 1000 ? ((float)MM_Client.PlayerManager.GetCurrentBird.power / 1000.0f).ToString() + 'K' : MM_Client.PlayerManager.GetCurrentBird.power.ToString());
 
-			_fillImageFront.fillAmount = PlayerManager.GetCurrentBird.currentPower == 0 ? 0 : (float)PlayerManager.GetCurrentBird.currentPower / (float)PlayerManager.GetCurrentBird.power;
+			_fillImageFront.fillAmount = MM_Client.PlayerManager.GetCurrentBird.currentPower == 0 ? 0 : (float)MM_Client.PlayerManager.GetCurrentBird.currentPower / (float)MM_Client.PlayerManager.GetCurrentBird.power;
         }
 
 		private void AddedNewMessageEventGandler(object newData)
@@ -655,27 +655,27 @@ namespace CockFighter.Client
 
         public void Dispose()
 		{
-			PlayerManager.ChangeCashEvent -= this.ChangeChashCount;
-			PlayerManager.ChangeCurrentBirdEvent -= this.ChangeBirdEventHandler;
-			PlayerManager.onChangeCashSingle -= this.AddValueTimer;
-			PlayerManager.AddedNewMessageEvent -= this.NewMessageAdded;
+			MM_Client.PlayerManager.ChangeCashEvent -= this.ChangeChashCount;
+			MM_Client.PlayerManager.ChangeCurrentBirdEvent -= this.ChangeBirdEventHandler;
+			MM_Client.PlayerManager.onChangeCashSingle -= this.AddValueTimer;
+			MM_Client.PlayerManager.AddedNewMessageEvent -= this.NewMessageAdded;
 
-			TimerManager.StopTimer(this.MoveFnCPanel);
-			TimerManager.StopTimer(this.DrawValue);
-			TimerManager.StopTimer(this.WaitLoad);
-			TimerManager.StopTimer(this.TransformMenuShowHide);
+			MM_Client.TimerManager.StopTimer(this.MoveFnCPanel);
+			MM_Client.TimerManager.StopTimer(this.DrawValue);
+			MM_Client.TimerManager.StopTimer(this.WaitLoad);
+			MM_Client.TimerManager.StopTimer(this.TransformMenuShowHide);
 
-			TimerManager.ServerTimeUpdate -= this.OnServerTimeUpdate;
+			MM_Client.TimerManager.ServerTimeUpdate -= this.OnServerTimeUpdate;
 
-			PlayerManager.MessagesRemoved -= this.NewMessageAdded;
-			NetworkManager.Event_NewChatMsg -= this.NewMessageAdded;
+			MM_Client.PlayerManager.MessagesRemoved -= this.NewMessageAdded;
+			MM_Client.NetworkManager.Event_NewChatMsg -= this.NewMessageAdded;
 
-			TimerManager.StopTimer(this.FillTimerPOwer);
+			MM_Client.TimerManager.StopTimer(this.FillTimerPOwer);
 		}
 
 		private void NewMessageAdded(object newData)
 		{
-			if (PlayerManager.GetPlayerData.globalMassagesPack != null)
+			if (MM_Client.PlayerManager.GetPlayerData.globalMassagesPack != null)
 			{
 				UpdateMessages();
 			}
@@ -683,7 +683,7 @@ namespace CockFighter.Client
 
 		public void UpdateMessages()
 		{
-			List<GlobalMessage> _messages = PlayerManager.GetPlayerData.globalMassagesPack.packOfGlobalMessages;
+			List<GlobalMessage> _messages = MM_Client.PlayerManager.GetPlayerData.globalMassagesPack.packOfGlobalMessages;
 			int waitingKeeper = 0;
 
 			for (int i = 0; i < _messages.Count; i++)
@@ -722,25 +722,25 @@ namespace CockFighter.Client
 
 		private void OnServerTimeUpdate(System.DateTime serverTime)
 		{
-			if (PlayerManager.GetCurrentBird.power != PlayerManager.GetCurrentBird.currentPower)
+			if (MM_Client.PlayerManager.GetCurrentBird.power != MM_Client.PlayerManager.GetCurrentBird.currentPower)
 			{
-				if (!CooldownManager.CheckCooldownElementId(PlayerManager.GetCurrentBird.birdType + "Refill"))
+				if (!MM_Client.CooldownManager.CheckCooldownElementId(MM_Client.PlayerManager.GetCurrentBird.birdType + "Refill"))
 				{
-					PlayerManager.GetCurrentBird.StartRefillPower();
+					MM_Client.PlayerManager.GetCurrentBird.StartRefillPower();
 				}
 			}
 
-            if (PlayerManager.GetCurrentBird.currentPower < 0)
+            if (MM_Client.PlayerManager.GetCurrentBird.currentPower < 0)
             {
-                DebugManager.Log("Got Current power below zero --> check cp:" + PlayerManager.GetCurrentBird.currentPower);
+                MM_Client.DebugManager.Log("Got Current power below zero --> check cp:" + MM_Client.PlayerManager.GetCurrentBird.currentPower);
             }
             
-            _textEnergyCount.text = (PlayerManager.GetCurrentBird.currentPower < 0? "0" : PlayerManager.GetCurrentBird.currentPower.ToString()) + '/' + PlayerManager.GetCurrentBird.power;
+            _textEnergyCount.text = (MM_Client.PlayerManager.GetCurrentBird.currentPower < 0? "0" : MM_Client.PlayerManager.GetCurrentBird.currentPower.ToString()) + '/' + MM_Client.PlayerManager.GetCurrentBird.power;
 
-			_fillImageFront.fillAmount = PlayerManager.GetCurrentBird.currentPower == 0 ? 0 : (float)PlayerManager.GetCurrentBird.currentPower / (float)PlayerManager.GetCurrentBird.power;
+			_fillImageFront.fillAmount = MM_Client.PlayerManager.GetCurrentBird.currentPower == 0 ? 0 : (float)MM_Client.PlayerManager.GetCurrentBird.currentPower / (float)MM_Client.PlayerManager.GetCurrentBird.power;
 			_fillImage.fillAmount = 1 - currentTime / 60 + 0.4f / 12;
 
-			if (PlayerManager.GetCurrentBird.currentPower == PlayerManager.GetCurrentBird.power)
+			if (MM_Client.PlayerManager.GetCurrentBird.currentPower == MM_Client.PlayerManager.GetCurrentBird.power)
 			{
 				_panelNextUnit.SetActive(false);
 				_buttonPlusEnergy.gameObject.SetActive(false);
@@ -749,27 +749,27 @@ namespace CockFighter.Client
 			{
                 _panelNextUnit.SetActive(true);
 
-                if (PlayerManager.GetCurrentBird.pointOverTime < TimerManager.ServerTime)
+                if (MM_Client.PlayerManager.GetCurrentBird.pointOverTime < MM_Client.TimerManager.ServerTime)
                 {
-                    PlayerManager.GetCurrentBird.CheckBirdsPower();
+                    MM_Client.PlayerManager.GetCurrentBird.CheckBirdsPower();
                 }
 
-				int innerTimer = (int)(PlayerManager.GetCurrentBird.pointOverTime - TimerManager.ServerTime).TotalSeconds;
-				if ((int)(PlayerManager.GetCurrentBird.pointOverTime - TimerManager.ServerTime).TotalSeconds < 0)
+				int innerTimer = (int)(MM_Client.PlayerManager.GetCurrentBird.pointOverTime - MM_Client.TimerManager.ServerTime).TotalSeconds;
+				if ((int)(MM_Client.PlayerManager.GetCurrentBird.pointOverTime - MM_Client.TimerManager.ServerTime).TotalSeconds < 0)
 				{
-					PlayerManager.GetCurrentBird.StartRefillPower();
+					MM_Client.PlayerManager.GetCurrentBird.StartRefillPower();
 				}
 
-                if (PlayerManager.GetCurrentBird.pointOverTime.Year < 2000)
+                if (MM_Client.PlayerManager.GetCurrentBird.pointOverTime.Year < 2000)
                 {
-                    PlayerManager.GetCurrentBird.PointOverTimeCount(PlayerManager.GetCurrentBird.powerControllerNew.startTrainingTime);
+                    MM_Client.PlayerManager.GetCurrentBird.PointOverTimeCount(MM_Client.PlayerManager.GetCurrentBird.powerControllerNew.startTrainingTime);
                 }
 
 				int time;
-                if ((PlayerManager.GetCurrentBird.pointOverTime - TimerManager.ServerTime).TotalSeconds > 0)
+                if ((MM_Client.PlayerManager.GetCurrentBird.pointOverTime - MM_Client.TimerManager.ServerTime).TotalSeconds > 0)
 				{
-					currentTime = (int)(PlayerManager.GetCurrentBird.pointOverTime - TimerManager.ServerTime).TotalSeconds;
-					time = (int)(PlayerManager.GetCurrentBird.pointOverTime - TimerManager.ServerTime).TotalSeconds;
+					currentTime = (int)(MM_Client.PlayerManager.GetCurrentBird.pointOverTime - MM_Client.TimerManager.ServerTime).TotalSeconds;
+					time = (int)(MM_Client.PlayerManager.GetCurrentBird.pointOverTime - MM_Client.TimerManager.ServerTime).TotalSeconds;
 
                     if (time == 120)
                     {
@@ -779,21 +779,21 @@ namespace CockFighter.Client
 				}
 				else
 				{
-				    System.DateTime da = PlayerManager.GetCurrentBird.pointOverTime;
-					System.DateTime k = TimerManager.ServerTime;
-                    int a = (int)(PlayerManager.GetCurrentBird.pointOverTime - TimerManager.ServerTime).TotalSeconds;
-                    double c = (PlayerManager.GetCurrentBird.powerControllerNew.startTrainingTime.Add(System.TimeSpan.FromMinutes(1)) - TimerManager.ServerTime).TotalSeconds;
-					PlayerManager.GetCurrentBird.PointOverTimeCount(TimerManager.ServerTime);
-					System.DateTime d = PlayerManager.GetCurrentBird.pointOverTime;
-					if (60 + (int)(PlayerManager.GetCurrentBird.pointOverTime - TimerManager.ServerTime).TotalSeconds < 0)
+				    System.DateTime da = MM_Client.PlayerManager.GetCurrentBird.pointOverTime;
+					System.DateTime k = MM_Client.TimerManager.ServerTime;
+                    int a = (int)(MM_Client.PlayerManager.GetCurrentBird.pointOverTime - MM_Client.TimerManager.ServerTime).TotalSeconds;
+                    double c = (MM_Client.PlayerManager.GetCurrentBird.powerControllerNew.startTrainingTime.Add(System.TimeSpan.FromMinutes(1)) - MM_Client.TimerManager.ServerTime).TotalSeconds;
+					MM_Client.PlayerManager.GetCurrentBird.PointOverTimeCount(MM_Client.TimerManager.ServerTime);
+					System.DateTime d = MM_Client.PlayerManager.GetCurrentBird.pointOverTime;
+					if (60 + (int)(MM_Client.PlayerManager.GetCurrentBird.pointOverTime - MM_Client.TimerManager.ServerTime).TotalSeconds < 0)
 					{
-						currentTime = 60 + (int)(PlayerManager.GetCurrentBird.pointOverTime - TimerManager.ServerTime).TotalSeconds;
-						time = 60 + (int)(PlayerManager.GetCurrentBird.pointOverTime - TimerManager.ServerTime).TotalSeconds;
+						currentTime = 60 + (int)(MM_Client.PlayerManager.GetCurrentBird.pointOverTime - MM_Client.TimerManager.ServerTime).TotalSeconds;
+						time = 60 + (int)(MM_Client.PlayerManager.GetCurrentBird.pointOverTime - MM_Client.TimerManager.ServerTime).TotalSeconds;
 					}
 					else
 					{
-						currentTime = (int)(PlayerManager.GetCurrentBird.pointOverTime - TimerManager.ServerTime).TotalSeconds;
-						time = (int)(PlayerManager.GetCurrentBird.pointOverTime - TimerManager.ServerTime).TotalSeconds;
+						currentTime = (int)(MM_Client.PlayerManager.GetCurrentBird.pointOverTime - MM_Client.TimerManager.ServerTime).TotalSeconds;
+						time = (int)(MM_Client.PlayerManager.GetCurrentBird.pointOverTime - MM_Client.TimerManager.ServerTime).TotalSeconds;
 					}
 
                     if (time == 120)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LordaVel;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SocialPlatforms;
@@ -190,7 +189,7 @@ namespace CockFighter.Client
 		{
 			for (int i = 0; i < _titlesLogos.Count; i++) 
 			{
-				if (GameManager.EnteredColonyID == i)
+				if (MM_Client.GameManager.EnteredColonyID == i)
 				{
 					_titlesLogos [i].SetActive (true);  
 				}else
@@ -215,12 +214,12 @@ namespace CockFighter.Client
 
 		public void Show() 
 		{
-			GameManager.Event_ChangeTitleHolder += ChangeTitleHolder;
-			TimerManager.ServerTimeUpdate += OnServerTimeUpdate;
+			MM_Client.GameManager.Event_ChangeTitleHolder += ChangeTitleHolder;
+			MM_Client.TimerManager.ServerTimeUpdate += OnServerTimeUpdate;
 
 			_panelSetRisk.SetActive (false);
 
-			Title title = PlayerManager.GetPlayerData.Colonies [GameManager.EnteredColonyID].titles [GameManager.EnteredTitle];
+			Title title = MM_Client.PlayerManager.GetPlayerData.Colonies [MM_Client.GameManager.EnteredColonyID].titles [MM_Client.GameManager.EnteredTitle];
 
             float incom = title.income * 3;
 
@@ -237,7 +236,7 @@ namespace CockFighter.Client
 
 		public void ChangeTitleHolder(PlayerLight oldHolder = null, PlayerLight newHolder = null)
 		{
-			Title title = PlayerManager.GetPlayerData.Colonies [GameManager.EnteredColonyID].titles [GameManager.EnteredTitle];
+			Title title = MM_Client.PlayerManager.GetPlayerData.Colonies [MM_Client.GameManager.EnteredColonyID].titles [MM_Client.GameManager.EnteredTitle];
 
 			title.titleHolder.holdingBirdExemplar.currentHealth = title.titleHolder.holdingBirdExemplar.maxHealth;
 
@@ -245,7 +244,7 @@ namespace CockFighter.Client
 			_birdIconsPanel.SetBirdsIcons(title.titleHolder.holdingBirdExemplar);
 			_titleHolderName.text = title.titleHolder.playerName;
 			_titleHolderName1.text = title.titleHolder.playerName;
-			_buttonAcceptWager.interactable = title.titleHolder.wager>PlayerManager.GetPlayerData.FC ? false : true;
+			_buttonAcceptWager.interactable = title.titleHolder.wager>MM_Client.PlayerManager.GetPlayerData.FC ? false : true;
 			_wagerFCValue.text = title.titleHolder.wager.ToString ();
 
 			if (newHolder == null) 
@@ -273,100 +272,100 @@ namespace CockFighter.Client
 				title.isWagerAccepted = false;
 			}
 
-			OnServerTimeUpdate (TimerManager.ServerTime);
+			OnServerTimeUpdate (MM_Client.TimerManager.ServerTime);
 		}
 
 		public void Hide() 
 		{
-			GameManager.Event_ChangeTitleHolder -= ChangeTitleHolder;
-			TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
+			MM_Client.GameManager.Event_ChangeTitleHolder -= ChangeTitleHolder;
+			MM_Client.TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
 
 			_page.SetActive(false);
 		}
 
 		public void Dispose()
 		{
-			TimerManager.StopTimer(OnClicButtonkCancelCont);
-			TimerManager.StopTimer(OnClicButtonkAcceptRiskCont);
-			TimerManager.StopTimer(OnClickButtonAcceptWagerCont);
-			TimerManager.StopTimer(OnClickButtonSwapCont);
-			TimerManager.StopTimer(OnClickFightCont);
+			MM_Client.TimerManager.StopTimer(OnClicButtonkCancelCont);
+			MM_Client.TimerManager.StopTimer(OnClicButtonkAcceptRiskCont);
+			MM_Client.TimerManager.StopTimer(OnClickButtonAcceptWagerCont);
+			MM_Client.TimerManager.StopTimer(OnClickButtonSwapCont);
+			MM_Client.TimerManager.StopTimer(OnClickFightCont);
 
-			TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
-			GameManager.Event_ChangeTitleHolder -= ChangeTitleHolder;
+			MM_Client.TimerManager.ServerTimeUpdate -= OnServerTimeUpdate;
+			MM_Client.GameManager.Event_ChangeTitleHolder -= ChangeTitleHolder;
 		}
 
 		private void OnClickFight()
 		{
-			SoundManager.PlaySound (Enumerators.SFXCode.FightButton);
+			MM_Client.SoundManager.PlaySound (Enumerators.SFXCode.FightButton);
 
 			_buttonFight.GetComponent<ButtonClickAnim> ().enabled = true;
 
-			TimerManager.AddTimer (OnClickFightCont, null, 0.2f);
+			MM_Client.TimerManager.AddTimer (OnClickFightCont, null, 0.2f);
 		}
 
 		private void OnClickFightCont(object[] param)
 		{
 			Hide ();
 
-			GameManager.enemyBirdForFight = PlayerManager.GetPlayerData.Colonies [GameManager.EnteredColonyID].titles [GameManager.EnteredTitle].titleHolder.holdingBirdExemplar;
+			MM_Client.GameManager.enemyBirdForFight = MM_Client.PlayerManager.GetPlayerData.Colonies [MM_Client.GameManager.EnteredColonyID].titles [MM_Client.GameManager.EnteredTitle].titleHolder.holdingBirdExemplar;
 
-			UIManager.ShowPopup (Enumerators.UIElementEnum.POPUP_VS_SCREEN);
+			MM_Client.UIManager.ShowPopup (Enumerators.UIElementEnum.POPUP_VS_SCREEN);
 		}
 
 		private void OnClickHideMenu()
 		{
-			SoundManager.PlaySound (Enumerators.SFXCode.Cancel_CloseoutNavigation);
-			UIManager.HidePopup (Enumerators.UIElementEnum.POPUP_COLONY_SPONSORSHIP_FIGHT);
+			MM_Client.SoundManager.PlaySound (Enumerators.SFXCode.Cancel_CloseoutNavigation);
+			MM_Client.UIManager.HidePopup (Enumerators.UIElementEnum.POPUP_COLONY_SPONSORSHIP_FIGHT);
 			((ColonyViewPage)(((UIManager)GameClient.Get <IUIManager>()).GetElement(Enumerators.UIElementEnum.PAGE_COLONY_VIEW))).MoveCamera(new Vector2(0, 0), 99);
 		}
 
 		private void OnClickButtonSwap()
 		{
-			SoundManager.PlaySound (Enumerators.SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.PlaySound (Enumerators.SFXCode.NavigationButtonV1);
 
 			_buttonSwap.GetComponent<ButtonClickAnim> ().enabled = true;
 
-			TimerManager.AddTimer (OnClickButtonSwapCont, null, 0.2f);
+			MM_Client.TimerManager.AddTimer (OnClickButtonSwapCont, null, 0.2f);
 		}
 
 		private void OnClickButtonSwapCont(object[] param)
 		{
-            Title title = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[GameManager.EnteredTitle];
-            NetworkManager.Request_Swap(GameManager.EnteredColonyID, GameManager.EnteredTitle, title.titleHolder);
+            Title title = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[MM_Client.GameManager.EnteredTitle];
+            MM_Client.NetworkManager.Request_Swap(MM_Client.GameManager.EnteredColonyID, MM_Client.GameManager.EnteredTitle, title.titleHolder);
 		}
 
 		private void OnClickButtonAcceptWager()
 		{
-			SoundManager.PlaySound (Enumerators.SFXCode.start_training);
+			MM_Client.SoundManager.PlaySound (Enumerators.SFXCode.start_training);
 
 			_buttonAcceptWager.GetComponent<ButtonClickAnim> ().enabled = true;
 
-			TimerManager.AddTimer (OnClickButtonAcceptWagerCont, null, 0.2f);
+			MM_Client.TimerManager.AddTimer (OnClickButtonAcceptWagerCont, null, 0.2f);
 		}
 
 		private void OnClickButtonAcceptWagerCont(object[] param)
 		{
-			_textAcceptFCRiskValue.text = PlayerManager.GetPlayerData.Colonies [GameManager.EnteredColonyID].titles [GameManager.EnteredTitle].titleHolder.wager.ToString();
+			_textAcceptFCRiskValue.text = MM_Client.PlayerManager.GetPlayerData.Colonies [MM_Client.GameManager.EnteredColonyID].titles [MM_Client.GameManager.EnteredTitle].titleHolder.wager.ToString();
 			_panelSetRisk.SetActive (true);
 		}
 
 		private void OnClicButtonkAcceptRisk()
 		{
-			SoundManager.PlaySound (Enumerators.SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.PlaySound (Enumerators.SFXCode.NavigationButtonV1);
 
 			_buttonAcceptRisk.GetComponent<ButtonClickAnim> ().enabled = true;
 
-			TimerManager.AddTimer (OnClicButtonkAcceptRiskCont, null, 0.2f);
+			MM_Client.TimerManager.AddTimer (OnClicButtonkAcceptRiskCont, null, 0.2f);
 		}
 
 		private void OnClicButtonkAcceptRiskCont(object[] param)
 		{
-			Title title = PlayerManager.GetPlayerData.Colonies[GameManager.EnteredColonyID].titles[GameManager.EnteredTitle];
+			Title title = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].titles[MM_Client.GameManager.EnteredTitle];
 
 			title.isWagerAccepted = true;
 
-			PlayerManager.ChangeFCCount (-title.titleHolder.wager, false, false, false);
+			MM_Client.PlayerManager.ChangeFCCount (-title.titleHolder.wager, false, false, false);
 
 			_panelSetRisk.SetActive (false);
 			_buttonAcceptWager.gameObject.SetActive (false);
@@ -375,11 +374,11 @@ namespace CockFighter.Client
 
 		private void OnClicButtonkCancel()
 		{
-			SoundManager.PlaySound (Enumerators.SFXCode.Cancel_CloseoutNavigation);
+			MM_Client.SoundManager.PlaySound (Enumerators.SFXCode.Cancel_CloseoutNavigation);
 
 			_buttonCancel.GetComponent<ButtonClickAnim> ().enabled = true;
 
-			TimerManager.AddTimer (OnClicButtonkCancelCont, null, 0.2f);
+			MM_Client.TimerManager.AddTimer (OnClicButtonkCancelCont, null, 0.2f);
 		}
 
 		private void OnClicButtonkCancelCont(object[] param)
@@ -412,7 +411,7 @@ namespace CockFighter.Client
 
 		private void OnServerTimeUpdate(DateTime serverTime)
 		{
-			TimeSpan titleHoldingTimeElapsed = PlayerManager.GetPlayerData.holdingTime[GameManager.EnteredColonyID][GameManager.EnteredTitle] - serverTime;
+			TimeSpan titleHoldingTimeElapsed = MM_Client.PlayerManager.GetPlayerData.holdingTime[MM_Client.GameManager.EnteredColonyID][MM_Client.GameManager.EnteredTitle] - serverTime;
 
 			if (titleHoldingTimeElapsed.TotalSeconds >= 0)
 			{

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using LordaVel;
 using Random = UnityEngine.Random;
 using UnityEngine.EventSystems;
 
@@ -72,8 +71,8 @@ namespace CockFighter.Client
 			_emailField.onEndEdit.AddListener (delegate {OnEndEditEmail(_emailField.text);});
 			_messageField.onEndEdit.AddListener (delegate {OnEndEditMessage(_messageField.text);});
 
-			PlayerManager.ChangePlayerNameEvent += OnChangePlayerNameEvent;
-			PlayerManager.ChangePlayerUniqIDEvent += OnChangePlayerUniqIDEvent;
+			MM_Client.PlayerManager.ChangePlayerNameEvent += OnChangePlayerNameEvent;
+			MM_Client.PlayerManager.ChangePlayerUniqIDEvent += OnChangePlayerUniqIDEvent;
 
 			_imagesDots[0] = _popup.transform.Find("Image_BluePoint").GetComponent<RectTransform>();
 			_imagesDots[1] = _popup.transform.Find("Image_BluePoint (2)").GetComponent<RectTransform>();
@@ -102,8 +101,8 @@ namespace CockFighter.Client
 			key1 = false;
 			key2 = false;
 
-			_playerName.text = PlayerManager.GetPlayerData.playerName;
-			_playerTag.text = PlayerManager.GetPlayerData.uniqID;
+			_playerName.text = MM_Client.PlayerManager.GetPlayerData.playerName;
+			_playerTag.text = MM_Client.PlayerManager.GetPlayerData.uniqID;
 		}
 
 		public void Hide() 
@@ -113,19 +112,19 @@ namespace CockFighter.Client
 
 		public void Dispose()
 		{
-			PlayerManager.ChangePlayerNameEvent -= OnChangePlayerNameEvent;
-			PlayerManager.ChangePlayerUniqIDEvent -= OnChangePlayerUniqIDEvent;
+			MM_Client.PlayerManager.ChangePlayerNameEvent -= OnChangePlayerNameEvent;
+			MM_Client.PlayerManager.ChangePlayerUniqIDEvent -= OnChangePlayerUniqIDEvent;
 
-			TimerManager.StopTimer(OnClickButtonSenMessageCont);
+			MM_Client.TimerManager.StopTimer(OnClickButtonSenMessageCont);
 		}
 
 		public void OnClickButtonSenMessage()
 		{
-			SoundManager.PlaySound (Enumerators.SFXCode.NavigationButtonV1);
+			MM_Client.SoundManager.PlaySound (Enumerators.SFXCode.NavigationButtonV1);
 
 			_buttonSendMessage.GetComponent<ButtonClickAnim> ().enabled = true;
 
-			TimerManager.AddTimer (OnClickButtonSenMessageCont, null, 0.2f);
+			MM_Client.TimerManager.AddTimer (OnClickButtonSenMessageCont, null, 0.2f);
 		}
 
 		public void OnClickButtonSenMessageCont(object[] param)
@@ -133,13 +132,13 @@ namespace CockFighter.Client
 			_buttonSendMessage.interactable = false;
 			Hide ();
 
-			NetworkManager.Request_SendSupportEmail(_messageField.text, _playerName.text, _playerTag.text, _emailField.text);
+			MM_Client.NetworkManager.Request_SendSupportEmail(_messageField.text, _playerName.text, _playerTag.text, _emailField.text);
 		}
 
 		public void OnClickButtonClose()
 		{
 			Hide ();
-			SoundManager.PlaySound (Enumerators.SFXCode.Cancel_CloseoutNavigation);
+			MM_Client.SoundManager.PlaySound (Enumerators.SFXCode.Cancel_CloseoutNavigation);
 		}
 
 	
