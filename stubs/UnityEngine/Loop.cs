@@ -101,6 +101,7 @@ namespace UnityEngine
         {
             if (b.GetType().Assembly != typeof(EngineLoop).Assembly) lock (gate) behaviours.Add(b);
         }
+        public static GameObject[] Roots() { lock (gate) return roots.Where(r => !r.destroyed).ToArray(); }
         internal static void AddRoot(GameObject g) { lock (gate) if (!g.isAsset && !roots.Contains(g)) roots.Add(g); }
         internal static void RemoveRoot(GameObject g) { lock (gate) roots.Remove(g); }
 
