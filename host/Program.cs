@@ -82,7 +82,7 @@ public static class Host
         string[] parts = line.Trim().Split(new[] { ' ' }, 3);
         string verb = parts[0];
         if (verb == "quit") return false;
-        if (verb == "screen") { Console.Write(Screen()); return true; }
+        if (verb == "screen") { Console.Write("== screen ==\n" + Screen() + "== end ==\n"); return true; }
         GameObject target = parts.Length > 1 ? Existing(parts[1]) : null;
         if (target == null) { Console.WriteLine("no object " + (parts.Length > 1 ? parts[1] : "")); return true; }
         switch (verb)

@@ -384,7 +384,7 @@ namespace CockFighter
             {
                 try
                 {
-                    MM_Client.TimerManager.Th.Abort();
+                    MM_Client.TimerManager.Th.Interrupt();
                 }
                 catch (Exception e)
                 {

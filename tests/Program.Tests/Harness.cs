@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using CockFighter;
+using RUDPNetworking;
+using RUDPNetworking.NetworkingUtilites;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+// The program as a person starts it: `host server` or `host client` as a process, fed typed lines.
+public sealed class HostProcess : IDisposable
+{
+    readonly Process _process;
+    readonly List<string> _lines = new List<string>();
+    public readonly string DataDir;
+    public readonly int Port;
+
+    public HostProcess(string mode, int port, string dataDir = null)
+    {
+        Port = port;
+        DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+        var info = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "host.dll")}\" {mode} --port {port} --data \"{DataDir}\"")
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
+        };
+        _process = Process.Start(info);
+        _process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_lines) _lines.Add(e.Data); };
+        _process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (_lines) _lines.Add(e.Data); };
+        _process.BeginOutputReadLine();
+        _process.BeginErrorReadLine();
+    }
+
+    public static int FreePort()
+    {
+        using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+        {
+            socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+            return ((IPEndPoint)socket.LocalEndPoint).Port;
+        }
+    }
+
+    public string Output { get { lock (_lines) return string.Join("\n", _lines); } }
+
+    public void Send(string line) { _process.StandardInput.WriteLine(line); _process.StandardInput.Flush(); }
+
+    public bool WaitFor(string text, int seconds = 30)
+    {
+        var until = DateTime.Now.AddSeconds(seconds);
+        while (DateTime.Now < until) { if (Output.Contains(text)) return true; Thread.Sleep(100); }
+        return false;
+    }
+
+    // What the screen shows now: the host's `screen` answer.
+    public string Screen()
+    {
+        int from;
+        lock (_lines) from = _lines.Count;
+        Send("screen");
+        for (int i = 0; i < 100; i++)
+        {
+            lock (_lines)
+            {
+                var tail = _lines.Skip(from).ToList();
+                int start = tail.IndexOf("== screen =="), end = tail.IndexOf("== end ==");
+                if (start >= 0 && end > start) return string.Join("\n", tail.Skip(start + 1).Take(end - start - 1));
+            }
+            Thread.Sleep(100);
+        }
+        return "";
+    }
+
+    public bool WaitForScreen(string text, int seconds = 30)
+    {
+        var until = DateTime.Now.AddSeconds(seconds);
+        while (DateTime.Now < until) { if (Screen().Contains(text)) return true; Thread.Sleep(300); }
+        return false;
+    }
+
+    public void Quit(int seconds = 20)
+    {
+        if (_process.HasExited) return;
+        Send("quit");
+        if (!_process.WaitForExit(seconds * 1000)) _process.Kill();
+    }
+
+    public void Dispose()
+    {
+        try { Quit(); } catch (Exception) { }
+        _process.Dispose();
+    }
+}
+
+// A client speaking the game's own NetMsg over RUDPNetworking, as the phone does.
+public sealed class RawClient : IDisposable
+{
+    readonly Networker _client;
+    NetPeer _server;
+    readonly List<(NetMsg.MsgType type, string[] data)> _received = new List<(NetMsg.MsgType, string[])>();
+
+    public RawClient(int port)
+    {
+        var listener = new EventBasedNetListener();
+        listener.ConnectEvent += peer => _server = peer;
+        listener.NetworkReceiveEvent += (peer, reader) =>
+        {
+            var msg = NetMsg.ReadMsg(reader);
+            _received.Add(((NetMsg.MsgType)Enum.Parse(typeof(NetMsg.MsgType), (string)msg[0]), (string[])msg[1]));
+        };
+        _client = new Networker(listener, "Cockfighter");
+        _client.Start();
+        _client.Connect("127.0.0.1", port);
+        Poll(() => _server != null, 20);
+    }
+
+    public bool Connected => _server != null;
+
+    public void Send(NetMsg.MsgType type, params string[] data) { NetMsg.SendMsg(type, _server, data); }
+
+    // The next message of that type (waiting for it), taken from what has arrived.
+    public string[] Receive(NetMsg.MsgType type, int seconds = 15)
+    {
+        string[] found = null;
+        Poll(() =>
+        {
+            int i = _received.FindIndex(m => m.type == type);
+            if (i < 0) return false;
+            found = _received[i].data; _received.RemoveAt(i); return true;
+        }, seconds);
+        return found;
+    }
+
+    public string[] Request(NetMsg.MsgType answer, NetMsg.MsgType type, params string[] data)
+    {
+        Send(type, data);
+        return Receive(answer);
+    }
+
+    void Poll(Func<bool> done, int seconds)
+    {
+        var until = DateTime.Now.AddSeconds(seconds);
+        while (DateTime.Now < until) { _client.PollEvents(); if (done()) return; Thread.Sleep(20); }
+    }
+
+    public void Dispose() { _client.Stop(); }
+}
