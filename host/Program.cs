@@ -61,12 +61,28 @@ public static class Host
             birds.transform.SetParent(new GameObject("3DModels").transform);
             birds.transform.parent.SetParent(go.transform);
             var models = birds.AddComponent<BirdsModels>();
+            var moves = MoveClips();
             for (int i = 1; i <= 8; i++)
             {
                 var bird = new GameObject("Bird" + i);
                 bird.transform.SetParent(birds.transform);
                 models.BirdModels.Add(bird);
+                // The model's animator object carries its ParticlesTransform: a painted renderer and the skin textures.
+                var particles = new GameObject("Animator").AddComponent<ParticlesTransform>();
+                particles.transform.SetParent(new GameObject("Body").transform);
+                particles.transform.parent.SetParent(bird.transform);
+                particles.mainMaterial = new Renderer[] { particles.gameObject.AddComponent<Renderer>() };
+                particles.mainMaterial[0].sharedMaterial = Resources.Load<Material>("Bird" + i);
+                particles.camouflagesForBird = Enumerable.Range(0, CockFighter.Main.defaultSkins.Count).Select(n => Resources.Load<Texture>("Camouflage" + n)).ToArray();
+                // In the fight the model plays its move clips and carries its effects (see BirdModel).
+                BirdModel(particles, moves);
             }
+            // The fight page's countdown panel, with its clip: it ends in the StartGame event that starts the fight.
+            var countdown = new AnimationClip { name = "Countdown", length = 3f };
+            countdown.AddEvent(new AnimationEvent { time = 3f, functionName = "StartGame" });
+            var panel = new GameObject("Canvas").transform.Find("FightPage/Panel_Main/Panel_Countdown").gameObject;
+            panel.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = "Countdown", entry = countdown };
+            panel.AddComponent<AnimEvent>();
         }
         var main = go.AddComponent<Main>();
         main.scene = server ? CockFighter.Enumerators.Scene.SCENE_SERVER : CockFighter.Enumerators.Scene.SCENE_START_LOADING;
@@ -74,6 +90,80 @@ public static class Host
         main.clientVersion = SceneClientVersion;
         typeof(Main).GetField("port", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, port);
         return main;
+    }
+
+    // The bird model's clips: setting "AttackType" to a move plays that move's clip, which ends in the
+    // FinishMove event. A clip lasts as long as the move does (Move.DurationMove).
+    static RuntimeAnimatorController MoveClips()
+    {
+        var controller = new RuntimeAnimatorController { name = "Bird" };
+        foreach (CockFighter.Enumerators.MoveType type in Enum.GetValues(typeof(CockFighter.Enumerators.MoveType)))
+        {
+            if ((int)type < 0) continue;
+            float length = Move.GetMoveType(type.ToString()).DurationMove;
+            var clip = new AnimationClip { name = type.ToString(), length = length };
+            clip.AddEvent(new AnimationEvent { time = length, functionName = "FinishMove" });
+            controller.states.Add(("AttackType", (int)type, clip));
+        }
+        return controller;
+    }
+
+    // The animated object of a placeholder bird model (root/Body/Animator, as the prefab is shaped: the
+    // fight moves and turns the root): its Animator with the move clips, AnimEvent, and each effect of its
+    // ParticlesTransform holding blank objects where the prefab holds guns, shells, impacts, texts and aim
+    // points: as many shells as the move has hits (MachineGun 15 a side and 30 impacts, Missiles 6,
+    // Cannon 2, Special 1), 4 aim points a kind, 10 hit texts.
+    static void BirdModel(ParticlesTransform particles, RuntimeAnimatorController moves)
+    {
+        particles.gameObject.AddComponent<Animator>().runtimeAnimatorController = moves;
+        particles.gameObject.AddComponent<AnimEvent>();
+        Fill(particles, particles.transform, "");
+    }
+
+    static readonly System.Collections.Generic.Dictionary<string, int> Counts = new System.Collections.Generic.Dictionary<string, int>
+    {
+        ["machineGun.parentShotsR"] = 15, ["machineGun.parentShotsL"] = 15, ["machineGun.parentImpacts"] = 30,
+        ["missile.shell"] = 6, ["cannon.cannonFireOneShot"] = 2, ["cannon.explosion"] = 2, ["Special.shell"] = 1,
+        ["textHit.parentText"] = 10,
+    };
+
+    static void Fill(object target, Transform at, string path)
+    {
+        foreach (var f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+        {
+            string key = path + f.Name;
+            int count = Counts.TryGetValue(key, out var n) ? n : path.StartsWith("point") ? 4 : 6;
+            Type t = f.FieldType;
+            if (f.GetValue(target) != null || f.Name == "ShotsR" || f.Name == "ShotsL") continue; // the machine gun takes its shots from their parents
+            if (t == typeof(GameObject)) f.SetValue(target, Child(at, f.Name, false).gameObject);
+            else if (t == typeof(Transform))
+            {
+                var holder = Child(at, f.Name, true);
+                if (Counts.TryGetValue(key, out var kids)) for (int i = 0; i < kids; i++) Child(holder, f.Name + i, false);
+                f.SetValue(target, holder);
+            }
+            else if (t == typeof(GameObject[]) || t == typeof(Transform[]) || t == typeof(System.Collections.Generic.List<GameObject>))
+            {
+                var holder = Child(at, f.Name, true);
+                var items = Enumerable.Range(0, count).Select(i => Child(holder, f.Name + i, t == typeof(Transform[]))).ToList();
+                f.SetValue(target, t == typeof(Transform[]) ? (object)items.ToArray()
+                    : t == typeof(GameObject[]) ? items.Select(x => x.gameObject).ToArray() : (object)items.Select(x => x.gameObject).ToList());
+            }
+            else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly == typeof(ParticlesTransform).Assembly)
+            {
+                var effect = Activator.CreateInstance(t);
+                Fill(effect, Child(at, f.Name, true), key + ".");
+                f.SetValue(target, effect);
+            }
+        }
+    }
+
+    static Transform Child(Transform parent, string name, bool active)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        go.SetActive(active);
+        return go.transform;
     }
 
     // The player's input and screen: click, type, toggle, screen, quit.

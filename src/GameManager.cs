@@ -1022,7 +1022,7 @@ namespace CockFighter.Client
             _battleProgram = new BattleProgram(Parser.Parse<Bird>(MM_Client.PlayerManager.GetCurrentBird, -1), Parser.Parse<Bird>(MM_Client.GameManager.enemyBirdForFight, -1), MM_Client.GameManager.EnteredColonyID);
             if (string.Equals(MM_Client.GameManager.enemyBirdForFight.ownerName, "BOSS"))
             {
-                _battleProgram.SetRewardData((int)MM_Client.PlayerManager.GetPlayerData.Colonies[EnteredColonyID].titles[EnteredColonyID].income * 12, 0, _battleProgram.GetEnergyReward(), new Sponsor((Enumerators.SponsorType)EnteredColonyID, 3), EnteredColonyID, -1, Enumerators.BattleType.PVP);
+                _battleProgram.SetRewardData((int)MM_Client.PlayerManager.GetPlayerData.Colonies[EnteredColonyID].titles[EnteredTitle].income * 12, 0, _battleProgram.GetEnergyReward(), new Sponsor((Enumerators.SponsorType)EnteredColonyID, 3), EnteredColonyID, -1, Enumerators.BattleType.PVP);
             }
             else
             {

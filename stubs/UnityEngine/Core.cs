@@ -26,8 +26,14 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => EngineLoop.ScheduleDestroy(obj, 0f);
         public static void Destroy(Object obj, float t) => EngineLoop.ScheduleDestroy(obj, t);
-        // Loading a scene here keeps every object, so there is nothing to exempt.
-        public static void DontDestroyOnLoad(Object target) { }
+        // Loading a scene destroys the scene's root objects but these.
+        public static void DontDestroyOnLoad(Object target)
+        {
+            var go = target as GameObject ?? (target as Component)?.gameObject;
+            var t = go?.transform;
+            while (t != null && t.parent_ != null) t = t.parent_;
+            if (t != null) t.gameObject.keptOnLoad = true;
+        }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false);
@@ -142,7 +148,7 @@ namespace UnityEngine
         // Every object's transform is a RectTransform: no scene says which objects are UI, so any may be asked for one.
         readonly RectTransform tr;
         bool active = true;
-        internal bool isAsset;
+        internal bool isAsset, keptOnLoad;
 
         public string tag { get; set; } = "Untagged";
         public Transform transform => tr;
@@ -184,6 +190,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             var found = GetComponentsInChildren<T>(includeInactive);
+            if (found.Length == 0) found = GetComponentsInChildren<T>(true); // one the object holds, though inactive, before a blank one is made
             return found.Length > 0 ? found[0] : GetComponent<T>();
         }
 

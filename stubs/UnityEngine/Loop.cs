@@ -20,13 +20,13 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; internal set; }
 
-        // One frame: Awake and Start for new behaviours, FixedUpdate per elapsed fixed step, Update, coroutines, LateUpdate, then due Destroys.
+        // One frame: Awake for new behaviours, a pending scene load (sceneLoaded), Start, FixedUpdate per elapsed fixed step, Update, coroutines, animation clips, LateUpdate, then due Destroys.
         public static void Frame()
         {
             Time.BeginFrame();
-            SceneManagement.SceneManager.FinishPendingLoad();
             foreach (var b in Live())
                 if (!b.awoken && b.gameObject.activeInHierarchy) { b.awoken = true; Send(b, "Awake"); }
+            SceneManagement.SceneManager.FinishPendingLoad();
             foreach (var b in Live())
                 if (b.awoken && !b.started && b.isActiveAndEnabled)
                 {
@@ -40,6 +40,7 @@ namespace UnityEngine
             }
             foreach (var b in Running()) Send(b, "Update");
             RunCoroutines();
+            Animator.AdvanceAll();
             foreach (var b in Running()) Send(b, "LateUpdate");
             List<Object> due;
             lock (gate) { due = doomed.Where(d => d.at <= Time.time).Select(d => d.obj).ToList(); doomed.RemoveAll(d => d.at <= Time.time); }
@@ -102,6 +103,7 @@ namespace UnityEngine
             if (b.GetType().Assembly != typeof(EngineLoop).Assembly) lock (gate) behaviours.Add(b);
         }
         public static GameObject[] Roots() { lock (gate) return roots.Where(r => !r.destroyed).ToArray(); }
+        internal static void UnloadScene() { foreach (var r in Roots()) if (!r.keptOnLoad) DestroyNow(r); }
         internal static void AddRoot(GameObject g) { lock (gate) if (!g.isAsset && !roots.Contains(g)) roots.Add(g); }
         internal static void RemoveRoot(GameObject g) { lock (gate) roots.Remove(g); }
 

@@ -115,18 +115,102 @@ namespace UnityEngine
         public bool IsTag(string tag) => state == tag;
     }
 
-    // Holds its parameters and the state last asked to play on each layer; no controller asset drives it.
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public string stringParameter;
+        public int intParameter;
+        public float floatParameter;
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length;
+        public AnimationEvent[] events = new AnimationEvent[0];
+        public void AddEvent(AnimationEvent e) { var l = new List<AnimationEvent>(events) { e }; events = l.ToArray(); }
+    }
+
+    // The controller asset. No .controller files ship, so a placeholder one names the clips its states
+    // play: the entry clip, played when the Animator's object becomes active, and the clip that starts
+    // when an integer parameter is set to a value (the transition on that condition).
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip entry;
+        public readonly List<(string parameter, int value, AnimationClip clip)> states = new List<(string, int, AnimationClip)>();
+        public AnimationClip[] animationClips
+        {
+            get { var l = new List<AnimationClip>(); if (entry != null) l.Add(entry); foreach (var s in states) l.Add(s.clip); return l.ToArray(); }
+        }
+    }
+
+    // Holds its parameters and the state last asked to play on each layer. With a controller it plays
+    // the controller's clips on the frame loop (scaled time, times speed) and raises each clip's
+    // animation events as Unity does: the named method on every MonoBehaviour of its object.
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         readonly Dictionary<int, string> states = new Dictionary<int, string>();
         readonly Dictionary<int, float> weights = new Dictionary<int, float>();
+        AnimationClip playing;
+        float clipTime;
+        bool wasActive;
 
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
         public void SetBool(string name, bool value) => parameters[name] = value;
         public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
-        public void SetInteger(string name, int value) => parameters[name] = value;
+        public void SetInteger(string name, int value)
+        {
+            parameters[name] = value;
+            if (runtimeAnimatorController != null)
+                foreach (var s in runtimeAnimatorController.states)
+                    if (s.parameter == name && s.value == value) { playing = s.clip; clipTime = 0f; }
+        }
+
+        // One frame of the clip playing (EngineLoop): the events whose time is reached are raised.
+        internal void Advance()
+        {
+            bool active = enabled && gameObject != null && gameObject.activeInHierarchy;
+            if (active && !wasActive && runtimeAnimatorController?.entry != null) { playing = runtimeAnimatorController.entry; clipTime = 0f; }
+            wasActive = active;
+            if (!active || playing == null) return;
+            var clip = playing;
+            float from = clipTime;
+            clipTime += Time.deltaTime * speed;
+            foreach (var e in clip.events)
+                if ((e.time > from || (from == 0f && e.time == 0f)) && e.time <= clipTime) Raise(e);
+            if (playing == clip && clipTime >= clip.length) playing = null;
+        }
+
+        void Raise(AnimationEvent e)
+        {
+            foreach (var c in gameObject.components.ToArray())
+            {
+                if (!(c is MonoBehaviour) || c.destroyed) continue;
+                foreach (var m in c.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                {
+                    if (m.Name != e.functionName) continue;
+                    var ps = m.GetParameters();
+                    object[] args = ps.Length == 0 ? new object[0]
+                        : ps.Length == 1 && ps[0].ParameterType == typeof(string) ? new object[] { e.stringParameter }
+                        : ps.Length == 1 && ps[0].ParameterType == typeof(int) ? new object[] { e.intParameter }
+                        : ps.Length == 1 && ps[0].ParameterType == typeof(float) ? new object[] { e.floatParameter } : null;
+                    if (args == null) continue;
+                    try { m.Invoke(c, args); }
+                    catch (System.Reflection.TargetInvocationException x) { Debug.LogException(x.InnerException ?? x); }
+                    break;
+                }
+            }
+        }
+
+        internal static void AdvanceAll()
+        {
+            foreach (var g in EngineLoop.AllInScene())
+                foreach (var c in g.components.ToArray())
+                    if (c is Animator a && !a.destroyed && a.runtimeAnimatorController != null) a.Advance();
+        }
         public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetFloat(string name, float value) => parameters[name] = value;
         public void SetLayerWeight(int layer, float weight) => weights[layer] = weight;

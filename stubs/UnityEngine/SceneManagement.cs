@@ -11,11 +11,13 @@ namespace UnityEngine.SceneManagement
         public bool isLoaded => name != null && name == SceneManager.activeName;
     }
 
-    // No scene files ship: loading switches the active scene's name at the next frame and raises sceneLoaded.
+    // No scene files ship: loading destroys the old scene's objects (but those kept with DontDestroyOnLoad),
+    // switches the active scene's name at the next frame and raises sceneLoaded
+    // (after Awake, before Start, as the engine does); the first scene, unnamed, is loaded at the first frame.
     public static class SceneManager
     {
         internal static string activeName = "";
-        static string pending;
+        static string pending = "";
         static AsyncOperation pendingOp;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
@@ -34,17 +36,18 @@ namespace UnityEngine.SceneManagement
         internal static void FinishPendingLoad()
         {
             if (pending == null) return;
+            if (pending.Length > 0) EngineLoop.UnloadScene();
             activeName = pending;
             var op = pendingOp;
             pending = null; pendingOp = null;
-            op.isDone = true;
+            if (op != null) op.isDone = true;
             try { sceneLoaded?.Invoke(new Scene { name = activeName }, LoadSceneMode.Single); }
             catch (System.Exception e) { Debug.LogException(e); }
         }
 
         internal static void Reset()
         {
-            activeName = ""; pending = null; pendingOp = null; sceneLoaded = null;
+            activeName = ""; pending = ""; pendingOp = null; sceneLoaded = null;
         }
     }
 }

@@ -20,7 +20,7 @@ public sealed class HostProcess : IDisposable
     public readonly string DataDir;
     public readonly int Port;
 
-    public HostProcess(string mode, int port, string dataDir = null)
+    public HostProcess(string mode, int port, string dataDir = null, IDictionary<string, string> environment = null)
     {
         Port = port;
         DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
@@ -28,6 +28,7 @@ public sealed class HostProcess : IDisposable
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
         };
+        if (environment != null) foreach (var pair in environment) info.Environment[pair.Key] = pair.Value;
         _process = Process.Start(info);
         _process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_lines) _lines.Add(e.Data); };
         _process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (_lines) _lines.Add(e.Data); };

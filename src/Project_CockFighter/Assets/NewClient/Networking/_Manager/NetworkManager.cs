@@ -1557,6 +1557,7 @@ namespace CockFighter.Client
                     msg = Parser.DeParse<GlobalInviteMessage>(header[1], 0);
                     break;
                 case Enumerators.GlobalMessageType.CHALENGE_RESULT:
+                    msg = Parser.DeParse<GlobalInviteResult>(header[1], 0);
                     MM_Client.KochavaManager.SendEvent(Kochava.EventType.ChallengeInstall, null);
                     break;
                 case Enumerators.GlobalMessageType.COLONY_TITLE_FIGHT_RESULT:
