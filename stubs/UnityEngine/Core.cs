@@ -350,11 +350,11 @@ namespace UnityEngine
             return t.gameObject;
         }
 
-        // No scenes ship: a child path that is not there is created blank.
+        // No scenes ship: a child path that is not there is created blank. A trailing '/' names no further child.
         public Transform Find(string path)
         {
             var t = this;
-            foreach (var part in path.Split('/'))
+            foreach (var part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var next = t.children.FirstOrDefault(c => c.name == part && !c.destroyed);
                 if (next == null)

@@ -53,7 +53,9 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public Graphic targetGraphic { get; set; }
+        Graphic _targetGraphic;
+        // The graphic it tints: the Image on its own object, as Unity sets it when the selectable is added there.
+        public Graphic targetGraphic { get => _targetGraphic ?? (_targetGraphic = GetComponent<Image>()); set => _targetGraphic = value; }
     }
 
     public class Button : Selectable
@@ -81,12 +83,17 @@ namespace UnityEngine.UI
         string value = "";
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public Graphic placeholder { get; set; }
+        Graphic _placeholder;
+        // The field's placeholder text, its child "Placeholder" as Unity's InputField has it.
+        public Graphic placeholder { get => _placeholder ?? (_placeholder = transform.Find("Placeholder").GetComponent<Text>()); set => _placeholder = value; }
         public string text
         {
             get => value;
-            set { var v = value ?? ""; if (this.value == v) return; this.value = v; onValueChanged.Invoke(v); }
+            set { var v = value ?? ""; if (this.value == v) return; this.value = v; textComponent.text = v; onValueChanged.Invoke(v); }
         }
+        Text _textComponent;
+        // The text that shows what the field holds: its child "Text", as Unity's InputField has it.
+        public Text textComponent { get => _textComponent ?? (_textComponent = transform.Find("Text").GetComponent<Text>()); set => _textComponent = value; }
     }
 
     public class ScrollRect : UIBehaviour

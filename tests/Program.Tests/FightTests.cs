@@ -1,7 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
 using CockFighter;
 using CockFighter.Enumerators;
+using SQLite;
 using Xunit;
+using static CockFighter.NetMsg.MsgType;
 
 public class FightTests
 {
@@ -36,5 +43,164 @@ public class FightTests
         Assert.Equal((1, 0), (fight.birdPlayer.win, fight.birdPlayer.lose));
         Assert.Equal((0, 1), (fight.birdOpponent.win, fight.birdOpponent.lose));
         Assert.Equal(1, fight.birdPlayer.streak);
+    }
+
+    const string Colony = "Canvas/ColonyViewPage/";
+    const string Vs = "Canvas/VsScreenPopUp/Panel_Center/";
+
+    // A colony title: from the colony's view the player challenges its holder (entry fee on the VS screen),
+    // the fight plays to its end, the victory or loss screen shows and the server counts it; then its replay plays.
+    [Fact]
+    public void ATitleFightPlaysToItsEndCountsOnTheServerAndItsReplayPlays()
+    {
+        using (var server = Server())
+        using (var client = Players.ClientAtGlobe(server.Port, NewName("tf"), out string uid))
+        {
+            EnterColonyOne(client);
+            client.Send("click " + Colony + "Button_SponsorshipTitle1");
+            Assert.True(client.WaitForScreen("Canvas/ColonySponsorshipFightPopUp/Panel_Right/Button_Fight"), client.Output);
+            client.Send("click Canvas/ColonySponsorshipFightPopUp/Panel_Right/Button_Fight");
+            Assert.True(client.WaitForScreen(Vs + "Text_Title: SPONSORSHIP TITLE FIGHT!"), client.Output);
+            string vs = client.Screen();
+            int fee = Number(vs, Vs + "Button_Fight/Text_DollarScoreEntryFee"), prize = Number(vs, Vs + "Text_DollarScore");
+
+            bool won = Fight(client);
+
+            var player = StoredPlayer(server, uid, p => p.dollars == 10000 - fee + (won ? prize : 0));
+            Assert.Equal(10000 - fee + (won ? prize : 0), player.dollars);
+            var bird = Parser.DeParse<List<Bird>>(player.birds).First(b => b.birdType == BirdType.SmallBird);
+            Assert.Equal(won ? (1, 0) : (0, 1), (bird.win, bird.lose));
+            Assert.True(bird.currentPower < bird.power);
+            var holder = Parser.DeParse<PlayerLight>(Stored(server, "coloniesDB.bytes", db => db.Query<NetTitles>("SELECT * FROM NetTitles WHERE uniqID = ?", uid)[0].c1t1, t => true));
+            Assert.Equal(won, holder.uniqID == uid);
+
+            // the replay of the last fight plays again and comes back to the result page; nothing more is counted
+            if (!won) client.Send("click Canvas/LossPopUp/Button_Done");
+            Assert.True(client.WaitForScreen("Canvas/VictoryScreenPage/Button_ReplayFight", 30), client.Output);
+            client.Send("click Canvas/VictoryScreenPage/Button_ReplayFight");
+            Assert.True(client.WaitForScreen("Canvas/FightPage/Panel_Main/Panel_Countdown", 30), client.Output);
+            Assert.True(client.WaitForScreen("Canvas/VictoryScreenPage/Button_ReplayFight", 120), client.Output);
+            Assert.Equal(player.dollars, StoredPlayer(server, uid, p => true).dollars);
+        }
+    }
+
+    // The colony's boss: with 5 of its titles held (won from their bots on the player's old phone), and a
+    // trained bird, the player fights the boss from the colony's view, beats it and gets the boss's bird.
+    [Fact]
+    public void TheBossFoughtWithFiveTitlesHeldIsBeatenAndGivesItsBird()
+    {
+        using (var server = Server())
+        using (var client = PlayerAtGlobe(server.Port, NewName("bf"), out string uid, 5,
+            new StatsBirdData(DataSyncBirdStatType.UP_STAT_POWER, new List<int> { 400, 410, 0 }),
+            new StatsBirdData(DataSyncBirdStatType.CHANGE_FULL_VALUE_OF_HEALTH, new List<int> { 400, 400 }),
+            new StatsBirdData(DataSyncBirdStatType.UP_STAT_SPEED, new List<int> { 90, 100, 0 }),
+            new StatsBirdData(DataSyncBirdStatType.UP_STAT_ENDURANCE, new List<int> { 90, 100, 0 }),
+            new StatsBirdData(DataSyncBirdStatType.UP_STAT_ACCURACY, new List<int> { 95, 105, 0 })))
+        {
+            EnterColonyOne(client);
+            Assert.Contains(Colony + "Panel_Center/Button_Fight/Text_ScoreCrown: <color=#18FFFFFF>5</color>", client.Screen());
+            client.Send("click " + Colony + "Panel_Center/Button_Fight");
+            Assert.True(client.WaitForScreen(Vs + "Text_Title: CHAMPIONSHIP TITLE FIGHT!"), client.Output);
+            var before = StoredPlayer(server, uid, p => true);
+            string vs = client.Screen();
+            int fee = Number(vs, Vs + "Button_Fight/Text_DollarScoreEntryFee"), prize = Number(vs, Vs + "Text_DollarScore");
+
+            Assert.True(Fight(client));
+
+            var player = StoredPlayer(server, uid, p => p.birds.Contains("\"birdType\":3") && p.dollars == before.dollars - fee + prize);
+            var birds = Parser.DeParse<List<Bird>>(player.birds);
+            Assert.Contains(birds, b => b.birdType == BirdType.Boss1 && b.ownerName == player.name);
+            Assert.Equal(before.dollars - fee + prize, player.dollars);
+            Assert.Equal(Parser.DeParse<List<Bird>>(before.birds).First(b => b.birdType == BirdType.SmallBird).win + 1, birds.First(b => b.birdType == BirdType.SmallBird).win);
+            Assert.NotNull(Stored(server, "coloniesDB.bytes", db => db.Query<NetTitles>("SELECT * FROM NetTitles WHERE uniqID = ?", uid)[0].c2t1, t => t != null));
+            Assert.True(client.WaitForScreen("Canvas/NewBirdPopUp", 30), client.Output);
+        }
+    }
+
+    static HostProcess Server()
+    {
+        var server = new HostProcess("server", HostProcess.FreePort());
+        Assert.True(server.WaitFor("round fights will start", 60), server.Output);
+        return server;
+    }
+
+    static string NewName(string prefix) { return prefix + new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(5).ToArray()); }
+
+    static int Number(string screen, string path) { return int.Parse(Regex.Match(screen, Regex.Escape(path) + ": (\\d+)").Groups[1].Value); }
+
+    static void EnterColonyOne(HostProcess client)
+    {
+        client.Send("click CanvasGlobe/GlobeViewPage/Mars_model/Panel_Center1/Button_EnterThisColony");
+        Assert.True(client.WaitForScreen(Colony + "Panel_Center/Text_ColonyName: WESTMORE"), client.Output);
+    }
+
+    // Presses Fight on the VS screen and waits for the fight to play out on the fight page: true when the
+    // victory screen shows, false for the loss. The player's moves fill the energy bar one after another.
+    static bool Fight(HostProcess client)
+    {
+        client.Send("click " + Vs + "Button_Fight");
+        Assert.True(client.WaitForScreen("Canvas/FightPage/Panel_Main/Panel_Countdown", 60), client.Output);
+        var energy = new HashSet<string>();
+        string screen = "";
+        for (var until = DateTime.Now.AddSeconds(120); DateTime.Now < until && !screen.Contains("Canvas/VictoryScreenPopUp") && !screen.Contains("Canvas/LossPopUp"); Thread.Sleep(200))
+        {
+            screen = client.Screen();
+            energy.UnionWith(screen.Split('\n').Where(l => l.StartsWith("Canvas/FightPage/Panel_Main/Panel_Energy/Text_EnergyScore")));
+        }
+        Assert.True(energy.Count > 2, client.Output);
+        Assert.True(screen.Contains("Canvas/VictoryScreenPopUp") || screen.Contains("Canvas/LossPopUp"), client.Output);
+        return screen.Contains("Canvas/VictoryScreenPopUp");
+    }
+
+    // The bird sync the phone sends (SyncBirdData's fields).
+    public class BirdSync { public BirdType dataSyncBirdType; public List<StatsBirdData> dataSyncBirdObj; }
+
+    // A returning player brought onto a new client by link code (as Players.ClientAtGlobe), whose old phone
+    // first beat the bots holding colony 1's first `titles` titles and synced its small bird's trained stats.
+    static HostProcess PlayerAtGlobe(int port, string name, out string uid, int titles, params StatsBirdData[] trained)
+    {
+        using (var phone = new RawClient(port))
+        {
+            var data = phone.Request(S_SetNameResult_C, Request_SetName, name, "", "", "");
+            uid = data[1];
+            var bird = Parser.DeParse<List<Bird>>(data[7]).First(b => b.birdType == BirdType.SmallBird);
+            var me = new PlayerLight(data[0], uid, bird);
+            var bots = Parser.DeParse<Dictionary<int, List<PlayerLight>>>(data[16])[0];
+            for (int t = 0; t < titles; t++)
+            {
+                var won = new BattleProgram { birdPlayer = bird, birdOpponent = bots[t].holdingBirdExemplar, winer = bird.ownerName, battleReward = new BattleReward(), battleStats = new BattleStats(), operations = new List<Operation>() };
+                Assert.NotNull(phone.Request(S_TitleCheck_C, Request_BotFight, "0", t.ToString(), Parser.Parse(won), Parser.Parse(bots[t]), Parser.Parse(me)));
+            }
+            string sync = DataSyncType.Bird + "┼" + Parser.Parse(new BirdSync { dataSyncBirdType = BirdType.SmallBird, dataSyncBirdObj = trained.ToList() });
+            Assert.NotNull(phone.Request(SERVER_SYNC_DATA, Request_DataWasSync, uid, sync));
+            string code = phone.Request(S_CodeWasGenerated_C, Request_GenerateLinkCode, uid)[0];
+            var client = new HostProcess("client", port);
+            if (!client.WaitForScreen("Canvas/TutorialPopUp/Button_ReturningPlayer", 60)) throw new Exception(client.Output);
+            client.Send("click Canvas/TutorialPopUp/Button_ReturningPlayer");
+            client.Send("click Canvas/RetrieveDataPopUp/Panel_Cloud/Button_LinkCode");
+            client.Send("type Canvas/CodePopUp/Panel_New/InputField_Code " + code);
+            client.Send("click Canvas/CodePopUp/Panel_New/Button_Done");
+            if (!client.WaitForScreen("CanvasGlobe/GlobeViewPage", 60) || !client.WaitFor("STATE_MENU_GLOBE", 30)) throw new Exception(client.Output);
+            return client;
+        }
+    }
+
+    // What the server holds, read from its SQLite file read-only, waiting until it satisfies `ok`.
+    static T Stored<T>(HostProcess server, string file, Func<SQLiteConnection, T> read, Func<T, bool> ok)
+    {
+        var until = DateTime.Now.AddSeconds(15);
+        while (true)
+        {
+            T value;
+            using (var db = new SQLiteConnection(new SQLiteConnectionString(Path.Combine(server.DataDir, file), SQLiteOpenFlags.ReadOnly, false)))
+                value = read(db);
+            if (ok(value) || DateTime.Now > until) return value;
+            Thread.Sleep(100);
+        }
+    }
+
+    static NetPlayer StoredPlayer(HostProcess server, string uid, Func<NetPlayer, bool> ok)
+    {
+        return Stored(server, "mainDB.bytes", db => db.Query<NetPlayer>("SELECT * FROM NetPlayer WHERE uniqID = ?", uid).First(), ok);
     }
 }

@@ -10,7 +10,8 @@ namespace CockFighter
         DateTime ServerTime { get; set; }
         event DateTimeUpdate ServerTimeUpdate;
         Thread Th { get; }
-        void AddTimer(OnTimerHandler handler, object[] parameters, float time = 1f, bool loop = false, bool unscaled = false, int id = 0, int count = 0, bool fixedTime = false);
+        void AddTimer(OnTimerHandler handler, object[] parameters);
+        void AddTimer(OnTimerHandler handler, object[] parameters, float time, bool loop = false, bool unscaled = false, int id = 0, int count = 0, bool fixedTime = false);
         void StopTimer(OnTimerHandler handler);
         void StopTimer(OnTimerHandler handler, int id);
         void PauseTimer(OnTimerHandler handler, bool pause);
@@ -69,7 +70,13 @@ namespace CockFighter.Client
             }
         }
 
-        public void AddTimer(OnTimerHandler handler, object[] parameters, float time = 1f, bool loop = false, bool unscaled = false, int id = 0, int count = 0, bool fixedTime = false)
+        // Without a time the handler runs every frame until it is stopped.
+        public void AddTimer(OnTimerHandler handler, object[] parameters)
+        {
+            AddTimer(handler, parameters, 0f, true);
+        }
+
+        public void AddTimer(OnTimerHandler handler, object[] parameters, float time, bool loop = false, bool unscaled = false, int id = 0, int count = 0, bool fixedTime = false)
         {
             _timers.Add(new Timer(handler, parameters, time, loop, id, count, unscaled, fixedTime));
         }

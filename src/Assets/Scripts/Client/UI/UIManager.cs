@@ -466,6 +466,7 @@ namespace CockFighter.Client
             _elements.Add(UIElementEnum.POPUP_REPAIR, (UIElement)new RepairPopUp());
             _elements.Add(UIElementEnum.POPUP_TRAINING, (UIElement)new TrainingPopUp());
             _elements.Add(UIElementEnum.POPUP_SPONSOR_CARDS, (UIElement)new SponsorCardsPopUp());
+            _elements.Add(UIElementEnum.POPUP_SPONSOR_CARDS_BIRD, (UIElement)new SponsorCardsBirdPopUp());
             _elements.Add(UIElementEnum.PAGE_BIRD, (UIElement)new BirdPage());
             _elements.Add(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL, (UIElement)new ChooseBirdSmallScrollPopUp());
             _elements.Add(UIElementEnum.POPUP_MORE_INFO, (UIElement)new MoreInfoPopUp());

@@ -202,15 +202,15 @@ namespace CockFighter.Client
                 string birdStr = Parser.Parse<Bird>(MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournamentOpponent.holdingBirdExemplar);
                 Bird newBird = Parser.DeParse<Bird>(birdStr);
                 newBird.currentHealth = newBird.maxHealth;
-                _panelBirdOpponent.SetBirdStat(newBird);
+                _panelBirdOpponent.SetBirdStat(newBird, -1, false);
 
                 _textNameOpponent.text = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournamentOpponent.playerName;
 
-                _panelBirdPlayer.SetBirdStat(MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].reservedTournamentBird);
+                _panelBirdPlayer.SetBirdStat(MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].reservedTournamentBird, -1, false);
             }
             else
             {
-                _panelBirdPlayer.SetBirdStat(MM_Client.PlayerManager.GetCurrentBird);
+                _panelBirdPlayer.SetBirdStat(MM_Client.PlayerManager.GetCurrentBird, -1, false);
             }
 
             _buttonExitTournament.gameObject.SetActive(isOpponentDataExists);
@@ -231,7 +231,7 @@ namespace CockFighter.Client
             }
             _particleBirdsShow.SetActive(true);
 
-            _panelBirdPlayer.SetBirdStat(MM_Client.PlayerManager.GetCurrentBird);
+            _panelBirdPlayer.SetBirdStat(MM_Client.PlayerManager.GetCurrentBird, -1, false);
             MM_Client.TimerManager.AddTimer(DisableParticle, null, 1.5f);
         }
 

@@ -441,8 +441,8 @@ namespace CockFighter.Client
 				saveCopyOpponent.currentHealth = saveCopyOpponent.maxHealth;
 				saveCopyOpponent.isReserved = Enumerators.Reserved.NONE;
 
-				_panelBirdPlayer.SetBirdStat(saveCopyMy);
-				_panelBirdOpponent.SetBirdStat(saveCopyOpponent);
+				_panelBirdPlayer.SetBirdStat(saveCopyMy, -1, false);
+				_panelBirdOpponent.SetBirdStat(saveCopyOpponent, -1, false);
 
 				_birdCacheMy = _msgCache.creatorBird;
 				_birdCacheOpponent = _msgCache.opponentBird;
@@ -460,8 +460,8 @@ namespace CockFighter.Client
 				saveCopyOpponent.currentHealth = saveCopyOpponent.maxHealth;
 				saveCopyOpponent.isReserved = Enumerators.Reserved.NONE;
 
-				_panelBirdPlayer.SetBirdStat(saveCopyMy);
-				_panelBirdOpponent.SetBirdStat(saveCopyOpponent);
+				_panelBirdPlayer.SetBirdStat(saveCopyMy, -1, false);
+				_panelBirdOpponent.SetBirdStat(saveCopyOpponent, -1, false);
 
 				_birdCacheMy = _msgCache.opponentBird;
 				_birdCacheOpponent = _msgCache.creatorBird;
@@ -571,8 +571,8 @@ namespace CockFighter.Client
 			saveCopyOpponent.currentHealth = saveCopyOpponent.maxHealth;
 			saveCopyOpponent.isReserved = Enumerators.Reserved.NONE;
 
-			_panelBirdPlayer.SetBirdStat(saveCopyMy);
-			_panelBirdOpponent.SetBirdStat(saveCopyOpponent);
+			_panelBirdPlayer.SetBirdStat(saveCopyMy, -1, false);
+			_panelBirdOpponent.SetBirdStat(saveCopyOpponent, -1, false);
 			Chat chat = obj[1] as Chat;
 			UpdateChatResponce(chat);
 
