@@ -74,12 +74,52 @@ public class GlobeAndTournamentTests
         }
     }
 
+    static List<string> StoredBidders(string dataDir, Func<List<string>, bool> ok)
+    {
+        var until = DateTime.Now.AddSeconds(15);
+        while (true)
+        {
+            List<string> bidders;
+            using (var db = new SQLiteConnection(new SQLiteConnectionString(Path.Combine(dataDir, "coloniesDB.bytes"), SQLiteOpenFlags.ReadOnly, false)))
+                bidders = Parser.DeParse<List<Tournament>>(db.Query<NetColony>("SELECT * FROM NetColony WHERE name = ?", "WESTMORE")[0].tournaments)[0].bidders ?? new List<string>();
+            if (ok(bidders) || DateTime.Now > until) return bidders;
+            Thread.Sleep(100);
+        }
+    }
+
     static string NewName(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 6); }
 
     static void EnterColony1(HostProcess client)
     {
         client.Send("click CanvasGlobe/GlobeViewPage/Mars_model/Panel_Center1/Button_EnterThisColony");
         Assert.True(client.WaitForScreen(Colony1 + "Panel_Center/Text_ColonyName: WESTMORE", 20), client.Output + "\n" + client.Screen());
+    }
+
+    // Colony 1's tournament brought to its final (round 8: the holder against the challenger), written as the server
+    // stores it (NetColony.tournaments), each earlier round won by its even seat. Rounds run 3 h apart from 05:00 on the
+    // server's own clock (NetColony.SetRoundStartTime), which a restart with a shifted clock reaches only for round 1.
+    static Tournament PlayedToTheFinal(string dataDir)
+    {
+        using (var players = new SQLiteConnection(Path.Combine(dataDir, "mainDB.bytes")))
+        using (var db = new SQLiteConnection(Path.Combine(dataDir, "coloniesDB.bytes")))
+        {
+            var colony = db.Query<NetColony>("SELECT * FROM NetColony WHERE name = ?", "WESTMORE")[0];
+            var tournaments = Parser.DeParse<List<Tournament>>(colony.tournaments);
+            var t = tournaments[0];
+            for (int r = 1; r < 8; r++)
+                for (int i = 0; i < t.standings[r].Length; i++)
+                {
+                    t.standings[r - 1][2 * i + 1].isWin = 0;
+                    t.standings[r][i] = Parser.DeParse<TournStandingPlayer>(Parser.Parse(t.standings[r - 1][2 * i]));
+                }
+            var finalist = players.Query<NetPlayer>("SELECT * FROM NetPlayer WHERE uniqID = ?", t.standings[7][0].playerID)[0];
+            var bird = Parser.DeParse<List<Bird>>(finalist.birds).First(b => ((int)b.birdType).ToString() == finalist.tourn1BirdType);
+            t.challenger = new PlayerLight(finalist.name, finalist.uniqID, bird);
+            t.round = 8;
+            colony.tournaments = Parser.Parse(tournaments);
+            db.Update(colony);
+            return t;
+        }
     }
 
     [Fact]
@@ -153,6 +193,60 @@ public class GlobeAndTournamentTests
                 Assert.True(client.WaitForScreen(Tournament + "Button_Enter [button]", 20), client.Output + "\n" + client.Screen());
                 Assert.Equal("", Stored(server.DataDir, uid, p => p.tourn1BirdType == "").tourn1BirdType);
             }
+        }
+    }
+
+    [Fact]
+    public void TournamentStandingsAreSeenAndAWagerOnItsFinalIsPlaced()
+    {
+        const string Standings = "Canvas/StandingsPopUp/Image_CenterBack/ScrollRect_Players/Image_Back/";
+        const string Wager = "Canvas/WagerPage/Panel_Center/";
+        var clock = ClockAt(1);
+        string dataDir, uid, code;
+        using (var server = Server(clock))
+        using (var phone = new RawClient(server.Port))
+        {
+            dataDir = server.DataDir;
+            uid = PlayerWho(phone, NewName("wgr"), true)[1];
+            code = LinkCode(phone, uid);
+        }
+        var final = PlayedToTheFinal(dataDir);
+        using (var server = Server(clock, dataDir))
+        using (var client = PhoneAtGlobe(server.Port, code, clock))
+        {
+            EnterColony1(client);
+            Assert.True(client.WaitForScreen(Colony1 + "Panel_Center/Panel_GrandPrize/Panel_Wager/Button_Wager [button]", 20), client.Screen());
+            Assert.Contains(Colony1 + "Panel_Center/Panel_GrandPrize/Button_Standings [button]", client.Screen());
+
+            client.Send("click " + Colony1 + "Panel_Center/Panel_GrandPrize/Button_Standings");
+            Assert.True(client.WaitForScreen(Standings + "Panel_CellPlayer1/Text_NamePlayer: " + final.standings[4][0].playerName, 20), client.Output + "\n" + client.Screen());
+            string screen = client.Screen();
+            Assert.Contains(Standings + "Panel_CellPlayer13/Text_NamePlayer: " + final.standings[6][0].playerName, screen);
+            Assert.Contains(Standings + "Panel_CellPlayer15/Text_NamePlayer: " + final.challenger.playerName, screen);
+            Assert.Contains(Standings + "Panel_CellPlayer16/Text_NamePlayer: " + final.holder.playerName, screen);
+            client.Send("click " + Standings + "Button_ViewMatchupStats8");
+            Assert.True(client.WaitForScreen("Canvas/MatchupStatsPopUp/Text_NameOpponent: " + final.holder.playerName, 20), client.Screen());
+            Assert.Contains("Canvas/MatchupStatsPopUp/Text_NameYou: " + final.challenger.playerName, client.Screen());
+            client.Send("click Canvas/MatchupStatsPopUp/Button_Close");
+            client.Send("click Canvas/StandingsPopUp/Button_Close");
+
+            // the final's two birds (the higher rated on the right); 10 FC on the left one's win
+            client.Send("click " + Colony1 + "Panel_Center/Panel_GrandPrize/Panel_Wager/Button_Wager");
+            Assert.True(client.WaitForScreen(Wager + "Text_NameYou: ", 20), client.Output + "\n" + client.Screen());
+            var names = client.Screen().Split('\n').Where(l => l.StartsWith(Wager + "Text_Name")).Select(l => l.Substring(l.IndexOf(": ") + 2)).OrderBy(n => n);
+            Assert.Equal(new[] { final.challenger.playerName, final.holder.playerName }.OrderBy(n => n), names);
+            const string LeftWins = Wager + "Image_BottonBack/Panel_Info/Panel_Win/Panel_UnderlogPlayer/Panel_InfoDescription/Panel_RiskPlayer/";
+            client.Send("click " + LeftWins + "Button_RiskBack");
+            client.Send("type Canvas/WagerPage/Panel_SetRisk/InputField_Name 10");
+            client.Send("click Canvas/WagerPage/Panel_SetRisk/Button_SetRisk");
+            Assert.True(client.WaitForScreen(LeftWins + "Text_RiskScore: 10", 20), client.Output + "\n" + client.Screen());
+            client.Send("click " + Wager + "Button_Done");
+            Assert.True(client.WaitForScreen("Canvas/WagerConfirmPopUp/Text_TotalRiskedScore: 10", 20), client.Output + "\n" + client.Screen());
+            client.Send("click Canvas/WagerConfirmPopUp/Button_LockInWager");
+
+            Assert.True(client.WaitForScreen("Panel_MenuButtonsFcIcon/Text_FcValue: 90", 20), client.Output + "\n" + client.Screen());
+            Assert.Equal(90, Stored(dataDir, uid, p => p.fc == 90).fc);
+            Assert.Contains(StoredBidders(dataDir, b => b.Count > 0), b => b.StartsWith(uid + "╫10,0,0,0,0,0,"));
         }
     }
 }
