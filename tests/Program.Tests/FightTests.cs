@@ -159,12 +159,11 @@ public class FightTests
     // first beat the bots holding colony 1's first `titles` titles and synced its small bird's trained stats.
     static HostProcess PlayerAtGlobe(int port, string name, out string uid, int titles, params StatsBirdData[] trained)
     {
-        using (var phone = new RawClient(port))
+        return Players.ClientAtGlobe(port, name, out uid, (phone, data) =>
         {
-            var data = phone.Request(S_SetNameResult_C, Request_SetName, name, "", "", "");
-            uid = data[1];
+            string id = data[1];
             var bird = Parser.DeParse<List<Bird>>(data[7]).First(b => b.birdType == BirdType.SmallBird);
-            var me = new PlayerLight(data[0], uid, bird);
+            var me = new PlayerLight(data[0], id, bird);
             var bots = Parser.DeParse<Dictionary<int, List<PlayerLight>>>(data[16])[0];
             for (int t = 0; t < titles; t++)
             {
@@ -172,17 +171,8 @@ public class FightTests
                 Assert.NotNull(phone.Request(S_TitleCheck_C, Request_BotFight, "0", t.ToString(), Parser.Parse(won), Parser.Parse(bots[t]), Parser.Parse(me)));
             }
             string sync = DataSyncType.Bird + "┼" + Parser.Parse(new BirdSync { dataSyncBirdType = BirdType.SmallBird, dataSyncBirdObj = trained.ToList() });
-            Assert.NotNull(phone.Request(SERVER_SYNC_DATA, Request_DataWasSync, uid, sync));
-            string code = phone.Request(S_CodeWasGenerated_C, Request_GenerateLinkCode, uid)[0];
-            var client = new HostProcess("client", port);
-            if (!client.WaitForScreen("Canvas/TutorialPopUp/Button_ReturningPlayer", 60)) throw new Exception(client.Output);
-            client.Send("click Canvas/TutorialPopUp/Button_ReturningPlayer");
-            client.Send("click Canvas/RetrieveDataPopUp/Panel_Cloud/Button_LinkCode");
-            client.Send("type Canvas/CodePopUp/Panel_New/InputField_Code " + code);
-            client.Send("click Canvas/CodePopUp/Panel_New/Button_Done");
-            if (!client.WaitForScreen("CanvasGlobe/GlobeViewPage", 60) || !client.WaitFor("STATE_MENU_GLOBE", 30)) throw new Exception(client.Output);
-            return client;
-        }
+            Assert.NotNull(phone.Request(SERVER_SYNC_DATA, Request_DataWasSync, id, sync));
+        });
     }
 
     // What the server holds, read from its SQLite file read-only, waiting until it satisfies `ok`.

@@ -49,14 +49,7 @@ public class GlobeAndTournamentTests
     // The player brought onto a new phone by link code (the tutorial's "returning player"), at the globe.
     static HostProcess PhoneAtGlobe(int port, string code, Dictionary<string, string> clock)
     {
-        var client = new HostProcess("client", port, null, clock);
-        Assert.True(client.WaitForScreen("Canvas/TutorialPopUp/Button_ReturningPlayer", 60), client.Output);
-        client.Send("click Canvas/TutorialPopUp/Button_ReturningPlayer");
-        client.Send("click Canvas/RetrieveDataPopUp/Panel_Cloud/Button_LinkCode");
-        client.Send("type Canvas/CodePopUp/Panel_New/InputField_Code " + code);
-        client.Send("click Canvas/CodePopUp/Panel_New/Button_Done");
-        Assert.True(client.WaitForScreen("CanvasGlobe/GlobeViewPage", 60) && client.WaitFor("STATE_MENU_GLOBE", 30), client.Output);
-        return client;
+        return Players.LinkedDevice(port, code, clock);
     }
 
     static string LinkCode(RawClient phone, string uid) { return phone.Request(S_CodeWasGenerated_C, Request_GenerateLinkCode, uid)[0]; }

@@ -150,25 +150,31 @@ public sealed class RawClient : IDisposable
     public void Dispose() { _client.Stop(); }
 }
 
-// A player who has played before: made on the server, then brought onto a new device (a client
-// process with its own data) by the link code from the tutorial's "returning player" button.
+// A player who has played before: made on the server (`before` may play on that old phone first), then
+// brought onto a new device (a client process with its own data) by the link code from the tutorial's
+// "returning player" button, standing at the menu globe with its menus bound.
 public static class Players
 {
-    public static HostProcess ClientAtGlobe(int port, string name, out string uid)
+    public static HostProcess ClientAtGlobe(int port, string name, out string uid, Action<RawClient, string[]> before = null)
     {
         using (var phone = new RawClient(port))
         {
             var data = phone.Request(NetMsg.MsgType.S_SetNameResult_C, NetMsg.MsgType.Request_SetName, name, "", "", "");
             uid = data[1];
-            string code = phone.Request(NetMsg.MsgType.S_CodeWasGenerated_C, NetMsg.MsgType.Request_GenerateLinkCode, uid)[0];
-            var client = new HostProcess("client", port);
-            if (!client.WaitForScreen("Canvas/TutorialPopUp/Button_ReturningPlayer", 60)) throw new Exception(client.Output);
-            client.Send("click Canvas/TutorialPopUp/Button_ReturningPlayer");
-            client.Send("click Canvas/RetrieveDataPopUp/Panel_Cloud/Button_LinkCode");
-            client.Send("type Canvas/CodePopUp/Panel_New/InputField_Code " + code);
-            client.Send("click Canvas/CodePopUp/Panel_New/Button_Done");
-            if (!client.WaitForScreen("CanvasGlobe/GlobeViewPage", 60) || !client.WaitFor("STATE_MENU_GLOBE", 30)) throw new Exception(client.Output);
-            return client;
+            if (before != null) before(phone, data);
+            return LinkedDevice(port, phone.Request(NetMsg.MsgType.S_CodeWasGenerated_C, NetMsg.MsgType.Request_GenerateLinkCode, uid)[0]);
         }
+    }
+
+    public static HostProcess LinkedDevice(int port, string code, IDictionary<string, string> environment = null)
+    {
+        var client = new HostProcess("client", port, null, environment);
+        if (!client.WaitForScreen("Canvas/TutorialPopUp/Button_ReturningPlayer", 60)) throw new Exception(client.Output);
+        client.Send("click Canvas/TutorialPopUp/Button_ReturningPlayer");
+        client.Send("click Canvas/RetrieveDataPopUp/Panel_Cloud/Button_LinkCode");
+        client.Send("type Canvas/CodePopUp/Panel_New/InputField_Code " + code);
+        client.Send("click Canvas/CodePopUp/Panel_New/Button_Done");
+        if (!client.WaitForScreen("Canvas/InformationAboutColonyChosenPopUp/Button_Settings", 60)) throw new Exception(client.Output);
+        return client;
     }
 }

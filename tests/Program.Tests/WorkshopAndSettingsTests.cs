@@ -31,20 +31,10 @@ public class WorkshopAndSettingsTests : IDisposable
     // `setup` has changed what the server holds of them through their old phone's data syncs.
     public static HostProcess PlayerAtGlobe(int port, string name, out string uid, params string[] syncs)
     {
-        using (var phone = new RawClient(port))
+        return Players.ClientAtGlobe(port, name, out uid, (phone, data) =>
         {
-            uid = phone.Request(S_SetNameResult_C, Request_SetName, name, "", "", "")[1];
-            if (syncs.Length > 0) Assert.NotNull(phone.Request(SERVER_SYNC_DATA, Request_DataWasSync, new[] { uid }.Concat(syncs).ToArray()));
-            string code = phone.Request(S_CodeWasGenerated_C, Request_GenerateLinkCode, uid)[0];
-            var client = new HostProcess("client", port);
-            if (!client.WaitForScreen("Canvas/TutorialPopUp/Button_ReturningPlayer", 60)) throw new Exception(client.Output);
-            client.Send("click Canvas/TutorialPopUp/Button_ReturningPlayer");
-            client.Send("click Canvas/RetrieveDataPopUp/Panel_Cloud/Button_LinkCode");
-            client.Send("type Canvas/CodePopUp/Panel_New/InputField_Code " + code);
-            client.Send("click Canvas/CodePopUp/Panel_New/Button_Done");
-            if (!client.WaitForScreen("CanvasGlobe/GlobeViewPage", 60) || !client.WaitFor("STATE_MENU_GLOBE", 30)) throw new Exception(client.Output);
-            return client;
-        }
+            if (syncs.Length > 0) Assert.NotNull(phone.Request(SERVER_SYNC_DATA, Request_DataWasSync, new[] { data[1] }.Concat(syncs).ToArray()));
+        });
     }
 
 
