@@ -12,15 +12,12 @@ public class ClientStartTests : IDisposable
     const string NameField = "Canvas/TutorialPopUp/Panel_EnterName/InputField_Name";
     const string OkayButton = "Canvas/TutorialPopUp/Panel_EnterName/Button_Okay";
 
-    readonly HostProcess _server = new HostProcess("server", HostProcess.FreePort());
-
-    public ClientStartTests() { Assert.True(_server.WaitFor("round fights will start", 60), _server.Output); }
+    readonly HostProcess _server = HostProcess.Server();
 
     public void Dispose() { _server.Dispose(); }
 
     HostProcess Client(string dataDir = null) { return new HostProcess("client", _server.Port, dataDir); }
 
-    static string NewName(string prefix) { return prefix + new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(5).ToArray()); }
 
     // A first run: the tutorial asks the name (and fills in the signed-in account's own).
     static void WaitForNameQuestion(HostProcess client)
@@ -50,7 +47,7 @@ public class ClientStartTests : IDisposable
     [Fact]
     public void Registration_RefusesATakenNameAndAcceptsAFreeOne()
     {
-        string taken = NewName("Alpha"), free = NewName("Bravo");
+        string taken = Players.NewName("Alpha"), free = Players.NewName("Bravo");
         using (var first = Client())
         {
             WaitForNameQuestion(first);
@@ -69,7 +66,7 @@ public class ClientStartTests : IDisposable
     [Fact]
     public void Start_NextStartLogsInFromTheSaveFile()
     {
-        string name = NewName("Charlie");
+        string name = Players.NewName("Charlie");
         string data;
         using (var first = Client())
         {
@@ -89,7 +86,7 @@ public class ClientStartTests : IDisposable
     [Fact]
     public void Quit_SavesThePlayer()
     {
-        string name = NewName("Delta");
+        string name = Players.NewName("Delta");
         using (var client = Client())
         {
             WaitForNameQuestion(client);

@@ -53,8 +53,8 @@ public class FightTests
     [Fact]
     public void ATitleFightPlaysToItsEndCountsOnTheServerAndItsReplayPlays()
     {
-        using (var server = Server())
-        using (var client = Players.ClientAtGlobe(server.Port, NewName("tf"), out string uid))
+        using (var server = HostProcess.Server())
+        using (var client = Players.ClientAtGlobe(server.Port, Players.NewName("tf"), out string uid))
         {
             EnterColonyOne(client);
             client.Send("click " + Colony + "Button_SponsorshipTitle1");
@@ -66,12 +66,12 @@ public class FightTests
 
             bool won = Fight(client);
 
-            var player = StoredPlayer(server, uid, p => p.dollars == 10000 - fee + (won ? prize : 0));
+            var player = ServerData.Player(server.DataDir, uid, p => p.dollars == 10000 - fee + (won ? prize : 0));
             Assert.Equal(10000 - fee + (won ? prize : 0), player.dollars);
             var bird = Parser.DeParse<List<Bird>>(player.birds).First(b => b.birdType == BirdType.SmallBird);
             Assert.Equal(won ? (1, 0) : (0, 1), (bird.win, bird.lose));
             Assert.True(bird.currentPower < bird.power);
-            var holder = Parser.DeParse<PlayerLight>(Stored(server, "coloniesDB.bytes", db => db.Query<NetTitles>("SELECT * FROM NetTitles WHERE uniqID = ?", uid)[0].c1t1, t => true));
+            var holder = Parser.DeParse<PlayerLight>(ServerData.Stored(server.DataDir, "coloniesDB.bytes", db => db.Query<NetTitles>("SELECT * FROM NetTitles WHERE uniqID = ?", uid)[0].c1t1, t => true));
             Assert.Equal(won, holder.uniqID == uid);
 
             // the replay of the last fight plays again and comes back to the result page; nothing more is counted
@@ -80,7 +80,7 @@ public class FightTests
             client.Send("click Canvas/VictoryScreenPage/Button_ReplayFight");
             Assert.True(client.WaitForScreen("Canvas/FightPage/Panel_Main/Panel_Countdown", 30), client.Output);
             Assert.True(client.WaitForScreen("Canvas/VictoryScreenPage/Button_ReplayFight", 120), client.Output);
-            Assert.Equal(player.dollars, StoredPlayer(server, uid, p => true).dollars);
+            Assert.Equal(player.dollars, ServerData.Player(server.DataDir, uid, p => true).dollars);
         }
     }
 
@@ -89,8 +89,8 @@ public class FightTests
     [Fact]
     public void TheBossFoughtWithFiveTitlesHeldIsBeatenAndGivesItsBird()
     {
-        using (var server = Server())
-        using (var client = PlayerAtGlobe(server.Port, NewName("bf"), out string uid, 5,
+        using (var server = HostProcess.Server())
+        using (var client = PlayerAtGlobe(server.Port, Players.NewName("bf"), out string uid, 5,
             new StatsBirdData(DataSyncBirdStatType.UP_STAT_POWER, new List<int> { 400, 410, 0 }),
             new StatsBirdData(DataSyncBirdStatType.CHANGE_FULL_VALUE_OF_HEALTH, new List<int> { 400, 400 }),
             new StatsBirdData(DataSyncBirdStatType.UP_STAT_SPEED, new List<int> { 90, 100, 0 }),
@@ -101,30 +101,23 @@ public class FightTests
             Assert.Contains(Colony + "Panel_Center/Button_Fight/Text_ScoreCrown: <color=#18FFFFFF>5</color>", client.Screen());
             client.Send("click " + Colony + "Panel_Center/Button_Fight");
             Assert.True(client.WaitForScreen(Vs + "Text_Title: CHAMPIONSHIP TITLE FIGHT!"), client.Output);
-            var before = StoredPlayer(server, uid, p => true);
+            var before = ServerData.Player(server.DataDir, uid, p => true);
             string vs = client.Screen();
             int fee = Number(vs, Vs + "Button_Fight/Text_DollarScoreEntryFee"), prize = Number(vs, Vs + "Text_DollarScore");
 
             Assert.True(Fight(client));
 
-            var player = StoredPlayer(server, uid, p => p.birds.Contains("\"birdType\":3") && p.dollars == before.dollars - fee + prize);
+            var player = ServerData.Player(server.DataDir, uid, p => p.birds.Contains("\"birdType\":3") && p.dollars == before.dollars - fee + prize);
             var birds = Parser.DeParse<List<Bird>>(player.birds);
             Assert.Contains(birds, b => b.birdType == BirdType.Boss1 && b.ownerName == player.name);
             Assert.Equal(before.dollars - fee + prize, player.dollars);
             Assert.Equal(Parser.DeParse<List<Bird>>(before.birds).First(b => b.birdType == BirdType.SmallBird).win + 1, birds.First(b => b.birdType == BirdType.SmallBird).win);
-            Assert.NotNull(Stored(server, "coloniesDB.bytes", db => db.Query<NetTitles>("SELECT * FROM NetTitles WHERE uniqID = ?", uid)[0].c2t1, t => t != null));
+            Assert.NotNull(ServerData.Stored(server.DataDir, "coloniesDB.bytes", db => db.Query<NetTitles>("SELECT * FROM NetTitles WHERE uniqID = ?", uid)[0].c2t1, t => t != null));
             Assert.True(client.WaitForScreen("Canvas/NewBirdPopUp", 30), client.Output);
         }
     }
 
-    static HostProcess Server()
-    {
-        var server = new HostProcess("server", HostProcess.FreePort());
-        Assert.True(server.WaitFor("round fights will start", 60), server.Output);
-        return server;
-    }
 
-    static string NewName(string prefix) { return prefix + new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(5).ToArray()); }
 
     static int Number(string screen, string path) { return int.Parse(Regex.Match(screen, Regex.Escape(path) + ": (\\d+)").Groups[1].Value); }
 
@@ -153,7 +146,6 @@ public class FightTests
     }
 
     // The bird sync the phone sends (SyncBirdData's fields).
-    public class BirdSync { public BirdType dataSyncBirdType; public List<StatsBirdData> dataSyncBirdObj; }
 
     // A returning player brought onto a new client by link code (as Players.ClientAtGlobe), whose old phone
     // first beat the bots holding colony 1's first `titles` titles and synced its small bird's trained stats.
@@ -167,30 +159,12 @@ public class FightTests
             var bots = Parser.DeParse<Dictionary<int, List<PlayerLight>>>(data[16])[0];
             for (int t = 0; t < titles; t++)
             {
-                var won = new BattleProgram { birdPlayer = bird, birdOpponent = bots[t].holdingBirdExemplar, winer = bird.ownerName, battleReward = new BattleReward(), battleStats = new BattleStats(), operations = new List<Operation>() };
+                var won = Players.Won(bird, bots[t].holdingBirdExemplar);
                 Assert.NotNull(phone.Request(S_TitleCheck_C, Request_BotFight, "0", t.ToString(), Parser.Parse(won), Parser.Parse(bots[t]), Parser.Parse(me)));
             }
-            string sync = DataSyncType.Bird + "┼" + Parser.Parse(new BirdSync { dataSyncBirdType = BirdType.SmallBird, dataSyncBirdObj = trained.ToList() });
+            string sync = Players.BirdSync(BirdType.SmallBird, trained);
             Assert.NotNull(phone.Request(SERVER_SYNC_DATA, Request_DataWasSync, id, sync));
         });
     }
 
-    // What the server holds, read from its SQLite file read-only, waiting until it satisfies `ok`.
-    static T Stored<T>(HostProcess server, string file, Func<SQLiteConnection, T> read, Func<T, bool> ok)
-    {
-        var until = DateTime.Now.AddSeconds(15);
-        while (true)
-        {
-            T value;
-            using (var db = new SQLiteConnection(new SQLiteConnectionString(Path.Combine(server.DataDir, file), SQLiteOpenFlags.ReadOnly, false)))
-                value = read(db);
-            if (ok(value) || DateTime.Now > until) return value;
-            Thread.Sleep(100);
-        }
-    }
-
-    static NetPlayer StoredPlayer(HostProcess server, string uid, Func<NetPlayer, bool> ok)
-    {
-        return Stored(server, "mainDB.bytes", db => db.Query<NetPlayer>("SELECT * FROM NetPlayer WHERE uniqID = ?", uid).First(), ok);
-    }
 }

@@ -14,25 +14,6 @@ public class GlobeAndTournamentTests
     const string Colony1 = "Canvas/ColonyViewPage/";
     const string Tournament = "Canvas/ColonyChampionshipTournamentPopUp/Panel_Right/";
 
-    // A time zone in which the clock now reads `hour` o'clock (the server's and the phone's).
-    static Dictionary<string, string> ClockAt(int hour)
-    {
-        int offset = ((hour - DateTime.UtcNow.Hour) % 24 + 24) % 24;
-        if (offset > 14) offset -= 24;
-        return new Dictionary<string, string> { ["TZ"] = offset == 0 ? "Etc/GMT" : offset > 0 ? "Etc/GMT-" + offset : "Etc/GMT+" + (-offset) };
-    }
-
-    static HostProcess Server(Dictionary<string, string> clock, string dataDir = null)
-    {
-        var server = new HostProcess("server", HostProcess.FreePort(), dataDir, clock);
-        Assert.True(server.WaitFor("round fights will start", 60), server.Output);
-        return server;
-    }
-
-    static BattleProgram Won(Bird attacker, Bird defender)
-    {
-        return new BattleProgram { birdPlayer = attacker, birdOpponent = defender, winer = attacker.ownerName, battleReward = new BattleReward(), battleStats = new BattleStats(), operations = new List<Operation>() };
-    }
 
     // A player made on the server who has won colony 1's first title (or its boss) from the bot holding it.
     static string[] PlayerWho(RawClient phone, string name, bool beatBoss)
@@ -42,7 +23,7 @@ public class GlobeAndTournamentTests
         var me = new PlayerLight(data[0], data[1], bird);
         var bot = Parser.DeParse<Dictionary<int, List<PlayerLight>>>(data[16])[0][0];
         if (beatBoss) bot = new PlayerLight("BOSS", "", new Bird(CockFighter.Enumerators.BirdType.Boss1, Main.birdsBasicStats[CockFighter.Enumerators.BirdType.Boss1], Main.birdsSponsorsPlaces[CockFighter.Enumerators.BirdType.Boss1], Main.birdsNames[CockFighter.Enumerators.BirdType.Boss1], true) { ownerName = "BOSS" });
-        Assert.NotNull(phone.Request(S_TitleCheck_C, Request_BotFight, "0", beatBoss ? "-1" : "0", Parser.Parse(Won(bird, bot.holdingBirdExemplar)), Parser.Parse(bot), Parser.Parse(me)));
+        Assert.NotNull(phone.Request(S_TitleCheck_C, Request_BotFight, "0", beatBoss ? "-1" : "0", Parser.Parse(Players.Won(bird, bot.holdingBirdExemplar)), Parser.Parse(bot), Parser.Parse(me)));
         return data;
     }
 
@@ -54,33 +35,11 @@ public class GlobeAndTournamentTests
 
     static string LinkCode(RawClient phone, string uid) { return phone.Request(S_CodeWasGenerated_C, Request_GenerateLinkCode, uid)[0]; }
 
-    static NetPlayer Stored(string dataDir, string uid, Func<NetPlayer, bool> ok)
-    {
-        var until = DateTime.Now.AddSeconds(15);
-        while (true)
-        {
-            NetPlayer p;
-            using (var db = new SQLiteConnection(new SQLiteConnectionString(Path.Combine(dataDir, "mainDB.bytes"), SQLiteOpenFlags.ReadOnly, false)))
-                p = db.Query<NetPlayer>("SELECT * FROM NetPlayer WHERE uniqID = ?", uid).FirstOrDefault();
-            if ((p != null && ok(p)) || DateTime.Now > until) return p;
-            Thread.Sleep(100);
-        }
-    }
-
     static List<string> StoredBidders(string dataDir, Func<List<string>, bool> ok)
     {
-        var until = DateTime.Now.AddSeconds(15);
-        while (true)
-        {
-            List<string> bidders;
-            using (var db = new SQLiteConnection(new SQLiteConnectionString(Path.Combine(dataDir, "coloniesDB.bytes"), SQLiteOpenFlags.ReadOnly, false)))
-                bidders = Parser.DeParse<List<Tournament>>(db.Query<NetColony>("SELECT * FROM NetColony WHERE name = ?", "WESTMORE")[0].tournaments)[0].bidders ?? new List<string>();
-            if (ok(bidders) || DateTime.Now > until) return bidders;
-            Thread.Sleep(100);
-        }
+        return ServerData.Stored(dataDir, "coloniesDB.bytes", db => Parser.DeParse<List<Tournament>>(db.Query<NetColony>("SELECT * FROM NetColony WHERE name = ?", "WESTMORE")[0].tournaments)[0].bidders ?? new List<string>(), ok);
     }
 
-    static string NewName(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 6); }
 
     static void EnterColony1(HostProcess client)
     {
@@ -119,18 +78,18 @@ public class GlobeAndTournamentTests
     public void ColonyShowsItsTitlesAndHoldersAndTheHeldTitlesIncomeIsCollected()
     {
         string dataDir, uid, code, secondHolder;
-        Dictionary<string, string> won = ClockAt(10), back = ClockAt(13);
+        Dictionary<string, string> won = HostProcess.ClockAt(10), back = HostProcess.ClockAt(13);
         // the title is won at 10 o'clock; the player comes back at 13 o'clock, three hours' income (25 an hour) in its bank
-        using (var server = Server(won))
+        using (var server = HostProcess.Server(null, won))
         using (var phone = new RawClient(server.Port))
         {
             dataDir = server.DataDir;
-            var data = PlayerWho(phone, NewName("glb"), false);
+            var data = PlayerWho(phone, Players.NewName("glb"), false);
             uid = data[1];
             secondHolder = Parser.DeParse<Dictionary<int, List<PlayerLight>>>(data[16])[0][1].playerName;
             code = LinkCode(phone, uid);
         }
-        using (var server = Server(back, dataDir))
+        using (var server = HostProcess.Server(dataDir, back))
         using (var client = PhoneAtGlobe(server.Port, code, back))
         {
             EnterColony1(client);
@@ -140,7 +99,7 @@ public class GlobeAndTournamentTests
             Assert.Contains(Colony1 + "Button_SponsorshipTitle1/Panel_MyColony/Image_DollarBack [button]", screen);
 
             client.Send("click " + Colony1 + "Button_SponsorshipTitle1/Panel_MyColony/Image_DollarBack");
-            var stored = Stored(dataDir, uid, p => p.dollars > 10000);
+            var stored = ServerData.Player(dataDir, uid, p => p.dollars > 10000);
             Assert.InRange(stored.dollars, 10074, 10080);
             Assert.True(client.WaitForScreen("Panel_MenuButtonsDollarIcon/Text_DollarValue: " + stored.dollars.ToString("N0"), 20), client.Screen());
             Assert.DoesNotContain("Button_SponsorshipTitle1/Panel_MyColony/Image_DollarBack", client.Screen());
@@ -151,13 +110,13 @@ public class GlobeAndTournamentTests
     public void TournamentIsEnteredWithABirdForItsFeeItsMatchupShownAndLeft()
     {
         // colony 1's boss is beaten, so its tournament is open; at 1 o'clock its first round (05:00) is still to come
-        var clock = ClockAt(1);
-        using (var server = Server(clock))
+        var clock = HostProcess.ClockAt(1);
+        using (var server = HostProcess.Server(null, clock))
         {
             string uid, code;
             using (var phone = new RawClient(server.Port))
             {
-                uid = PlayerWho(phone, NewName("trn"), true)[1];
+                uid = PlayerWho(phone, Players.NewName("trn"), true)[1];
                 code = LinkCode(phone, uid);
             }
             using (var client = PhoneAtGlobe(server.Port, code, clock))
@@ -168,7 +127,7 @@ public class GlobeAndTournamentTests
 
                 client.Send("click " + Tournament + "Button_Enter");
                 Assert.True(client.WaitForScreen(Tournament + "Button_ViewMatchupStats [button]", 20), client.Output + "\n" + client.Screen());
-                var entered = Stored(server.DataDir, uid, p => p.fc == 95 && p.tourn1BirdType != "");
+                var entered = ServerData.Player(server.DataDir, uid, p => p.fc == 95 && p.tourn1BirdType != "");
                 Assert.Equal(95, entered.fc);
                 Assert.NotEqual("", entered.tourn1BirdType);
                 string screen = client.Screen();
@@ -184,7 +143,7 @@ public class GlobeAndTournamentTests
                 Assert.True(client.WaitForScreen("Canvas/ExitTournamentPopUp/Button_Exit [button]", 20), client.Screen());
                 client.Send("click Canvas/ExitTournamentPopUp/Button_Exit");
                 Assert.True(client.WaitForScreen(Tournament + "Button_Enter [button]", 20), client.Output + "\n" + client.Screen());
-                Assert.Equal("", Stored(server.DataDir, uid, p => p.tourn1BirdType == "").tourn1BirdType);
+                Assert.Equal("", ServerData.Player(server.DataDir, uid, p => p.tourn1BirdType == "").tourn1BirdType);
             }
         }
     }
@@ -194,17 +153,17 @@ public class GlobeAndTournamentTests
     {
         const string Standings = "Canvas/StandingsPopUp/Image_CenterBack/ScrollRect_Players/Image_Back/";
         const string Wager = "Canvas/WagerPage/Panel_Center/";
-        var clock = ClockAt(1);
+        var clock = HostProcess.ClockAt(1);
         string dataDir, uid, code;
-        using (var server = Server(clock))
+        using (var server = HostProcess.Server(null, clock))
         using (var phone = new RawClient(server.Port))
         {
             dataDir = server.DataDir;
-            uid = PlayerWho(phone, NewName("wgr"), true)[1];
+            uid = PlayerWho(phone, Players.NewName("wgr"), true)[1];
             code = LinkCode(phone, uid);
         }
         var final = PlayedToTheFinal(dataDir);
-        using (var server = Server(clock, dataDir))
+        using (var server = HostProcess.Server(dataDir, clock))
         using (var client = PhoneAtGlobe(server.Port, code, clock))
         {
             EnterColony1(client);
@@ -238,7 +197,7 @@ public class GlobeAndTournamentTests
             client.Send("click Canvas/WagerConfirmPopUp/Button_LockInWager");
 
             Assert.True(client.WaitForScreen("Panel_MenuButtonsFcIcon/Text_FcValue: 90", 20), client.Output + "\n" + client.Screen());
-            Assert.Equal(90, Stored(dataDir, uid, p => p.fc == 90).fc);
+            Assert.Equal(90, ServerData.Player(dataDir, uid, p => p.fc == 90).fc);
             Assert.Contains(StoredBidders(dataDir, b => b.Count > 0), b => b.StartsWith(uid + "╫10,0,0,0,0,0,"));
         }
     }

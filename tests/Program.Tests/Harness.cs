@@ -36,6 +36,22 @@ public sealed class HostProcess : IDisposable
         _process.BeginErrorReadLine();
     }
 
+    // A server started on a free port, once it has made or loaded its colonies.
+    public static HostProcess Server(string dataDir = null, IDictionary<string, string> environment = null)
+    {
+        var server = new HostProcess("server", FreePort(), dataDir, environment);
+        if (!server.WaitFor("round fights will start", 60)) throw new Exception(server.Output);
+        return server;
+    }
+
+    // The environment that sets a host's clock to that hour of the day (its time zone).
+    public static Dictionary<string, string> ClockAt(int hour)
+    {
+        int offset = ((hour - DateTime.UtcNow.Hour) % 24 + 24) % 24;
+        if (offset > 14) offset -= 24;
+        return new Dictionary<string, string> { ["TZ"] = offset == 0 ? "Etc/GMT" : offset > 0 ? "Etc/GMT-" + offset : "Etc/GMT+" + (-offset) };
+    }
+
     public static int FreePort()
     {
         using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
@@ -155,6 +171,22 @@ public sealed class RawClient : IDisposable
 // "returning player" button, standing at the menu globe with its menus bound.
 public static class Players
 {
+    public static string NewName(string prefix) { return prefix + new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(5).ToArray()); }
+
+    // The result a phone reports for a fight its bird won.
+    public static BattleProgram Won(Bird attacker, Bird defender, int dollars = 0, int fc = 0)
+    {
+        return new BattleProgram { birdPlayer = attacker, birdOpponent = defender, winer = attacker.ownerName, battleReward = new BattleReward { dollars = dollars, FCDollars = fc }, battleStats = new BattleStats(), operations = new List<Operation>() };
+    }
+
+    // A phone's data-sync entry for a bird's changed stats (SyncBirdData's fields).
+    public class BirdSyncData { public CockFighter.Enumerators.BirdType dataSyncBirdType; public List<StatsBirdData> dataSyncBirdObj; }
+
+    public static string BirdSync(CockFighter.Enumerators.BirdType bird, params StatsBirdData[] stats)
+    {
+        return CockFighter.Enumerators.DataSyncType.Bird + "┼" + Parser.Parse(new BirdSyncData { dataSyncBirdType = bird, dataSyncBirdObj = stats.ToList() });
+    }
+
     public static HostProcess ClientAtGlobe(int port, string name, out string uid, Action<RawClient, string[]> before = null)
     {
         using (var phone = new RawClient(port))
@@ -176,5 +208,28 @@ public static class Players
         client.Send("click Canvas/CodePopUp/Panel_New/Button_Done");
         if (!client.WaitForScreen("Canvas/InformationAboutColonyChosenPopUp/Button_Settings", 60)) throw new Exception(client.Output);
         return client;
+    }
+}
+
+// What a server holds, read from its SQLite files read-only, waiting until it satisfies `ok`: the last
+// read when the wait runs out.
+public static class ServerData
+{
+    public static T Stored<T>(string dataDir, string file, Func<SQLite.SQLiteConnection, T> read, Func<T, bool> ok, int seconds = 15)
+    {
+        var until = DateTime.Now.AddSeconds(seconds);
+        while (true)
+        {
+            T value;
+            using (var db = new SQLite.SQLiteConnection(new SQLite.SQLiteConnectionString(Path.Combine(dataDir, file), SQLite.SQLiteOpenFlags.ReadOnly, false)))
+                value = read(db);
+            if (ok(value) || DateTime.Now > until) return value;
+            Thread.Sleep(100);
+        }
+    }
+
+    public static NetPlayer Player(string dataDir, string uid, Func<NetPlayer, bool> ok, int seconds = 15)
+    {
+        return Stored(dataDir, "mainDB.bytes", db => db.Query<NetPlayer>("SELECT * FROM NetPlayer WHERE uniqID = ?", uid).FirstOrDefault(), p => p != null && ok(p), seconds);
     }
 }

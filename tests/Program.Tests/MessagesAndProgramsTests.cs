@@ -14,8 +14,7 @@ public class MessagesAndProgramsTests : IClassFixture<MessagesAndProgramsTests.S
 {
     public class Server : IDisposable
     {
-        public readonly HostProcess Host = new HostProcess("server", HostProcess.FreePort());
-        public Server() { Assert.True(Host.WaitFor("round fights will start", 60), Host.Output); }
+        public readonly HostProcess Host = HostProcess.Server();
         public void Dispose() { Host.Dispose(); }
     }
 
@@ -32,12 +31,11 @@ public class MessagesAndProgramsTests : IClassFixture<MessagesAndProgramsTests.S
     readonly Server _server;
     public MessagesAndProgramsTests(Server server) { _server = server; }
 
-    static string NewName(string prefix) { return prefix + new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(5).ToArray()); }
 
     // Two players at the menu globe on their own clients, each then in the messages popup.
     (HostProcess a, string aUid, string aName, HostProcess b, string bUid, string bName) Two(Action<string> beforeMessages = null)
     {
-        string aName = NewName("Al"), bName = NewName("Bo"), aUid, bUid;
+        string aName = Players.NewName("Al"), bName = Players.NewName("Bo"), aUid, bUid;
         var a = Players.ClientAtGlobe(_server.Host.Port, aName, out aUid);
         var b = Players.ClientAtGlobe(_server.Host.Port, bName, out bUid);
         if (beforeMessages != null) { beforeMessages(aUid); beforeMessages(bUid); }
@@ -285,7 +283,7 @@ public class MessagesAndProgramsTests : IClassFixture<MessagesAndProgramsTests.S
         var player = StoredPlayer(uid, p => true);
         var bird = Parser.DeParse<List<Bird>>(player.birds)[0];
         var bot = Parser.DeParse<PlayerLight>(StoredTitle(uid, t => true));
-        var fight = new BattleProgram { birdPlayer = bird, birdOpponent = bot.holdingBirdExemplar, winer = bird.ownerName, battleReward = new BattleReward(), battleStats = new BattleStats(), operations = new List<Operation>() };
+        var fight = Players.Won(bird, bot.holdingBirdExemplar);
         using (var phone = new RawClient(_server.Host.Port))
         {
             phone.Send(Request_BotFight, "0", "0", Parser.Parse(fight), Parser.Parse(bot), Parser.Parse(new PlayerLight(player.name, uid, bird)));
@@ -296,17 +294,9 @@ public class MessagesAndProgramsTests : IClassFixture<MessagesAndProgramsTests.S
     // What the server holds, read from its SQLite files read-only, waiting until it satisfies `ok`.
     T Stored<T>(string file, Func<SQLiteConnection, T> read, Func<T, bool> ok, int seconds = 15)
     {
-        var path = Path.Combine(_server.Host.DataDir, file);
-        var until = DateTime.Now.AddSeconds(seconds);
-        while (true)
-        {
-            T value;
-            using (var db = new SQLiteConnection(new SQLiteConnectionString(path, SQLiteOpenFlags.ReadOnly, false)))
-                value = read(db);
-            if (ok(value)) return value;
-            Assert.True(DateTime.Now < until, "server data: " + value);
-            Thread.Sleep(100);
-        }
+        var value = ServerData.Stored(_server.Host.DataDir, file, read, ok, seconds);
+        Assert.True(ok(value), "server data: " + value);
+        return value;
     }
 
     NetPlayer StoredPlayer(string uid, Func<NetPlayer, bool> ok)

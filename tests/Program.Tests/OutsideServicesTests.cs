@@ -16,13 +16,10 @@ public class OutsideServicesTests : IDisposable
     const string Menu = "Canvas/MenuPopUp/Panel_Menu/Panel_Transform/VerticalGroup_MenusButton/";
     const string Colony = "Canvas/InformationAboutColonyChosenPopUp/";
 
-    readonly HostProcess _server = new HostProcess("server", HostProcess.FreePort());
-
-    public OutsideServicesTests() { Assert.True(_server.WaitFor("round fights will start", 60), _server.Output); }
+    readonly HostProcess _server = HostProcess.Server();
 
     public void Dispose() { _server.Dispose(); }
 
-    static string NewName(string prefix) { return prefix + new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(5).ToArray()); }
 
     // A player who has played before, brought onto a device of its own (the data folder) by link code.
     string FinishedPlayer(string name)
@@ -42,16 +39,7 @@ public class OutsideServicesTests : IDisposable
     // What the server holds for the player, read from its SQLite file, waiting until `ok`.
     NetPlayer Stored(string name, Func<NetPlayer, bool> ok, int seconds = 20)
     {
-        var until = DateTime.Now.AddSeconds(seconds);
-        NetPlayer player;
-        do
-        {
-            using (var db = new SQLiteConnection(new SQLiteConnectionString(Path.Combine(_server.DataDir, "mainDB.bytes"), SQLiteOpenFlags.ReadOnly, false)))
-                player = db.Query<NetPlayer>("SELECT * FROM NetPlayer WHERE name = ?", name).FirstOrDefault();
-            if (player != null && ok(player)) return player;
-            Thread.Sleep(200);
-        } while (DateTime.Now < until);
-        return player;
+        return ServerData.Stored(_server.DataDir, "mainDB.bytes", db => db.Query<NetPlayer>("SELECT * FROM NetPlayer WHERE name = ?", name).FirstOrDefault(), p => p != null && ok(p), seconds);
     }
 
     // Clicks an object once the screen shows it, as a person does.
@@ -64,7 +52,7 @@ public class OutsideServicesTests : IDisposable
     [Fact]
     public void SignIn_LinkedAccountsBringThePlayerBackOnAnotherDevice()
     {
-        string name = NewName("Link");
+        string name = Players.NewName("Link");
         using (var phone = AtGlobe(FinishedPlayer(name)))
         {
             Click(phone, Colony + "Button_Settings");
@@ -97,7 +85,7 @@ public class OutsideServicesTests : IDisposable
     [Fact]
     public void Ads_AWatchedAdStartsItsCooldownAndTheServerGrantsTheReward()
     {
-        string name = NewName("Ads");
+        string name = Players.NewName("Ads");
         using (var phone = AtGlobe(FinishedPlayer(name)))
         {
             var before = Stored(name, p => true);
@@ -126,7 +114,7 @@ public class OutsideServicesTests : IDisposable
     [Fact]
     public void Store_ListsItsPacksFailsUnpaidAndAddsTheFcOfAPaidPack()
     {
-        string name = NewName("Store");
+        string name = Players.NewName("Store");
         string data = FinishedPlayer(name);
         var before = Stored(name, p => true);
         EngineLoop.Reset();

@@ -16,16 +16,9 @@ public class WorkshopAndSettingsTests : IDisposable
     public const string Menu = "Canvas/MenuPopUp/Panel_Menu/Panel_Transform/VerticalGroup_MenusButton/";
     public const string Workshop = "Canvas/WorkshopPopUp/Panel_Right/VerticalLayoutGroup_Buttons/";
 
-    readonly HostProcess _server = new HostProcess("server", HostProcess.FreePort());
-
-    public WorkshopAndSettingsTests() { Assert.True(_server.WaitFor("round fights will start", 60), _server.Output); }
+    readonly HostProcess _server = HostProcess.Server();
 
     public void Dispose() { _server.Dispose(); }
-
-    static string NewName(string prefix) { return prefix + new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(5).ToArray()); }
-
-    // The bird sync the phone sends (SyncBirdData's fields).
-    public class BirdSync { public Enumerators.BirdType dataSyncBirdType; public List<StatsBirdData> dataSyncBirdObj; }
 
     // A returning player brought onto a new client by link code (as Players.ClientAtGlobe), after
     // `setup` has changed what the server holds of them through their old phone's data syncs.
@@ -37,25 +30,15 @@ public class WorkshopAndSettingsTests : IDisposable
         });
     }
 
-
     // What the server holds, read from its SQLite file read-only, waiting until it satisfies `ok`.
     T Stored<T>(Func<SQLiteConnection, T> read, Func<T, bool> ok, int seconds = 15)
     {
-        var path = Path.Combine(_server.DataDir, "mainDB.bytes");
-        var until = DateTime.Now.AddSeconds(seconds);
-        while (true)
-        {
-            T value;
-            using (var db = new SQLiteConnection(new SQLiteConnectionString(path, SQLiteOpenFlags.ReadOnly, false)))
-                value = read(db);
-            if (ok(value) || DateTime.Now > until) return value;
-            Thread.Sleep(200);
-        }
+        return ServerData.Stored(_server.DataDir, "mainDB.bytes", read, ok, seconds);
     }
 
     NetPlayer StoredPlayer(string uid, Func<NetPlayer, bool> ok)
     {
-        return Stored(db => db.Query<NetPlayer>("SELECT * FROM NetPlayer WHERE uniqID = ?", uid).FirstOrDefault(), p => p != null && ok(p));
+        return ServerData.Player(_server.DataDir, uid, ok);
     }
 
     static Bird StoredBird(NetPlayer player, Enumerators.BirdType type) { return Parser.DeParse<List<Bird>>(player.birds).First(b => b.birdType == type); }
@@ -83,18 +66,17 @@ public class WorkshopAndSettingsTests : IDisposable
         Do(client, "click " + Menu + "Panel_MenuButtonsHomeIcon/Button_HomeIcon", Workshop + "Panel_ButtonTrain/Button_Train", 60);
     }
 
-
     // Job 6: choose the current bird; repair it and refill its power units; train all four skills,
     // finish the trainings and upgrade the chassis.
     [Fact]
     public void Workshop_ChooseBirdRepairRefillTrainAndUpgradeChassis()
     {
         var medBird = Enumerators.BirdType.MedBird;
-        var damage = BirdSyncOf(medBird,
+        var damage = Players.BirdSync(medBird,
             new StatsBirdData(Enumerators.DataSyncBirdStatType.CHANGE_CURRENT_HEALTH, -10L),
             new StatsBirdData(Enumerators.DataSyncBirdStatType.CHANGE_ENERGY, -20L),
             new StatsBirdData(Enumerators.DataSyncBirdStatType.START_REFILL_POWER, new PowerControllerNew(medBird) { startTrainingTime = DateTime.Now, finishRefillTime = DateTime.Now.AddMinutes(20), isRefillInProgress = true }));
-        using (var client = PlayerAtGlobe(_server.Port, NewName("Work"), out string uid, damage))
+        using (var client = PlayerAtGlobe(_server.Port, Players.NewName("Work"), out string uid, damage))
         {
             ToWorkshop(client);
             // The bird scroll's right arrow makes the next bird (Zephyr, 48 power units) the current one.
@@ -144,7 +126,6 @@ public class WorkshopAndSettingsTests : IDisposable
         }
     }
 
-
     // Job 7: customise the current bird: paint its colours, buy a skin with FC and wear it, open the
     // victory taunt and fight music, rename it.
     [Fact]
@@ -154,7 +135,7 @@ public class WorkshopAndSettingsTests : IDisposable
         const string buttons = "Canvas/CustomizeYourBirdPopUp/Panel_Right/VerticalLayoutGroup_Buttons/";
         const string firstSkin = paint + "Panel_Skins/ScrollRect_Skins/GridLayoutGrour_Skins/Panel_Skin_Prefab(Clone)/";
         var bird = Enumerators.BirdType.SmallBird;
-        using (var client = PlayerAtGlobe(_server.Port, NewName("Paint"), out string uid, Enumerators.DataSyncType.FC + "┼400"))
+        using (var client = PlayerAtGlobe(_server.Port, Players.NewName("Paint"), out string uid, Enumerators.DataSyncType.FC + "┼400"))
         {
             ToWorkshop(client);
             Do(client, "click " + Workshop + "Panel_ButtonCostomize/Button_Costomize", buttons + "Panel_Button1/Button_PaintSkins", 60);
@@ -183,7 +164,7 @@ public class WorkshopAndSettingsTests : IDisposable
             Do(client, "click " + buttons + "Panel_Button3/Button_FightMusic", "Canvas/FightMusicPopUp/Panel_Right/Button_Select");
             Do(client, "click Canvas/FightMusicPopUp/Panel_Right/Button_HomeIcon", buttons + "Panel_Button4/Button_RenameBird");
 
-            string newName = NewName("Bird");
+            string newName = Players.NewName("Bird");
             Do(client, "click " + buttons + "Panel_Button4/Button_RenameBird", "Canvas/ChangeBirdNamePopUp/InputField_NewBirdName/Placeholder: AV-15");
             Do(client, "type Canvas/ChangeBirdNamePopUp/InputField_NewBirdName " + newName, "Canvas/ChangeBirdNamePopUp/InputField_NewBirdName/Text_NewName: ENTER NEW BIRD NAME");
             client.Send("click Canvas/ChangeBirdNamePopUp/Button_Done");
@@ -200,7 +181,7 @@ public class WorkshopAndSettingsTests : IDisposable
         const string cards = "Canvas/SponsorCardsPopUp/";
         var owned = new List<Sponsor> { new Sponsor(Enumerators.SponsorType.Common, 2), new Sponsor(Enumerators.SponsorType.Rare, 1) };
         var bird = Enumerators.BirdType.SmallBird;
-        using (var client = PlayerAtGlobe(_server.Port, NewName("Card"), out string uid, Enumerators.DataSyncType.List_Sponsors + "┼" + Parser.Parse(owned)))
+        using (var client = PlayerAtGlobe(_server.Port, Players.NewName("Card"), out string uid, Enumerators.DataSyncType.List_Sponsors + "┼" + Parser.Parse(owned)))
         {
             ToWorkshop(client);
             Do(client, "click " + Workshop + "Panel_ButtonSponsors/Button_Sponsors", "GridLayoutGrour_SponsorCards/Panel_SponsorCard2/Text_WScore: 1K");
@@ -227,10 +208,10 @@ public class WorkshopAndSettingsTests : IDisposable
     public void Settings_VolumeNameSupportAndLinkDevice()
     {
         const string settings = "Canvas/SettingsPopUp/";
-        string taken = NewName("Taken"), newName = NewName("Named");
+        string taken = Players.NewName("Taken"), newName = Players.NewName("Named");
         using (var other = new RawClient(_server.Port)) other.Request(S_SetNameResult_C, Request_SetName, taken, "", "", "");
         int supportBefore = Stored(db => db.ExecuteScalar<int>("SELECT value FROM SupportMessagesCounter WHERE counter = 1"), v => true);
-        using (var client = PlayerAtGlobe(_server.Port, NewName("Set"), out string uid))
+        using (var client = PlayerAtGlobe(_server.Port, Players.NewName("Set"), out string uid))
         {
             Do(client, "click Canvas/InformationAboutColonyChosenPopUp/Button_Settings", settings + "Text_PlayerTag: Player Tag:  " + uid);
             Do(client, "click " + settings + "Buton_Music", settings + "Buton_Music/Text_NameButton: Off");
@@ -273,10 +254,5 @@ public class WorkshopAndSettingsTests : IDisposable
                 Assert.Contains(settings + "Text_PlayerTag: Player Tag:  " + uid, second.Screen());
             }
         }
-    }
-
-    public static string BirdSyncOf(Enumerators.BirdType bird, params StatsBirdData[] stats)
-    {
-        return Enumerators.DataSyncType.Bird + "┼" + Parser.Parse(new BirdSync { dataSyncBirdType = bird, dataSyncBirdObj = stats.ToList() });
     }
 }
