@@ -78,7 +78,7 @@ public class GlobeAndTournamentTests
     public void ColonyShowsItsTitlesAndHoldersAndTheHeldTitlesIncomeIsCollected()
     {
         string dataDir, uid, code, secondHolder;
-        Dictionary<string, string> won = HostProcess.ClockAt(10), back = HostProcess.ClockAt(13);
+        Dictionary<string, string> won = HostProcess.ClockAt(10), back = HostProcess.ClockAt(10, 3);
         // the title is won at 10 o'clock; the player comes back at 13 o'clock, three hours' income (25 an hour) in its bank
         using (var server = HostProcess.Server(null, won))
         using (var phone = new RawClient(server.Port))

@@ -44,11 +44,13 @@ public sealed class HostProcess : IDisposable
         return server;
     }
 
-    // The environment that sets a host's clock to that hour of the day (its time zone).
-    public static Dictionary<string, string> ClockAt(int hour)
+    // The environment that sets a host's clock to that hour of the day (its time zone), or to that
+    // clock `later` hours on (up to 3), the same day.
+    public static Dictionary<string, string> ClockAt(int hour, int later = 0)
     {
         int offset = ((hour - DateTime.UtcNow.Hour) % 24 + 24) % 24;
-        if (offset > 14) offset -= 24;
+        if (offset > 11) offset -= 24;
+        offset += later;
         return new Dictionary<string, string> { ["TZ"] = offset == 0 ? "Etc/GMT" : offset > 0 ? "Etc/GMT-" + offset : "Etc/GMT+" + (-offset) };
     }
 
