@@ -199,12 +199,7 @@ namespace CockFighter
 
             try
             {
-                JToken root = JToken.Parse(s);
-                if (root.Type == JTokenType.String)
-                {
-                    // A message embedded as a string.
-                    root = JToken.Parse((string)root);
-                }
+                JToken root = ParseEmbedded(s);
 
                 List<JToken> values;
                 if (root is JObject)
@@ -245,6 +240,13 @@ namespace CockFighter
                 Console.Error.WriteLine("Parser.FindeType<" + typeof(TEnum).Name + ">: " + e.Message);
                 return default(TEnum);
             }
+        }
+
+        // JSON text, or a message embedded as a JSON string.
+        static JToken ParseEmbedded(string s)
+        {
+            JToken token = JToken.Parse(s);
+            return token.Type == JTokenType.String ? JToken.Parse((string)token) : token;
         }
 
         static object ToEnum(Type enumType, JToken token)
@@ -296,12 +298,7 @@ namespace CockFighter
         {
             try
             {
-                JToken token = JToken.Parse(s);
-                if (token.Type == JTokenType.String)
-                {
-                    token = JToken.Parse((string)token);
-                }
-                JObject obj = token as JObject;
+                JObject obj = ParseEmbedded(s) as JObject;
                 if (obj == null)
                 {
                     return null;
