@@ -82,19 +82,13 @@ public static class Host
                 // In the fight the model plays its move clips and carries its effects (see BirdModel).
                 BirdModel(particles, moves);
             }
-            // A level scene holds the fight page's countdown panel, with its clip: it ends in the StartGame event
-            // that starts the fight. It is made when the scene loads, before the game's own handlers build the UI.
+            // What a scene holds is made when it loads, before the game's own handlers build the UI.
             UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
             {
-                if (!scene.name.StartsWith("Level")) return;
-                var countdown = new AnimationClip { name = "Countdown", length = 3f };
-                countdown.AddEvent(new AnimationEvent { time = 3f, functionName = "StartGame" });
-                var panel = GameObject.Find("Canvas/FightPage/Panel_Main/Panel_Countdown");
-                panel.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = "Countdown", entry = countdown };
-                panel.AddComponent<AnimEvent>();
+                if (scene.name.StartsWith("Level")) Countdown();
+                if (scene.name == "MenuMessage") MessageRows();
             };
         }
-        if (!server) MessageRows();
         var main = go.AddComponent<Main>();
         main.scene = server ? CockFighter.Enumerators.Scene.SCENE_SERVER : CockFighter.Enumerators.Scene.SCENE_START_LOADING;
         main.isUseServer = !server;
@@ -103,26 +97,33 @@ public static class Host
         return main;
     }
 
+    // A level scene holds the fight page's countdown panel, with its clip: it ends in the StartGame event
+    // that starts the fight.
+    static void Countdown()
+    {
+        var countdown = new AnimationClip { name = "Countdown", length = 3f };
+        countdown.AddEvent(new AnimationEvent { time = 3f, functionName = "StartGame" });
+        var panel = GameObject.Find("Canvas/FightPage/Panel_Main/Panel_Countdown");
+        panel.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = "Countdown", entry = countdown };
+        panel.AddComponent<AnimEvent>();
+    }
+
     // The messages scene holds its lists' rows: the message list's rows, one for each kind of message
     // (invite, result, direct, friend request, shared program, system), whose icons the messages popup
     // takes as its icons; a friend row; a bird row for each bird and a title row for each title colour
     // where the invite, chat and result popups pick or show them.
     static void MessageRows()
     {
-        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            if (scene.name != "MenuMessage") return;
-            var messages = Rows("MessagingPopUp/Panel_Right/ScrollRect_Messages/Panel_Messages", "Panel_Message", 6);
-            for (int i = 0; i < messages.Length; i++)
-                messages[i].Find("Image_BlueBackSmallmage/Image_MessageIcon").GetComponent<Image>().sprite = Resources.Load<Sprite>("MessageIcon" + i);
-            Rows("MessagingPopUp/Panel_Right/Panel_FriendsAll/ScrollRect_Friends/Panel_Friends", "Panel_Friend", 1);
-            Rows("SelectBirdPopUp/ScrollRect_BirdIcons/HorizontalLayoutGrout_BirdIcons", "Panel_Bird", 8);
-            Rows("InviteAFightSetupPopUp/Botton_BirdType/Selected", "Image_Bird", 8);
-            Rows("SelectTitlePopUp/ScrollRect_ColonyWestworeIcons/HorizontalLayoutGrout_GreenColonyWestworeIcons", "Panel_Title", 5);
-            Rows("InviteAFightSetupPopUp/Botton_Title/Selected", "Image_Title", 5);
-            Rows("InviteAFightChatSystemPopUp/Panel_Right/Colony_Image_Pack", "Image_Title", 5);
-            Rows("SponsorshipAndResultsFightPopUp/Panel_Right/TitleIconsPack", "Image_Title", 5);
-        };
+        var messages = Rows("MessagingPopUp/Panel_Right/ScrollRect_Messages/Panel_Messages", "Panel_Message", 6);
+        for (int i = 0; i < messages.Length; i++)
+            messages[i].Find("Image_BlueBackSmallmage/Image_MessageIcon").GetComponent<Image>().sprite = Resources.Load<Sprite>("MessageIcon" + i);
+        Rows("MessagingPopUp/Panel_Right/Panel_FriendsAll/ScrollRect_Friends/Panel_Friends", "Panel_Friend", 1);
+        Rows("SelectBirdPopUp/ScrollRect_BirdIcons/HorizontalLayoutGrout_BirdIcons", "Panel_Bird", 8);
+        Rows("InviteAFightSetupPopUp/Botton_BirdType/Selected", "Image_Bird", 8);
+        Rows("SelectTitlePopUp/ScrollRect_ColonyWestworeIcons/HorizontalLayoutGrout_GreenColonyWestworeIcons", "Panel_Title", 5);
+        Rows("InviteAFightSetupPopUp/Botton_Title/Selected", "Image_Title", 5);
+        Rows("InviteAFightChatSystemPopUp/Panel_Right/Colony_Image_Pack", "Image_Title", 5);
+        Rows("SponsorshipAndResultsFightPopUp/Panel_Right/TitleIconsPack", "Image_Title", 5);
     }
 
     static Transform[] Rows(string holder, string name, int count)
