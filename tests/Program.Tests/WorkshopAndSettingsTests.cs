@@ -242,14 +242,8 @@ public class WorkshopAndSettingsTests : IDisposable
             string code = client.Screen().Split('\n').First(l => l.StartsWith("Canvas/CodePopUp/Panel_Old/Image_TextBack/Text_Code: ")).Split(": ")[1].Trim();
             Assert.Equal(code, StoredPlayer(uid, p => p.linkCode == code).linkCode);
 
-            using (var second = new HostProcess("client", _server.Port))
+            using (var second = Players.LinkedDevice(_server.Port, code))
             {
-                Assert.True(second.WaitForScreen("Canvas/TutorialPopUp/Button_ReturningPlayer", 60), second.Output);
-                second.Send("click Canvas/TutorialPopUp/Button_ReturningPlayer");
-                second.Send("click Canvas/RetrieveDataPopUp/Panel_Cloud/Button_LinkCode");
-                second.Send("type Canvas/CodePopUp/Panel_New/InputField_Code " + code);
-                second.Send("click Canvas/CodePopUp/Panel_New/Button_Done");
-                Assert.True(second.WaitForScreen("CanvasGlobe/GlobeViewPage", 60) && second.WaitFor("STATE_MENU_GLOBE", 30), second.Output);
                 Do(second, "click Canvas/InformationAboutColonyChosenPopUp/Button_Settings", settings + "Text_PlayerName: " + newName);
                 Assert.Contains(settings + "Text_PlayerTag: Player Tag:  " + uid, second.Screen());
             }
