@@ -145,8 +145,6 @@ public class FightTests
         return screen.Contains("Canvas/VictoryScreenPopUp");
     }
 
-    // The bird sync the phone sends (SyncBirdData's fields).
-
     // A returning player brought onto a new client by link code (as Players.ClientAtGlobe), whose old phone
     // first beat the bots holding colony 1's first `titles` titles and synced its small bird's trained stats.
     static HostProcess PlayerAtGlobe(int port, string name, out string uid, int titles, params StatsBirdData[] trained)

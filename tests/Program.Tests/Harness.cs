@@ -114,6 +114,13 @@ public sealed class HostProcess : IDisposable
     }
 }
 
+// One server for all the tests of a class (its IClassFixture).
+public class SharedServer : IDisposable
+{
+    public readonly HostProcess Host = HostProcess.Server();
+    public void Dispose() { Host.Dispose(); }
+}
+
 // A client speaking the game's own NetMsg over RUDPNetworking, as the phone does.
 public sealed class RawClient : IDisposable
 {

@@ -10,14 +10,8 @@ using static CockFighter.NetMsg.MsgType;
 
 // Messages and friends, invite-a-fight and fight programs, as two players do them: each on a client
 // process (Players.ClientAtGlobe) against one server, typing into the screens.
-public class MessagesAndProgramsTests : IClassFixture<MessagesAndProgramsTests.Server>
+public class MessagesAndProgramsTests : IClassFixture<SharedServer>
 {
-    public class Server : IDisposable
-    {
-        public readonly HostProcess Host = HostProcess.Server();
-        public void Dispose() { Host.Dispose(); }
-    }
-
     const string Menu = "Canvas/MenuPopUp/Panel_Menu/Panel_Transform/VerticalGroup_MenusButton/";
     const string Right = "Canvas/MessagingPopUp/Panel_Right/";
     const string Friend = Right + "Panel_FriendsAll/ScrollRect_Friends/Panel_Friends/Panel_Friend";
@@ -28,8 +22,8 @@ public class MessagesAndProgramsTests : IClassFixture<MessagesAndProgramsTests.S
     const string Editor = "Canvas/ProgramAFightNewPopUp/";
     const string Weapons = "Canvas/FightProgramSelectWeaponPopUp/Panel_Center/";
 
-    readonly Server _server;
-    public MessagesAndProgramsTests(Server server) { _server = server; }
+    readonly SharedServer _server;
+    public MessagesAndProgramsTests(SharedServer server) { _server = server; }
 
 
     // Two players at the menu globe on their own clients, each then in the messages popup.
