@@ -206,20 +206,28 @@ public static class Host
         return go.transform;
     }
 
-    // The player's input and screen: click, type, toggle, screen, quit.
+    // The player's input and screen: tap (anywhere on the screen), back (the phone's back key), click,
+    // type, toggle, screen, quit. As in the engine, what is not on screen gets nothing.
     public static bool Command(string line)
     {
         string[] parts = line.Trim().Split(new[] { ' ' }, 3);
         string verb = parts[0];
         if (verb == "quit") return false;
         if (verb == "screen") { Console.Write("== screen ==\n" + Screen() + "== end ==\n"); return true; }
+        if (verb == "tap") { Input.Tap(); return true; }
+        if (verb == "back") { Input.PressKey(KeyCode.Escape); return true; }
         GameObject target = parts.Length > 1 ? Existing(parts[1]) : null;
         if (target == null) { Console.WriteLine("no object " + (parts.Length > 1 ? parts[1] : "")); return true; }
+        if (!target.activeInHierarchy) { Console.WriteLine("not on screen: " + parts[1]); return true; }
+        // A switched-off control does not act; other pointer handlers on its object still get the click.
+        var control = Component<Selectable>(target);
+        bool on = control == null || control.interactable;
+        if (!on) Console.WriteLine("switched off: " + parts[1]);
         switch (verb)
         {
             case "click":
                 var button = Component<Button>(target);
-                if (button != null) button.onClick.Invoke();
+                if (button != null && on) button.onClick.Invoke();
                 var pointer = new PointerEventData(null);
                 foreach (var c in target.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == target))
                 {
@@ -231,14 +239,14 @@ public static class Host
             case "type":
                 var field = Component<InputField>(target);
                 string text = parts.Length > 2 ? parts[2] : "";
-                if (field != null) { field.text = text; field.onEndEdit.Invoke(text); }
+                if (field != null && on) { field.text = text; field.onEndEdit.Invoke(text); }
                 break;
             case "toggle":
                 var toggle = Component<Toggle>(target);
-                if (toggle != null) toggle.isOn = !toggle.isOn;
+                if (toggle != null && on) toggle.isOn = !toggle.isOn;
                 break;
             default:
-                Console.WriteLine("commands: click <path>, type <path> <text>, toggle <path>, screen, quit");
+                Console.WriteLine("commands: tap, back, click <path>, type <path> <text>, toggle <path>, screen, quit");
                 break;
         }
         return true;
@@ -278,6 +286,8 @@ public static class Host
         var field = Component<InputField>(t.gameObject);
         string kind = Component<Button>(t.gameObject) != null ? " [button]" : field != null ? " [input]" : Component<Toggle>(t.gameObject) != null ? " [toggle]" : "";
         string shown = field != null ? field.text : text != null ? text.text : null;
+        var control = Component<Selectable>(t.gameObject);
+        if (control != null && !control.interactable) kind += " [off]";
         sb.AppendLine(path + kind + (string.IsNullOrEmpty(shown) ? "" : ": " + shown.Replace('\n', ' ')));
         foreach (Transform child in t)
             if (child.gameObject.activeSelf) Walk(child, path + "/" + child.name, sb);

@@ -117,10 +117,16 @@ namespace UnityEngine
         public static Touch[] touches => Array.Empty<Touch>();
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
-        public static bool GetKeyDown(KeyCode key) => false;
+        // What the player pressed, as the host gives it: a tap puts the mouse button down on the next
+        // frame, holds it there and lets it up on the frame after; a key is down for the next frame.
+        static int tapFrame = -2, keyFrame = -2;
+        static KeyCode pressedKey;
+        public static void Tap() { tapFrame = Time.frameCount + 1; }
+        public static void PressKey(KeyCode key) { pressedKey = key; keyFrame = Time.frameCount + 1; }
+        public static bool GetMouseButton(int button) => button == 0 && Time.frameCount == tapFrame;
+        public static bool GetMouseButtonDown(int button) => button == 0 && Time.frameCount == tapFrame;
+        public static bool GetMouseButtonUp(int button) => button == 0 && Time.frameCount == tapFrame + 1;
+        public static bool GetKeyDown(KeyCode key) => key == pressedKey && Time.frameCount == keyFrame;
     }
 
     public class WWW : CustomYieldInstruction, IDisposable

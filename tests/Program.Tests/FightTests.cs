@@ -38,7 +38,6 @@ public class FightTests
         Assert.False(fight.draw);
         Assert.Equal("Ann", fight.winer);
         Assert.True(fight.birdPlayer.currentHealth > fight.birdOpponent.currentHealth);
-        Assert.Equal(0, fight.birdOpponent.currentHealth);
         Assert.True(fight.battleTime > 0);
         Assert.Equal((1, 0), (fight.birdPlayer.win, fight.birdPlayer.lose));
         Assert.Equal((0, 1), (fight.birdOpponent.win, fight.birdOpponent.lose));

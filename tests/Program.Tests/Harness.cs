@@ -100,6 +100,18 @@ public sealed class HostProcess : IDisposable
         return false;
     }
 
+    // Clicks the control at that path once it is on screen and switched on, as a person waits to.
+    public void Click(string path, int seconds = 30)
+    {
+        var until = DateTime.Now.AddSeconds(seconds);
+        while (!Screen().Split('\n').Any(l => l.Split(new[] { " [", ": " }, 2, StringSplitOptions.None)[0] == path && !l.Contains(" [off]")))
+        {
+            if (DateTime.Now > until) throw new Exception("no " + path + " to click\n" + Output);
+            Thread.Sleep(300);
+        }
+        Send("click " + path);
+    }
+
     public void Quit(int seconds = 20)
     {
         if (_process.HasExited) return;

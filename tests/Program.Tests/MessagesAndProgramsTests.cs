@@ -131,7 +131,7 @@ public class MessagesAndProgramsTests : IClassFixture<SharedServer>
             See(a, Setup + "Botton_BirdType/Selected/Image_Bird0");
             a.Send("click " + Setup + "Botton_Title");
             See(a, "Canvas/SelectTitlePopUp/ScrollRect_ColonyWestworeIcons/HorizontalLayoutGrout_GreenColonyWestworeIcons/Panel_Title0/Text_Score: 1 Owned");
-            a.Send("click Canvas/SelectTitlePopUp/Button_Select");
+            a.Click("Canvas/SelectTitlePopUp/Button_Select");
             See(a, Setup + "Botton_Title/Selected/Image_Title0");
             a.Send("click " + Setup + "Botton_Wager");
             a.Send("type " + Setup + "Panel_SetRisk/InputField_Name 10");

@@ -42,24 +42,17 @@ public class OutsideServicesTests : IDisposable
         return ServerData.Stored(_server.DataDir, "mainDB.bytes", db => db.Query<NetPlayer>("SELECT * FROM NetPlayer WHERE name = ?", name).FirstOrDefault(), p => p != null && ok(p), seconds);
     }
 
-    // Clicks an object once the screen shows it, as a person does.
-    static void Click(HostProcess client, string path)
-    {
-        Assert.True(client.WaitForScreen(path, 20), client.Output + "\n" + client.Screen());
-        client.Send("click " + path);
-    }
-
     [Fact]
     public void SignIn_LinkedAccountsBringThePlayerBackOnAnotherDevice()
     {
         string name = Players.NewName("Link");
         using (var phone = AtGlobe(FinishedPlayer(name)))
         {
-            Click(phone, Colony + "Button_Settings");
-            Click(phone, "Canvas/SettingsPopUp/Buton_FConnected");
+            phone.Click(Colony + "Button_Settings");
+            phone.Click("Canvas/SettingsPopUp/Buton_FConnected");
             Assert.True(phone.WaitForScreen("Canvas/SettingsPopUp/Buton_FConnected/Text_Connected", 20), phone.Output);
-            Click(phone, "Canvas/SettingsPopUp/Buton_LinkDevice");
-            Click(phone, "Canvas/RetrieveDataPopUp/Panel_Cloud/Button_GC_GPGacc");
+            phone.Click("Canvas/SettingsPopUp/Buton_LinkDevice");
+            phone.Click("Canvas/RetrieveDataPopUp/Panel_Cloud/Button_GC_GPGacc");
             Assert.True(phone.WaitForScreen("Button_GC_GPGacc/Text_Description: ALREADY LINKED", 20), phone.Output);
             Assert.True(phone.WaitFor("AndroidIntegrationSuccess", 20), phone.Output);
         }
@@ -72,11 +65,11 @@ public class OutsideServicesTests : IDisposable
             using (var tablet = new HostProcess("client", _server.Port))
             {
                 Assert.True(tablet.WaitForScreen("So what's your name?", 60), tablet.Output);
-                Click(tablet, "Canvas/TutorialPopUp/Button_ReturningPlayer");
-                Click(tablet, "Canvas/RetrieveDataPopUp/Panel_Cloud/" + button);
+                tablet.Click("Canvas/TutorialPopUp/Button_ReturningPlayer");
+                tablet.Click("Canvas/RetrieveDataPopUp/Panel_Cloud/" + button);
                 Assert.True(tablet.WaitFor("Client successfully login on server!", 30), tablet.Output);
                 Assert.True(tablet.WaitForScreen(Colony + "Button_Settings", 30), tablet.Output);
-                Click(tablet, Colony + "Button_Settings");
+                tablet.Click(Colony + "Button_Settings");
                 Assert.True(tablet.WaitForScreen("Canvas/SettingsPopUp/Text_PlayerName: " + name, 20), tablet.Output + "\n" + tablet.Screen());
                 Assert.Contains(Menu + "Panel_MenuButtonsFcIcon/Text_FcValue: 105", tablet.Screen());
             }
@@ -90,11 +83,11 @@ public class OutsideServicesTests : IDisposable
         {
             var before = Stored(name, p => true);
             // free FC: its 24 h cooldown shows on the button
-            Click(phone, Colony + "Button_FreeFC");
+            phone.Click(Colony + "Button_FreeFC");
             Assert.True(phone.WaitForScreen(Colony + "Button_FreeFC/Text_TimeExpires: <size=39><b><color=#F70408FF>23", 20), phone.Output);
             // dollars: the first of the day's 10 dollar ads; its watch time (cooldown start) is stored
-            Click(phone, Menu + "Panel_MenuButtonsDollarIcon/Button_DollarIcon");
-            Click(phone, "Canvas/WatchQuickVideoForRewardPopUp/Button_WatchVideo");
+            phone.Click(Menu + "Panel_MenuButtonsDollarIcon/Button_DollarIcon");
+            phone.Click("Canvas/WatchQuickVideoForRewardPopUp/Button_WatchVideo");
             var after = Stored(name, p => p.fc == before.fc + 5 && p.dollars == before.dollars + 100);
             Assert.Equal(before.fc + 5, after.fc);
             Assert.Equal(before.dollars + 100, after.dollars);

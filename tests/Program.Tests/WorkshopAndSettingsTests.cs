@@ -99,10 +99,10 @@ public class WorkshopAndSettingsTests : IDisposable
             Do(client, "click " + Workshop + "Panel_ButtonTrain/Button_Train", "Canvas/TrainingPopUp/Panel_Right/Button_StartTraining");
             const string skills = "Canvas/TrainingPopUp/Panel_Right/Panel_Skills/Image_SkillsBack/VerticalLayoutGroup_Skills/";
             // Ten units of each skill: speed is selected first; the toggles pick the others.
-            foreach (var toggle in new[] { null, "Panel_SkillSpeed", "Panel_SkillEnduranse", "Panel_SkillEnduranse Panel_SkillAccuracy" })
+            foreach (var toggle in new[] { null, "Panel_SkillSpeed Panel_SkillPower", "Panel_SkillEnduranse", "Panel_SkillEnduranse Panel_SkillAccuracy" })
             {
                 if (toggle != null) foreach (var t in toggle.Split(' ')) client.Send("toggle " + skills + t + "/Panel_NameSkill/Toggle_Skill");
-                for (int i = 0; i < 10; i++) client.Send("click " + skills + "Panel_SkillsTop/Button_Plus");
+                for (int i = 0; i < 10; i++) client.Click(skills + "Panel_SkillsTop/Button_Plus");
             }
             Assert.True(client.WaitForScreen("Panel_SkillAccuracy/Panel_PanelBayOn/Text_Price: 1K"), client.Screen());
             Do(client, "click Canvas/TrainingPopUp/Panel_Right/Button_StartTraining", "Panel_SkillAccuracy/Panel_TrainingInProgress/Button_FcBack");
@@ -127,7 +127,7 @@ public class WorkshopAndSettingsTests : IDisposable
     }
 
     // Job 7: customise the current bird: paint its colours, buy a skin with FC and wear it, open the
-    // victory taunt and fight music, rename it.
+    // fight music, rename it (the customize popup keeps its victory taunt button switched off).
     [Fact]
     public void Customize_ColoursSkinTauntMusicAndRename()
     {
@@ -158,9 +158,7 @@ public class WorkshopAndSettingsTests : IDisposable
             Assert.Equal(Enumerators.SkinType.OPENED, Parser.DeParse<List<Skin>>(skinned.skins)[0].skinType);
             Assert.Equal(0, StoredBird(skinned, bird).skinType);
 
-            Do(client, "click " + paint + "Button_HomeIcon", buttons + "Panel_Button2/Button_VictoryTaunt");
-            Do(client, "click " + buttons + "Panel_Button2/Button_VictoryTaunt", "Canvas/VictoryTauntPopUp/Panel_Right/Button_Change");
-            Do(client, "click Canvas/VictoryTauntPopUp/Panel_Right/Button_Home", buttons + "Panel_Button3/Button_FightMusic");
+            Do(client, "click " + paint + "Button_HomeIcon", buttons + "Panel_Button3/Button_FightMusic");
             Do(client, "click " + buttons + "Panel_Button3/Button_FightMusic", "Canvas/FightMusicPopUp/Panel_Right/Button_Select");
             Do(client, "click Canvas/FightMusicPopUp/Panel_Right/Button_HomeIcon", buttons + "Panel_Button4/Button_RenameBird");
 
@@ -229,9 +227,9 @@ public class WorkshopAndSettingsTests : IDisposable
             Assert.Equal(newName, StoredPlayer(uid, p => p.name == newName).name);
 
             Do(client, "click " + settings + "Button_PLayerSupport", "Canvas/ContactUsPopUp/Panel_PlayerName/Text_PlayerName: " + newName);
-            client.Send("type Canvas/ContactUsPopUp/InputField_Email player@mail.example");
+            client.Send("type Canvas/ContactUsPopUp/InputField_Email player@example.com");
             client.Send("type Canvas/ContactUsPopUp/InputField_EnterMessageHere My bird will not fly");
-            client.Send("click Canvas/ContactUsPopUp/Button_SendMessage");
+            client.Click("Canvas/ContactUsPopUp/Button_SendMessage");
             Assert.Equal(supportBefore + 1, Stored(db => db.ExecuteScalar<int>("SELECT value FROM SupportMessagesCounter WHERE counter = 1"), v => v == supportBefore + 1));
             Assert.True(_server.WaitFor("Send support email."), _server.Output);
 

@@ -399,8 +399,8 @@ namespace CockFighter.Enumerators
     // PlayerData.tutorPart steps (see TutorialPopUp.Show).
     public enum TutorialStep
     {
-        PROGRAM_HOW_TO = 5,
-        TUTOR_WORKSHOP = 11
+        PROGRAM_HOW_TO = 4,
+        TUTOR_WORKSHOP = 10
     }
 
     // Member names must equal the AudioClip names (Enum.Parse(clip.name)).

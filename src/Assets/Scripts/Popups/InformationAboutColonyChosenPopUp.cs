@@ -207,7 +207,7 @@ namespace CockFighter.Client
         private void OnServerTimeUpdate(DateTime serverTime)
         {
             string timer = MM_Client.ADManager.GetCooldownTime(Enumerators.AdsCaller.GET_FC_ADS);
-            if (timer == STR_EMPTY)
+            if (timer == STR_EMPTY || timer == string.Empty)
             {
                 if (_textTimeLebel.activeInHierarchy)
                 {

@@ -118,6 +118,7 @@ namespace CockFighter.Client
 		private void ActivatePanels()
 		{
 			SetOffPanels();
+			_buttonSelectTitle.interactable = false;
 
 
 			for (var panelIndex = 0; panelIndex < _titlePanels.Count; panelIndex++)
@@ -143,10 +144,6 @@ namespace CockFighter.Client
 						_titlePanels[panelIndex].UpdateData(titleCounter);
 						_titlePanels[panelIndex].SetTitlesIndexes(indexes);
 						_buttonSelectTitle.interactable = true;
-					}
-					else
-					{
-						_buttonSelectTitle.interactable = false;
 					}
 				}
 			}
