@@ -52,11 +52,6 @@ namespace UnityEngine
             foreach (var b in Live()) if (b.gameObject.activeInHierarchy) Send(b, "OnApplicationQuit");
         }
 
-        public static void Pause(bool paused)
-        {
-            foreach (var b in Live()) if (b.gameObject.activeInHierarchy) Send(b, "OnApplicationPause", paused);
-        }
-
         public static void Reset()
         {
             lock (gate) { roots.Clear(); behaviours.Clear(); coroutines.Clear(); doomed.Clear(); }
@@ -76,7 +71,7 @@ namespace UnityEngine
 
         static IEnumerable<MonoBehaviour> Running() => Live().Where(b => b.started && !b.destroyed && b.isActiveAndEnabled);
 
-        static object Send(MonoBehaviour b, string message, params object[] args)
+        internal static object Send(MonoBehaviour b, string message, params object[] args)
         {
             var m = Message(b.GetType(), message, args.Length);
             if (m == null) return null;
@@ -252,7 +247,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedUnscaledDeltaTime => timeScale > 0f ? fixedDeltaTime / timeScale : fixedDeltaTime;
         public static float time => inFixed ? fixedTime_ : scaledTime;
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
         internal static int frameCount { get; private set; }
 
         internal static void BeginFrame()

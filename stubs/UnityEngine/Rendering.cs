@@ -138,10 +138,6 @@ namespace UnityEngine
     {
         public AnimationClip entry;
         public readonly List<(string parameter, int value, AnimationClip clip)> states = new List<(string, int, AnimationClip)>();
-        public AnimationClip[] animationClips
-        {
-            get { var l = new List<AnimationClip>(); if (entry != null) l.Add(entry); foreach (var s in states) l.Add(s.clip); return l.ToArray(); }
-        }
     }
 
     // Holds its parameters and the state last asked to play on each layer. With a controller it plays
