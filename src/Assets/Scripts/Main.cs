@@ -148,7 +148,6 @@ namespace CockFighter
         private void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene,
             UnityEngine.SceneManagement.LoadSceneMode mode)
         {
-            if (IsServer) return;
             if (Instance != this || !MM_Client.StateManager.Load || !_firstSceneLoad)
             {
                 _firstSceneLoad = true;

@@ -28,11 +28,6 @@ namespace CockFighter
             Identificator = id;
         }
 
-        public TimeSpan TimeLeft
-        {
-            get { return OverTime - CurrectTime; }
-        }
-
         public void OverCooldownAction()
         {
             if (_onOver != null)

@@ -22,8 +22,6 @@ namespace CockFighter.Server
     {
         object Lock(dbType dbType);
         void CleanPlayersConnectionsData();
-        void CreateTable<T>(dbType dbType) where T : new();
-        int GetTableCount<T>(dbType dbType) where T : new();
         bool IsTableContain<T>(dbType dbType, string column, object value) where T : new();
         List<T> GetAllFromTable<T>(dbType dbType) where T : new();
         T GetFromTable<T>(dbType dbType, string[] columsNames, object[] conditionValues = null) where T : new();

@@ -1,5 +1,4 @@
 using CockFighter.Client;
-using CockFighter.Client;
 using System;
 using System.Collections.Generic;
 using System.Linq;
