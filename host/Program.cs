@@ -55,7 +55,8 @@ public static class Host
     }
 
     // The scene's Main object, with its serialized fields as the scene sets them. The client's scene
-    // also holds the bird models (tagged "Main"): blank placeholders here, one for each bird.
+    // also holds the bird models (tagged "Main") with the materials each wears as the player's or the
+    // opponent's, and the bird icons' layers: blank placeholders here, one for each bird.
     public static Main MakeScene(bool server, int port)
     {
         var go = new GameObject("Main");
@@ -66,12 +67,14 @@ public static class Host
             birds.transform.SetParent(new GameObject("3DModels").transform);
             birds.transform.parent.SetParent(go.transform);
             var models = birds.AddComponent<BirdsModels>();
+            models.BirdMaterials = new BirdsModels.BirdMaterial[8];
             var moves = MoveClips();
             for (int i = 1; i <= 8; i++)
             {
                 var bird = new GameObject("Bird" + i);
                 bird.transform.SetParent(birds.transform);
                 models.BirdModels.Add(bird);
+                models.BirdMaterials[i - 1] = new BirdsModels.BirdMaterial { player = new[] { Resources.Load<Material>("Bird" + i + "Player") }, opponent = new[] { Resources.Load<Material>("Bird" + i + "Opponent") } };
                 // The model's animator object carries its ParticlesTransform: a painted renderer and the skin textures.
                 var particles = new GameObject("Animator").AddComponent<ParticlesTransform>();
                 particles.transform.SetParent(new GameObject("Body").transform);
@@ -82,11 +85,19 @@ public static class Host
                 // In the fight the model plays its move clips and carries its effects (see BirdModel).
                 BirdModel(particles, moves);
             }
-            // What a scene holds is made when it loads, before the game's own handlers build the UI.
+            var icons = new GameObject("BirdsIcons").AddComponent<BirdsSprites>();
+            icons.transform.SetParent(go.transform);
+            icons.Border = Blanks<Sprite>("Border", 8);
+            icons.Main = Blanks<Sprite>("Main", 8);
+            icons.Camoflages = Blanks<Sprite>("Camoflage", CockFighter.Main.defaultSkins.Count);
+            icons.Details = Blanks<Sprite>("Details", 8);
+            icons.Lights = Blanks<Sprite>("Lights", 8);
+            // What a scene holds is made when it loads, before the game's own handlers build the UI: the
+            // first scene's (named "") now, as Main wakes before its load is raised.
+            SceneHolds("");
             UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
             {
-                if (scene.name.StartsWith("Level")) Countdown();
-                if (scene.name == "MenuMessage") MessageRows();
+                if (scene.name != "") SceneHolds(scene.name);
             };
         }
         var main = go.AddComponent<Main>();
@@ -95,6 +106,38 @@ public static class Host
         main.clientVersion = SceneClientVersion;
         typeof(Main).GetField("port", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, port);
         return main;
+    }
+
+    // Every scene holds its sound bank; the tutorial and globe scenes the colony view's fight button with its
+    // two looks (5 titles held or not); the program and level scenes a sprite for each move and target.
+    static void SceneHolds(string scene)
+    {
+        SoundBank();
+        if (scene == "Tutorial" || scene == "MenuGlobe") GameObject.Find("Canvas/ColonyViewPage/Panel_Center/Button_Fight").AddComponent<SpriteMass>().spites = Blanks<Sprite>("Button_Fight", 2);
+        if (scene == "MenuProgram") MoveSprites("ProgramAFightNewPopUp/Sprites");
+        if (scene.StartsWith("Level")) { MoveSprites("FightPage"); Countdown(); }
+        if (scene == "MenuMessage") MessageRows();
+    }
+
+    static T[] Blanks<T>(string name, int count) where T : UnityEngine.Object
+    {
+        return Enumerable.Range(0, count).Select(i => Resources.Load<T>(name + i)).ToArray();
+    }
+
+    // A blank clip for each music and effect code, named after it, but the effects' None (the music's
+    // None is a tune too: the tutorial, the colony view and the victory page loop it).
+    static void SoundBank()
+    {
+        var bank = GameObject.Find("Canvas/SoundHolder").AddComponent<SoundHolderComponent>();
+        bank.levelMusic = Enum.GetNames(typeof(CockFighter.Enumerators.MusicCode)).Select(n => Resources.Load<AudioClip>(n)).ToArray();
+        bank.levelSFx = Enum.GetNames(typeof(CockFighter.Enumerators.SFXCode)).Where(n => n != "None").Select(n => Resources.Load<AudioClip>(n)).ToArray();
+    }
+
+    static void MoveSprites(string holder)
+    {
+        var sprites = GameObject.Find("Canvas/" + holder).AddComponent<SpriteGetter>();
+        sprites.SpriteWeapon = Blanks<Sprite>("Weapon", 8);
+        sprites.SpriteTarget = Blanks<Sprite>("Target", 3);
     }
 
     // A level scene holds the fight page's countdown panel, with its clip: it ends in the StartGame event
