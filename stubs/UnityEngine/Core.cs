@@ -413,7 +413,19 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled { get; set; } = true;
+        bool enabled_ = true;
+
+        // Switched on or off on an active object, a MonoBehaviour is sent OnEnable or OnDisable.
+        public bool enabled
+        {
+            get => enabled_;
+            set
+            {
+                if (enabled_ == value) return;
+                enabled_ = value;
+                if (this is MonoBehaviour b && go != null && go.activeInHierarchy) EngineLoop.Send(b, value ? "OnEnable" : "OnDisable");
+            }
+        }
         public bool isActiveAndEnabled => enabled && go != null && go.activeInHierarchy;
     }
 

@@ -16,23 +16,7 @@ public class ButtonClickAnim : MonoBehaviour
 	private Vector3 _startScale;
 	private Button _lockedButton;
 
-	// Unity starts the push in OnEnable; the engine stand-in sends no OnEnable, so switching it on starts it.
-	public new bool enabled
-	{
-		get { return base.enabled; }
-		set
-		{
-			if (value == base.enabled)
-				return;
-			base.enabled = value;
-			if (value)
-				Begin();
-			else
-				End();
-		}
-	}
-
-	private void Begin()
+	private void OnEnable()
 	{
 		_playing = true;
 		_time = 0;
@@ -59,14 +43,11 @@ public class ButtonClickAnim : MonoBehaviour
 		transform.localScale = _startScale * scale;
 
 		if (t >= 1f)
-		{
-			End();
-			base.enabled = false;
-		}
+			enabled = false;
 	}
 
 	// Stopped or finished: the button stands as before and, unless the screen decides, takes clicks again.
-	private void End()
+	private void OnDisable()
 	{
 		if (!_playing)
 			return;
