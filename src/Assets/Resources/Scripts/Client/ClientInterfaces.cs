@@ -70,6 +70,7 @@ namespace CockFighter.Client
         void SetPlayerIOSd(string ios);
         void CheckBirdsReserving();
         void ChangePlayerName(string newName, bool isServerResponse = false);
+        void ChangeLanguage(string language);
         void ChangeFCCount(int value, bool isReplace = false, bool isServerResponse = false, bool isPlayAnim = false);
         void ChangeDollarsCount(int value, bool isReplace = false, bool isServerResponse = false, bool isPlayAnim = false, int colonyID = -1, int titleID = -1);
         void ChangeBirdData(Enumerators.BirdType birdType, List<StatsBirdData> stats, bool isServerResponse = false);

@@ -390,6 +390,7 @@ namespace CockFighter.Client
             _elements.Add(UIElementEnum.POPUP_ERROR, (UIElement)new ErrorPopUp());
             _elements.Add(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH, (UIElement)new PowerUnitAutoReplenishPopUp());
             _elements.Add(UIElementEnum.POPUP_SETTINGS, (UIElement)new SettingsPopUp());
+            _elements.Add(UIElementEnum.POPUP_LANGUAGE, (UIElement)new LanguagePopUp());
             _elements.Add(UIElementEnum.POPUP_CHANGE_NAME, (UIElement)new ChangeNamePopUp());
             _elements.Add(UIElementEnum.POPUP_RETRIEVE_DATA, (UIElement)new RetrieveDataPopUp());
             _elements.Add(UIElementEnum.POPUP_NEWOLD_DEVICE, (UIElement)new NewOldDevicePopUp());
