@@ -38,7 +38,7 @@ public class ClientStartTests : IDisposable
         Assert.Contains("CanvasGlobe/GlobeViewPage", screen);
     }
 
-    static PlayerData SaveFile(HostProcess client)
+    public static PlayerData SaveFile(HostProcess client)
     {
         string text = string.Concat(File.ReadAllLines(Path.Combine(client.DataDir, "SuperCockfighterSound.txt")));
         return Parser.DeParse<PlayerData>(text.Decrypt(NetMsg.PRIVATE_FOR_DATA), -1);

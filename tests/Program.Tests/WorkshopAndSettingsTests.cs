@@ -249,4 +249,26 @@ public class WorkshopAndSettingsTests : IDisposable
             }
         }
     }
+
+    // Job 9: the settings' language button opens the choice of languages; the chosen one is named on
+    // the button and stays in the save file across a quit and a restart.
+    [Fact]
+    public void Settings_LanguageKeptAfterRestart()
+    {
+        const string settings = "Canvas/SettingsPopUp/";
+        using (var client = PlayerAtGlobe(_server.Port, Players.NewName("Lang"), out _))
+        {
+            Do(client, "click Canvas/InformationAboutColonyChosenPopUp/Button_Settings", settings + "Buton_Language");
+            Do(client, "click " + settings + "Buton_Language", "Canvas/LanguagePopUp/Button_de");
+            Do(client, "click Canvas/LanguagePopUp/Button_de", settings + "Buton_Language/Text_NameButton: deutsch");
+            Assert.DoesNotContain("Canvas/LanguagePopUp", client.Screen());
+            client.Quit();
+            using (var again = new HostProcess("client", _server.Port, client.DataDir))
+            {
+                Assert.True(again.WaitForScreen("Canvas/InformationAboutColonyChosenPopUp/Button_Settings", 60), again.Output);
+                again.Quit();
+                Assert.Equal("de", ClientStartTests.SaveFile(again).language);
+            }
+        }
+    }
 }
