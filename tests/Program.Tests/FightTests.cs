@@ -70,7 +70,7 @@ public class FightTests
             Assert.Equal(10000 - fee + (won ? prize : 0), player.dollars);
             var bird = Parser.DeParse<List<Bird>>(player.birds).First(b => b.birdType == BirdType.SmallBird);
             Assert.Equal(won ? (1, 0) : (0, 1), (bird.win, bird.lose));
-            Assert.True(bird.currentPower < bird.power);
+            Assert.InRange(bird.currentPower, bird.power - bird.program.totalEnergyCost, bird.power - 1); // the program's cost taken once
             var holder = Parser.DeParse<PlayerLight>(ServerData.Stored(server.DataDir, "coloniesDB.bytes", db => db.Query<NetTitles>("SELECT * FROM NetTitles WHERE uniqID = ?", uid)[0].c1t1, t => true));
             Assert.Equal(won, holder.uniqID == uid);
 

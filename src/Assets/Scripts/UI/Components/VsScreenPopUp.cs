@@ -492,7 +492,7 @@ namespace CockFighter.Client{
                     MM_Client.PlayerManager.ChangeDollarsCount(-income);
                 }
 
-                MM_Client.PlayerManager.DecreaseEnergy(MM_Client.PlayerManager.GetCurrentBird.program.totalEnergyCost);
+                MM_Client.PlayerManager.DecreaseEnergy(MM_Client.PlayerManager.GetCurrentBird.program.totalEnergyCost, !Main.IsUseSever);
 
                 MM_Client.PlayerManager.WaitGame = true;
                 MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_GAME);
