@@ -126,6 +126,34 @@ public class WorkshopAndSettingsTests : IDisposable
         }
     }
 
+    // A new player's small bird starts one step up in power, endurance and accuracy (those bars full): a unit
+    // of training for each skill trains its speed and lowers none of them.
+    [Fact]
+    public void Training_TheSmallBirdKeepsItsStartingStats()
+    {
+        var small = Enumerators.BirdType.SmallBird;
+        const string skills = "Canvas/TrainingPopUp/Panel_Right/Panel_Skills/Image_SkillsBack/VerticalLayoutGroup_Skills/";
+        using (var client = PlayerAtGlobe(_server.Port, Players.NewName("Small"), out string uid))
+        {
+            ToWorkshop(client);
+            Do(client, "click " + Workshop + "Panel_ButtonTrain/Button_Train", "Canvas/TrainingPopUp/Panel_Right/Button_StartTraining");
+            foreach (var toggle in new[] { null, "Panel_SkillSpeed", "Panel_SkillEnduranse", "Panel_SkillEnduranse Panel_SkillAccuracy" })
+            {
+                if (toggle != null) foreach (var t in toggle.Split(' ')) client.Send("toggle " + skills + t + "/Panel_NameSkill/Toggle_Skill");
+                client.Send("click " + skills + "Panel_SkillsTop/Button_Plus");
+            }
+            Do(client, "click Canvas/TrainingPopUp/Panel_Right/Button_StartTraining", "Panel_SkillSpeed/Panel_TrainingInProgress/Button_FcBack");
+            foreach (var skill in new[] { "Panel_SkillSpeed", "Panel_SkillPower", "Panel_SkillEnduranse", "Panel_SkillAccuracy" })
+            {
+                client.Send("click " + skills + skill + "/Panel_TrainingInProgress/Button_FcBack");
+                Thread.Sleep(2000);
+                if (client.Screen().Contains("Canvas/ReplanishRewardPopUp/Button_Collect")) client.Send("click Canvas/ReplanishRewardPopUp/Button_Collect");
+            }
+            var trained = StoredBird(StoredPlayer(uid, p => StoredBird(p, small).speedProgress == 1 && !StoredBird(p, small).IsTrainingInProgress()), small);
+            Assert.Equal(new[] { 44, 55, 47 }, new[] { trained.power, trained.endur, trained.accuracy });
+        }
+    }
+
     // Job 7: customise the current bird: paint its colours, buy a skin with FC and wear it, open the
     // victory taunt and fight music, rename it.
     [Fact]

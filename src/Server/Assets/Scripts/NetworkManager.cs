@@ -1747,6 +1747,7 @@ namespace CockFighter.Server
 				smallBird.power = 44;
 				smallBird.endur = 55;
 				smallBird.accuracy = 47;
+				smallBird.SetValuesToMax();
 
 				smallBird.currentPower = smallBird.power;
 				smallBird.maxHealth = smallBird.power;
