@@ -82,6 +82,34 @@ public class OutsideServicesTests : IDisposable
             }
     }
 
+    // From the tutorial: a sign-in that no player has is refused and the popup still closes; the Google
+    // account a player linked then brings that player, whose colony titles are the server's (title 9 too).
+    [Fact]
+    public void SignIn_FromTheTutorialRefusedClosesThenLinkedShowsTheServersTitles()
+    {
+        string uid;
+        using (var phone = new RawClient(_server.Port))
+        {
+            uid = phone.Request(NetMsg.MsgType.S_SetNameResult_C, NetMsg.MsgType.Request_SetName, Players.NewName("Sign"), "", "", "")[1];
+            Assert.NotNull(phone.Request(NetMsg.MsgType.S_PlatformIntegrated_C, NetMsg.MsgType.Request_PlatformIntegration, uid, Social.localUser.id, "ANDROID"));
+        }
+        var holder = Parser.DeParse<PlayerLight>(ServerData.Stored(_server.DataDir, "coloniesDB.bytes", db => db.Query<NetTitles>("SELECT * FROM NetTitles WHERE uniqID = ?", uid)[0].c1t9, t => true));
+        using (var tablet = new HostProcess("client", _server.Port))
+        {
+            Assert.True(tablet.WaitForScreen("So what's your name?", 60), tablet.Output);
+            Click(tablet, "Canvas/TutorialPopUp/Button_ReturningPlayer");
+            Click(tablet, "Canvas/RetrieveDataPopUp/Panel_Cloud/Button_Facebook");
+            Assert.True(tablet.WaitFor("Client failed login on server!", 30), tablet.Output);
+            tablet.Send("click Canvas/RetrieveDataPopUp/Panel_Cloud/Button_Close");
+            Assert.True(SpinWait.SpinUntil(() => !tablet.Screen().Contains("Canvas/RetrieveDataPopUp"), 10000), tablet.Screen());
+            Click(tablet, "Canvas/TutorialPopUp/Button_ReturningPlayer");
+            Click(tablet, "Canvas/RetrieveDataPopUp/Panel_Cloud/Button_GC_GPGacc");
+            Assert.True(tablet.WaitForScreen(Colony + "Button_Settings", 30), tablet.Output);
+            tablet.Send("click CanvasGlobe/GlobeViewPage/Mars_model/Panel_Center1/Button_EnterThisColony");
+            Assert.True(tablet.WaitForScreen("Button_SponsorshipTitle9/Panel_EnemyColony/Image_TextOutLine/Text_Name: " + holder.playerName, 30), tablet.Output + "\n" + tablet.Screen());
+        }
+    }
+
     [Fact]
     public void Ads_AWatchedAdStartsItsCooldownAndTheServerGrantsTheReward()
     {

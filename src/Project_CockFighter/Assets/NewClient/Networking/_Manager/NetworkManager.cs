@@ -1269,6 +1269,10 @@ namespace CockFighter.Client
             bool result = bool.Parse(data[15]);
             if (result)
             {
+                if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_TUTORIAL)
+                {
+                    MM_Client.PlayerManager.GetPlayerData.isTutorComplete = true;
+                }
                 UpdateAllPlayerData(data);
                 MM_Client.DebugManager.Log("Client successfully login on server!");
             }
@@ -1298,9 +1302,12 @@ namespace CockFighter.Client
             }
             else if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_TUTORIAL && result)
             {
-                MM_Client.PlayerManager.GetPlayerData.isTutorComplete = true;
                 MM_Client.StateManager.ChangeApplicationState(Enumerators.ApplicationState.STATE_MENU_GLOBE);
                 MM_Client.PlayerManager.NeedSaving = true;
+            }
+            else if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_TUTORIAL)
+            {
+                ((RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA)).isCanExit = true;
             }
 
             ClientWait(false);
