@@ -302,10 +302,10 @@ namespace CockFighter.Server
 				// the bot constructor also adds the id to NetworkManager.IDLock
 				NetPlayer bot = new NetPlayer(id, string.Empty, null, null, true);
 				MM_Server.DataManager.BotRandomizer(bot);
+				MM_Server.DataBaseManager.InsertInTable<NetPlayer>(DataBaseManager.dbType.MAIN, bot);
 				bots.Add(bot);
 			}
 
-			MM_Server.DataBaseManager.InsertListInTable<NetPlayer>(DataBaseManager.dbType.MAIN, bots);
 			MM_Server.DebugManager.Log("ColoniesManager: created " + bots.Count + " bots");
 		}
 

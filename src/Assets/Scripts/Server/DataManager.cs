@@ -90,8 +90,8 @@ namespace CockFighter.Server{
 		public void BotRandomizer(NetPlayer bot){
 			IEnumerable<string> tempNames;
 			do{
-				tempNames = Main.botNames.Shuffle().Take(1);
-			}while(MM_Server.DataBaseManager.IsTableContain<NetPlayer>(DataBaseManager.dbType.MAIN, "name", tempNames));
+				tempNames = Main.botNames.Shuffle().Take(1).ToList();
+			}while(MM_Server.DataBaseManager.IsTableContain<NetPlayer>(DataBaseManager.dbType.MAIN, "name", tempNames.First()));
 
 			string name = tempNames.ToList()[0];
 
