@@ -122,7 +122,7 @@ public class GlobeAndTournamentTests
             using (var client = PhoneAtGlobe(server.Port, code, clock))
             {
                 EnterColony1(client);
-                client.Send("click " + Colony1 + "Panel_Center/Panel_GrandPrize/Panel_Entry/Button_EnterTournament");
+                client.Click(Colony1 + "Panel_Center/Panel_GrandPrize/Panel_Entry/Button_EnterTournament");
                 Assert.True(client.WaitForScreen(Tournament + "Button_Enter [button]", 30), client.Output + "\n" + client.Screen());
 
                 client.Send("click " + Tournament + "Button_Enter");

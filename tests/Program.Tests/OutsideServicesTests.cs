@@ -90,13 +90,13 @@ public class OutsideServicesTests : IDisposable
         using (var tablet = new HostProcess("client", _server.Port))
         {
             Assert.True(tablet.WaitForScreen("So what's your name?", 60), tablet.Output);
-            Click(tablet, "Canvas/TutorialPopUp/Button_ReturningPlayer");
-            Click(tablet, "Canvas/RetrieveDataPopUp/Panel_Cloud/Button_Facebook");
+            tablet.Click("Canvas/TutorialPopUp/Button_ReturningPlayer");
+            tablet.Click("Canvas/RetrieveDataPopUp/Panel_Cloud/Button_Facebook");
             Assert.True(tablet.WaitFor("Client failed login on server!", 30), tablet.Output);
             tablet.Send("click Canvas/RetrieveDataPopUp/Panel_Cloud/Button_Close");
             Assert.True(SpinWait.SpinUntil(() => !tablet.Screen().Contains("Canvas/RetrieveDataPopUp"), 10000), tablet.Screen());
-            Click(tablet, "Canvas/TutorialPopUp/Button_ReturningPlayer");
-            Click(tablet, "Canvas/RetrieveDataPopUp/Panel_Cloud/Button_GC_GPGacc");
+            tablet.Click("Canvas/TutorialPopUp/Button_ReturningPlayer");
+            tablet.Click("Canvas/RetrieveDataPopUp/Panel_Cloud/Button_GC_GPGacc");
             Assert.True(tablet.WaitForScreen(Colony + "Button_Settings", 30), tablet.Output);
             tablet.Send("click CanvasGlobe/GlobeViewPage/Mars_model/Panel_Center1/Button_EnterThisColony");
             Assert.True(tablet.WaitForScreen("Button_SponsorshipTitle9/Panel_EnemyColony/Image_TextOutLine/Text_Name: " + holder.playerName, 30), tablet.Output + "\n" + tablet.Screen());
