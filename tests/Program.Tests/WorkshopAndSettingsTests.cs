@@ -61,6 +61,23 @@ public class WorkshopAndSettingsTests : IDisposable
         }
     }
 
+    const string skills = "Canvas/TrainingPopUp/Panel_Right/Panel_Skills/Image_SkillsBack/VerticalLayoutGroup_Skills/";
+
+    // The skill toggles tapped before each skill's units: speed is selected first; switching it off and
+    // power on picks power, then endurance, then accuracy.
+    static readonly string[] SkillToggles = { null, "Panel_SkillSpeed Panel_SkillPower", "Panel_SkillEnduranse", "Panel_SkillEnduranse Panel_SkillAccuracy" };
+
+    // Each training is finished at once: by a rewarded video or with FC.
+    static void FinishTrainings(HostProcess client)
+    {
+        foreach (var skill in new[] { "Panel_SkillSpeed", "Panel_SkillPower", "Panel_SkillEnduranse", "Panel_SkillAccuracy" })
+        {
+            client.Send("click " + skills + skill + "/Panel_TrainingInProgress/Button_FcBack");
+            Thread.Sleep(2000);
+            if (client.Screen().Contains("Canvas/ReplanishRewardPopUp/Button_Collect")) client.Send("click Canvas/ReplanishRewardPopUp/Button_Collect");
+        }
+    }
+
     static void ToWorkshop(HostProcess client)
     {
         Do(client, "click " + Menu + "Panel_MenuButtonsHomeIcon/Button_HomeIcon", Workshop + "Panel_ButtonTrain/Button_Train", 60);
@@ -97,9 +114,8 @@ public class WorkshopAndSettingsTests : IDisposable
 
             Do(client, "click Canvas/RepairPopUp/Panel_Right/Button_HomeIcon", Workshop + "Panel_ButtonTrain/Button_Train");
             Do(client, "click " + Workshop + "Panel_ButtonTrain/Button_Train", "Canvas/TrainingPopUp/Panel_Right/Button_StartTraining");
-            const string skills = "Canvas/TrainingPopUp/Panel_Right/Panel_Skills/Image_SkillsBack/VerticalLayoutGroup_Skills/";
-            // Ten units of each skill: speed is selected first; the toggles pick the others.
-            foreach (var toggle in new[] { null, "Panel_SkillSpeed Panel_SkillPower", "Panel_SkillEnduranse", "Panel_SkillEnduranse Panel_SkillAccuracy" })
+            // Ten units of each skill.
+            foreach (var toggle in SkillToggles)
             {
                 if (toggle != null) foreach (var t in toggle.Split(' ')) client.Send("toggle " + skills + t + "/Panel_NameSkill/Toggle_Skill");
                 for (int i = 0; i < 10; i++) client.Click(skills + "Panel_SkillsTop/Button_Plus");
@@ -107,13 +123,7 @@ public class WorkshopAndSettingsTests : IDisposable
             Assert.True(client.WaitForScreen("Panel_SkillAccuracy/Panel_PanelBayOn/Text_Price: 1K"), client.Screen());
             Do(client, "click Canvas/TrainingPopUp/Panel_Right/Button_StartTraining", "Panel_SkillAccuracy/Panel_TrainingInProgress/Button_FcBack");
             Assert.Equal(6000, StoredPlayer(uid, p => p.dollars == 6000).dollars);
-            // Each training is finished at once: by a rewarded video or with FC.
-            foreach (var skill in new[] { "Panel_SkillSpeed", "Panel_SkillPower", "Panel_SkillEnduranse", "Panel_SkillAccuracy" })
-            {
-                client.Send("click " + skills + skill + "/Panel_TrainingInProgress/Button_FcBack");
-                Thread.Sleep(2000);
-                if (client.Screen().Contains("Canvas/ReplanishRewardPopUp/Button_Collect")) client.Send("click Canvas/ReplanishRewardPopUp/Button_Collect");
-            }
+            FinishTrainings(client);
             Assert.True(client.WaitForScreen("Canvas/TrainingPopUp/Panel_Right/Panel_Upgrade/Text_Level: TO LEVEL 2!"), client.Screen());
             var trained = StoredBird(StoredPlayer(uid, p => StoredBird(p, medBird).speedProgress == 10 && StoredBird(p, medBird).accuracyProgress == 10), medBird);
             Assert.Equal(new[] { 10, 10, 10, 10 }, new[] { trained.speedProgress, trained.powerProgress, trained.endurProgress, trained.accuracyProgress });
@@ -126,29 +136,23 @@ public class WorkshopAndSettingsTests : IDisposable
         }
     }
 
-    // A new player's small bird starts one step up in power, endurance and accuracy (those bars full): a unit
-    // of training for each skill trains its speed and lowers none of them.
+    // A new player's small bird starts one step up in power, endurance and accuracy (those bars full): a tap on
+    // each skill's + trains only its speed (the others' + is switched off) and lowers none of them.
     [Fact]
     public void Training_TheSmallBirdKeepsItsStartingStats()
     {
         var small = Enumerators.BirdType.SmallBird;
-        const string skills = "Canvas/TrainingPopUp/Panel_Right/Panel_Skills/Image_SkillsBack/VerticalLayoutGroup_Skills/";
         using (var client = PlayerAtGlobe(_server.Port, Players.NewName("Small"), out string uid))
         {
             ToWorkshop(client);
             Do(client, "click " + Workshop + "Panel_ButtonTrain/Button_Train", "Canvas/TrainingPopUp/Panel_Right/Button_StartTraining");
-            foreach (var toggle in new[] { null, "Panel_SkillSpeed", "Panel_SkillEnduranse", "Panel_SkillEnduranse Panel_SkillAccuracy" })
+            foreach (var toggle in SkillToggles)
             {
                 if (toggle != null) foreach (var t in toggle.Split(' ')) client.Send("toggle " + skills + t + "/Panel_NameSkill/Toggle_Skill");
                 client.Send("click " + skills + "Panel_SkillsTop/Button_Plus");
             }
             Do(client, "click Canvas/TrainingPopUp/Panel_Right/Button_StartTraining", "Panel_SkillSpeed/Panel_TrainingInProgress/Button_FcBack");
-            foreach (var skill in new[] { "Panel_SkillSpeed", "Panel_SkillPower", "Panel_SkillEnduranse", "Panel_SkillAccuracy" })
-            {
-                client.Send("click " + skills + skill + "/Panel_TrainingInProgress/Button_FcBack");
-                Thread.Sleep(2000);
-                if (client.Screen().Contains("Canvas/ReplanishRewardPopUp/Button_Collect")) client.Send("click Canvas/ReplanishRewardPopUp/Button_Collect");
-            }
+            FinishTrainings(client);
             var trained = StoredBird(StoredPlayer(uid, p => StoredBird(p, small).speedProgress == 1 && !StoredBird(p, small).IsTrainingInProgress()), small);
             Assert.Equal(new[] { 44, 55, 47 }, new[] { trained.power, trained.endur, trained.accuracy });
         }
