@@ -38,7 +38,8 @@ public class FightTests
         Assert.False(fight.draw);
         Assert.Equal("Ann", fight.winer);
         Assert.True(fight.birdPlayer.currentHealth > fight.birdOpponent.currentHealth);
-        Assert.True(fight.battleTime > 0);
+        // The fight's time is set at a knock-out's hit (the hits' protection is random: a fight may end with none).
+        Assert.Equal(fight.birdOpponent.currentHealth <= 0, fight.battleTime > 0);
         Assert.Equal((1, 0), (fight.birdPlayer.win, fight.birdPlayer.lose));
         Assert.Equal((0, 1), (fight.birdOpponent.win, fight.birdOpponent.lose));
         Assert.Equal(1, fight.birdPlayer.streak);
