@@ -249,8 +249,8 @@ public static class Host
         return go.transform;
     }
 
-    // The player's input and screen: tap (anywhere on the screen), back (the phone's back key), click,
-    // type, toggle, screen, quit. As in the engine, what is not on screen gets nothing.
+    // The player's input and screen: tap (anywhere on the screen), back (the phone's back key), swipe
+    // left|right (a finger drawn sideways), click, type, toggle, screen, quit. As in the engine, what is not on screen gets nothing.
     public static bool Command(string line)
     {
         string[] parts = line.Trim().Split(new[] { ' ' }, 3);
@@ -259,6 +259,7 @@ public static class Host
         if (verb == "screen") { Console.Write("== screen ==\n" + Screen() + "== end ==\n"); return true; }
         if (verb == "tap") { Input.Tap(); return true; }
         if (verb == "back") { Input.PressKey(KeyCode.Escape); return true; }
+        if (verb == "swipe" && parts.Length > 1 && (parts[1] == "left" || parts[1] == "right")) { Input.Swipe(parts[1] == "left" ? -300 : 300); return true; }
         GameObject target = parts.Length > 1 ? Existing(parts[1]) : null;
         if (target == null) { Console.WriteLine("no object " + (parts.Length > 1 ? parts[1] : "")); return true; }
         if (!target.activeInHierarchy) { Console.WriteLine("not on screen: " + parts[1]); return true; }
@@ -289,7 +290,7 @@ public static class Host
                 if (toggle != null && on) toggle.isOn = !toggle.isOn;
                 break;
             default:
-                Console.WriteLine("commands: tap, back, click <path>, type <path> <text>, toggle <path>, screen, quit");
+                Console.WriteLine("commands: tap, back, swipe left|right, click <path>, type <path> <text>, toggle <path>, screen, quit");
                 break;
         }
         return true;

@@ -113,19 +113,26 @@ namespace UnityEngine
     // No pointer or keyboard is attached: the mouse rests at the origin and no touch is down.
     public static class Input
     {
-        public static Vector3 mousePosition => Vector3.zero;
+        // The pointer: where a swipe has it on its frames (down at the screen's centre, then moved
+        // sideways), elsewhere at zero.
+        public static Vector3 mousePosition => Time.frameCount < swipeFrame || Time.frameCount > swipeFrame + 2 ? Vector3.zero
+            : new Vector3(Screen.width / 2 + (Time.frameCount > swipeFrame ? swipeDx : 0), Screen.height / 2);
         public static Touch[] touches => Array.Empty<Touch>();
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
         // What the player pressed, as the host gives it: a tap puts the mouse button down on the next
-        // frame, holds it there and lets it up on the frame after; a key is down for the next frame.
-        static int tapFrame = -2, keyFrame = -2;
+        // frame, holds it there and lets it up on the frame after; a swipe puts it down on the next frame,
+        // holds it while the pointer moves `dx` px sideways on the frame after and lets it up there on the
+        // third; a key is down for the next frame.
+        static int tapFrame = -2, keyFrame = -2, swipeFrame = -4;
+        static float swipeDx;
         static KeyCode pressedKey;
         public static void Tap() { tapFrame = Time.frameCount + 1; }
+        public static void Swipe(float dx) { swipeDx = dx; swipeFrame = Time.frameCount + 1; }
         public static void PressKey(KeyCode key) { pressedKey = key; keyFrame = Time.frameCount + 1; }
-        public static bool GetMouseButton(int button) => button == 0 && Time.frameCount == tapFrame;
-        public static bool GetMouseButtonDown(int button) => button == 0 && Time.frameCount == tapFrame;
-        public static bool GetMouseButtonUp(int button) => button == 0 && Time.frameCount == tapFrame + 1;
+        public static bool GetMouseButton(int button) => button == 0 && (Time.frameCount == tapFrame || Time.frameCount == swipeFrame || Time.frameCount == swipeFrame + 1);
+        public static bool GetMouseButtonDown(int button) => button == 0 && (Time.frameCount == tapFrame || Time.frameCount == swipeFrame);
+        public static bool GetMouseButtonUp(int button) => button == 0 && (Time.frameCount == tapFrame + 1 || Time.frameCount == swipeFrame + 2);
         public static bool GetKeyDown(KeyCode key) => key == pressedKey && Time.frameCount == keyFrame;
     }
 

@@ -56,7 +56,7 @@ public class FightTests
         using (var server = HostProcess.Server())
         using (var client = Players.ClientAtGlobe(server.Port, Players.NewName("tf"), out string uid))
         {
-            EnterColonyOne(client);
+            client.EnterColonyOne();
             client.Send("click " + Colony + "Button_SponsorshipTitle1");
             Assert.True(client.WaitForScreen("Canvas/ColonySponsorshipFightPopUp/Panel_Right/Button_Fight"), client.Output);
             client.Send("click Canvas/ColonySponsorshipFightPopUp/Panel_Right/Button_Fight");
@@ -97,7 +97,7 @@ public class FightTests
             new StatsBirdData(DataSyncBirdStatType.UP_STAT_ENDURANCE, new List<int> { 90, 100, 0 }),
             new StatsBirdData(DataSyncBirdStatType.UP_STAT_ACCURACY, new List<int> { 95, 105, 0 })))
         {
-            EnterColonyOne(client);
+            client.EnterColonyOne();
             Assert.Contains(Colony + "Panel_Center/Button_Fight/Text_ScoreCrown: <color=#18FFFFFF>5</color>", client.Screen());
             client.Send("click " + Colony + "Panel_Center/Button_Fight");
             Assert.True(client.WaitForScreen(Vs + "Text_Title: CHAMPIONSHIP TITLE FIGHT!"), client.Output);
@@ -120,12 +120,6 @@ public class FightTests
 
 
     static int Number(string screen, string path) { return int.Parse(Regex.Match(screen, Regex.Escape(path) + ": (\\d+)").Groups[1].Value); }
-
-    static void EnterColonyOne(HostProcess client)
-    {
-        client.Send("click CanvasGlobe/GlobeViewPage/Mars_model/Panel_Center1/Button_EnterThisColony");
-        Assert.True(client.WaitForScreen(Colony + "Panel_Center/Text_ColonyName: WESTMORE"), client.Output);
-    }
 
     // Presses Fight on the VS screen and waits for the fight to play out on the fight page: true when the
     // victory screen shows, false for the loss. The player's moves fill the energy bar one after another.

@@ -41,12 +41,6 @@ public class GlobeAndTournamentTests
     }
 
 
-    static void EnterColony1(HostProcess client)
-    {
-        client.Send("click CanvasGlobe/GlobeViewPage/Mars_model/Panel_Center1/Button_EnterThisColony");
-        Assert.True(client.WaitForScreen(Colony1 + "Panel_Center/Text_ColonyName: WESTMORE", 20), client.Output + "\n" + client.Screen());
-    }
-
     // Colony 1's tournament brought to its final (round 8: the holder against the challenger), written as the server
     // stores it (NetColony.tournaments), each earlier round won by its even seat. Rounds run 3 h apart from 05:00 on the
     // server's own clock (NetColony.SetRoundStartTime), which a restart with a shifted clock reaches only for round 1.
@@ -92,7 +86,7 @@ public class GlobeAndTournamentTests
         using (var server = HostProcess.Server(dataDir, back))
         using (var client = PhoneAtGlobe(server.Port, code, back))
         {
-            EnterColony1(client);
+            client.EnterColonyOne();
             string screen = client.Screen();
             Assert.Contains(Colony1 + "Button_SponsorshipTitle2/Panel_EnemyColony/Image_TextOutLine/Text_Name: " + secondHolder, screen);
             Assert.Contains("Canvas/InformationAboutColonyChosenPopUp/Panel_ColonyInfo/Panel_SponsorshipText/Text_IncomeValue: 600", screen);
@@ -121,7 +115,7 @@ public class GlobeAndTournamentTests
             }
             using (var client = PhoneAtGlobe(server.Port, code, clock))
             {
-                EnterColony1(client);
+                client.EnterColonyOne();
                 client.Click(Colony1 + "Panel_Center/Panel_GrandPrize/Panel_Entry/Button_EnterTournament");
                 Assert.True(client.WaitForScreen(Tournament + "Button_Enter [button]", 30), client.Output + "\n" + client.Screen());
 
@@ -166,7 +160,7 @@ public class GlobeAndTournamentTests
         using (var server = HostProcess.Server(dataDir, clock))
         using (var client = PhoneAtGlobe(server.Port, code, clock))
         {
-            EnterColony1(client);
+            client.EnterColonyOne();
             Assert.True(client.WaitForScreen(Colony1 + "Panel_Center/Panel_GrandPrize/Panel_Wager/Button_Wager [button]", 20), client.Screen());
             Assert.Contains(Colony1 + "Panel_Center/Panel_GrandPrize/Button_Standings [button]", client.Screen());
 

@@ -112,6 +112,25 @@ public sealed class HostProcess : IDisposable
         Send("click " + path);
     }
 
+    // Enters colony 1 from the globe as a person does: once the globe turns by itself (its enter buttons
+    // hide), swipes right, towards colony 1, until the info popup names it and its enter button shows,
+    // clicks that and waits for the colony view.
+    public void EnterColonyOne()
+    {
+        const string enter = "CanvasGlobe/GlobeViewPage/Mars_model/Panel_Center1/Button_EnterThisColony";
+        var until = DateTime.Now.AddSeconds(30);
+        Thread.Sleep(1500);
+        while (Screen().Contains(enter))
+        {
+            if (DateTime.Now > until) throw new Exception("the globe does not turn\n" + Output);
+            Thread.Sleep(300);
+        }
+        for (int i = 0; i < 5 && !(WaitForScreen(enter, 2) && Screen().Contains("Panel_ColonyInfo/Text_NameColony: WESTMORE")); i++)
+            Send("swipe right");
+        Click(enter, 5);
+        if (!WaitForScreen("Canvas/ColonyViewPage/Panel_Center/Text_ColonyName: WESTMORE", 20)) throw new Exception("not in colony 1\n" + Output);
+    }
+
     public void Quit(int seconds = 20)
     {
         if (_process.HasExited) return;

@@ -98,7 +98,7 @@ public class OutsideServicesTests : IDisposable
             tablet.Click("Canvas/TutorialPopUp/Button_ReturningPlayer");
             tablet.Click("Canvas/RetrieveDataPopUp/Panel_Cloud/Button_GC_GPGacc");
             Assert.True(tablet.WaitForScreen(Colony + "Button_Settings", 30), tablet.Output);
-            tablet.Send("click CanvasGlobe/GlobeViewPage/Mars_model/Panel_Center1/Button_EnterThisColony");
+            tablet.EnterColonyOne();
             Assert.True(tablet.WaitForScreen("Button_SponsorshipTitle9/Panel_EnemyColony/Image_TextOutLine/Text_Name: " + holder.playerName, 30), tablet.Output + "\n" + tablet.Screen());
         }
     }
