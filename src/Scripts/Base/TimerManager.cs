@@ -27,11 +27,13 @@ namespace CockFighter
 
 namespace CockFighter.Client
 {
-    // Runs the game's timers on the frame loop; Th keeps the server clock going, one tick a second.
+    // Runs the game's timers on the frame loop. The server clock is the last time the server sent plus the
+    // real time elapsed since; Th ticks once a second, and the frame loop raises ServerTimeUpdate on each tick.
     public class TimerManager : ITimerManager
     {
         private readonly List<Timer> _timers = new List<Timer>();
         private DateTime _serverTime = DateTime.Now;
+        private readonly System.Diagnostics.Stopwatch _sinceSet = System.Diagnostics.Stopwatch.StartNew();
         private int _ticks;
         private int _raisedTicks;
 
@@ -41,8 +43,8 @@ namespace CockFighter.Client
 
         public DateTime ServerTime
         {
-            get { lock (_timers) return _serverTime; }
-            set { lock (_timers) _serverTime = value; }
+            get { lock (_timers) return _serverTime + _sinceSet.Elapsed; }
+            set { lock (_timers) { _serverTime = value; _sinceSet.Restart(); } }
         }
 
         public void Init()
@@ -58,11 +60,7 @@ namespace CockFighter.Client
                 while (true)
                 {
                     Thread.Sleep(1000);
-                    lock (_timers)
-                    {
-                        _serverTime = _serverTime.AddSeconds(1);
-                        _ticks++;
-                    }
+                    lock (_timers) _ticks++;
                 }
             }
             catch (ThreadInterruptedException)
