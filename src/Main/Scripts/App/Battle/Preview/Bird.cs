@@ -789,6 +789,7 @@ namespace CockFighter
             {
                 powerControllerNew.isRefillInProgress = false;
                 MM_Client.CooldownManager.RemoveCooldownElement(powerControllerNew.GetCooldownElement());
+                FullPower();
                 return;
             }
             if (startPowerTicking == 0)
