@@ -5098,8 +5098,8 @@ namespace CockFighter.Server
 				if (setWinnerPower)
 				{
 					//Need compensate current energy for client logic
-					stats.Add(new StatsBirdData(Enumerators.DataSyncBirdStatType.CHANGE_ENERGY, -(winnerBird.power - winnerBird.currentPower)));
-					originalBird.currentPower -= (winnerBird.power - winnerBird.currentPower);
+					stats.Add(new StatsBirdData(Enumerators.DataSyncBirdStatType.CHANGE_ENERGY, -(originalBird.currentPower - winnerBird.currentPower)));
+					originalBird.currentPower -= (originalBird.currentPower - winnerBird.currentPower);
 
 					BattleProgram bp = battleProgram;
 
@@ -5164,8 +5164,8 @@ namespace CockFighter.Server
 				if (setLooserPower)
 				{
 					//Need compensate current energy for client logic
-					stats.Add(new StatsBirdData(Enumerators.DataSyncBirdStatType.CHANGE_ENERGY, -(looserBird.power - looserBird.currentPower)));
-					originalBird.currentPower -= (looserBird.power - looserBird.currentPower);
+					stats.Add(new StatsBirdData(Enumerators.DataSyncBirdStatType.CHANGE_ENERGY, -(originalBird.currentPower - looserBird.currentPower)));
+					originalBird.currentPower -= (originalBird.currentPower - looserBird.currentPower);
 
 					if (originalBird.currentPower > originalBird.power)
 					{
