@@ -83,8 +83,8 @@ public class WorkshopAndSettingsTests : IDisposable
         Do(client, "click " + Menu + "Panel_MenuButtonsHomeIcon/Button_HomeIcon", Workshop + "Panel_ButtonTrain/Button_Train", 60);
     }
 
-    // Job 6: choose the current bird; repair it and refill its power units; train all four skills,
-    // finish the trainings and upgrade the chassis.
+    // Job 6: choose the current bird; wait for a power unit to come back, refill its power units and repair
+    // it; train all four skills, finish the trainings and upgrade the chassis; then fight below full power.
     [Fact]
     public void Workshop_ChooseBirdRepairRefillTrainAndUpgradeChassis()
     {
@@ -95,22 +95,27 @@ public class WorkshopAndSettingsTests : IDisposable
             new StatsBirdData(Enumerators.DataSyncBirdStatType.START_REFILL_POWER, new PowerControllerNew(medBird) { startTrainingTime = DateTime.Now, finishRefillTime = DateTime.Now.AddMinutes(20), isRefillInProgress = true }));
         using (var client = PlayerAtGlobe(_server.Port, Players.NewName("Work"), out string uid, damage))
         {
+            // Colony 1, entered from the globe, is where the menu's colony button leads for the fight below.
+            Do(client, "click CanvasGlobe/GlobeViewPage/Mars_model/Panel_Center1/Button_EnterThisColony", "Canvas/ColonyViewPage/Panel_Center/Text_ColonyName: WESTMORE");
             ToWorkshop(client);
             // The bird scroll's right arrow makes the next bird (Zephyr, 48 power units) the current one.
             client.Send("click Canvas/ChooseBirdSmallScrollPopUp/Button_Right");
-            WaitForMatch(client, "Panel_MenuButtonsEnergy/Text_CrownValue: 2./48");
-
-            Do(client, "click " + Workshop + "Panel_ButtonRepair/Button_Repair", "Canvas/RepairPopUp/Panel_Right/Text_RepairScore: 10");
-            Do(client, "click Canvas/RepairPopUp/Panel_Right/Button_Repair", "Canvas/RepairPopUp/Panel_Right/Text_RepairScore: 0");
-            Assert.Contains(">48</color>/48", client.Screen());
-            Assert.Equal(48, StoredBird(StoredPlayer(uid, p => StoredBird(p, medBird).currentHealth == 48), medBird).currentHealth);
+            // A minute into its refill one unit comes back, on the phone and on the server.
+            WaitForMatch(client, "Panel_MenuButtonsEnergy/Text_CrownValue: 29/48", 90);
+            Assert.Equal(29, StoredBird(StoredPlayer(uid, p => StoredBird(p, medBird).currentPower == 29), medBird).currentPower);
 
             client.Send("click " + Menu + "Panel_MenuButtonsEnergy/Button_PlusEnergy");
-            WaitForMatch(client, "PowerUnitAutoReplenishPopUp/Text_CurrentPower: 1./48");
+            WaitForMatch(client, "PowerUnitAutoReplenishPopUp/Text_CurrentPower: 29/48");
             client.Send("click Canvas/PowerUnitAutoReplenishPopUp/Button_InstantRefill");
             var refilled = StoredPlayer(uid, p => StoredBird(p, medBird).currentPower == 48);
             Assert.Equal(48, StoredBird(refilled, medBird).currentPower);
             Assert.True(refilled.fc < 100);
+
+            // The repair spends power units: the bird is left below full power.
+            Do(client, "click " + Workshop + "Panel_ButtonRepair/Button_Repair", "Canvas/RepairPopUp/Panel_Right/Text_RepairScore: 10");
+            Do(client, "click Canvas/RepairPopUp/Panel_Right/Button_Repair", "Canvas/RepairPopUp/Panel_Right/Text_RepairScore: 0");
+            Assert.Contains(">48</color>/48", client.Screen());
+            Assert.Equal(48, StoredBird(StoredPlayer(uid, p => StoredBird(p, medBird).currentHealth == 48), medBird).currentHealth);
 
             Do(client, "click Canvas/RepairPopUp/Panel_Right/Button_HomeIcon", Workshop + "Panel_ButtonTrain/Button_Train");
             Do(client, "click " + Workshop + "Panel_ButtonTrain/Button_Train", "Canvas/TrainingPopUp/Panel_Right/Button_StartTraining");
@@ -133,6 +138,22 @@ public class WorkshopAndSettingsTests : IDisposable
             Assert.Equal(2, upgraded.birdLevel);
             Assert.Equal(trained.speedToTrain, upgraded.speed);
             Assert.Equal(1, StoredBird(StoredPlayer(uid, p => true), Enumerators.BirdType.SmallBird).birdLevel);
+
+            // A fight below full power (colony 1's first title) takes the program's cost once, plus a win's energy reward.
+            client.Send("click Canvas/ChassisUpgradedPopUp/Button_Okay");
+            Do(client, "click Canvas/MenuPopUp/Button_ColonyView", "Canvas/ColonyViewPage/Button_SponsorshipTitle1");
+            Do(client, "click Canvas/ColonyViewPage/Button_SponsorshipTitle1", "Canvas/ColonySponsorshipFightPopUp/Panel_Right/Button_Fight");
+            Do(client, "click Canvas/ColonySponsorshipFightPopUp/Panel_Right/Button_Fight", "Canvas/VsScreenPopUp/Panel_Center/Button_Fight");
+            var before = StoredBird(StoredPlayer(uid, p => true), medBird);
+            Assert.InRange(before.currentPower, before.program.totalEnergyCost, before.power - 1);
+            client.Send("click Canvas/VsScreenPopUp/Panel_Center/Button_Fight");
+            var fought = StoredBird(StoredPlayer(uid, p => StoredBird(p, medBird).win + StoredBird(p, medBird).lose + StoredBird(p, medBird).draw == 1), medBird);
+            if (fought.lose == 1) client.Click("Canvas/LossPopUp/Button_Done", 150);
+            Assert.True(client.WaitForScreen("Canvas/VictoryScreenPage/Button_ReplayFight", 150), client.Screen());
+            var reward = System.Text.RegularExpressions.Regex.Match(client.Screen(), "VictoryScreenPage/TopReward/Energy/Text_EnergyScore: (\\d+)"); // shown for a win's reward
+            int expected = Math.Min(before.power, before.currentPower - before.program.totalEnergyCost + (fought.win == 1 && reward.Success ? int.Parse(reward.Groups[1].Value) : 0));
+            Assert.InRange(fought.currentPower, expected, expected + 1); // a unit may come back as the fight starts
+            Assert.True(SpinWait.SpinUntil(() => client.Screen().Contains("Text_CrownValue: " + StoredBird(StoredPlayer(uid, p => true), medBird).currentPower + "/" + before.power), 30000), client.Screen());
         }
     }
 
