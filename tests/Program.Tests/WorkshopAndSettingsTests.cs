@@ -96,7 +96,7 @@ public class WorkshopAndSettingsTests : IDisposable
         using (var client = PlayerAtGlobe(_server.Port, Players.NewName("Work"), out string uid, damage))
         {
             // Colony 1, entered from the globe, is where the menu's colony button leads for the fight below.
-            Do(client, "click CanvasGlobe/GlobeViewPage/Mars_model/Panel_Center1/Button_EnterThisColony", "Canvas/ColonyViewPage/Panel_Center/Text_ColonyName: WESTMORE");
+            client.EnterColonyOne();
             ToWorkshop(client);
             // The bird scroll's right arrow makes the next bird (Zephyr, 48 power units) the current one.
             client.Send("click Canvas/ChooseBirdSmallScrollPopUp/Button_Right");
@@ -147,7 +147,7 @@ public class WorkshopAndSettingsTests : IDisposable
             var before = StoredBird(StoredPlayer(uid, p => true), medBird);
             Assert.InRange(before.currentPower, before.program.totalEnergyCost, before.power - 1);
             client.Send("click Canvas/VsScreenPopUp/Panel_Center/Button_Fight");
-            var fought = StoredBird(StoredPlayer(uid, p => StoredBird(p, medBird).win + StoredBird(p, medBird).lose + StoredBird(p, medBird).draw == 1), medBird);
+            var fought = StoredBird(ServerData.Player(_server.DataDir, uid, p => StoredBird(p, medBird).win + StoredBird(p, medBird).lose + StoredBird(p, medBird).draw == 1, 120), medBird);
             if (fought.lose == 1) client.Click("Canvas/LossPopUp/Button_Done", 150);
             Assert.True(client.WaitForScreen("Canvas/VictoryScreenPage/Button_ReplayFight", 150), client.Screen());
             var reward = System.Text.RegularExpressions.Regex.Match(client.Screen(), "VictoryScreenPage/TopReward/Energy/Text_EnergyScore: (\\d+)"); // shown for a win's reward
