@@ -250,7 +250,8 @@ public static class Host
     }
 
     // The player's input and screen: tap (anywhere on the screen), back (the phone's back key), swipe
-    // left|right (a finger drawn sideways), click, type, toggle, screen, quit. As in the engine, what is not on screen gets nothing.
+    // left|right (a finger drawn sideways), click, type, toggle, screen, quit. As in the engine, what is
+    // not on screen gets nothing.
     public static bool Command(string line)
     {
         string[] parts = line.Trim().Split(new[] { ' ' }, 3);
