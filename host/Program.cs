@@ -154,7 +154,8 @@ public static class Host
     // The messages scene holds its lists' rows: the message list's rows, one for each kind of message
     // (invite, result, direct, friend request, shared program, system), whose icons the messages popup
     // takes as its icons; a friend row; a bird row for each bird and a title row for each title colour
-    // where the invite, chat and result popups pick or show them.
+    // where the invite, chat and result popups pick or show them; the wager message page's WON!/LOST label for
+    // each of its six wagers.
     static void MessageRows()
     {
         var messages = Rows("MessagingPopUp/Panel_Right/ScrollRect_Messages/Panel_Messages", "Panel_Message", 6);
@@ -167,6 +168,7 @@ public static class Host
         Rows("InviteAFightSetupPopUp/Botton_Title/Selected", "Image_Title", 5);
         Rows("InviteAFightChatSystemPopUp/Panel_Right/Colony_Image_Pack", "Image_Title", 5);
         Rows("SponsorshipAndResultsFightPopUp/Panel_Right/TitleIconsPack", "Image_Title", 5);
+        Rows("WagerMessagePage/Panel_Center/WinLosePack", "Text_WinLose", 6);
     }
 
     static Transform[] Rows(string holder, string name, int count)

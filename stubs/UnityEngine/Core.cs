@@ -219,7 +219,8 @@ namespace UnityEngine
             return c;
         }
 
-        // Like Unity, only an active object is found and an inactive one gives null; no scenes ship, so a path
+        // Like Unity, only an active object is found and an inactive one gives null, but for a path the first
+        // name alone must be active (the rest is found as Transform.Find finds it); no scenes ship, so a path
         // that nobody made at all is created blank.
         public static GameObject Find(string name)
         {
@@ -233,7 +234,7 @@ namespace UnityEngine
                 if (g.name != parts[0]) continue;
                 var hit = rest == null ? g : g.tr.FindExisting(rest);
                 if (hit == null) continue;
-                if (hit.activeInHierarchy) return hit;
+                if ((rest == null ? hit : g).activeInHierarchy) return hit;
                 seen = true;
             }
             if (seen) return null;

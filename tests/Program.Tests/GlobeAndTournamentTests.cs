@@ -68,6 +68,33 @@ public class GlobeAndTournamentTests
         }
     }
 
+    // The final played as the server plays it (NetColony.CalculateFight, round 8: the challenger's stored bird
+    // against the holder's, again while drawn) and the bidder's result stored as NetColony.AddCashToBidders does.
+    static TournamentWagerResultMessage FinalPlayedForBidder(string dataDir, Tournament final, string uid)
+    {
+        var bid = StoredBidders(dataDir, b => true).First(b => b.StartsWith(uid)).Split('╫')[1].Split(',').Select(int.Parse).ToArray();
+        using (var db = new SQLiteConnection(Path.Combine(dataDir, "mainDB.bytes")))
+        {
+            BattleProgram program;
+            int attempts = 0;
+            var isServer = typeof(Main).GetProperty("IsServer");
+            isServer.SetValue(null, true);
+            try
+            {
+                do program = new BattleProgram(Parser.Parse(final.challenger.holdingBirdExemplar), Parser.Parse(final.holder.holdingBirdExemplar), 0, ++attempts >= 100);
+                while (program.draw);
+            }
+            finally { isServer.SetValue(null, false); }
+            var bidder = db.Query<NetPlayer>("SELECT * FROM NetPlayer WHERE uniqID = ?", uid)[0];
+            var messages = Parser.DeParse<List<GlobalMessage>>(bidder.globalMessages);
+            var result = new TournamentWagerResultMessage(Guid.NewGuid().ToString("N"), CockFighter.Enumerators.GlobalMessageType.TOURNAMENT_WAGER_RESULT, CockFighter.Enumerators.GlobalMessageStatus.WAITING, DateTime.Now, "CHAMPIONSHIP TITLE FIGHT", "Wager Results!", program, bid);
+            messages.Add(result);
+            bidder.globalMessages = Parser.Parse(messages);
+            db.Update(bidder);
+            return result;
+        }
+    }
+
     [Fact]
     public void ColonyShowsItsTitlesAndHoldersAndTheHeldTitlesIncomeIsCollected()
     {
@@ -143,12 +170,13 @@ public class GlobeAndTournamentTests
     }
 
     [Fact]
-    public void TournamentStandingsAreSeenAndAWagerOnItsFinalIsPlaced()
+    public void TournamentStandingsAreSeenAWagerOnItsFinalIsPlacedAndItsResultCollected()
     {
         const string Standings = "Canvas/StandingsPopUp/Image_CenterBack/ScrollRect_Players/Image_Back/";
         const string Wager = "Canvas/WagerPage/Panel_Center/";
+        const string Result = "Canvas/WagerMessagePage/Panel_Center/";
         var clock = HostProcess.ClockAt(1);
-        string dataDir, uid, code;
+        string dataDir, uid, code, phoneDir;
         using (var server = HostProcess.Server(null, clock))
         using (var phone = new RawClient(server.Port))
         {
@@ -176,23 +204,54 @@ public class GlobeAndTournamentTests
             client.Send("click Canvas/MatchupStatsPopUp/Button_Close");
             client.Send("click Canvas/StandingsPopUp/Button_Close");
 
-            // the final's two birds (the higher rated on the right); 10 FC on the left one's win
+            // the final's two birds (the higher rated on the right); 10 FC on each one's win
             client.Send("click " + Colony1 + "Panel_Center/Panel_GrandPrize/Panel_Wager/Button_Wager");
             Assert.True(client.WaitForScreen(Wager + "Text_NameYou: ", 20), client.Output + "\n" + client.Screen());
             var names = client.Screen().Split('\n').Where(l => l.StartsWith(Wager + "Text_Name")).Select(l => l.Substring(l.IndexOf(": ") + 2)).OrderBy(n => n);
             Assert.Equal(new[] { final.challenger.playerName, final.holder.playerName }.OrderBy(n => n), names);
             const string LeftWins = Wager + "Image_BottonBack/Panel_Info/Panel_Win/Panel_UnderlogPlayer/Panel_InfoDescription/Panel_RiskPlayer/";
+            const string RightWins = Wager + "Image_BottonBack/Panel_Info/Panel_Win/Panel_UnderlogOpponent/Panel_InfoDescription/Panel_RiskPlayer/";
             client.Send("click " + LeftWins + "Button_RiskBack");
             client.Send("type Canvas/WagerPage/Panel_SetRisk/InputField_Name 10");
             client.Send("click Canvas/WagerPage/Panel_SetRisk/Button_SetRisk");
             Assert.True(client.WaitForScreen(LeftWins + "Text_RiskScore: 10", 20), client.Output + "\n" + client.Screen());
+            client.Send("click " + RightWins + "Button_RiskBack");
+            client.Send("type Canvas/WagerPage/Panel_SetRisk/InputField_Name 10");
+            client.Click("Canvas/WagerPage/Panel_SetRisk/Button_SetRisk");
+            Assert.True(client.WaitForScreen(RightWins + "Text_RiskScore: 10", 20), client.Output + "\n" + client.Screen());
             client.Send("click " + Wager + "Button_Done");
-            Assert.True(client.WaitForScreen("Canvas/WagerConfirmPopUp/Text_TotalRiskedScore: 10", 20), client.Output + "\n" + client.Screen());
+            Assert.True(client.WaitForScreen("Canvas/WagerConfirmPopUp/Text_TotalRiskedScore: 20", 20), client.Output + "\n" + client.Screen());
             client.Send("click Canvas/WagerConfirmPopUp/Button_LockInWager");
 
-            Assert.True(client.WaitForScreen("Panel_MenuButtonsFcIcon/Text_FcValue: 90", 20), client.Output + "\n" + client.Screen());
-            Assert.Equal(90, ServerData.Player(dataDir, uid, p => p.fc == 90).fc);
-            Assert.Contains(StoredBidders(dataDir, b => b.Count > 0), b => b.StartsWith(uid + "╫10,0,0,0,0,0,"));
+            Assert.True(client.WaitForScreen("Panel_MenuButtonsFcIcon/Text_FcValue: 80", 20), client.Output + "\n" + client.Screen());
+            Assert.Equal(80, ServerData.Player(dataDir, uid, p => p.fc == 80).fc);
+            Assert.Contains(StoredBidders(dataDir, b => b.Count > 0), b => b.StartsWith(uid + "╫10,0,0,10,0,0,"));
+            phoneDir = client.DataDir;
+        }
+
+        // the final is played; the phone opens its result message, skips to the result and collects the winner's wager
+        // and its winnings (the left bird is the lower rated)
+        var result = FinalPlayedForBidder(dataDir, final, uid);
+        var (program, bid) = (result.battleProgramm, result.wagerArr);
+        bool leftWon = program.winer == (program.birdPlayer.overallRating > program.birdOpponent.overallRating ? program.birdOpponent : program.birdPlayer).ownerName;
+        int prize = leftWon ? bid[0] + bid[6] : bid[3] + bid[9];
+        using (var server = HostProcess.Server(dataDir, clock))
+        using (var client = new HostProcess("client", server.Port, phoneDir, clock))
+        {
+            client.Click("Canvas/MenuPopUp/Panel_Menu/Panel_Transform/VerticalGroup_MenusButton/Panel_MenuButtonsMessageIcon/Button_MessageIcon", 60);
+            client.Click("Canvas/MessagingPopUp/Panel_Right/ScrollRect_Messages/Panel_Messages/Panel_Message0");
+            client.Click(Result + "WatchFightPanel/Button_SkipToResult");
+            Assert.True(client.WaitForScreen(Result + "ResultPanel/WagerWonPanel/Text_WagerWonFbScore: " + prize, 20), client.Output + "\n" + client.Screen());
+            string screen = client.Screen();
+            Assert.Contains(Result + "WinLosePack/Text_WinLose" + (leftWon ? "0: WON!" : "3: WON!"), screen);
+            Assert.Contains(Result + "WinLosePack/Text_WinLose" + (leftWon ? "3: LOST" : "0: LOST"), screen);
+            Assert.Contains(Result + "ResultPanel/Button_DoneOrCollect/Text_DoneOrCollect: COLLECT", screen);
+            client.Send("click " + Result + "ResultPanel/Button_DoneOrCollect");
+            Assert.True(client.WaitForScreen("Panel_MenuButtonsFcIcon/Text_FcValue: " + (80 + prize), 20), client.Output + "\n" + client.Screen());
+            Func<NetPlayer, bool> collected = p => Parser.DeParse<List<GlobalMessage>>(p.globalMessages).OfType<TournamentWagerResultMessage>().Single().isCollectReward;
+            var stored = ServerData.Player(dataDir, uid, p => p.fc == 80 + prize && collected(p));
+            Assert.Equal(80 + prize, stored.fc);
+            Assert.True(collected(stored));
         }
     }
 }
