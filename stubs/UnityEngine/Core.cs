@@ -234,7 +234,7 @@ namespace UnityEngine
                 if (g.name != parts[0]) continue;
                 var hit = rest == null ? g : g.tr.FindExisting(rest);
                 if (hit == null) continue;
-                if ((rest == null ? hit : g).activeInHierarchy) return hit;
+                if (g.activeInHierarchy) return hit;
                 seen = true;
             }
             if (seen) return null;

@@ -78,13 +78,14 @@ public class GlobeAndTournamentTests
             BattleProgram program;
             int attempts = 0;
             var isServer = typeof(Main).GetProperty("IsServer");
+            object was = isServer.GetValue(null);
             isServer.SetValue(null, true);
             try
             {
                 do program = new BattleProgram(Parser.Parse(final.challenger.holdingBirdExemplar), Parser.Parse(final.holder.holdingBirdExemplar), 0, ++attempts >= 100);
                 while (program.draw);
             }
-            finally { isServer.SetValue(null, false); }
+            finally { isServer.SetValue(null, was); }
             var bidder = db.Query<NetPlayer>("SELECT * FROM NetPlayer WHERE uniqID = ?", uid)[0];
             var messages = Parser.DeParse<List<GlobalMessage>>(bidder.globalMessages);
             var result = new TournamentWagerResultMessage(Guid.NewGuid().ToString("N"), CockFighter.Enumerators.GlobalMessageType.TOURNAMENT_WAGER_RESULT, CockFighter.Enumerators.GlobalMessageStatus.WAITING, DateTime.Now, "CHAMPIONSHIP TITLE FIGHT", "Wager Results!", program, bid);
