@@ -55,6 +55,10 @@ namespace CockFighter.Client
             CooldownElement tmp = _cooldownElement
                 .FirstOrDefault(x => x == targetElement);
 
+            if (tmp == null)
+            {
+                return TimeSpan.Zero;
+            }
 
             return tmp.OverTime - MM_Client.TimerManager.ServerTime;
         }
@@ -118,6 +122,11 @@ namespace CockFighter.Client
             {
                 for (int i = 0; i < _cooldownElement.Count; i++)
                 {
+                    if (_removeList.Contains(_cooldownElement[i]))
+                    {
+                        continue;
+                    }
+
                     _cooldownElement[i].CurrectTime = MM_Client.TimerManager.ServerTime;
 
                     if (MM_Client.TimerManager.ServerTime > _cooldownElement[i].OverTime)
