@@ -149,6 +149,8 @@ namespace CockFighter.Client
                 _textNameColony.text = MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.PlayerManager.GetPlayerData.NewOpenedBirdsIndexes[0] - 2].name;
             }
 
+            _panelBird.SetActive(true);
+            _panelFightProgram.SetActive(false);
             _popup.SetActive(true);
         }
 
@@ -194,7 +196,7 @@ namespace CockFighter.Client
 
             if (MM_Client.PlayerManager.GetPlayerData.NewOpenedBirdsIndexes.Count > 0)
             {
-                CheckInfo();
+                Show();
             }
             else if(_isShowFightProgramPanel)
             {
