@@ -152,6 +152,7 @@ namespace CockFighter.Client {
 
 		void CooldownFinishedEventHandler(bool data) {
 			if (_page.activeInHierarchy) {
+				CheckAds();
 				UpdateView();
 			}
 		}
