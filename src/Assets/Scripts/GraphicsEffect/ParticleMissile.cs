@@ -133,6 +133,7 @@ public class ParticleMissile : Shell
 			{
 				s++;
 				Stop(string.Empty,-1,false);
+				return;
 			}
 			s++;
 		}
