@@ -307,7 +307,7 @@ namespace UnityEngine
         public Vector3 up => rotation * Vector3.up;
         public Vector3 right => rotation * Vector3.right;
 
-        internal Vector3 TransformPoint(Vector3 p)
+        public Vector3 TransformPoint(Vector3 p)
         {
             var s = lossyScale;
             return rotation * new Vector3(p.x * s.x, p.y * s.y, p.z * s.z) + position;

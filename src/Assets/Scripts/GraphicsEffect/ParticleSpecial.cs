@@ -110,12 +110,11 @@ public class ParticleSpecial : Shell
 		if (disActivate)
 			return;
 
-		if (shellPosition [0] == Vector3.zero)
+		if (shellPosition.Length < shell.Length)
+			Array.Resize (ref shellPosition, shell.Length);
+		if (shellPosition [i] == Vector3.zero)
 		{		
-			if (shell.Length <= shellPosition.Length)
-				shellPosition [i] = shell [i].transform.localPosition;
-			else
-			shellPosition [0] = shell [i].transform.localPosition;
+			shellPosition [i] = shell [i].transform.localPosition;
 		}
 
 		y = shell [i].transform.position.y;
@@ -258,7 +257,7 @@ public class ParticleSpecial : Shell
 				}
 				else
 				{
-					transform.position =  Vector3.Lerp (transform.position, wingStopPosition, Time.deltaTime * 10);
+					transform.position =  Vector3.Lerp (transform.position, shellPoint[0].TransformPoint (wingStopPosition), Time.deltaTime * 10);
 				}
 
 
