@@ -65,6 +65,7 @@ namespace CockFighter.Client
         private void OnClickClose()
         {
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
+            Hide();
         }
         private void OnClickButtonYes()
         {
