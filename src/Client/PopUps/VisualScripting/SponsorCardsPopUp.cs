@@ -365,6 +365,11 @@ namespace CockFighter.Client
             }
 
             var cachedGameCard = currentSponsorCards.FirstOrDefault(x => x == _cacheSponsorCard);
+            if (cachedGameCard == null)
+            {
+                _cacheSponsorCard = null;
+                return;
+            }
             if (cachedGameCard.count - 1 <= 0)
             {
                 currentSponsorCards.Remove(_cacheSponsorCard);
