@@ -184,14 +184,14 @@ namespace CockFighter.Client
 
             if (bird.power != 0)
             {
-                _repairEnergyOn.fillAmount = bird.currentHealth / bird.maxHealth;
+                _repairEnergyOn.fillAmount = (float)bird.currentPower / (float)bird.power;
             }
             else
             {
                 _repairEnergyOn.fillAmount = 0;
             }
 
-            _textHealth.text = "<color=" + SetTextColor(bird.currentHealth) + ">" + bird.currentHealth +
+            _textHealth.text = "<color=#" + SetTextColor(bird.currentHealth) + ">" + bird.currentHealth +
                 "</color>/" + bird.maxHealth;
 
             _heartDamaged.transform.GetChild(0).GetComponent<Image>().color = Bird.GetColor(_healthSlider.fillAmount);
