@@ -371,7 +371,8 @@ namespace CockFighter.Client
         public void VolumeMusic(float value)
         {
             PlayerPrefs.SetFloat("musicVolume", value);
-            _BGMusic.volume = value * 0.45f;
+            if (_BGMusic != null)
+                _BGMusic.volume = value * 0.45f;
         }
 
         public void VolumeSounds(float value)
