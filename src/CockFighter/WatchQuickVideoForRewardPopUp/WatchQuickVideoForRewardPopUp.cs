@@ -120,7 +120,10 @@ namespace CockFighter.Client
         private void CooldownFinishedEventHandler(bool data)
         {
             if (_page.activeInHierarchy)
+            {
+                CheckAds();
                 UpdateView();
+            }
         }
 
         private void RefreshTime(DateTime serverTime)
