@@ -73,6 +73,13 @@ namespace CockFighter.Client
                 _buttonSponsors.interactable = false;
                 _buttonCostomize.interactable = false;
             }
+            else
+            {
+                _buttonRepair.interactable = true;
+                _buttonFightProgram.interactable = true;
+                _buttonSponsors.interactable = true;
+                _buttonCostomize.interactable = true;
+            }
 
         }
 
