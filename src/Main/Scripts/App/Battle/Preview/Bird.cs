@@ -141,8 +141,8 @@ namespace CockFighter
 
         public Bird(Enumerators.BirdType type, int[] stats, int[] sponsores, string name, bool DefaultProgram = false, string ownerName = "", bool isFirst = false)
         {
-            SetDefaultColor(this);
             birdType = type;
+            SetDefaultColor(this);
             birdName = GetNameByType(type);
             birdLevel = stats[0];
             speed = stats[1];
@@ -493,7 +493,7 @@ namespace CockFighter
             stats.Add(new StatsBirdData(Enumerators.DataSyncBirdStatType.CHANGE_OVERALL, overallRating));
 
             MM_Client.PlayerManager.TrainingFinished(birdType);
-            MM_Client.PlayerManager.ChangeBirdData(MM_Client.PlayerManager.GetCurrentBird.birdType, stats);
+            MM_Client.PlayerManager.ChangeBirdData(birdType, stats);
         }
 
         private void SkillValueModificator(ref int skill, ref int skillToTrain, ref int skillProgress)
@@ -723,6 +723,7 @@ namespace CockFighter
                     MM_Client.CooldownManager.RemoveCooldownElement(powerControllerNew.GetCooldownElement());
                     currentPower = power;
                 }
+                powerControllerNew.startTrainingTime = MM_Client.TimerManager.ServerTime;
                 startPowerTicking = MM_Client.TimerManager.ServerTime.Ticks;
                 PointOverTimeCount(MM_Client.TimerManager.ServerTime);
             }
