@@ -190,19 +190,19 @@ namespace CockFighter
                     if (!active[n].hit[num].miss && !active[n].hit[num].shield)
                     {
                         AddStunTime(ref getDamage, active[n].timeActivate + CalculateHitTime(active[n], num));
+                    }
 
-                        for (int i = 0; i < active[n].hit.Length; i++)
+                    for (int i = 0; i < active[n].hit.Length; i++)
+                    {
+                        if (!active[n].hit[i].miss && !active[n].hit[i].shield)
                         {
-                            if (!active[n].hit[i].miss && !active[n].hit[i].shield)
-                            {
-                                hp = hp - active[n].hit[i].damage;
-                            }
+                            hp = hp - active[n].hit[i].damage;
+                        }
 
-                            if (hp <= 0)
-                            {
-                                RemoveHp(ref getDamage, active[n].timeActivate + CalculateHitTime(active[n], num));
-                                break;
-                            }
+                        if (hp <= 0)
+                        {
+                            RemoveHp(ref getDamage, active[n].timeActivate + CalculateHitTime(active[n], num));
+                            break;
                         }
                     }
                 }
