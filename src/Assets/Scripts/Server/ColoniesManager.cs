@@ -184,26 +184,7 @@ namespace CockFighter.Server
 			Bird bird = MM_Server.NetworkManager.GetPlayerBirdByType(player, birdType);
 			if (bird == null || bird.isReserved != Enumerators.Reserved.NONE) return null;
 
-			Dictionary<Tournament, int> seatsBefore = new Dictionary<Tournament, int>();
-			foreach (Tournament tournament in colony.Tournaments)
-			{
-				seatsBefore[tournament] = SeatsOf(tournament, player.uniqID);
-			}
-
 			Tournament joined = colony.InsertHumanPlayerInTournament(player, birdType);
-
-			// InsertHumanPlayerInTournament returns the last tournament: take the one the player was seated in.
-			foreach (Tournament tournament in colony.Tournaments)
-			{
-				int before;
-				seatsBefore.TryGetValue(tournament, out before);
-				if (SeatsOf(tournament, player.uniqID) > before)
-				{
-					joined = tournament;
-					break;
-				}
-			}
-
 			tournIndex = joined.index;
 			return joined;
 		}
@@ -266,16 +247,6 @@ namespace CockFighter.Server
 		private static int PositionOf(NetColony colony, int tournIndex)
 		{
 			return colony.Tournaments.FindIndex(t => t.index == tournIndex);
-		}
-
-		private static int SeatsOf(Tournament tournament, string playerID)
-		{
-			int seats = 0;
-			foreach (TournStandingPlayer standing in tournament.standings[0])
-			{
-				if (standing != null && standing.playerID == playerID) seats++;
-			}
-			return seats;
 		}
 
 		private static List<NetPlayer> GetBots()

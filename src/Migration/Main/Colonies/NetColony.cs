@@ -237,6 +237,7 @@ namespace CockFighter
 					if (Tournaments.Count > 1)
 					{
 						Tournaments.RemoveAt(j);
+						continue;
 					}
 					else
 					{
@@ -383,6 +384,7 @@ namespace CockFighter
 				if (isLeaver) { return null; }
 
 				bool isTournedRolled = false;
+				Tournament enteredTournament = null;
 
 				for (int i = 0; i < Tournaments.Count; i++)
 				{
@@ -417,6 +419,7 @@ namespace CockFighter
 							bird.birdName, bird.currentHealth);
 
 						Tournaments[i].isContainHumans = true;
+						enteredTournament = Tournaments[i];
 						break;
 					}
 				}
@@ -446,7 +449,7 @@ namespace CockFighter
 				PrepeareForDB();
 				MM_Server.DataBaseManager.UpdateInTable<NetColony>(DataBaseManager.dbType.COLONIES, this);
 
-				return Tournaments[Tournaments.Count - 1];
+				return enteredTournament ?? Tournaments[Tournaments.Count - 1];
 			}
 		}
 
@@ -1025,8 +1028,8 @@ namespace CockFighter
 				}
 			}
 
-			int rndBirdIndex = GetRandom.Next(0, birdsOfColony.Count);
-			Bird tempBird = birdsOfColony[rndBirdIndex];
+			int rndBirdIndex = GetRandom.Next(0, tempBirds.Count > 0 ? tempBirds.Count : birdsOfColony.Count);
+			Bird tempBird = tempBirds.Count > 0 ? tempBirds[rndBirdIndex] : birdsOfColony[rndBirdIndex];
 
 			Bird tournBird = Parser.DeParse<Bird>(Parser.Parse(tempBird));
 
@@ -1219,7 +1222,7 @@ namespace CockFighter
 				bidderIDs.Add(bidderID);
 				string[] bidStr = bidData[1].Split(',');
 				int[] betCats = new int[12];
-				for (int j = 0; j < bidStr.Length; j++)
+				for (int j = 0; j < bidStr.Length && j < betCats.Length; j++)
 				{
 					if (string.IsNullOrEmpty(bidStr[j]))
 					{
