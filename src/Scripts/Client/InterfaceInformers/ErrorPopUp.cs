@@ -101,6 +101,7 @@ namespace CockFighter.Client
             };
             entry.callback.AddListener((eventData) => {
                 MM_Client.TimerManager.StopTimer(WaitActivate);
+                MM_Client.TimerManager.StopTimer(TimerToChangeScaleUp);
                 MM_Client.TimerManager.AddTimer(TimerToChangeScaleDown, null, 0f, true);
             });
 
