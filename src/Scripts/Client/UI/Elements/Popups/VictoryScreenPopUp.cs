@@ -95,14 +95,14 @@ namespace CockFighter.Client
 				_isWin = true;
 
 				_textName.text = MM_Client.PlayerManager.GetPlayerData.playerName;
-				_textWins.transform.localPosition = new Vector3(_textWins.transform.position.x, positionWins, 0);
+				_textWins.transform.localPosition = new Vector3(_textWins.transform.localPosition.x, positionWins, 0);
 			} else {
 				_textName.gameObject.SetActive(false);
 				_textWins.text = "draw";
 
 				_isWin = false;
 
-				_textWins.transform.localPosition = new Vector3(_textWins.transform.position.x, 0, 0);
+				_textWins.transform.localPosition = new Vector3(_textWins.transform.localPosition.x, 0, 0);
 			}
 
 			_textTapToContinue.gameObject.SetActive (false);
