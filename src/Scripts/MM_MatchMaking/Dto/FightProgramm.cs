@@ -83,8 +83,10 @@ namespace CockFighter
                 {
                     moves.Add(move);
                 }
-
-                moves[moveNum] = move;
+                else
+                {
+                    moves[moveNum] = move;
+                }
             }
 
             CalculateProgram(MM_Client.PlayerManager.GetCurrentBird.birdType);
