@@ -242,7 +242,7 @@ namespace CockFighter.Client
                 _textColonyName.gameObject.SetActive(true);
                 _textTitle.text = TURNAMENT_RESULT_TITLE + _roundCache + RESULTS;
                 _fightResultPrizeHolder.SetActive(false);
-                _turnamentPrizeHolder.SetActive(false);
+                _turnamentPrizeHolder.SetActive(true);
             }
         }
 
