@@ -92,7 +92,7 @@ namespace CockFighter.Client
                     _birdsPanels[j].SetBirdStat(players[j]);
                     if (!_textPlayersNames[j].gameObject.activeSelf)
                     {
-                        _buttonViewMatchUpStats.gameObject.SetActive(true);
+                        _buttonViewMatchUpStats.gameObject.SetActive(!players.Contains(null));
                         _birdsPanels[j].SetActive(true);
                         _textPlayersNames[j].gameObject.SetActive(true);
                     }
@@ -120,7 +120,7 @@ namespace CockFighter.Client
                     _birdsPanels[i].SetBirdStat(players[i].holdingBirdExemplar);
                     if (!_textPlayersNames[i].gameObject.activeSelf)
                     {
-                        _buttonViewMatchUpStats.gameObject.SetActive(true);
+                        _buttonViewMatchUpStats.gameObject.SetActive(!players.Contains(null));
                         _birdsPanels[i].SetActive(true);
                         _textPlayersNames[i].gameObject.SetActive(true);
                     }
