@@ -173,6 +173,9 @@ namespace CockFighter.Server
 			_server.UpdateTime = 15;
 
 			//EVENTS
+			_listener.ConnectEvent -= OnClientConnect;
+			_listener.DisconnectEvent -= OnClientDisconnect;
+			_listener.NetworkReceiveEvent -= OnGetMsg;
 			_listener.ConnectEvent += OnClientConnect;
 			_listener.DisconnectEvent += OnClientDisconnect;
 			_listener.NetworkReceiveEvent += OnGetMsg;
@@ -1178,9 +1181,15 @@ namespace CockFighter.Server
 
 				//Remove connection from player connections list, if last was TRUE for this connection
 				//Choose another active connection
-				if (_connections.ContainsKey(peer.ConnectId))
+				string disconnectedId = null;
+				lock (_startLock)
 				{
-					LockID(_connections[peer.ConnectId], () =>
+					_connections.TryGetValue(peer.ConnectId, out disconnectedId);
+				}
+
+				if (disconnectedId != null)
+				{
+					LockID(disconnectedId, () =>
 					{
 						RemoveConnection(peer);
 					});
@@ -2213,9 +2222,12 @@ namespace CockFighter.Server
 				if (data == null)
 					return;
 
-				LockID(data[0], () =>
+				string firstLockId = string.CompareOrdinal(data[0], data[1]) <= 0 ? data[0] : data[1];
+				string secondLockId = string.CompareOrdinal(data[0], data[1]) <= 0 ? data[1] : data[0];
+
+				LockID(firstLockId, () =>
 				{
-					LockID(data[1], () =>
+					LockID(secondLockId, () =>
 					{
 						List<NetPlayer> players = MM_Server.DataBaseManager.GetPlayersByIDs(new List<string>() { data[0], data[1] });
 
@@ -2346,9 +2358,12 @@ namespace CockFighter.Server
 				//Send to server game invite msg.
 				GlobalInviteMessage inviteMsg = Parser.DeParse<GlobalInviteMessage>(data[0]);
 
-				LockID(inviteMsg.creatorId, () =>
+				string firstLockId = string.CompareOrdinal(inviteMsg.creatorId, inviteMsg.opponentId) <= 0 ? inviteMsg.creatorId : inviteMsg.opponentId;
+				string secondLockId = string.CompareOrdinal(inviteMsg.creatorId, inviteMsg.opponentId) <= 0 ? inviteMsg.opponentId : inviteMsg.creatorId;
+
+				LockID(firstLockId, () =>
 				{
-					LockID(inviteMsg.opponentId, () =>
+					LockID(secondLockId, () =>
 					{
 						//Get first player, attacker.
 						//Get second player, defender.
@@ -3029,9 +3044,12 @@ namespace CockFighter.Server
 				string msg = data[2];
 				string opponentID = data[3];
 
-				LockID(senderId, () =>
+				string firstLockId = string.CompareOrdinal(senderId, opponentID) <= 0 ? senderId : opponentID;
+				string secondLockId = string.CompareOrdinal(senderId, opponentID) <= 0 ? opponentID : senderId;
+
+				LockID(firstLockId, () =>
 				{
-					LockID(opponentID, () =>
+					LockID(secondLockId, () =>
 					{
 						NetChat chat = MM_Server.DataBaseManager.GetFromTable<NetChat>(DataBaseManager.dbType.MESSAGES, new string[] { Enumerators.ChatParam.uniqID.ToString() }, new object[] { chatId });
 
@@ -3317,9 +3335,12 @@ namespace CockFighter.Server
 
 				FightProgramm programm = Parser.DeParse<FightProgramm>(data[2]);
 
-				LockID(senderID, () =>
+				string firstLockId = string.CompareOrdinal(senderID, recieverID) <= 0 ? senderID : recieverID;
+				string secondLockId = string.CompareOrdinal(senderID, recieverID) <= 0 ? recieverID : senderID;
+
+				LockID(firstLockId, () =>
 				{
-					LockID(recieverID, () =>
+					LockID(secondLockId, () =>
 					{
 						List<NetPlayer> players = MM_Server.DataBaseManager.GetPlayersByIDs(new List<string>() { senderID, recieverID });
 
@@ -3921,9 +3942,12 @@ namespace CockFighter.Server
 				PlayerLight defHolder = Parser.DeParse<PlayerLight>(data[3]);
 				PlayerLight attackHolder = Parser.DeParse<PlayerLight>(data[4]);
 
-				LockID(attackHolder.uniqID, () =>
+				string firstLockId = string.CompareOrdinal(attackHolder.uniqID, defHolder.uniqID) <= 0 ? attackHolder.uniqID : defHolder.uniqID;
+				string secondLockId = string.CompareOrdinal(attackHolder.uniqID, defHolder.uniqID) <= 0 ? defHolder.uniqID : attackHolder.uniqID;
+
+				LockID(firstLockId, () =>
 				{
-					LockID(defHolder.uniqID, () =>
+					LockID(secondLockId, () =>
 					{
 						NetPlayer attacker = MM_Server.DataBaseManager.GetPlayerByID(attackHolder.uniqID);
 						NetPlayer defender = MM_Server.DataBaseManager.GetPlayerByID(defHolder.uniqID);
