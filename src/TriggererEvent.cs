@@ -11,16 +11,16 @@ public class TriggererEvent : MonoBehaviour
 
 	void OnTriggerEnter (Collider other)
 	{
-		onTriggerEnter(other);
+		if (onTriggerEnter != null) onTriggerEnter(other);
 	}
 
 	void OnTriggerStay (Collider other)
 	{
-		onTriggerStay(other);
+		if (onTriggerStay != null) onTriggerStay(other);
 	}
 
 	void OnTriggerExit (Collider other)
 	{
-		onTriggerExit(other);
+		if (onTriggerExit != null) onTriggerExit(other);
 	}
 }
