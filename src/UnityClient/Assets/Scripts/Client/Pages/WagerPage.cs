@@ -330,7 +330,7 @@ namespace CockFighter.Client
             var minRating = birdsForWager[0].overallRating < birdsForWager[1].overallRating ? birdsForWager[0].overallRating : birdsForWager[1].overallRating;
             var tempResult = 50 - Math.Round((decimal)((float)Mathf.Abs(birdsForWager[0].overallRating - birdsForWager[1].overallRating) / (float)minRating * 100f), 2);
             var addValue = tempResult < 0 ? 1000 : 100;
-            var deltaOdd = Mathf.Abs((float)tempResult);
+            var deltaOdd = Mathf.Max(Mathf.Abs((float)tempResult), 0.01f);
 
             oddPlayerWin = (int)((100 / (deltaOdd / addValue)) * 0.9f);
             oddOpponentWin = (int)((100 / (deltaOdd / addValue)) * 1.1f);
