@@ -446,6 +446,7 @@ namespace CockFighter.Client
 				if (name.Contains(deprecatedChar))
 				{
 					MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.FIGHT_PROGRAM_NAME_ERROR);
+					_buttonSetName.interactable = false;
 					return;
 				}
 			}
@@ -453,13 +454,14 @@ namespace CockFighter.Client
 			if (string.IsNullOrEmpty(name.ToString()))
 			{
 				MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.FIGHT_PROGRAM_NAME_ERROR);
+				_buttonSetName.interactable = false;
 				return;
 			}
 
 			if (Main.botNames.Contains(name) || string.Equals(name, "BOSS"))
 			{
 				MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.FIGHT_PROGRAM_NAME_ERROR);
-				_buttonDone.interactable = false;
+				_buttonSetName.interactable = false;
 				return;
 			}
 
@@ -495,6 +497,7 @@ namespace CockFighter.Client
 			else
 			{
 				MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.FIGHT_PROGRAM_NAME_ERROR);
+				_buttonSetName.interactable = false;
 				_input.text = string.Empty;
 			}
 		}
