@@ -334,7 +334,7 @@ namespace CockFighter.Client
 
 			float takeFromCoefficient = odd < 0 ? 1000f : 100f; 
 
-			float absOdd = Mathf.Abs((float)odd);
+			float absOdd = Mathf.Max(Mathf.Abs((float)odd), 0.01f);
 
 			oddPlayerWin = (int)(100 / (absOdd / takeFromCoefficient) * .9f);
 			oddOpponentWin = (int)(100 / (absOdd / takeFromCoefficient) * 1.1f);
