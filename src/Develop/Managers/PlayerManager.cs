@@ -1158,7 +1158,7 @@ namespace CockFighter.Client
 
                     int[] wager = new int[12];
 
-                    for (int j = 0; j < arrayOfWager.Length; j++)
+                    for (int j = 0; j < arrayOfWager.Length && j < wager.Length; j++)
                     {
                         if (string.IsNullOrEmpty(arrayOfWager[j]))
                         {
