@@ -158,9 +158,10 @@ public class WorkshopAndSettingsTests : IDisposable
     }
 
     // A new player's small bird starts one step up in power, endurance and accuracy (those bars full): a tap on
-    // each skill's + trains only its speed (the others' + is switched off) and lowers none of them.
+    // each skill's + trains only its speed (the others' + is switched off) and lowers none of them. A later
+    // training ends on the small bird though another bird has become the current one.
     [Fact]
-    public void Training_TheSmallBirdKeepsItsStartingStats()
+    public void Training_TheSmallBirdKeepsItsStartingStatsAndItsOwnTrainings()
     {
         var small = Enumerators.BirdType.SmallBird;
         using (var client = PlayerAtGlobe(_server.Port, Players.NewName("Small"), out string uid))
@@ -176,6 +177,16 @@ public class WorkshopAndSettingsTests : IDisposable
             FinishTrainings(client);
             var trained = StoredBird(StoredPlayer(uid, p => StoredBird(p, small).speedProgress == 1 && !StoredBird(p, small).IsTrainingInProgress()), small);
             Assert.Equal(new[] { 44, 55, 47 }, new[] { trained.power, trained.endur, trained.accuracy });
+
+            // A training that ends (a minute on) while another bird is the current one raises the bird that trained.
+            client.Click(skills + "Panel_SkillsTop/Button_Plus");
+            Do(client, "click Canvas/TrainingPopUp/Panel_Right/Button_StartTraining", "Panel_SkillSpeed/Panel_TrainingInProgress/Button_FcBack");
+            var medBird = StoredBird(StoredPlayer(uid, p => true), Enumerators.BirdType.MedBird);
+            client.Click("Canvas/ChooseBirdSmallScrollPopUp/Button_Right");
+            var later = ServerData.Player(_server.DataDir, uid, p => StoredBird(p, small).speedProgress == 2, 120);
+            Assert.Equal(2, StoredBird(later, small).speedProgress);
+            var med = StoredBird(later, Enumerators.BirdType.MedBird);
+            Assert.Equal(new[] { medBird.speed, medBird.speedProgress }, new[] { med.speed, med.speedProgress });
         }
     }
 
