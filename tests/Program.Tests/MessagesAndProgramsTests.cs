@@ -206,8 +206,12 @@ public class MessagesAndProgramsTests : IClassFixture<SharedServer>
             See(a, Editor + "Panel_Right/Panel_ProgramName/Panel_Program/Panel_Program/Text_MovesScore: 2");
             a.Send("click " + Editor + "Panel_Right/Button_Save");
             Thread.Sleep(1000); // the button's click animation, after which the name field is cleared for a new program
+            // a free name, then a reserved one: the save button goes off until a free name is typed again
             a.Send("type " + Editor + "Panel_SetName/InputField_Name Blitz");
-            a.Send("click " + Editor + "Panel_SetName/Button_Save");
+            a.Send("type " + Editor + "Panel_SetName/InputField_Name BOSS");
+            See(a, Editor + "Panel_SetName/Button_Save [button] [off]");
+            a.Send("type " + Editor + "Panel_SetName/InputField_Name Blitz");
+            a.Click(Editor + "Panel_SetName/Button_Save");
             const string Open = Programs + "Panel_OpenProgram/Panel_ProgramName/Panel_Program/Panel_Program/";
             See(a, Open + "Text_ProgramName: Blitz");
             Assert.Contains(Open + "Text_MovesScore: 2", a.Screen());
