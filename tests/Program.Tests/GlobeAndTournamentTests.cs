@@ -8,7 +8,7 @@ using SQLite;
 using Xunit;
 using static CockFighter.NetMsg.MsgType;
 
-// The globe's colonies and their tournaments, as a player goes through them in the host (issue 6, jobs 1 and 2).
+// The globe's colonies and their tournaments, as a player goes through them in the host.
 public class GlobeAndTournamentTests
 {
     const string Colony1 = "Canvas/ColonyViewPage/";

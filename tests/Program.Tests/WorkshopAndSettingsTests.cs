@@ -83,7 +83,7 @@ public class WorkshopAndSettingsTests : IDisposable
         Do(client, "click " + Menu + "Panel_MenuButtonsHomeIcon/Button_HomeIcon", Workshop + "Panel_ButtonTrain/Button_Train", 60);
     }
 
-    // Job 6: choose the current bird; wait for a power unit to come back, refill its power units and repair
+    // Choose the current bird; wait for a power unit to come back, refill its power units and repair
     // it; train all four skills, finish the trainings and upgrade the chassis; then fight below full power.
     [Fact]
     public void Workshop_ChooseBirdRepairRefillTrainAndUpgradeChassis()
@@ -190,7 +190,7 @@ public class WorkshopAndSettingsTests : IDisposable
         }
     }
 
-    // Job 7: customise the current bird: paint its colours, buy a skin with FC and wear it, open the
+    // Customise the current bird: paint its colours, buy a skin with FC and wear it, open the
     // fight music, rename it (the customize popup keeps its victory taunt button switched off).
     [Fact]
     public void Customize_ColoursSkinTauntMusicAndRename()
@@ -236,7 +236,7 @@ public class WorkshopAndSettingsTests : IDisposable
         }
     }
 
-    // Job 8: equip a sponsor card on the current bird and remove it again.
+    // Equip a sponsor card on the current bird and remove it again.
     [Fact]
     public void SponsorCards_EquipAndRemove()
     {
@@ -263,7 +263,7 @@ public class WorkshopAndSettingsTests : IDisposable
         }
     }
 
-    // Job 9: the settings: music and sound off, a new player name (a taken one is refused), a message
+    // The settings: music and sound off, a new player name (a taken one is refused), a message
     // to support (the server counts it; its mail cannot leave this machine), and a second device
     // linked by the code this one shows.
     [Fact]
@@ -312,7 +312,7 @@ public class WorkshopAndSettingsTests : IDisposable
         }
     }
 
-    // Job 9: the settings' language button opens the choice of languages; the chosen one is named on
+    // The settings' language button opens the choice of languages; the chosen one is named on
     // the button and stays in the save file across a quit and a restart.
     [Fact]
     public void Settings_LanguageKeptAfterRestart()
