@@ -1019,7 +1019,7 @@ namespace CockFighter.Client
 
         public void CalculationOfTheWinner()
         {
-            _battleProgram = new BattleProgram(Parser.Parse<Bird>(MM_Client.PlayerManager.GetCurrentBird, -1), Parser.Parse<Bird>(MM_Client.GameManager.enemyBirdForFight, -1), MM_Client.GameManager.EnteredColonyID);
+            _battleProgram = new BattleProgram(Parser.Parse<Bird>(MM_Client.PlayerManager.GetCurrentBird, Parser.MODE_FULL), Parser.Parse<Bird>(MM_Client.GameManager.enemyBirdForFight, Parser.MODE_FULL), MM_Client.GameManager.EnteredColonyID);
             if (string.Equals(MM_Client.GameManager.enemyBirdForFight.ownerName, "BOSS"))
             {
                 _battleProgram.SetRewardData((int)MM_Client.PlayerManager.GetPlayerData.Colonies[EnteredColonyID].titles[EnteredTitle].income * 12, 0, _battleProgram.GetEnergyReward(), new Sponsor((Enumerators.SponsorType)EnteredColonyID, 3), EnteredColonyID, -1, Enumerators.BattleType.PVP);

@@ -133,8 +133,8 @@ namespace CockFighter.Client
         }
         public void OnClickButtonDoneCont(object[] param)
         {
-            string current = Parser.Parse<Bird>(MM_Client.PlayerManager.GetCurrentBird, -1);
-            Bird curr = Parser.DeParse<Bird>(current, -1);
+            string current = Parser.Parse<Bird>(MM_Client.PlayerManager.GetCurrentBird, Parser.MODE_FULL);
+            Bird curr = Parser.DeParse<Bird>(current, Parser.MODE_FULL);
             if (curr.isReserved != Enumerators.Reserved.NONE)
             {
                 ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);

@@ -40,7 +40,7 @@ public class ClientStartTests : IDisposable
     public static PlayerData SaveFile(HostProcess client)
     {
         string text = string.Concat(File.ReadAllLines(Path.Combine(client.DataDir, "SuperCockfighterSound.txt")));
-        return Parser.DeParse<PlayerData>(text.Decrypt(NetMsg.PRIVATE_FOR_DATA), -1);
+        return Parser.DeParse<PlayerData>(text.Decrypt(NetMsg.PRIVATE_FOR_DATA), Parser.MODE_FULL);
     }
 
     // The tutorial after the name, where its arrow leads: into the colony, title 9's holder, FIGHT, the

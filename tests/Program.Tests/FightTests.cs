@@ -29,7 +29,7 @@ public class FightTests
         var weak = new Bird(BirdType.SmallBird, new[] { 1, 10, 40, 10, 20 }, new int[0], "Pip", false, "Bot");
         int moves = strong.program.moves.Count + weak.program.moves.Count;
 
-        var fight = new BattleProgram(Parser.Parse<Bird>(strong, -1), Parser.Parse<Bird>(weak, -1), 2);
+        var fight = new BattleProgram(Parser.Parse<Bird>(strong, Parser.MODE_FULL), Parser.Parse<Bird>(weak, Parser.MODE_FULL), 2);
 
         Assert.Contains(fight.operations, o => o.bird == "Ann");
         Assert.Contains(fight.operations, o => o.bird == "Bot");

@@ -8,7 +8,7 @@ public class SharedTypesTests
     public void SaveFileModeKeepsWhatTheWireLeavesOut()
     {
         var data = new PlayerData { playerName = "Ann", FC = 77 };
-        Assert.Equal(77, Parser.DeParse<PlayerData>(Parser.Parse<PlayerData>(data, -1), -1).FC);
+        Assert.Equal(77, Parser.DeParse<PlayerData>(Parser.Parse<PlayerData>(data, Parser.MODE_FULL), Parser.MODE_FULL).FC);
         Assert.NotEqual(77, Parser.DeParse<PlayerData>(Parser.Parse<PlayerData>(data)).FC);
     }
 

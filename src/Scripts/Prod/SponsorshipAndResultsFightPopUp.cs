@@ -309,8 +309,8 @@ namespace CockFighter.Client
 			var birdPlayer = battleProgram.birdPlayer.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName ? battleProgram.birdPlayer : battleProgram.birdOpponent;
 			var birdOpponent = battleProgram.birdPlayer.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName ? battleProgram.birdOpponent : battleProgram.birdPlayer;
 
-            Bird birdPlayerClone = Parser.DeParse<Bird>(Parser.Parse<Bird>(birdPlayer, -1), -1);
-            Bird birdOpponentClone = Parser.DeParse<Bird>(Parser.Parse<Bird>(birdOpponent, -1), -1);
+            Bird birdPlayerClone = Parser.DeParse<Bird>(Parser.Parse<Bird>(birdPlayer, Parser.MODE_FULL), Parser.MODE_FULL);
+            Bird birdOpponentClone = Parser.DeParse<Bird>(Parser.Parse<Bird>(birdOpponent, Parser.MODE_FULL), Parser.MODE_FULL);
 
             if (isFullHP)
             {

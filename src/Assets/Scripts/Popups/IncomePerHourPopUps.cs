@@ -174,9 +174,9 @@ namespace CockFighter.Client
                 _wagerPanel.SetActive(true);
             }
 
-            var serializedBird = Parser.Parse(titleHolder.holdingBirdExemplar, -1);
+            var serializedBird = Parser.Parse(titleHolder.holdingBirdExemplar, Parser.MODE_FULL);
 
-            var bird = Parser.DeParse<Bird>(serializedBird, -1);
+            var bird = Parser.DeParse<Bird>(serializedBird, Parser.MODE_FULL);
 
             bird.currentHealth = bird.maxHealth;
 

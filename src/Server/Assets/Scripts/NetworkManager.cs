@@ -773,36 +773,36 @@ namespace CockFighter.Server
 				{
 					case Enumerators.GlobalMessageType.SYSTEM:
 					case Enumerators.GlobalMessageType.SYSTEM_NOTIFICATION:
-						newObj = Parser.DeParse<SystemNotificationMessage>(playerMessagesStrings[i], 0);
+						newObj = Parser.DeParse<SystemNotificationMessage>(playerMessagesStrings[i], Parser.MODE_WIRE);
 						break;
 
 					case Enumerators.GlobalMessageType.CHALENGE_INVITE:
-						newObj = Parser.DeParse<GlobalInviteMessage>(playerMessagesStrings[i], 0);
+						newObj = Parser.DeParse<GlobalInviteMessage>(playerMessagesStrings[i], Parser.MODE_WIRE);
 						break;
 
 					case Enumerators.GlobalMessageType.CHALENGE_RESULT:
 					case Enumerators.GlobalMessageType.COLONY_TITLE_FIGHT_RESULT:
-						newObj = Parser.DeParse<GlobalInviteResult>(playerMessagesStrings[i], 0);
+						newObj = Parser.DeParse<GlobalInviteResult>(playerMessagesStrings[i], Parser.MODE_WIRE);
 						break;
 
 					case Enumerators.GlobalMessageType.TURNAMENT_ROUND_RESULT:
-						newObj = Parser.DeParse<TurnamentRoundResult>(playerMessagesStrings[i], 0);
+						newObj = Parser.DeParse<TurnamentRoundResult>(playerMessagesStrings[i], Parser.MODE_WIRE);
 						break;
 
 					case Enumerators.GlobalMessageType.SHARE_FIGHT_PROGRAM:
-						newObj = Parser.DeParse<ShareFightProgramMessage>(playerMessagesStrings[i], 0);
+						newObj = Parser.DeParse<ShareFightProgramMessage>(playerMessagesStrings[i], Parser.MODE_WIRE);
 						break;
 
 					case Enumerators.GlobalMessageType.FRIENDSHIP_REQUEST:
-						newObj = Parser.DeParse<InviteFriendRequest>(playerMessagesStrings[i], 0);
+						newObj = Parser.DeParse<InviteFriendRequest>(playerMessagesStrings[i], Parser.MODE_WIRE);
 						break;
 
 					case Enumerators.GlobalMessageType.DIRECT_MESSAGE:
-						newObj = Parser.DeParse<GlobalDirectMessage>(playerMessagesStrings[i], 0);
+						newObj = Parser.DeParse<GlobalDirectMessage>(playerMessagesStrings[i], Parser.MODE_WIRE);
 						break;
                     
 					case Enumerators.GlobalMessageType.TOURNAMENT_WAGER_RESULT:
-						newObj = Parser.DeParse<TournamentWagerResultMessage>(playerMessagesStrings[i], 0);
+						newObj = Parser.DeParse<TournamentWagerResultMessage>(playerMessagesStrings[i], Parser.MODE_WIRE);
 						break;
 
 					default:
@@ -833,7 +833,7 @@ namespace CockFighter.Server
 
 			player.globalMessages = Parser.Parse<List<GlobalMessage>>(playerMessages);
 
-			NetMsg.SendMsg(NetMsg.MsgType.SERVER_ADD_MESSAGE_TO_PLAYER, player, msgType + "|" + Parser.Parse<GlobalMessage>(newMessage, 0));
+			NetMsg.SendMsg(NetMsg.MsgType.SERVER_ADD_MESSAGE_TO_PLAYER, player, msgType + "|" + Parser.Parse<GlobalMessage>(newMessage, Parser.MODE_WIRE));
 		}
 
 		/// <summary>
@@ -852,7 +852,7 @@ namespace CockFighter.Server
 
 			player.globalMessages = Parser.Parse<List<GlobalMessage>>(playerMessages);
 
-			NetMsg.SendMsg(NetMsg.MsgType.SERVER_ADD_MESSAGE_TO_PLAYER, player, msgType + "|" + Parser.Parse<GlobalMessage>(newMessage, 0));
+			NetMsg.SendMsg(NetMsg.MsgType.SERVER_ADD_MESSAGE_TO_PLAYER, player, msgType + "|" + Parser.Parse<GlobalMessage>(newMessage, Parser.MODE_WIRE));
 		}
 
 		/// <summary>
@@ -2554,7 +2554,7 @@ namespace CockFighter.Server
 
 						if (newGm != null)
 						{
-							string[] chalMessStr = new string[] { newGm.gmType + "|" + Parser.Parse<GlobalInviteMessage>(newGm, 0) };
+							string[] chalMessStr = new string[] { newGm.gmType + "|" + Parser.Parse<GlobalInviteMessage>(newGm, Parser.MODE_WIRE) };
 
 							NetMsg.SendMsg(NetMsg.MsgType.SERVER_ADD_MESSAGE_TO_PLAYER, players[0], chalMessStr);
 						}
@@ -2730,7 +2730,7 @@ namespace CockFighter.Server
 
 						players[i].globalMessages = Parser.Parse<List<GlobalMessage>>(playerMessages);
 
-						NetMsg.SendMsg(NetMsg.MsgType.SERVER_ADD_MESSAGE_TO_PLAYER, players[i], Enumerators.GlobalMessageType.CHALENGE_INVITE + "|" + Parser.Parse<GlobalInviteMessage>(findedMsg, 0));
+						NetMsg.SendMsg(NetMsg.MsgType.SERVER_ADD_MESSAGE_TO_PLAYER, players[i], Enumerators.GlobalMessageType.CHALENGE_INVITE + "|" + Parser.Parse<GlobalInviteMessage>(findedMsg, Parser.MODE_WIRE));
 					}
 
 					//SAVE PLAYER DATA
@@ -2995,7 +2995,7 @@ namespace CockFighter.Server
 						creator.globalMessages = Parser.Parse<List<GlobalMessage>>(creatorMessages);
 						opponent.globalMessages = Parser.Parse<List<GlobalMessage>>(opponentMessages);
 
-						string resultGMMessage = Parser.Parse<GlobalInviteResult>(gmResult, 0);
+						string resultGMMessage = Parser.Parse<GlobalInviteResult>(gmResult, Parser.MODE_WIRE);
 
 						List<NetPlayer> resultMsgReceivers = new List<NetPlayer>() { creator, opponent };
 
@@ -3053,7 +3053,7 @@ namespace CockFighter.Server
 					{
 						NetChat chat = MM_Server.DataBaseManager.GetFromTable<NetChat>(DataBaseManager.dbType.MESSAGES, new string[] { Enumerators.ChatParam.uniqID.ToString() }, new object[] { chatId });
 
-						List<ChatMessage> localChat = Parser.DeParse<List<ChatMessage>>(chat.messages, 0);
+						List<ChatMessage> localChat = Parser.DeParse<List<ChatMessage>>(chat.messages, Parser.MODE_WIRE);
 
 						#region ORIGINAL LOGIC
 
@@ -3062,7 +3062,7 @@ namespace CockFighter.Server
 						chatMessage.msgId = MM_Server.DataManager.CreateUniqueID<NetChat>(false, DataBaseManager.dbType.MESSAGES, Enumerators.ChatParam.uniqID.ToString());
 						localChat.Add(chatMessage);
 
-						chat.messages = Parser.Parse<List<ChatMessage>>(localChat, 0);
+						chat.messages = Parser.Parse<List<ChatMessage>>(localChat, Parser.MODE_WIRE);
 
 						#endregion
 
@@ -3126,7 +3126,7 @@ namespace CockFighter.Server
 							if (updatedInviteGM != null)
 							{
 								//Send msg if on this moment another player, less load for transfer
-								string[] chalMessStr = new string[] { updatedInviteGM.gmType + "|" + Parser.Parse<GlobalInviteMessage>(updatedInviteGM, 0) };
+								string[] chalMessStr = new string[] { updatedInviteGM.gmType + "|" + Parser.Parse<GlobalInviteMessage>(updatedInviteGM, Parser.MODE_WIRE) };
 
 								NetMsg.SendMsg(NetMsg.MsgType.SERVER_ADD_MESSAGE_TO_PLAYER, players[1], chalMessStr);
 							}
@@ -3268,7 +3268,7 @@ namespace CockFighter.Server
 						//SAVE PLAYER DATA
 						MM_Server.DataBaseManager.UpdateInTable<NetPlayer>(DataBaseManager.dbType.MAIN, player);
 
-						NetMsg.SendMsg(NetMsg.MsgType.SERVER_ADD_MESSAGE_TO_PLAYER, player, playerMessages[indexOfModifyedGM].gmType + "|" + Parser.Parse<GlobalMessage>(playerMessages[indexOfModifyedGM], 0));
+						NetMsg.SendMsg(NetMsg.MsgType.SERVER_ADD_MESSAGE_TO_PLAYER, player, playerMessages[indexOfModifyedGM].gmType + "|" + Parser.Parse<GlobalMessage>(playerMessages[indexOfModifyedGM], Parser.MODE_WIRE));
 					}
 				});
 			}, System.Threading.ThreadPriority.Normal);

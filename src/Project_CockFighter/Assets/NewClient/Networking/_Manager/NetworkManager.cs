@@ -305,29 +305,29 @@ namespace CockFighter.Client
                         {
                             case Enumerators.GlobalMessageType.SYSTEM:
                             case Enumerators.GlobalMessageType.SYSTEM_NOTIFICATION:
-                                globalMessage = Parser.DeParse<SystemNotificationMessage>(msg[1], 0);
+                                globalMessage = Parser.DeParse<SystemNotificationMessage>(msg[1], Parser.MODE_WIRE);
                                 break;
                             case Enumerators.GlobalMessageType.CHALENGE_INVITE:
-                                globalMessage = Parser.DeParse<GlobalInviteMessage>(msg[1], 0);
+                                globalMessage = Parser.DeParse<GlobalInviteMessage>(msg[1], Parser.MODE_WIRE);
                                 break;
                             case Enumerators.GlobalMessageType.CHALENGE_RESULT:
                             case Enumerators.GlobalMessageType.COLONY_TITLE_FIGHT_RESULT:
-                                globalMessage = Parser.DeParse<GlobalInviteResult>(msg[1], 0);
+                                globalMessage = Parser.DeParse<GlobalInviteResult>(msg[1], Parser.MODE_WIRE);
                                 break;
                             case Enumerators.GlobalMessageType.TURNAMENT_ROUND_RESULT:
-                                globalMessage = Parser.DeParse<TurnamentRoundResult>(msg[1], 0);
+                                globalMessage = Parser.DeParse<TurnamentRoundResult>(msg[1], Parser.MODE_WIRE);
                                 break;
                             case Enumerators.GlobalMessageType.SHARE_FIGHT_PROGRAM:
-                                globalMessage = Parser.DeParse<ShareFightProgramMessage>(msg[1], 0);
+                                globalMessage = Parser.DeParse<ShareFightProgramMessage>(msg[1], Parser.MODE_WIRE);
                                 break;
                             case Enumerators.GlobalMessageType.FRIENDSHIP_REQUEST:
-                                globalMessage = Parser.DeParse<InviteFriendRequest>(msg[1], 0);
+                                globalMessage = Parser.DeParse<InviteFriendRequest>(msg[1], Parser.MODE_WIRE);
                                 break;
                             case Enumerators.GlobalMessageType.DIRECT_MESSAGE:
-                                globalMessage = Parser.DeParse<GlobalDirectMessage>(msg[1], 0);
+                                globalMessage = Parser.DeParse<GlobalDirectMessage>(msg[1], Parser.MODE_WIRE);
                                 break;
                             case Enumerators.GlobalMessageType.TOURNAMENT_WAGER_RESULT:
-                                globalMessage = Parser.DeParse<TournamentWagerResultMessage>(msg[1], 0);
+                                globalMessage = Parser.DeParse<TournamentWagerResultMessage>(msg[1], Parser.MODE_WIRE);
                                 break;
                             default:
                                 break;
@@ -1558,21 +1558,21 @@ namespace CockFighter.Client
             {
                 case Enumerators.GlobalMessageType.SYSTEM:
                 case Enumerators.GlobalMessageType.SYSTEM_NOTIFICATION:
-                    msg = Parser.DeParse<SystemNotificationMessage>(header[1], 0);
+                    msg = Parser.DeParse<SystemNotificationMessage>(header[1], Parser.MODE_WIRE);
                     break;
                 case Enumerators.GlobalMessageType.CHALENGE_INVITE:
-                    msg = Parser.DeParse<GlobalInviteMessage>(header[1], 0);
+                    msg = Parser.DeParse<GlobalInviteMessage>(header[1], Parser.MODE_WIRE);
                     break;
                 case Enumerators.GlobalMessageType.CHALENGE_RESULT:
-                    msg = Parser.DeParse<GlobalInviteResult>(header[1], 0);
+                    msg = Parser.DeParse<GlobalInviteResult>(header[1], Parser.MODE_WIRE);
                     MM_Client.KochavaManager.SendEvent(Kochava.EventType.ChallengeInstall, null);
                     break;
                 case Enumerators.GlobalMessageType.COLONY_TITLE_FIGHT_RESULT:
-                    msg = Parser.DeParse<GlobalInviteResult>(header[1], 0);
+                    msg = Parser.DeParse<GlobalInviteResult>(header[1], Parser.MODE_WIRE);
                     MM_Client.KochavaManager.SendEvent(Kochava.EventType.TitleFightInstall, null);
                     break;
                 case Enumerators.GlobalMessageType.TURNAMENT_ROUND_RESULT:
-                    msg = Parser.DeParse<TurnamentRoundResult>(header[1], 0);
+                    msg = Parser.DeParse<TurnamentRoundResult>(header[1], Parser.MODE_WIRE);
                     if ((msg as TurnamentRoundResult).currentRound == 8 && (msg as TurnamentRoundResult).battleProgram.winer == MM_Client.PlayerManager.GetPlayerData.playerName && (msg as TurnamentRoundResult).battleProgram.birdOpponent.ownerName == MM_Client.PlayerManager.GetPlayerData.playerName)
                     {
                         MM_Client.KochavaManager.SendEvent(Kochava.EventType.TournamentoFinalWon, (msg as TurnamentRoundResult).colonyId);
@@ -1581,18 +1581,18 @@ namespace CockFighter.Client
                     break;
                 case Enumerators.GlobalMessageType.SHARE_FIGHT_PROGRAM:
                     MM_Client.KochavaManager.SendEvent(Kochava.EventType.SharedProgram, null);
-                    msg = Parser.DeParse<ShareFightProgramMessage>(header[1], 0);
+                    msg = Parser.DeParse<ShareFightProgramMessage>(header[1], Parser.MODE_WIRE);
                     break;
                 case Enumerators.GlobalMessageType.FRIENDSHIP_REQUEST:
                     MM_Client.KochavaManager.SendEvent(Kochava.EventType.FriendshipRequest, null);
-                    msg = Parser.DeParse<InviteFriendRequest>(header[1], 0);
+                    msg = Parser.DeParse<InviteFriendRequest>(header[1], Parser.MODE_WIRE);
                     break;
                 case Enumerators.GlobalMessageType.DIRECT_MESSAGE:
-                    msg = Parser.DeParse<GlobalDirectMessage>(header[1], 0);
+                    msg = Parser.DeParse<GlobalDirectMessage>(header[1], Parser.MODE_WIRE);
                     break;
                 case Enumerators.GlobalMessageType.TOURNAMENT_WAGER_RESULT:
                     MM_Client.KochavaManager.SendEvent(Kochava.EventType.NewTournament, null);
-                    msg = Parser.DeParse<TournamentWagerResultMessage>(header[1], 0);
+                    msg = Parser.DeParse<TournamentWagerResultMessage>(header[1], Parser.MODE_WIRE);
                     break;
                 default:
                     break;
@@ -1613,7 +1613,7 @@ namespace CockFighter.Client
             }
             List<Bird> opponentBirds = Parser.DeParse<List<Bird>>(data[0]);
             NetChat netChat = Parser.DeParse<NetChat>(data[1]);
-            List<ChatMessage> cm = Parser.DeParse<List<ChatMessage>>(netChat.messages, 0);
+            List<ChatMessage> cm = Parser.DeParse<List<ChatMessage>>(netChat.messages, Parser.MODE_WIRE);
             Chat chat = new Chat();
             chat.chatUniqId = netChat.uniqID;
             chat.chatMessage = cm;

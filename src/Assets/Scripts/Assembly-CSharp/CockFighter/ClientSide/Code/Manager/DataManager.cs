@@ -275,7 +275,7 @@ namespace CockFighter.Client
 
                 if (readText.Length > 0)
                 {
-                    _playerData = Parser.DeParse<PlayerData>(Decrypt(readText), -1);
+                    _playerData = Parser.DeParse<PlayerData>(Decrypt(readText), Parser.MODE_FULL);
                 }
                 else
                 {
@@ -291,7 +291,7 @@ namespace CockFighter.Client
                 string[] readText = System.IO.File.ReadAllLines("/data/data/" + Application.identifier + "/files//SuperCockfighterSound.txt");
                 if (readText.Length > 0)
                 {
-                    _playerData = Parser.DeParse<PlayerData>(Decrypt(readText), -1);
+                    _playerData = Parser.DeParse<PlayerData>(Decrypt(readText), Parser.MODE_FULL);
                 }
                 else
                 {
@@ -316,7 +316,7 @@ namespace CockFighter.Client
             {
                 string personal = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 
-                string JSONString = Parser.Parse<PlayerData>(_playerData, -1);
+                string JSONString = Parser.Parse<PlayerData>(_playerData, Parser.MODE_FULL);
 
                 JSONString = (JSONString.Encrypt(NetMsg.PRIVATE_FOR_DATA));
 
