@@ -495,7 +495,7 @@ namespace CockFighter.Client
                 }
                 if (Time.timeScale > 0.2f && cameraGO.transform.parent.name == "Pivot")
                 {
-                    FightPage p = (FightPage)((UIManager)GameClient.Get<IUIManager>()).GetElement(Enumerators.UIElementEnum.PAGE_FIGHT);
+                    FightPage p = (FightPage)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.PAGE_FIGHT);
                     p.HidePanel();
                 }
             }
@@ -1421,7 +1421,7 @@ namespace CockFighter.Client
                 }
                 if (q <= 0 && this.IsFighting && this.i < this._battleProgram.operations.Count)
                 {
-                    FightPage p = (FightPage)((UIManager)GameClient.Get<IUIManager>()).GetElement(Enumerators.UIElementEnum.PAGE_FIGHT);
+                    FightPage p = (FightPage)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.PAGE_FIGHT);
                     p.MovesOfOut();
                 }
             };

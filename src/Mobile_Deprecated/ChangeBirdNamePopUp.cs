@@ -137,7 +137,7 @@ namespace CockFighter.Client
             Bird curr = Parser.DeParse<Bird>(current, Parser.MODE_FULL);
             if (curr.isReserved != Enumerators.Reserved.NONE)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 return;
             }
 
@@ -145,7 +145,7 @@ namespace CockFighter.Client
             {
                 if (_birdNewNameField.text == bird.birdName)
                 {
-                    ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_NAME_IS_BUSY);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_NAME_IS_BUSY);
                     return;
                 }
             }
@@ -172,14 +172,14 @@ namespace CockFighter.Client
             {
                 if (name.Contains(ch))
                 {
-                    ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                     return;
                 }
             }
 
             if (String.IsNullOrEmpty(name))
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                 return;
             }
 

@@ -148,7 +148,7 @@ namespace CockFighter.Client
             {
                 if (bird.isReserved != Enumerators.Reserved.NONE)
                 {
-                    ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.PLAYER_LOCK);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.PLAYER_LOCK);
                     return;
                 }
             }
@@ -191,33 +191,33 @@ namespace CockFighter.Client
             {
                 if(name.Contains(ch))
                 {
-                    ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                     return;
                 }
             }
 
             if (String.IsNullOrEmpty(name.ToString()))
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                 return;
             }
 
             if (Main.botNames.Contains(name) || string.Equals(name, "BOSS"))
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
                 _buttonDone.interactable = false;
                 return;
             }
 
             if (Utilites.IsDigitsOnly(name))
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                 return;
             }
             long parsedNumber = 0;
             if (long.TryParse(name, out parsedNumber))
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LATIN_CHARAKTER);
                 return;
             }
 
@@ -265,7 +265,7 @@ namespace CockFighter.Client
                 _imageSuccsess.enabled = false;
                 _imageFail.enabled = true;
                 _imageLoad.enabled = false;
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
             }
             else if (isReserved == true)
             {
@@ -290,7 +290,7 @@ namespace CockFighter.Client
             {
                 _buttonDone.interactable = false;
                 _imageSuccsess.enabled = false;
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NAME_TAKEN);
                                               
                 _imageLoad.enabled = false;
             }

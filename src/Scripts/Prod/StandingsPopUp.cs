@@ -249,7 +249,7 @@ namespace CockFighter.Client
 
         public void Hide()
         {
-            ((GlobeViewPage)((UIManager)GameClient.Get<IUIManager>()).GetElement(Enumerators.UIElementEnum.PAGE_GLOBE_VIEW)).RotateToAngle();
+            ((GlobeViewPage)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.PAGE_GLOBE_VIEW)).RotateToAngle();
             MM_Client.GameManager.isLockSwipeForGlobe = false;
             _page.SetActive(false);
         }

@@ -169,7 +169,7 @@ namespace CockFighter.Client
                             break;
                         case Enumerators.AdsCaller.GET_FC_ADS:
                             MM_Client.PlayerManager.FCAdsTime = MM_Client.TimerManager.ServerTime;
-                            var popup = (RewardPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_REWARD);
+                            var popup = (RewardPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_REWARD);
                             popup.SetColler(Enumerators.AdsCaller.GET_FC_ADS);
                             MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_REWARD);
                             break;
@@ -434,7 +434,7 @@ namespace CockFighter.Client
             {
                 Enumerators.AdsCaller state = (Enumerators.AdsCaller)System.Enum.Parse(typeof(Enumerators.AdsCaller), obj[0].ToString());
 
-                var popup = (RewardTrainingPopup)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_REWARD_TRAIN);
+                var popup = (RewardTrainingPopup)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_REWARD_TRAIN);
                 popup.SetData(state);
                 MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_REWARD_TRAIN);
 

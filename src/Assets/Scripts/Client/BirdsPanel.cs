@@ -549,17 +549,17 @@ namespace CockFighter.Client
 
             if (neededFc > MM_Client.PlayerManager.GetPlayerData.FC)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
                 return;
             }
             for (int i = 0; i < skillUpdating.Length; i++)
             {
                 skillUpdating[i].SpeedUpTraining();
             }
-            ((TrainingPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_TRAINING)).CheckPushNatification(MM_Client.PlayerManager.GetCurrentBird);
+            ((TrainingPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_TRAINING)).CheckPushNatification(MM_Client.PlayerManager.GetCurrentBird);
             MM_Client.PlayerManager.ChangeFCCount(-neededFc);
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Large_Purchase_Tap);
-            ChooseBirdSmallScrollPopUp smallScrollPopUp = (ChooseBirdSmallScrollPopUp)((UIManager)GameClient.Get<IUIManager>()).GetElement(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
+            ChooseBirdSmallScrollPopUp smallScrollPopUp = (ChooseBirdSmallScrollPopUp)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL);
             if (smallScrollPopUp != null)
             {
                 smallScrollPopUp.ActivateInstanceParticle();

@@ -36,8 +36,8 @@ namespace CockFighter.Client
                 _colonyPanels[i-1] = new ColonyPanel(_page, i.ToString());
                 _colonyPanels[i-1].textColonyName.text = MM_Client.PlayerManager.GetPlayerData.Colonies[i - 1].name;
             }
-            InformPopup = (InformationAboutColonyChosenPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN);
-            TutorPopup = (TutorialPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL);
+            InformPopup = (InformationAboutColonyChosenPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN);
+            TutorPopup = (TutorialPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL);
             Hide();
         }
 
@@ -761,7 +761,7 @@ namespace CockFighter.Client
                 }
                 else
                 {
-                    TutorialPopUp Tutor = (TutorialPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL);
+                    TutorialPopUp Tutor = (TutorialPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL);
                     Tutor.ColonyViewTutor();
                 }
             }

@@ -338,7 +338,7 @@ namespace CockFighter.Client
         {
             if (MM_Client.PlayerManager.GetCurrentBird.isReserved == Enumerators.Reserved.IN_A_TOURNAMENT)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 return;
             }
             else
@@ -399,7 +399,7 @@ namespace CockFighter.Client
 
             if (MM_Client.PlayerManager.GetCurrentBird.isReserved == Enumerators.Reserved.IN_A_TOURNAMENT)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 return;
             }
 

@@ -27,7 +27,7 @@ namespace CockFighter.Client
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_SELECT_BIRD);
 
-            ((InviteAFightSetupPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INVITE_A_FIGHT_SETUP))
+            ((InviteAFightSetupPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INVITE_A_FIGHT_SETUP))
                 .SelectBirdType(BirdTypeConverter());
         }
 

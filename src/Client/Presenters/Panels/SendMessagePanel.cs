@@ -81,9 +81,9 @@ namespace CockFighter.Client
 
             List<string> _idList = new List<string>();
 
-            if (!((MessagesPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).isReply)
+            if (!((MessagesPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).isReply)
             {
-                List<FriendsPanel> _listMessageFriendsToRemove = ((MessagesPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).friendsToRemove;
+                List<FriendsPanel> _listMessageFriendsToRemove = ((MessagesPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).friendsToRemove;
                 for (int i = 0; i < _listMessageFriendsToRemove.Count; i++)
                 {
                     _idList.Add(_listMessageFriendsToRemove[i].GetIdCache());
@@ -91,7 +91,7 @@ namespace CockFighter.Client
             }
             else
             {
-                _idList.Add(((MessagesPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).replyId);
+                _idList.Add(((MessagesPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).replyId);
             }
 
             MM_Client.NetworkManager.Request_SendDirectMessage(_idList,
@@ -99,9 +99,9 @@ namespace CockFighter.Client
                 Enumerators.GlobalMessageStatus.WAITING, MM_Client.TimerManager.ServerTime, "", _inputField.text, "", false));
 
             MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_INFORMATION);
-            ((InformationPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetCaller(InformationPopUp.CallerType.NONE);
-            ((MessagesPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).DeselectFriends();
-            ((InformationPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetTextMessage("Message was sent");
+            ((InformationPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetCaller(InformationPopUp.CallerType.NONE);
+            ((MessagesPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).DeselectFriends();
+            ((InformationPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetTextMessage("Message was sent");
         }
 
         private void ClearWindowDate()
@@ -110,7 +110,7 @@ namespace CockFighter.Client
             _inputField.text = string.Empty;
             _idCache = string.Empty;
             _buttonMessage.interactable = false;
-            ((MessagesPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).SetReply(false);
+            ((MessagesPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).SetReply(false);
         }
 
         public void SetDataToPanel(string id, string name)

@@ -104,7 +104,7 @@ namespace CockFighter.Client
             }
             else
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
             }
         }
 

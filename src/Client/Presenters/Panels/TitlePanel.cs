@@ -30,7 +30,7 @@ namespace CockFighter.Client
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_SELECT_TITLE);
 
-            ((InviteAFightSetupPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INVITE_A_FIGHT_SETUP))
+            ((InviteAFightSetupPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INVITE_A_FIGHT_SETUP))
                 .SelectTitle(TitleTypeConverter(), _titleIndexes[UnityEngine.Random.Range(0, _titleIndexes.Count)]);
         }
 

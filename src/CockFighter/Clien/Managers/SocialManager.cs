@@ -38,9 +38,9 @@ namespace CockFighter.Client
                             MM_Client.PlayerManager.SetPlayerAndroidid(Social.localUser.id);
                         }
 
-                        if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_TUTORIAL && !((RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA))._popup.activeInHierarchy)
+                        if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_TUTORIAL && !((RetrieveDataPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA))._popup.activeInHierarchy)
                         {
-                            ((TutorialPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL)).OnEndEditName(Social.localUser.userName);
+                            ((TutorialPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL)).OnEndEditName(Social.localUser.userName);
                         }
 
                         if (IsLoginSuccess != null)

@@ -139,7 +139,7 @@ namespace CockFighter
 
         public void ShowRewardPopup()
         {
-            RewardPopUp _popup = (RewardPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_REWARD);
+            RewardPopUp _popup = (RewardPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_REWARD);
             _popup.SetColler(_isReplenish);
             MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_REWARD);
         }

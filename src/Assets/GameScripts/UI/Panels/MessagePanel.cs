@@ -46,12 +46,12 @@ namespace CockFighter.Client
             if (isSelect)
             {
                 MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
-                ((MessagesPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).AddMessageToRemoveList(this, true);
+                ((MessagesPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).AddMessageToRemoveList(this, true);
             }
             else
             {
                 MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
-                ((MessagesPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).AddMessageToRemoveList(this, false);
+                ((MessagesPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).AddMessageToRemoveList(this, false);
             }
         }
 
@@ -86,7 +86,7 @@ namespace CockFighter.Client
                         if (null == message)
                             return;
 
-                        ((InviteAFightChatSystemPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INVITE_A_FIGHT_CHAT_SYSTEM)).SetMsgId(message.gmMessageId, message.chatId);
+                        ((InviteAFightChatSystemPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INVITE_A_FIGHT_CHAT_SYSTEM)).SetMsgId(message.gmMessageId, message.chatId);
                         MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_INVITE_A_FIGHT_CHAT_SYSTEM);
                         MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_MESSAGES);
                     }
@@ -96,7 +96,7 @@ namespace CockFighter.Client
                         GlobalDirectMessage message = MM_Client.DataManager.GetData.globalMassagesPack.GetMessageById(this._messageIdCache) as GlobalDirectMessage;
                         if (null == message)
                             return;
-                        ((MessagesPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).OpenDirectMessage(true,
+                        ((MessagesPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).OpenDirectMessage(true,
                                                                                                                                         message.messageDate,
                                                                                                                                         message.messageTitle,
                                                                                                                                         message.messageData,
@@ -111,7 +111,7 @@ namespace CockFighter.Client
                         SystemNotificationMessage message = MM_Client.DataManager.GetData.globalMassagesPack.GetMessageById(this._messageIdCache) as SystemNotificationMessage;
                         if (null == message)
                             return;
-                        ((MessagesPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).OpenDirectMessage(true,
+                        ((MessagesPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).OpenDirectMessage(true,
                                                                                                                                         message.messageDate,
                                                                                                                                         message.messageTitle,
                                                                                                                                         message.messageData, message.data,
@@ -124,9 +124,9 @@ namespace CockFighter.Client
                         ShareFightProgramMessage message = MM_Client.DataManager.GetData.globalMassagesPack.GetMessageById(this._messageIdCache) as ShareFightProgramMessage;
                         if (null == message)
                             return;
-                        ((InformationPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetCaller(InformationPopUp.CallerType.FIGHT_PROGRAM);
-                        ((InformationPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetTextMessage("You got a Fight Program from " + message.senderName);
-                        ((InformationPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetMsgId(message.gmMessageId);
+                        ((InformationPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetCaller(InformationPopUp.CallerType.FIGHT_PROGRAM);
+                        ((InformationPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetTextMessage("You got a Fight Program from " + message.senderName);
+                        ((InformationPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetMsgId(message.gmMessageId);
                         MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_INFORMATION);
                     }
                     break;
@@ -135,7 +135,7 @@ namespace CockFighter.Client
                         GlobalInviteResult message = MM_Client.DataManager.GetData.globalMassagesPack.GetMessageById(this._messageIdCache) as GlobalInviteResult;
                         if (null == message)
                             return;
-                        ((SponsorshipAndResultsFightPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_SPONSORSHIP_AND_RESULTS_FIGHT)).UpdateWindowData(message);
+                        ((SponsorshipAndResultsFightPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_SPONSORSHIP_AND_RESULTS_FIGHT)).UpdateWindowData(message);
                         MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_SPONSORSHIP_AND_RESULTS_FIGHT);
                         MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_MESSAGES);
                     }
@@ -145,7 +145,7 @@ namespace CockFighter.Client
                         GlobalInviteResult message = MM_Client.DataManager.GetData.globalMassagesPack.GetMessageById(this._messageIdCache) as GlobalInviteResult;
                         if (null == message)
                             return;
-                        ((SponsorshipAndResultsFightPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_SPONSORSHIP_AND_RESULTS_FIGHT)).UpdateWindowData(message, Enumerators.GlobalMessageType.COLONY_TITLE_FIGHT_RESULT);
+                        ((SponsorshipAndResultsFightPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_SPONSORSHIP_AND_RESULTS_FIGHT)).UpdateWindowData(message, Enumerators.GlobalMessageType.COLONY_TITLE_FIGHT_RESULT);
                         MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_SPONSORSHIP_AND_RESULTS_FIGHT);
                         MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_MESSAGES);
                     }
@@ -155,7 +155,7 @@ namespace CockFighter.Client
                         TurnamentRoundResult message = MM_Client.DataManager.GetData.globalMassagesPack.GetMessageById(this._messageIdCache) as TurnamentRoundResult;
                         if (null == message)
                             return;
-                        ((SponsorshipAndResultsFightPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_SPONSORSHIP_AND_RESULTS_FIGHT)).UpdateWindowData(message);
+                        ((SponsorshipAndResultsFightPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_SPONSORSHIP_AND_RESULTS_FIGHT)).UpdateWindowData(message);
                         MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_SPONSORSHIP_AND_RESULTS_FIGHT);
                         MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_MESSAGES);
                     }
@@ -173,9 +173,9 @@ namespace CockFighter.Client
                             message.status == Enumerators.GlobalMessageStatus.UNDEFINED ||
                             message.status == Enumerators.GlobalMessageStatus.REJECTED)
                         {
-                            ((InformationPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetCaller(InformationPopUp.CallerType.FRIENDSHIP);
-                            ((InformationPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetTextMessage("You got a friend request " + inviteFriendRequest.messageData);
-                            ((InformationPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetMsgId(inviteFriendRequest.gmMessageId);
+                            ((InformationPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetCaller(InformationPopUp.CallerType.FRIENDSHIP);
+                            ((InformationPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetTextMessage("You got a friend request " + inviteFriendRequest.messageData);
+                            ((InformationPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetMsgId(inviteFriendRequest.gmMessageId);
                             MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_INFORMATION);
                         }
                     }
@@ -190,7 +190,7 @@ namespace CockFighter.Client
                             message.status == Enumerators.GlobalMessageStatus.VIEWED ||
                             message.status == Enumerators.GlobalMessageStatus.UNDEFINED)
                         {
-                            ((WagerMessagePage)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.PAGE_WAGER_MESSAGE)).UpdateWindowData(message, true);
+                            ((WagerMessagePage)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.PAGE_WAGER_MESSAGE)).UpdateWindowData(message, true);
 
                             MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.PAGE_WAGER_MESSAGE);
                             MM_Client.UIManager.HidePopup(Enumerators.UIElementEnum.POPUP_MESSAGES);
@@ -200,7 +200,7 @@ namespace CockFighter.Client
                 default:
                     break;
             }
-            ((MessagesPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).UpdateMessages(null);
+            ((MessagesPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MESSAGES)).UpdateMessages(null);
         }
 
         public void SetFriendship(bool isFriend)

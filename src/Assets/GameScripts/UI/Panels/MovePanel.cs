@@ -171,7 +171,7 @@ namespace CockFighter.Client
         private void OnClickButtonSelectCont(object[] param)
         {
 
-            ((ProgramAFightNewPopUp)((UIManager)GameClient.Get<IUIManager>()).GetElement(Enumerators.UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW)).OffAllEditImage();
+            ((ProgramAFightNewPopUp)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW)).OffAllEditImage();
             MM_Client.PlayerManager.EditMove = false;
             MM_Client.PlayerManager.SelectProgramMoveNum = _moveNum;
             MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM_SELECT_WEAPON);
@@ -197,7 +197,7 @@ namespace CockFighter.Client
         private void OnClickButtonItem()
         {
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
-            ((ProgramAFightNewPopUp)((UIManager)GameClient.Get<IUIManager>()).GetElement(Enumerators.UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW)).OffAllEditImage();
+            ((ProgramAFightNewPopUp)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW)).OffAllEditImage();
             _imageEdit.SetActive(true);
         }
 
@@ -211,7 +211,7 @@ namespace CockFighter.Client
         private void OnClickButtonDeleteCont (object[] param)
         {
             StopTimers();
-            ((ProgramAFightNewPopUp)((UIManager)GameClient.Get<IUIManager>()).GetElement(Enumerators.UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW)).DeleteMove(_moveNum);
+            ((ProgramAFightNewPopUp)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW)).DeleteMove(_moveNum);
         }
 
         private void OnClickButtonEdit()
@@ -223,7 +223,7 @@ namespace CockFighter.Client
 
         private void OnClickButtonEditCont(object[] param)
         {
-            ((ProgramAFightNewPopUp)((UIManager)GameClient.Get<IUIManager>()).GetElement(Enumerators.UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW)).OffAllEditImage();
+            ((ProgramAFightNewPopUp)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW)).OffAllEditImage();
             MM_Client.PlayerManager.EditMove = true;
             MM_Client.PlayerManager.SelectProgramMoveNum = _moveNum;
             MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM_SELECT_WEAPON);

@@ -73,8 +73,8 @@ namespace CockFighter.Client
             {
                 if (_toggleProgramName.isOn)
                 {
-                    if (((FightProgramPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM)).IsShareActive())
-                        ((FightProgramPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM)).OpenFriendsPanel(_fightProgramCache);                
+                    if (((FightProgramPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM)).IsShareActive())
+                        ((FightProgramPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_FIGHT_PROGRAM)).OpenFriendsPanel(_fightProgramCache);                
                 }
             }
         }
@@ -401,7 +401,7 @@ namespace CockFighter.Client
         {
             if (MM_Client.PlayerManager.GetPlayerData.fightProgramms.Count >= Main.maxFightPrograms)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.MAX_FIGHT_PROGRAMS);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.MAX_FIGHT_PROGRAMS);
                 return;
             }
             MM_Client.PlayerManager.SelectProgram = null;
@@ -424,13 +424,13 @@ namespace CockFighter.Client
         {
             if (MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.Reserved.NONE)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 return;
             }
 
             if (MM_Client.PlayerManager.GetCurrentBird.power < MM_Client.PlayerManager.SelectProgram.totalEnergyCost && MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.DO_NOT_HAVE_ENOUGH_POWER_UNITS);                
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.DO_NOT_HAVE_ENOUGH_POWER_UNITS);                
 
                 return;
             }
@@ -443,7 +443,7 @@ namespace CockFighter.Client
                 
             _buttonLoad.interactable = false;
             
-            if (!MM_Client.PlayerManager.GetPlayerData.isTutorComplete) { ((TutorialPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL)).AfterLoadProgramTutor(); }
+            if (!MM_Client.PlayerManager.GetPlayerData.isTutorComplete) { ((TutorialPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL)).AfterLoadProgramTutor(); }
         }
 
         private void OnClickButtonEdit()
@@ -464,7 +464,7 @@ namespace CockFighter.Client
             }
             else
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.THE_PROGRAM_IS_RESERVED);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.THE_PROGRAM_IS_RESERVED);
             }            
         }
 
@@ -513,7 +513,7 @@ namespace CockFighter.Client
             }
             else
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.THE_PROGRAM_IS_RESERVED);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.THE_PROGRAM_IS_RESERVED);
             }            
         }
 

@@ -276,7 +276,7 @@ namespace CockFighter.Client
 			if (!MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
 			{
 				((DataManager)MM_Client.DataManager).isTutorFightStart = true;
-				((TutorialPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL)).SetFightTutor();
+				((TutorialPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL)).SetFightTutor();
 			}
 			MM_Client.TimerManager.AddTimer(new OnTimerHandler(this.MusicDaley), null, 0.5f, true, false, 0, 0, false);
 		}

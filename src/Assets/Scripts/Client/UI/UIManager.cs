@@ -368,48 +368,48 @@ namespace CockFighter.Client
         /// </summary>
         private void InitMenuGlobeSceneUI()
         {
-            _elements.Add(UIElementEnum.POPUP_MENU, (UIElement)new MenuPopUp());
-            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, (UIElement)new FailVarsionPopUp());
-            _elements.Add(UIElementEnum.POPUP_NOINTERNET, (UIElement)new NoInternetPopUp());
-            _elements.Add(UIElementEnum.PAGE_COLONY_VIEW, (UIElement)new ColonyViewPage());
+            _elements.Add(UIElementEnum.POPUP_MENU, new MenuPopUp());
+            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, new FailVarsionPopUp());
+            _elements.Add(UIElementEnum.POPUP_NOINTERNET, new NoInternetPopUp());
+            _elements.Add(UIElementEnum.PAGE_COLONY_VIEW, new ColonyViewPage());
 
-            _elements.Add(UIElementEnum.PAGE_GLOBE_VIEW, (UIElement)new GlobeViewPage());
-            _elements.Add(UIElementEnum.PAGE_WAGER, (UIElement)new WagerPage());
-            _elements.Add(UIElementEnum.POPUP_WAGER_CONFIRM, (UIElement)new WagerConfirmPopUp());
-            _elements.Add(UIElementEnum.POPUP_COLONY_SPONSORSHIP_FIGHT, (UIElement)new ColonySponsorshipFightPopUp());
-            _elements.Add(UIElementEnum.POPUP_FC_STORE, (UIElement)new FcStorePopUp());
-            _elements.Add(UIElementEnum.POPUP_HOLD_ON, (UIElement)new HoldOnPopUp());
-            _elements.Add(UIElementEnum.POPUP_INCOME_PER_HOUR, (UIElement)new IncomePerHourPopUp());
-            _elements.Add(UIElementEnum.PAGE_VICTORY_SCREEN, (UIElement)new VictoryScreenPage());
-            _elements.Add(UIElementEnum.POPUP_MUTCHUP_STATS, (UIElement)new MatchupStatsPopUp());
-            _elements.Add(UIElementEnum.POPUP_GET_MORE_FC, (UIElement)new GetMoreFcPopUp());
-            _elements.Add(UIElementEnum.POPUP_VS_SCREEN, (UIElement)new VsScreenPopUp());
-            _elements.Add(UIElementEnum.POPUP_LOADING, (UIElement)new LoadingPopUp());
-            _elements.Add(UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN, (UIElement)new InformationAboutColonyChosenPopUp());
-            _elements.Add(UIElementEnum.POPUP_INFORMATION, (UIElement)new InformationPopUp());
-            _elements.Add(UIElementEnum.POPUP_ERROR, (UIElement)new ErrorPopUp());
-            _elements.Add(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH, (UIElement)new PowerUnitAutoReplenishPopUp());
-            _elements.Add(UIElementEnum.POPUP_SETTINGS, (UIElement)new SettingsPopUp());
-            _elements.Add(UIElementEnum.POPUP_LANGUAGE, (UIElement)new LanguagePopUp());
-            _elements.Add(UIElementEnum.POPUP_CHANGE_NAME, (UIElement)new ChangeNamePopUp());
-            _elements.Add(UIElementEnum.POPUP_RETRIEVE_DATA, (UIElement)new RetrieveDataPopUp());
-            _elements.Add(UIElementEnum.POPUP_NEWOLD_DEVICE, (UIElement)new NewOldDevicePopUp());
-            _elements.Add(UIElementEnum.POPUP_DATA_WILL_REPLACED, (UIElement)new DataWillReplacedPopUp());
-            _elements.Add(UIElementEnum.POPUP_CODE, (UIElement)new CodePopUp());
-            _elements.Add(UIElementEnum.POPUP_DATACHANGED, (UIElement)new DataChangedPopUp());
-            _elements.Add(UIElementEnum.POPUP_CONTACT_US, (UIElement)new ContactUsPopUp());
-            _elements.Add(UIElementEnum.POPUP_STANDINGS, (UIElement)new StandingsPopUp());
-            _elements.Add(UIElementEnum.POPUP_LINCK_DEVICES, (UIElement)new LinkDevicesPopUp());
-            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, (UIElement)new AreYouSurePopUp());
-            _elements.Add(UIElementEnum.POPUP_REWARD, (UIElement)new RewardPopUp());
-            _elements.Add(UIElementEnum.POPUP_WAIT, (UIElement)new WaitPopUp());
-            _elements.Add(UIElementEnum.POPUP_NEW_BIRD, (UIElement)new NewBirdPopUp());
-            _elements.Add(UIElementEnum.POPUP_GO_TO_SPONSORS, (UIElement)new GoToSponsorsPopUp());
-            _elements.Add(UIElementEnum.POPUP_GO_TO_TRAIN, (UIElement)new GoToTrainPopUp());
-            _elements.Add(UIElementEnum.POPUP_ANOTHER_GAME_STARTED, (UIElement)new AnotherGameStartedPopUp());
-            _elements.Add(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD, (UIElement)new WatchQuickVideoForRewardPopUp());
-            _elements.Add(UIElementEnum.POPUP_ADDITIONAL_PURCHASES, (UIElement)new AdditionalPurchasesPopUp());
-            _elements.Add(UIElementEnum.POPUP_REPERMISSION, (UIElement)new RePermissionPopUp());  
+            _elements.Add(UIElementEnum.PAGE_GLOBE_VIEW, new GlobeViewPage());
+            _elements.Add(UIElementEnum.PAGE_WAGER, new WagerPage());
+            _elements.Add(UIElementEnum.POPUP_WAGER_CONFIRM, new WagerConfirmPopUp());
+            _elements.Add(UIElementEnum.POPUP_COLONY_SPONSORSHIP_FIGHT, new ColonySponsorshipFightPopUp());
+            _elements.Add(UIElementEnum.POPUP_FC_STORE, new FcStorePopUp());
+            _elements.Add(UIElementEnum.POPUP_HOLD_ON, new HoldOnPopUp());
+            _elements.Add(UIElementEnum.POPUP_INCOME_PER_HOUR, new IncomePerHourPopUp());
+            _elements.Add(UIElementEnum.PAGE_VICTORY_SCREEN, new VictoryScreenPage());
+            _elements.Add(UIElementEnum.POPUP_MUTCHUP_STATS, new MatchupStatsPopUp());
+            _elements.Add(UIElementEnum.POPUP_GET_MORE_FC, new GetMoreFcPopUp());
+            _elements.Add(UIElementEnum.POPUP_VS_SCREEN, new VsScreenPopUp());
+            _elements.Add(UIElementEnum.POPUP_LOADING, new LoadingPopUp());
+            _elements.Add(UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN, new InformationAboutColonyChosenPopUp());
+            _elements.Add(UIElementEnum.POPUP_INFORMATION, new InformationPopUp());
+            _elements.Add(UIElementEnum.POPUP_ERROR, new ErrorPopUp());
+            _elements.Add(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH, new PowerUnitAutoReplenishPopUp());
+            _elements.Add(UIElementEnum.POPUP_SETTINGS, new SettingsPopUp());
+            _elements.Add(UIElementEnum.POPUP_LANGUAGE, new LanguagePopUp());
+            _elements.Add(UIElementEnum.POPUP_CHANGE_NAME, new ChangeNamePopUp());
+            _elements.Add(UIElementEnum.POPUP_RETRIEVE_DATA, new RetrieveDataPopUp());
+            _elements.Add(UIElementEnum.POPUP_NEWOLD_DEVICE, new NewOldDevicePopUp());
+            _elements.Add(UIElementEnum.POPUP_DATA_WILL_REPLACED, new DataWillReplacedPopUp());
+            _elements.Add(UIElementEnum.POPUP_CODE, new CodePopUp());
+            _elements.Add(UIElementEnum.POPUP_DATACHANGED, new DataChangedPopUp());
+            _elements.Add(UIElementEnum.POPUP_CONTACT_US, new ContactUsPopUp());
+            _elements.Add(UIElementEnum.POPUP_STANDINGS, new StandingsPopUp());
+            _elements.Add(UIElementEnum.POPUP_LINCK_DEVICES, new LinkDevicesPopUp());
+            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, new AreYouSurePopUp());
+            _elements.Add(UIElementEnum.POPUP_REWARD, new RewardPopUp());
+            _elements.Add(UIElementEnum.POPUP_WAIT, new WaitPopUp());
+            _elements.Add(UIElementEnum.POPUP_NEW_BIRD, new NewBirdPopUp());
+            _elements.Add(UIElementEnum.POPUP_GO_TO_SPONSORS, new GoToSponsorsPopUp());
+            _elements.Add(UIElementEnum.POPUP_GO_TO_TRAIN, new GoToTrainPopUp());
+            _elements.Add(UIElementEnum.POPUP_ANOTHER_GAME_STARTED, new AnotherGameStartedPopUp());
+            _elements.Add(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD, new WatchQuickVideoForRewardPopUp());
+            _elements.Add(UIElementEnum.POPUP_ADDITIONAL_PURCHASES, new AdditionalPurchasesPopUp());
+            _elements.Add(UIElementEnum.POPUP_REPERMISSION, new RePermissionPopUp());  
         }
         
         /// <summary>
@@ -417,14 +417,14 @@ namespace CockFighter.Client
         /// </summary>
         private void InitGameSceneUI()
         {
-            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, (UIElement)new FailVarsionPopUp());
-            _elements.Add(UIElementEnum.POPUP_NOINTERNET, (UIElement)new NoInternetPopUp());
-            _elements.Add(UIElementEnum.PAGE_FIGHT, (UIElement)new FightPage());
-            _elements.Add(UIElementEnum.POPUP_LOSS, (UIElement)new LossPopUp());
-            _elements.Add(UIElementEnum.POPUP_VICTORY_SCREEN, (UIElement)new VictoryScreenPopUp());
-            _elements.Add(UIElementEnum.POPUP_TUTORIAL, (UIElement)new TutorialPopUp());
-            _elements.Add(UIElementEnum.POPUP_LOADING, (UIElement)new LoadingPopUp());
-            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, (UIElement)new AreYouSurePopUp());
+            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, new FailVarsionPopUp());
+            _elements.Add(UIElementEnum.POPUP_NOINTERNET, new NoInternetPopUp());
+            _elements.Add(UIElementEnum.PAGE_FIGHT, new FightPage());
+            _elements.Add(UIElementEnum.POPUP_LOSS, new LossPopUp());
+            _elements.Add(UIElementEnum.POPUP_VICTORY_SCREEN, new VictoryScreenPopUp());
+            _elements.Add(UIElementEnum.POPUP_TUTORIAL, new TutorialPopUp());
+            _elements.Add(UIElementEnum.POPUP_LOADING, new LoadingPopUp());
+            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, new AreYouSurePopUp());
         }
 
         /// <summary>
@@ -432,27 +432,27 @@ namespace CockFighter.Client
         /// </summary>
         private void InitMenuProgramSceneUI()
         {
-            _elements.Add(UIElementEnum.POPUP_MENU, (UIElement)new MenuPopUp());
-            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, (UIElement)new FailVarsionPopUp());
-            _elements.Add(UIElementEnum.POPUP_NOINTERNET, (UIElement)new NoInternetPopUp());
-            _elements.Add(UIElementEnum.POPUP_FIGHT_PROGRAM, (UIElement)new FightProgramPopUp());
-            _elements.Add(UIElementEnum.POPUP_FIGHT_PROGRAM_SELECT_TARGET, (UIElement)new FightProgramSelectTargetPopUp());
-            _elements.Add(UIElementEnum.POPUP_FIGHT_PROGRAM_SELECT_WEAPON, (UIElement)new FightProgramSelectWeaponPopUp());
-            _elements.Add(UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW, (UIElement)new ProgramAFightNewPopUp());
-            _elements.Add(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL, (UIElement)new ChooseBirdSmallScrollPopUp());
-            _elements.Add(UIElementEnum.POPUP_BIRD_STATS, (UIElement)new BirdStatsPopUp());
-            _elements.Add(UIElementEnum.PAGE_BIRD, (UIElement)new BirdPage());
-            _elements.Add(UIElementEnum.POPUP_FC_STORE, (UIElement)new FcStorePopUp());
-            _elements.Add(UIElementEnum.POPUP_LOADING, (UIElement)new LoadingPopUp());
-            _elements.Add(UIElementEnum.POPUP_ERROR, (UIElement)new ErrorPopUp());
-            _elements.Add(UIElementEnum.POPUP_DELETE_PROGRAMM, (UIElement)new DeleteProgrammPopUp());
-            _elements.Add(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH, (UIElement)new PowerUnitAutoReplenishPopUp());
-            _elements.Add(UIElementEnum.POPUP_REWARD, (UIElement)new RewardPopUp());
-            _elements.Add(UIElementEnum.POPUP_WAIT, (UIElement)new WaitPopUp());
-            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, (UIElement)new AreYouSurePopUp());
-            _elements.Add(UIElementEnum.POPUP_INFORMATION, (UIElement)new InformationPopUp());
-            _elements.Add(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD, (UIElement)new WatchQuickVideoForRewardPopUp());
-            _elements.Add(UIElementEnum.POPUP_ADDITIONAL_PURCHASES, (UIElement)new AdditionalPurchasesPopUp());
+            _elements.Add(UIElementEnum.POPUP_MENU, new MenuPopUp());
+            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, new FailVarsionPopUp());
+            _elements.Add(UIElementEnum.POPUP_NOINTERNET, new NoInternetPopUp());
+            _elements.Add(UIElementEnum.POPUP_FIGHT_PROGRAM, new FightProgramPopUp());
+            _elements.Add(UIElementEnum.POPUP_FIGHT_PROGRAM_SELECT_TARGET, new FightProgramSelectTargetPopUp());
+            _elements.Add(UIElementEnum.POPUP_FIGHT_PROGRAM_SELECT_WEAPON, new FightProgramSelectWeaponPopUp());
+            _elements.Add(UIElementEnum.POPUP_PROGRAM_A_FIGHT_NEW, new ProgramAFightNewPopUp());
+            _elements.Add(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL, new ChooseBirdSmallScrollPopUp());
+            _elements.Add(UIElementEnum.POPUP_BIRD_STATS, new BirdStatsPopUp());
+            _elements.Add(UIElementEnum.PAGE_BIRD, new BirdPage());
+            _elements.Add(UIElementEnum.POPUP_FC_STORE, new FcStorePopUp());
+            _elements.Add(UIElementEnum.POPUP_LOADING, new LoadingPopUp());
+            _elements.Add(UIElementEnum.POPUP_ERROR, new ErrorPopUp());
+            _elements.Add(UIElementEnum.POPUP_DELETE_PROGRAMM, new DeleteProgrammPopUp());
+            _elements.Add(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH, new PowerUnitAutoReplenishPopUp());
+            _elements.Add(UIElementEnum.POPUP_REWARD, new RewardPopUp());
+            _elements.Add(UIElementEnum.POPUP_WAIT, new WaitPopUp());
+            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, new AreYouSurePopUp());
+            _elements.Add(UIElementEnum.POPUP_INFORMATION, new InformationPopUp());
+            _elements.Add(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD, new WatchQuickVideoForRewardPopUp());
+            _elements.Add(UIElementEnum.POPUP_ADDITIONAL_PURCHASES, new AdditionalPurchasesPopUp());
         }
 
         /// <summary>
@@ -460,30 +460,30 @@ namespace CockFighter.Client
         /// </summary>
         private void InitMenuWorkshopSceneUI()
         {
-            _elements.Add(UIElementEnum.POPUP_MENU, (UIElement)new MenuPopUp());
-            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, (UIElement)new FailVarsionPopUp());
-            _elements.Add(UIElementEnum.POPUP_NOINTERNET, (UIElement)new NoInternetPopUp());
-            _elements.Add(UIElementEnum.POPUP_WORKSHOP, (UIElement)new WorkshopPopUp());
-            _elements.Add(UIElementEnum.POPUP_REPAIR, (UIElement)new RepairPopUp());
-            _elements.Add(UIElementEnum.POPUP_TRAINING, (UIElement)new TrainingPopUp());
-            _elements.Add(UIElementEnum.POPUP_SPONSOR_CARDS, (UIElement)new SponsorCardsPopUp());
-            _elements.Add(UIElementEnum.POPUP_SPONSOR_CARDS_BIRD, (UIElement)new SponsorCardsBirdPopUp());
-            _elements.Add(UIElementEnum.PAGE_BIRD, (UIElement)new BirdPage());
-            _elements.Add(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL, (UIElement)new ChooseBirdSmallScrollPopUp());
-            _elements.Add(UIElementEnum.POPUP_MORE_INFO, (UIElement)new MoreInfoPopUp());
-            _elements.Add(UIElementEnum.POPUP_FC_STORE, (UIElement)new FcStorePopUp());
-            _elements.Add(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH, (UIElement)new PowerUnitAutoReplenishPopUp());
-            _elements.Add(UIElementEnum.POPUP_GET_MORE_FC, (UIElement)new GetMoreFcPopUp());
-            _elements.Add(UIElementEnum.POPUP_CHASSIS_UPGRADE, (UIElement)new ChassisUpgradedPopUp());
-            _elements.Add(UIElementEnum.POPUP_REMOVE_SPONSOR_CARD, (UIElement)new RemoveSponsorPopUp());
-            _elements.Add(UIElementEnum.POPUP_LOADING, (UIElement)new LoadingPopUp());
-            _elements.Add(UIElementEnum.POPUP_ERROR, (UIElement)new ErrorPopUp());
-            _elements.Add(UIElementEnum.POPUP_REWARD, (UIElement)new RewardPopUp());
-            _elements.Add(UIElementEnum.POPUP_WAIT, (UIElement)new WaitPopUp());
-            _elements.Add(UIElementEnum.POPUP_REWARD_TRAIN, (UIElement)new RewardTrainingPopup());
-            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, (UIElement)new AreYouSurePopUp());
-            _elements.Add(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD, (UIElement)new WatchQuickVideoForRewardPopUp());
-            _elements.Add(UIElementEnum.POPUP_ADDITIONAL_PURCHASES, (UIElement)new AdditionalPurchasesPopUp());
+            _elements.Add(UIElementEnum.POPUP_MENU, new MenuPopUp());
+            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, new FailVarsionPopUp());
+            _elements.Add(UIElementEnum.POPUP_NOINTERNET, new NoInternetPopUp());
+            _elements.Add(UIElementEnum.POPUP_WORKSHOP, new WorkshopPopUp());
+            _elements.Add(UIElementEnum.POPUP_REPAIR, new RepairPopUp());
+            _elements.Add(UIElementEnum.POPUP_TRAINING, new TrainingPopUp());
+            _elements.Add(UIElementEnum.POPUP_SPONSOR_CARDS, new SponsorCardsPopUp());
+            _elements.Add(UIElementEnum.POPUP_SPONSOR_CARDS_BIRD, new SponsorCardsBirdPopUp());
+            _elements.Add(UIElementEnum.PAGE_BIRD, new BirdPage());
+            _elements.Add(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL, new ChooseBirdSmallScrollPopUp());
+            _elements.Add(UIElementEnum.POPUP_MORE_INFO, new MoreInfoPopUp());
+            _elements.Add(UIElementEnum.POPUP_FC_STORE, new FcStorePopUp());
+            _elements.Add(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH, new PowerUnitAutoReplenishPopUp());
+            _elements.Add(UIElementEnum.POPUP_GET_MORE_FC, new GetMoreFcPopUp());
+            _elements.Add(UIElementEnum.POPUP_CHASSIS_UPGRADE, new ChassisUpgradedPopUp());
+            _elements.Add(UIElementEnum.POPUP_REMOVE_SPONSOR_CARD, new RemoveSponsorPopUp());
+            _elements.Add(UIElementEnum.POPUP_LOADING, new LoadingPopUp());
+            _elements.Add(UIElementEnum.POPUP_ERROR, new ErrorPopUp());
+            _elements.Add(UIElementEnum.POPUP_REWARD, new RewardPopUp());
+            _elements.Add(UIElementEnum.POPUP_WAIT, new WaitPopUp());
+            _elements.Add(UIElementEnum.POPUP_REWARD_TRAIN, new RewardTrainingPopup());
+            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, new AreYouSurePopUp());
+            _elements.Add(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD, new WatchQuickVideoForRewardPopUp());
+            _elements.Add(UIElementEnum.POPUP_ADDITIONAL_PURCHASES, new AdditionalPurchasesPopUp());
         }
 
         /// <summary>
@@ -491,17 +491,17 @@ namespace CockFighter.Client
         /// </summary>
         private void InitLoadingSceneUI()
         {
-            _elements.Add(UIElementEnum.PAGE_LOADING, (UIElement)new LoadingPage());
-            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, (UIElement)new FailVarsionPopUp());
-            _elements.Add(UIElementEnum.POPUP_NOINTERNET, (UIElement)new NoInternetPopUp());
+            _elements.Add(UIElementEnum.PAGE_LOADING, new LoadingPage());
+            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, new FailVarsionPopUp());
+            _elements.Add(UIElementEnum.POPUP_NOINTERNET, new NoInternetPopUp());
         }
 
         private void InitLoading1SceneUI()
         {
-            _elements.Add(UIElementEnum.PAGE_LOADING, (UIElement)new LoadingPage());
-            _elements.Add(UIElementEnum.PAGE_START_LOADING, (UIElement)new StartLoadingPage());
-            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, (UIElement)new FailVarsionPopUp());
-            _elements.Add(UIElementEnum.POPUP_NOINTERNET, (UIElement)new NoInternetPopUp());
+            _elements.Add(UIElementEnum.PAGE_LOADING, new LoadingPage());
+            _elements.Add(UIElementEnum.PAGE_START_LOADING, new StartLoadingPage());
+            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, new FailVarsionPopUp());
+            _elements.Add(UIElementEnum.POPUP_NOINTERNET, new NoInternetPopUp());
         }
 
         /// <summary>
@@ -509,9 +509,9 @@ namespace CockFighter.Client
         /// </summary>
         private void InitStartLoadingSceneUI()
         {
-            _elements.Add(UIElementEnum.PAGE_START_LOADING, (UIElement)new StartLoadingPage());
-            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, (UIElement)new FailVarsionPopUp());
-            _elements.Add(UIElementEnum.POPUP_NOINTERNET, (UIElement)new NoInternetPopUp());
+            _elements.Add(UIElementEnum.PAGE_START_LOADING, new StartLoadingPage());
+            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, new FailVarsionPopUp());
+            _elements.Add(UIElementEnum.POPUP_NOINTERNET, new NoInternetPopUp());
         }
 
         /// <summary>
@@ -519,30 +519,30 @@ namespace CockFighter.Client
         /// </summary>
         private void IniTutorialSceneUI()
         {
-            _elements.Add(UIElementEnum.POPUP_MENU, (UIElement)new MenuPopUp());
-            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, (UIElement)new FailVarsionPopUp());
-            _elements.Add(UIElementEnum.POPUP_NOINTERNET, (UIElement)new NoInternetPopUp());
-            _elements.Add(UIElementEnum.PAGE_COLONY_VIEW, (UIElement)new ColonyViewPage());
+            _elements.Add(UIElementEnum.POPUP_MENU, new MenuPopUp());
+            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, new FailVarsionPopUp());
+            _elements.Add(UIElementEnum.POPUP_NOINTERNET, new NoInternetPopUp());
+            _elements.Add(UIElementEnum.PAGE_COLONY_VIEW, new ColonyViewPage());
 
-            _elements.Add(UIElementEnum.PAGE_GLOBE_VIEW, (UIElement)new GlobeViewPage());
-            _elements.Add(UIElementEnum.PAGE_VICTORY_SCREEN, (UIElement)new VictoryScreenPage());
-            _elements.Add(UIElementEnum.POPUP_VS_SCREEN, (UIElement)new VsScreenPopUp());
-            _elements.Add(UIElementEnum.PAGE_BIRD, (UIElement)new BirdPage());
-            _elements.Add(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL, (UIElement)new ChooseBirdSmallScrollPopUp());
-            _elements.Add(UIElementEnum.POPUP_FIGHT_PROGRAM, (UIElement)new FightProgramPopUp());
-            _elements.Add(UIElementEnum.POPUP_WORKSHOP, (UIElement)new WorkshopPopUp());
-            _elements.Add(UIElementEnum.POPUP_TRAINING, (UIElement)new TrainingPopUp());
-            _elements.Add(UIElementEnum.POPUP_CHASSIS_UPGRADE, (UIElement)new ChassisUpgradedPopUp());
-            _elements.Add(UIElementEnum.POPUP_TUTORIAL, (UIElement)new TutorialPopUp());
-            _elements.Add(UIElementEnum.POPUP_RETRIEVE_DATA, (UIElement)new RetrieveDataPopUp());
-            _elements.Add(UIElementEnum.POPUP_NEWOLD_DEVICE, (UIElement)new NewOldDevicePopUp());
-            _elements.Add(UIElementEnum.POPUP_DATA_WILL_REPLACED, (UIElement)new DataWillReplacedPopUp());
-            _elements.Add(UIElementEnum.POPUP_CODE, (UIElement)new CodePopUp());
-            _elements.Add(UIElementEnum.POPUP_DATACHANGED, (UIElement)new DataChangedPopUp());
-            _elements.Add(UIElementEnum.POPUP_WAIT, (UIElement)new WaitPopUp());
-            _elements.Add(UIElementEnum.POPUP_LOADING, (UIElement)new LoadingPopUp());
-            _elements.Add(UIElementEnum.POPUP_ERROR, (UIElement)new ErrorPopUp());
-            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, (UIElement)new AreYouSurePopUp());
+            _elements.Add(UIElementEnum.PAGE_GLOBE_VIEW, new GlobeViewPage());
+            _elements.Add(UIElementEnum.PAGE_VICTORY_SCREEN, new VictoryScreenPage());
+            _elements.Add(UIElementEnum.POPUP_VS_SCREEN, new VsScreenPopUp());
+            _elements.Add(UIElementEnum.PAGE_BIRD, new BirdPage());
+            _elements.Add(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL, new ChooseBirdSmallScrollPopUp());
+            _elements.Add(UIElementEnum.POPUP_FIGHT_PROGRAM, new FightProgramPopUp());
+            _elements.Add(UIElementEnum.POPUP_WORKSHOP, new WorkshopPopUp());
+            _elements.Add(UIElementEnum.POPUP_TRAINING, new TrainingPopUp());
+            _elements.Add(UIElementEnum.POPUP_CHASSIS_UPGRADE, new ChassisUpgradedPopUp());
+            _elements.Add(UIElementEnum.POPUP_TUTORIAL, new TutorialPopUp());
+            _elements.Add(UIElementEnum.POPUP_RETRIEVE_DATA, new RetrieveDataPopUp());
+            _elements.Add(UIElementEnum.POPUP_NEWOLD_DEVICE, new NewOldDevicePopUp());
+            _elements.Add(UIElementEnum.POPUP_DATA_WILL_REPLACED, new DataWillReplacedPopUp());
+            _elements.Add(UIElementEnum.POPUP_CODE, new CodePopUp());
+            _elements.Add(UIElementEnum.POPUP_DATACHANGED, new DataChangedPopUp());
+            _elements.Add(UIElementEnum.POPUP_WAIT, new WaitPopUp());
+            _elements.Add(UIElementEnum.POPUP_LOADING, new LoadingPopUp());
+            _elements.Add(UIElementEnum.POPUP_ERROR, new ErrorPopUp());
+            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, new AreYouSurePopUp());
         }
 
         /// <summary>
@@ -550,32 +550,32 @@ namespace CockFighter.Client
         /// </summary>
         private void InitMessagesSceneUI()
         {
-            _elements.Add(UIElementEnum.PAGE_BIRD, (UIElement)new BirdPage());
-            _elements.Add(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL, (UIElement)new ChooseBirdSmallScrollPopUp());
+            _elements.Add(UIElementEnum.PAGE_BIRD, new BirdPage());
+            _elements.Add(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL, new ChooseBirdSmallScrollPopUp());
 
-            _elements.Add(UIElementEnum.POPUP_MESSAGES, (UIElement)new MessagesPopUp());
-            _elements.Add(UIElementEnum.POPUP_INVITE_A_FIGHT_SETUP, (UIElement)new InviteAFightSetupPopUp());
-            _elements.Add(UIElementEnum.POPUP_INVITE_A_FIGHT_CHAT_SYSTEM, (UIElement)new InviteAFightChatSystemPopUp());
-            _elements.Add(UIElementEnum.POPUP_INVITE_A_FIGHT_CHALLENGE, (UIElement)new InviteAFightChallengePopUp());
-            _elements.Add(UIElementEnum.POPUP_DELETE_MESSAGE, (UIElement)new DeleteMessagePopUp());
-            _elements.Add(UIElementEnum.POPUP_SELECT_BIRD, (UIElement)new SelectBirdPopUp());
-            _elements.Add(UIElementEnum.POPUP_SELECT_TITLE, (UIElement)new SelectTitlePopUp());
-            _elements.Add(UIElementEnum.POPUP_MUTCHUP_STATS, (UIElement)new MatchupStatsPopUp());
-            _elements.Add(UIElementEnum.POPUP_MENU, (UIElement)new MenuPopUp());
-            _elements.Add(UIElementEnum.POPUP_FC_STORE, (UIElement)new FcStorePopUp());
-            _elements.Add(UIElementEnum.POPUP_LOADING, (UIElement)new LoadingPopUp());
-            _elements.Add(UIElementEnum.POPUP_ERROR, (UIElement)new ErrorPopUp());
-            _elements.Add(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH, (UIElement)new PowerUnitAutoReplenishPopUp());
-            _elements.Add(UIElementEnum.POPUP_INFORMATION, (UIElement)new InformationPopUp());
-            _elements.Add(UIElementEnum.POPUP_SPONSORSHIP_AND_RESULTS_FIGHT, (UIElement)new SponsorshipAndResultsFightPopUp());
-            _elements.Add(UIElementEnum.POPUP_REWARD, (UIElement)new RewardPopUp());
-            _elements.Add(UIElementEnum.POPUP_WAIT, (UIElement)new WaitPopUp());
-            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, (UIElement)new FailVarsionPopUp());
-            _elements.Add(UIElementEnum.POPUP_NOINTERNET, (UIElement)new NoInternetPopUp());
-            _elements.Add(UIElementEnum.PAGE_WAGER_MESSAGE, (UIElement)new WagerMessagePage());
-            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, (UIElement)new AreYouSurePopUp());
-            _elements.Add(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD, (UIElement)new WatchQuickVideoForRewardPopUp());
-            _elements.Add(UIElementEnum.POPUP_ADDITIONAL_PURCHASES, (UIElement)new AdditionalPurchasesPopUp());
+            _elements.Add(UIElementEnum.POPUP_MESSAGES, new MessagesPopUp());
+            _elements.Add(UIElementEnum.POPUP_INVITE_A_FIGHT_SETUP, new InviteAFightSetupPopUp());
+            _elements.Add(UIElementEnum.POPUP_INVITE_A_FIGHT_CHAT_SYSTEM, new InviteAFightChatSystemPopUp());
+            _elements.Add(UIElementEnum.POPUP_INVITE_A_FIGHT_CHALLENGE, new InviteAFightChallengePopUp());
+            _elements.Add(UIElementEnum.POPUP_DELETE_MESSAGE, new DeleteMessagePopUp());
+            _elements.Add(UIElementEnum.POPUP_SELECT_BIRD, new SelectBirdPopUp());
+            _elements.Add(UIElementEnum.POPUP_SELECT_TITLE, new SelectTitlePopUp());
+            _elements.Add(UIElementEnum.POPUP_MUTCHUP_STATS, new MatchupStatsPopUp());
+            _elements.Add(UIElementEnum.POPUP_MENU, new MenuPopUp());
+            _elements.Add(UIElementEnum.POPUP_FC_STORE, new FcStorePopUp());
+            _elements.Add(UIElementEnum.POPUP_LOADING, new LoadingPopUp());
+            _elements.Add(UIElementEnum.POPUP_ERROR, new ErrorPopUp());
+            _elements.Add(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH, new PowerUnitAutoReplenishPopUp());
+            _elements.Add(UIElementEnum.POPUP_INFORMATION, new InformationPopUp());
+            _elements.Add(UIElementEnum.POPUP_SPONSORSHIP_AND_RESULTS_FIGHT, new SponsorshipAndResultsFightPopUp());
+            _elements.Add(UIElementEnum.POPUP_REWARD, new RewardPopUp());
+            _elements.Add(UIElementEnum.POPUP_WAIT, new WaitPopUp());
+            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, new FailVarsionPopUp());
+            _elements.Add(UIElementEnum.POPUP_NOINTERNET, new NoInternetPopUp());
+            _elements.Add(UIElementEnum.PAGE_WAGER_MESSAGE, new WagerMessagePage());
+            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, new AreYouSurePopUp());
+            _elements.Add(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD, new WatchQuickVideoForRewardPopUp());
+            _elements.Add(UIElementEnum.POPUP_ADDITIONAL_PURCHASES, new AdditionalPurchasesPopUp());
         }
 
         /// <summary>
@@ -583,27 +583,27 @@ namespace CockFighter.Client
         /// </summary>
         private void InitCustomizeSceneUI()
         {
-            _elements.Add(UIElementEnum.PAGE_BIRD, (UIElement)new BirdPage());
-            _elements.Add(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL, (UIElement)new ChooseBirdSmallScrollPopUp());
+            _elements.Add(UIElementEnum.PAGE_BIRD, new BirdPage());
+            _elements.Add(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL, new ChooseBirdSmallScrollPopUp());
 
-            _elements.Add(UIElementEnum.POPUP_CUSTOMIZE_YOUR_BIRD, (UIElement)new CustomizeYourBirdPopUp());
-            _elements.Add(UIElementEnum.POPUP_MENU, (UIElement)new MenuPopUp());
-            _elements.Add(UIElementEnum.POPUP_PAINT_SKINS, (UIElement)new PaintSkinsPopUp());
-            _elements.Add(UIElementEnum.POPUP_VICTORY_TAUNT, (UIElement)new VictoryTauntPopUp());
-            _elements.Add(UIElementEnum.POPUP_FIGHT_MUSIC, (UIElement)new FightMusicPopUp());
-            _elements.Add(UIElementEnum.POPUP_TAKE_PHOTO, (UIElement)new TakePhotoPopUp());
-            _elements.Add(UIElementEnum.POPUP_FC_STORE, (UIElement)new FcStorePopUp());
-            _elements.Add(UIElementEnum.POPUP_LOADING, (UIElement)new LoadingPopUp());
-            _elements.Add(UIElementEnum.POPUP_ERROR, (UIElement)new ErrorPopUp());
-            _elements.Add(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH, (UIElement)new PowerUnitAutoReplenishPopUp());
-            _elements.Add(UIElementEnum.POPUP_REWARD, (UIElement)new RewardPopUp());
-            _elements.Add(UIElementEnum.POPUP_CHANGE_BIRD_NAME, (UIElement)new ChangeBirdNamePopUp());
-            _elements.Add(UIElementEnum.POPUP_WAIT, (UIElement)new WaitPopUp());
-            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, (UIElement)new FailVarsionPopUp());
-            _elements.Add(UIElementEnum.POPUP_NOINTERNET, (UIElement)new NoInternetPopUp());
-            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, (UIElement)new AreYouSurePopUp());
-            _elements.Add(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD, (UIElement)new WatchQuickVideoForRewardPopUp());
-            _elements.Add(UIElementEnum.POPUP_ADDITIONAL_PURCHASES, (UIElement)new AdditionalPurchasesPopUp());
+            _elements.Add(UIElementEnum.POPUP_CUSTOMIZE_YOUR_BIRD, new CustomizeYourBirdPopUp());
+            _elements.Add(UIElementEnum.POPUP_MENU, new MenuPopUp());
+            _elements.Add(UIElementEnum.POPUP_PAINT_SKINS, new PaintSkinsPopUp());
+            _elements.Add(UIElementEnum.POPUP_VICTORY_TAUNT, new VictoryTauntPopUp());
+            _elements.Add(UIElementEnum.POPUP_FIGHT_MUSIC, new FightMusicPopUp());
+            _elements.Add(UIElementEnum.POPUP_TAKE_PHOTO, new TakePhotoPopUp());
+            _elements.Add(UIElementEnum.POPUP_FC_STORE, new FcStorePopUp());
+            _elements.Add(UIElementEnum.POPUP_LOADING, new LoadingPopUp());
+            _elements.Add(UIElementEnum.POPUP_ERROR, new ErrorPopUp());
+            _elements.Add(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH, new PowerUnitAutoReplenishPopUp());
+            _elements.Add(UIElementEnum.POPUP_REWARD, new RewardPopUp());
+            _elements.Add(UIElementEnum.POPUP_CHANGE_BIRD_NAME, new ChangeBirdNamePopUp());
+            _elements.Add(UIElementEnum.POPUP_WAIT, new WaitPopUp());
+            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, new FailVarsionPopUp());
+            _elements.Add(UIElementEnum.POPUP_NOINTERNET, new NoInternetPopUp());
+            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, new AreYouSurePopUp());
+            _elements.Add(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD, new WatchQuickVideoForRewardPopUp());
+            _elements.Add(UIElementEnum.POPUP_ADDITIONAL_PURCHASES, new AdditionalPurchasesPopUp());
         }
 
         /// <summary>
@@ -611,24 +611,24 @@ namespace CockFighter.Client
         /// </summary>
         private void InitTournamentSceneUI()
         {
-            _elements.Add(UIElementEnum.PAGE_BIRD, (UIElement)new BirdPage());
-            _elements.Add(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL, (UIElement)new ChooseBirdSmallScrollPopUp());
+            _elements.Add(UIElementEnum.PAGE_BIRD, new BirdPage());
+            _elements.Add(UIElementEnum.POPUP_CHOOSE_BIRD_SMALL_SCROLL, new ChooseBirdSmallScrollPopUp());
 
-            _elements.Add(UIElementEnum.POPUP_MENU, (UIElement)new MenuPopUp());
-            _elements.Add(UIElementEnum.POPUP_FC_STORE, (UIElement)new FcStorePopUp());
-            _elements.Add(UIElementEnum.POPUP_COLONY_CHAMPIONSHIP_TOURNAMENT, (UIElement)new ColonyChampionshipTournamentPopUp());
-            _elements.Add(UIElementEnum.POPUP_LOADING, (UIElement)new LoadingPopUp());
-            _elements.Add(UIElementEnum.POPUP_ERROR, (UIElement)new ErrorPopUp());
-            _elements.Add(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH, (UIElement)new PowerUnitAutoReplenishPopUp());
-            _elements.Add(UIElementEnum.POPUP_FULL_TOURNAMENT, (UIElement)new FullTournamentPopUp());
-            _elements.Add(UIElementEnum.POPUP_MUTCHUP_STATS, (UIElement)new MatchupStatsPopUp());
-            _elements.Add(UIElementEnum.POPUP_WAIT, (UIElement)new WaitPopUp());
-            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, (UIElement)new FailVarsionPopUp());
-            _elements.Add(UIElementEnum.POPUP_NOINTERNET, (UIElement)new NoInternetPopUp());
-            _elements.Add(UIElementEnum.POPUP_EXIT_TOURNAMENT, (UIElement)new ExitTournamentPopUp());
-            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, (UIElement)new AreYouSurePopUp());
-            _elements.Add(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD, (UIElement)new WatchQuickVideoForRewardPopUp());
-            _elements.Add(UIElementEnum.POPUP_ADDITIONAL_PURCHASES, (UIElement)new AdditionalPurchasesPopUp());
+            _elements.Add(UIElementEnum.POPUP_MENU, new MenuPopUp());
+            _elements.Add(UIElementEnum.POPUP_FC_STORE, new FcStorePopUp());
+            _elements.Add(UIElementEnum.POPUP_COLONY_CHAMPIONSHIP_TOURNAMENT, new ColonyChampionshipTournamentPopUp());
+            _elements.Add(UIElementEnum.POPUP_LOADING, new LoadingPopUp());
+            _elements.Add(UIElementEnum.POPUP_ERROR, new ErrorPopUp());
+            _elements.Add(UIElementEnum.POPUP_UNIT_AUTO_REPLENISH, new PowerUnitAutoReplenishPopUp());
+            _elements.Add(UIElementEnum.POPUP_FULL_TOURNAMENT, new FullTournamentPopUp());
+            _elements.Add(UIElementEnum.POPUP_MUTCHUP_STATS, new MatchupStatsPopUp());
+            _elements.Add(UIElementEnum.POPUP_WAIT, new WaitPopUp());
+            _elements.Add(UIElementEnum.POPUP_FAIL_VERSION, new FailVarsionPopUp());
+            _elements.Add(UIElementEnum.POPUP_NOINTERNET, new NoInternetPopUp());
+            _elements.Add(UIElementEnum.POPUP_EXIT_TOURNAMENT, new ExitTournamentPopUp());
+            _elements.Add(UIElementEnum.POPUP_ARE_YOU_SURE, new AreYouSurePopUp());
+            _elements.Add(UIElementEnum.POPUP_WATCH_QIUCK_VIDEO_FOR_REWARD, new WatchQuickVideoForRewardPopUp());
+            _elements.Add(UIElementEnum.POPUP_ADDITIONAL_PURCHASES, new AdditionalPurchasesPopUp());
         }
         #endregion
     }

@@ -137,7 +137,7 @@ namespace CockFighter.Client
                 case CallerType.FIGHT_PROGRAM:
                     if (MM_Client.PlayerManager.GetPlayerData.fightProgramms.Count >= Main.maxFightPrograms)
                     {
-                        ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.MAX_FIGHT_PROGRAMS);
+                        MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.MAX_FIGHT_PROGRAMS);
                         return;
                     }
                     else

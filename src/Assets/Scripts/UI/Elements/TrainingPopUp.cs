@@ -617,7 +617,7 @@ namespace CockFighter.Client
         {
             if (MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.Reserved.NONE)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 OnClickClear();
                 return;
             }
@@ -722,7 +722,7 @@ namespace CockFighter.Client
 
             if (MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.Reserved.NONE)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 OnClickClear();
                 return;
             }
@@ -775,7 +775,7 @@ namespace CockFighter.Client
 
             if (MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.Reserved.NONE)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 return;
             }
 
@@ -809,7 +809,7 @@ namespace CockFighter.Client
             {
                 if ((skillGain.OwnedProgress + skillGain.CurrentSelection) < 10)
                 {
-                    ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NO_DOLLORS);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NO_DOLLORS);
                     return;
                 }
             }
@@ -1304,7 +1304,7 @@ namespace CockFighter.Client
                 {
                     if (MM_Client.PlayerManager.GetCurrentBird.GetUpdatingDataBySkillType(statType).GetFcForTrain() > MM_Client.PlayerManager.GetPlayerData.FC)
                     {
-                        ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
+                        MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
                         return;
                     }
 

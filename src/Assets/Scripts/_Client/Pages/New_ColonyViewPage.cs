@@ -271,7 +271,7 @@ namespace CockFighter.Client
             SetTitlesPositions();
             if (MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
             {
-                InformationAboutColonyChosenPopUp informationPopup = (InformationAboutColonyChosenPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN);
+                InformationAboutColonyChosenPopUp informationPopup = (InformationAboutColonyChosenPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION_ABOUT_COLONY_CHOSEN);
                 informationPopup.SetInformation(MM_Client.GameManager.EnteredColonyID, false);
             }
 
@@ -400,7 +400,7 @@ namespace CockFighter.Client
                 }
                 else
                 {
-                    TutorialPopUp tutorPopup = (TutorialPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL);
+                    TutorialPopUp tutorPopup = (TutorialPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL);
                     tutorPopup.VSTutor();
                 }
             }
@@ -955,10 +955,10 @@ namespace CockFighter.Client
                 }
                 Vector2 coordiantes = new Vector2(location.GetComponent<RectTransform>().anchoredPosition.x + ColonyViewPage.incomeIndex[index, 0],
                                                   location.GetComponent<RectTransform>().anchoredPosition.y + ColonyViewPage.incomeIndex[index, 1]);
-                ((ColonyViewPage)((UIManager)GameClient.Get<IUIManager>()).GetElement(Enumerators.UIElementEnum.PAGE_COLONY_VIEW)).MoveCamera(coordiantes, i);
+                ((ColonyViewPage)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.PAGE_COLONY_VIEW)).MoveCamera(coordiantes, i);
                 if (!MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
                 {
-                    ((TutorialPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL)).panelArrowTutorial.gameObject.SetActive(false);
+                    ((TutorialPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL)).panelArrowTutorial.gameObject.SetActive(false);
                 }
             }
             
@@ -983,7 +983,7 @@ namespace CockFighter.Client
                 MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.CollectingIncome);
                 if (!MM_Client.PlayerManager.GetPlayerData.isTutorComplete)
                 {
-                    TutorialPopUp pop = (TutorialPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL);
+                    TutorialPopUp pop = (TutorialPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL);
                     pop.ClickCashTutor();
                 }
                 else

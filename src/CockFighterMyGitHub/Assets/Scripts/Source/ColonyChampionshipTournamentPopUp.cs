@@ -289,33 +289,33 @@ namespace CockFighter.Client
         {
             if (MM_Client.PlayerManager.GetCurrentBird.IsTrainingInProgress() || MM_Client.PlayerManager.GetCurrentBird.isReserved != Enumerators.Reserved.NONE)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 return;
             }
             if ((int)MM_Client.PlayerManager.GetCurrentBird.birdType >= MM_Client.GameManager.EnteredColonyID + 4)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.THIS_BIRD_IS_TOO_STRONG);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.THIS_BIRD_IS_TOO_STRONG);
 
                 return;
             }
             if (MM_Client.PlayerManager.GetPlayerData.FC < 5f)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
                 return;
             }
             if(MM_Client.PlayerManager.GetCurrentBird.program == null)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.PROGRAMM_NOT_LOADED);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.PROGRAMM_NOT_LOADED);
                 return;
             }
             if(MM_Client.PlayerManager.GetCurrentBird.currentHealth != MM_Client.PlayerManager.GetCurrentBird.maxHealth)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NEED_REPAIR);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NEED_REPAIR);
                 return;
             }
             if(MM_Client.PlayerManager.GetCurrentBird.currentPower < MM_Client.PlayerManager.GetCurrentBird.program.totalEnergyCost)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LOW_POWER_UNITS);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LOW_POWER_UNITS);
                 return;
             }
 

@@ -123,21 +123,21 @@ namespace CockFighter.Client
                 {
                     if (MM_Client.PlayerManager.GetPlayerData.FC < _wager)
                     {
-                        ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
+                        MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
                     }
                     else
                     {
-                        ((InviteAFightSetupPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INVITE_A_FIGHT_SETUP))
+                        ((InviteAFightSetupPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INVITE_A_FIGHT_SETUP))
                         .SetEntryFeeWager(_wager.ToString(), true);
                     }
                 }
                 else if (MM_Client.PlayerManager.GetPlayerData.FC < _wager)
                 {
-                    ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
                 }
                 else
                 {
-                    ((InviteAFightChatSystemPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INVITE_A_FIGHT_CHAT_SYSTEM))
+                    ((InviteAFightChatSystemPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INVITE_A_FIGHT_CHAT_SYSTEM))
                             .ChangeWagerHandler(_wager);
                 }
             }
@@ -146,11 +146,11 @@ namespace CockFighter.Client
                 _maxValueLabel.text = MAX_DOLLARS;
                 if (MM_Client.PlayerManager.GetPlayerData.Dollars < _risk)
                 {
-                    ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NO_DOLLORS);
+                    MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NO_DOLLORS);
                 }
                 else
                 {
-                    ((InviteAFightSetupPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INVITE_A_FIGHT_SETUP))
+                    ((InviteAFightSetupPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INVITE_A_FIGHT_SETUP))
                     .SetEntryFeeWager(_risk.ToString(), false);
                 }
             }

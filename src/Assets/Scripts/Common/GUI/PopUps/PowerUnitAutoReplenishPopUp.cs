@@ -126,8 +126,7 @@ namespace CockFighter.Client {
 					Hide ();
 				}
 			} else {
-				UIManager _UIManager = (UIManager)MM_Client.UIManager;
-				_UIManager.ShowErrorPopup (ErrorPopUp.ErrorType.ADS_IS_IN_COOLDOWN);
+				MM_Client.UIManager.ShowErrorPopup (ErrorPopUp.ErrorType.ADS_IS_IN_COOLDOWN);
 			}
 		}
 
@@ -138,8 +137,7 @@ namespace CockFighter.Client {
 				MM_Client.PlayerManager.ChangeFCCount(-_fcForResore);
 				MM_Client.PlayerManager.IncreaseEnergy(MM_Client.PlayerManager.GetCurrentBird.power);
 			} else {
-				UIManager _UIManager = (UIManager)MM_Client.UIManager;
-				_UIManager.ShowErrorPopup (ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
+				MM_Client.UIManager.ShowErrorPopup (ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
 			}
 		}
 

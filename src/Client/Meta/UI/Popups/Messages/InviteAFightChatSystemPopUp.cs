@@ -271,42 +271,42 @@ namespace CockFighter.Client
 			{
 				if (MM_Client.PlayerManager.GetPlayerData.FC < _msgCache.wager)
 				{
-					((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
+					MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
 					return;
 				}
 				if (MM_Client.PlayerManager.GetPlayerData.Dollars < _msgCache.entryFee)
 				{
-					((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NO_DOLLORS);
+					MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NO_DOLLORS);
 					return;
 				}
 				if (MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _msgCache.birdType).currentHealth !=
 					MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _msgCache.birdType).maxHealth)
 				{
-					((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NEED_REPAIR);
+					MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NEED_REPAIR);
 					return;
 				}
 				if (MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _msgCache.birdType).power <
 					MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _msgCache.birdType).program.totalEnergyCost)
 				{
-					((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.CREATE_NEW_FIGHT_PROGRAM);
+					MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.CREATE_NEW_FIGHT_PROGRAM);
 					return;
 				}
 				if (MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _msgCache.birdType).currentPower <
 					MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _msgCache.birdType).program.totalEnergyCost)
 				{
-					((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LOW_POWER_UNITS);
+					MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LOW_POWER_UNITS);
 					return;
 				}
 				if(MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _msgCache.birdType).isReserved == Enumerators.Reserved.IN_A_TOURNAMENT ||
 					MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _msgCache.birdType).isReserved == Enumerators.Reserved.INVITE)
 				{
-					((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+					MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
 					return;
 				}
 			}
 			else
 			{
-				((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.ONLY_YOUR_OPPONENT_CAN_CLICK_FIGHT);
+				MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.ONLY_YOUR_OPPONENT_CAN_CLICK_FIGHT);
 				return;
 			}
 
@@ -371,7 +371,7 @@ namespace CockFighter.Client
 			}
 			else
 			{
-				((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.ONLY_YOUR_OPPONENT_CAN_COUNTER_WAGER);
+				MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.ONLY_YOUR_OPPONENT_CAN_COUNTER_WAGER);
 				return;
 			}
 		}
@@ -381,7 +381,7 @@ namespace CockFighter.Client
 			if (MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _msgCache.birdType).isReserved == Enumerators.Reserved.IN_A_TOURNAMENT ||
 					MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _msgCache.birdType).isReserved == Enumerators.Reserved.INVITE)
 			{
-				((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+				MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
 				return;
 			}
 			_panelMessage.SetActive(false);
@@ -539,7 +539,7 @@ namespace CockFighter.Client
 			if(message != null)
 			{
 				message.status = Enumerators.GlobalMessageStatus.VIEWED;
-				((MenuPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_MENU)).UpdateMessages();
+				((MenuPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MENU)).UpdateMessages();
 			}
 		}
 
@@ -656,7 +656,7 @@ namespace CockFighter.Client
 			if (message != null)
 			{
 				message.status = Enumerators.GlobalMessageStatus.VIEWED;
-				((MenuPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_MENU)).UpdateMessages();
+				((MenuPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MENU)).UpdateMessages();
 			}
 		}
 
@@ -671,7 +671,7 @@ namespace CockFighter.Client
 				_textFbScore.text = _wager.ToString();
 				CheckButtonFightOrRemoveState();
 				if (message != null)
-					((MenuPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_MENU)).UpdateMessages();
+					((MenuPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_MENU)).UpdateMessages();
 			}
 		}
 

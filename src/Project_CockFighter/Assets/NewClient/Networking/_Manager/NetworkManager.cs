@@ -1307,7 +1307,7 @@ namespace CockFighter.Client
             }
             else if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_TUTORIAL)
             {
-                ((RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA)).isCanExit = true;
+                ((RetrieveDataPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA)).isCanExit = true;
             }
 
             ClientWait(false);
@@ -1370,7 +1370,7 @@ namespace CockFighter.Client
             UpdateAllPlayerData(data);
             MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_DATACHANGED);
             ClientWait(false);
-            RetrieveDataPopUp popUp = (RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
+            RetrieveDataPopUp popUp = (RetrieveDataPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
             popUp.isCanExit = true;
             MM_Client.KochavaManager.SendEvent(Kochava.EventType.AccessProvided, data[0], data[1]);
         }
@@ -1389,14 +1389,14 @@ namespace CockFighter.Client
                     MM_Client.DebugManager.Log("Got responce:  IOSIntegrationSuccess.");
                     ClientWait(false);
                     MM_Client.KochavaManager.SendEvent(Kochava.EventType.IOSLinked, null);
-                    RetrieveDataPopUp popUp = (RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
+                    RetrieveDataPopUp popUp = (RetrieveDataPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
                     popUp.isCanExit = true;
                     break;
                 case Enumerators.PlatformIntegrationType.ANDROID:
                     MM_Client.PlayerManager.SetPlayerAndroidid(data[1]);
                     MM_Client.DebugManager.Log("Got responce:  AndroidIntegrationSuccess.");
                     ClientWait(false);
-                    RetrieveDataPopUp popUp1 = (RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
+                    RetrieveDataPopUp popUp1 = (RetrieveDataPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
                     popUp1.isCanExit = true;
                     MM_Client.KochavaManager.SendEvent(Kochava.EventType.AndroidLinked, null);
                     break;
@@ -1413,7 +1413,7 @@ namespace CockFighter.Client
                     }
                     MM_Client.KochavaManager.SendEvent(Kochava.EventType.FacebookLinked, null);
                     ClientWait(false);
-                    RetrieveDataPopUp popUp2 = (RetrieveDataPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
+                    RetrieveDataPopUp popUp2 = (RetrieveDataPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_RETRIEVE_DATA);
                     popUp2.isCanExit = true;
                     break;
                 default:
@@ -1868,7 +1868,7 @@ namespace CockFighter.Client
 
             if (MM_Client.StateManager.AppState == Enumerators.ApplicationState.STATE_MENU_TOURNAMENT)
             {
-                ((ColonyChampionshipTournamentPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_COLONY_CHAMPIONSHIP_TOURNAMENT)).ActivateButtons();
+                ((ColonyChampionshipTournamentPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_COLONY_CHAMPIONSHIP_TOURNAMENT)).ActivateButtons();
 
             }
             MM_Client.DebugManager.Log("Player Exit tourn");

@@ -281,7 +281,7 @@ namespace CockFighter.Client
             public void OnEnterRisk(PanelType type)
             {
                 MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1, false);
-                var wagerPage = (WagerPage)((UIManager)GameClient.Get<IUIManager>()).GetElement(Enumerators.UIElementEnum.PAGE_WAGER);
+                var wagerPage = (WagerPage)GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.PAGE_WAGER);
                 wagerPage.OnClickHidePanel(true);
 
                 WagerPage.currentWagerType = type;
@@ -372,8 +372,8 @@ namespace CockFighter.Client
 
         private void OnClicButtonMoreInfoCont(object[] param)
         {
-            ((InformationPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetCaller(InformationPopUp.CallerType.NONE);
-            ((InformationPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetTextMessage("Wager");
+            ((InformationPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetCaller(InformationPopUp.CallerType.NONE);
+            ((InformationPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetTextMessage("Wager");
             MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_INFORMATION);
         }
 
@@ -404,7 +404,7 @@ namespace CockFighter.Client
             if (FCTempValue <= 0)
             {
                 FCTempValue += orderNumber;
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NOT_ENOUGH_FC);
                 return;
             }
 
@@ -597,7 +597,7 @@ namespace CockFighter.Client
             else
             {
 
-                var confirmPopup = (WagerConfirmPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_WAGER_CONFIRM);
+                var confirmPopup = (WagerConfirmPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_WAGER_CONFIRM);
                 confirmPopup.ShowWithValue(countWithWager, countWithOutWager, MM_Client.GameManager.EnteredColonyID);
             }
         }

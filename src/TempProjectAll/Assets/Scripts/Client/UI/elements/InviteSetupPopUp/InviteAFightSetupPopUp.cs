@@ -228,30 +228,30 @@ namespace CockFighter.Client
         {
             if (MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _selectedBirdType).isReserved != 0)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.BIRD_IS_RESERVED);
                 return;
             }
 
             if (MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _selectedBirdType).currentHealth != MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _selectedBirdType).maxHealth)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.NEED_REPAIR);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.NEED_REPAIR);
                 return;
             }
 
             if (MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _selectedBirdType).power < MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _selectedBirdType).program.totalEnergyCost)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.CREATE_NEW_FIGHT_PROGRAM);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.CREATE_NEW_FIGHT_PROGRAM);
                 return;
             }
 
             if (MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _selectedBirdType).currentPower < MM_Client.PlayerManager.GetPlayerData.playerBirds.FirstOrDefault(x => x.birdType == _selectedBirdType).program.totalEnergyCost)
             {
-                ((UIManager)MM_Client.UIManager).ShowErrorPopup(ErrorPopUp.ErrorType.LOW_POWER_UNITS);
+                MM_Client.UIManager.ShowErrorPopup(ErrorPopUp.ErrorType.LOW_POWER_UNITS);
                 return;
             }
 
-            ((InformationPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetCaller(InformationPopUp.CallerType.NONE);
-            ((InformationPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetTextMessage("<size=50>INVITE-A-FIGHT SENT TO <color=#00ffffff>" +
+            ((InformationPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetCaller(InformationPopUp.CallerType.NONE);
+            ((InformationPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_INFORMATION)).SetTextMessage("<size=50>INVITE-A-FIGHT SENT TO <color=#00ffffff>" +
                 _opponentName +
                 "</color></size>" +
                 "<size=40>\n\nBIRD TYPE: <color=#00ffffff>" +
@@ -475,8 +475,8 @@ namespace CockFighter.Client
             Dictionary<int, List<int>> ownerBirds = obj[0] as Dictionary<int, List<int>>;
             Dictionary<int, List<int>> ownerTitles = obj[1] as Dictionary<int, List<int>>;
             List<Enumerators.BirdType> division = obj[2] as List<Enumerators.BirdType>;
-            ((SelectBirdPopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_SELECT_BIRD)).SetOpponentData(division);
-            ((SelectTitlePopUp)((UIManager)MM_Client.UIManager).GetElement(Enumerators.UIElementEnum.POPUP_SELECT_TITLE)).SetOpponentData(ownerBirds, ownerTitles);
+            ((SelectBirdPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_SELECT_BIRD)).SetOpponentData(division);
+            ((SelectTitlePopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_SELECT_TITLE)).SetOpponentData(ownerBirds, ownerTitles);
         }
         #endregion
     }

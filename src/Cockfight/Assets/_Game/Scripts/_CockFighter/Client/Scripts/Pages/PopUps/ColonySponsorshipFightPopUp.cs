@@ -317,7 +317,7 @@ namespace CockFighter.Client
 		{
 			MM_Client.SoundManager.PlaySound (Enumerators.SFXCode.Cancel_CloseoutNavigation);
 			MM_Client.UIManager.HidePopup (Enumerators.UIElementEnum.POPUP_COLONY_SPONSORSHIP_FIGHT);
-			((ColonyViewPage)(((UIManager)GameClient.Get <IUIManager>()).GetElement(Enumerators.UIElementEnum.PAGE_COLONY_VIEW))).MoveCamera(new Vector2(0, 0), 99);
+			((ColonyViewPage)(GameClient.Get <IUIManager>().GetElement(Enumerators.UIElementEnum.PAGE_COLONY_VIEW))).MoveCamera(new Vector2(0, 0), 99);
 		}
 
 		private void OnClickButtonSwap()
