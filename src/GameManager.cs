@@ -95,7 +95,7 @@ namespace CockFighter.Client
         private bool playerMeleeHit = false;
         private bool oppMeleeHit = false ;
 
-        private ParticlesTransform isKo = null;
+        private ParticlesTransform koBirdParticles = null;
         public float waitTimer = 0;
 
         Vector3 opponentMoveTo = new Vector3();
@@ -487,7 +487,7 @@ namespace CockFighter.Client
 
         void CheckKO()
         {
-            if (isKo != null)
+            if (koBirdParticles != null)
             {
                 if (Time.timeScale < 1)
                 {
@@ -506,12 +506,12 @@ namespace CockFighter.Client
             CameraPos = cameraGO.transform.position;
             CameraRot = cameraGO.transform.eulerAngles;
 
-            if (isKo.gameObject.name == "Boss_4")
+            if (koBirdParticles.gameObject.name == "Boss_4")
             {
-                isKo.transform.parent.parent.GetComponent<Animator>().enabled = false;
-                isKo.transform.parent.localPosition = new Vector3(0, 0, -20);
+                koBirdParticles.transform.parent.parent.GetComponent<Animator>().enabled = false;
+                koBirdParticles.transform.parent.localPosition = new Vector3(0, 0, -20);
             }
-            cameraGO.transform.SetParent(isKo.KO.KOCameraPos.transform);
+            cameraGO.transform.SetParent(koBirdParticles.KO.KOCameraPos.transform);
             cameraGO.transform.localPosition = Vector3.zero;
             cameraGO.transform.localEulerAngles = Vector3.zero;
         }
@@ -1145,7 +1145,7 @@ namespace CockFighter.Client
                         animatorOpponent.Play("KO", 0);
                         animatorOpponent.SetBool("Dead", true);
                         Time.timeScale = 0;
-                        isKo = animatorOpponent.GetComponent<ParticlesTransform>();
+                        koBirdParticles = animatorOpponent.GetComponent<ParticlesTransform>();
                         MM_Client.TimerManager.AddTimer(WaitKO, null, 8f);
                     }
                 }
@@ -1162,7 +1162,7 @@ namespace CockFighter.Client
                         animatorPlayer.Play("KO", 0);
                         animatorPlayer.SetBool("Dead", true);
                         Time.timeScale = 0;
-                        isKo = animatorPlayer.GetComponent<ParticlesTransform>();
+                        koBirdParticles = animatorPlayer.GetComponent<ParticlesTransform>();
                         MM_Client.TimerManager.AddTimer(WaitKO, null, 8f);
                     }
                 }
@@ -1376,7 +1376,7 @@ namespace CockFighter.Client
             _cameraTarget = cameraGO.transform.parent.parent;
             cameraGO.GetComponent<Camera>().fieldOfView = 60;
 
-            isKo = null;
+            koBirdParticles = null;
             
             FirstPressPos = new PressP();
             for (int i = 0; i < BirdsGlobeMenu.transform.parent.childCount; i++)

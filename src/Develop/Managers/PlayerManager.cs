@@ -1410,9 +1410,9 @@ namespace CockFighter.Client
             SetMaterial(MM_Client.PlayerManager.GetCurrentBirdModel().GetComponentInChildren<ParticlesTransform>().mainMaterial[0].sharedMaterial, MM_Client.PlayerManager.GetCurrentBirdModel().GetComponentInChildren<ParticlesTransform>(), MM_Client.PlayerManager.GetCurrentBird.mainColor, MM_Client.PlayerManager.GetCurrentBird.secondaryColor, MM_Client.PlayerManager.GetCurrentBird.skinType);
         }
 
-        public void ShowMatchupStuts(Bird bird1, Bird bird2, bool value, BirdFightStuts bfs1 = null, BirdFightStuts bfs2 = null, int fightLength = 0, int winer = 0, bool draw = false, bool isReserved = false)
+        public void ShowMatchupStuts(Bird bird1, Bird bird2, bool isMatchup, BirdFightStuts bfs1 = null, BirdFightStuts bfs2 = null, int fightLength = 0, int winnerX = 0, bool draw = false, bool isReserved = false)
         {
-            (GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.POPUP_MUTCHUP_STATS) as MatchupStatsPopUp).CheckInfo(draw, bird1, bird2, value, bfs1, bfs2, fightLength, winer, isReserved);
+            (GameClient.Get<IUIManager>().GetElement(Enumerators.UIElementEnum.POPUP_MUTCHUP_STATS) as MatchupStatsPopUp).CheckInfo(draw, bird1, bird2, isMatchup, bfs1, bfs2, fightLength, winnerX, isReserved);
         }
 
         public void ShowStandingMatchupStuts(TournStandingPlayer standingsPlayer, TournStandingPlayer standingsOpponent)

@@ -266,7 +266,7 @@ namespace CockFighter
         }
     }
 
-    public static void SendMsg(NetMsg.MsgType msgType, RUDPNetworking.NetPeer block, NetPlayer player, params string[] data)
+    public static void SendMsg(NetMsg.MsgType msgType, RUDPNetworking.NetPeer exceptPeer, NetPlayer player, params string[] data)
     {
         if (player != null && player.isBot)
         {
@@ -299,7 +299,7 @@ namespace CockFighter
             {
                 foreach (var connection in Server.MM_Server.NetworkManager.GetServer.GetPeers())
                 {
-                    if (connection != null && connection.ConnectId == listConnections[i] && block.ConnectId != connection.ConnectId)
+                    if (connection != null && connection.ConnectId == listConnections[i] && exceptPeer.ConnectId != connection.ConnectId)
                     {
                         try
                         {

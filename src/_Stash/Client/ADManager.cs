@@ -299,19 +299,19 @@ namespace CockFighter.Client
             switch (caller)
             {
                 case Enumerators.AdsCaller.REPLENISH:
-                    var available = _replanishAds.Where(x => x.IsCooldownInProgress() == true).ToList();
-                    if (available == null || available.Count == 0)
+                    var replenishAdsInCooldown = _replanishAds.Where(x => x.IsCooldownInProgress() == true).ToList();
+                    if (replenishAdsInCooldown == null || replenishAdsInCooldown.Count == 0)
                     {
                         return string.Empty;
                     }
 
-                    var res = available[0];
+                    var res = replenishAdsInCooldown[0];
 
-                    for (int i = 1; i < available.Count; i++)
+                    for (int i = 1; i < replenishAdsInCooldown.Count; i++)
                     {
-                        if (res.GetFinishTime() > available[i].GetFinishTime())
+                        if (res.GetFinishTime() > replenishAdsInCooldown[i].GetFinishTime())
                         {
-                            res = available[i];
+                            res = replenishAdsInCooldown[i];
                         }
                     }
 
@@ -323,19 +323,19 @@ namespace CockFighter.Client
                     string FCres = MM_Client.PlayerManager.FCAdsTime + System.TimeSpan.FromHours(24) < MM_Client.TimerManager.ServerTime ? string.Empty : Utilites.GetTimersFormat(timespan, 39, "#F70408FF", "#F70408FF", true);
                     return FCres;
                 case Enumerators.AdsCaller.GET_DOLLARS_ADS:
-                    var available2 = _dollarsAds.Where(x => x.IsCooldownInProgress() == true).ToList();
-                    if (available2 == null || available2.Count == 0)
+                    var dollarsAdsInCooldown = _dollarsAds.Where(x => x.IsCooldownInProgress() == true).ToList();
+                    if (dollarsAdsInCooldown == null || dollarsAdsInCooldown.Count == 0)
                     {
                         return string.Empty;
                     }
 
-                    var res2 = available2[0];
+                    var res2 = dollarsAdsInCooldown[0];
 
-                    for (int i = 1; i < available2.Count; i++)
+                    for (int i = 1; i < dollarsAdsInCooldown.Count; i++)
                     {
-                        if (res2.GetFinishTime() > available2[i].GetFinishTime())
+                        if (res2.GetFinishTime() > dollarsAdsInCooldown[i].GetFinishTime())
                         {
-                            res2 = available2[i];
+                            res2 = dollarsAdsInCooldown[i];
                         }
                     }
 
@@ -346,19 +346,19 @@ namespace CockFighter.Client
                 case Enumerators.AdsCaller.SPEED:
                 case Enumerators.AdsCaller.ENDURANCE:
                 case Enumerators.AdsCaller.ACCURACY:
-                    var available3 = _trainAds.Where(x => x.IsCooldownInProgress() == true).ToList();
-                    if (available3 == null || available3.Count == 0)
+                    var trainAdsInCooldown = _trainAds.Where(x => x.IsCooldownInProgress() == true).ToList();
+                    if (trainAdsInCooldown == null || trainAdsInCooldown.Count == 0)
                     {
                         return string.Empty;
                     }
 
-                    var res3 = available3[0];
+                    var res3 = trainAdsInCooldown[0];
 
-                    for (int i = 1; i < available3.Count; i++)
+                    for (int i = 1; i < trainAdsInCooldown.Count; i++)
                     {
-                        if (res3.GetFinishTime() > available3[i].GetFinishTime())
+                        if (res3.GetFinishTime() > trainAdsInCooldown[i].GetFinishTime())
                         {
-                            res3 = available3[i];
+                            res3 = trainAdsInCooldown[i];
                         }
                     }
 

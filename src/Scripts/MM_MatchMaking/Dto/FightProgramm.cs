@@ -161,27 +161,26 @@ namespace CockFighter
         {
             FightProgramm fightProgramm = new FightProgramm();
 
-            var nearBullet = new List<Move>();
-            var playersMovesBird = new List<Move>();
-            var playersMovesHead = new List<Move>();
+            var bodyAttacks = new List<Move>();
+            var headAttacks = new List<Move>();
             var defenseType = new List<Move>();
-            var spMoves = new List<Move>();
-            var spMoves2 = new List<Move>();
+            var bodySpecials = new List<Move>();
+            var headSpecials = new List<Move>();
             var optional = new List<Move>();
 
             #region Near
 
             if (!isFirst)
             {
-                nearBullet.Add(Move.GetMoveType(Enumerators.MoveType.Cannon.ToString(), Enumerators.BirdType.SmallBird));
-                nearBullet.Add(Move.GetMoveType(Enumerators.MoveType.Missiles.ToString(), Enumerators.BirdType.SmallBird));
+                bodyAttacks.Add(Move.GetMoveType(Enumerators.MoveType.Cannon.ToString(), Enumerators.BirdType.SmallBird));
+                bodyAttacks.Add(Move.GetMoveType(Enumerators.MoveType.Missiles.ToString(), Enumerators.BirdType.SmallBird));
             }
 
-            nearBullet.Add(Move.GetMoveType(Enumerators.MoveType.GattlingGun.ToString(), Enumerators.BirdType.SmallBird));
-            nearBullet.Add(Move.GetMoveType(Enumerators.MoveType.MachineGun.ToString(), Enumerators.BirdType.SmallBird));
-            nearBullet.Add(Move.GetMoveType(Enumerators.MoveType.Melee.ToString(), Enumerators.BirdType.SmallBird));
+            bodyAttacks.Add(Move.GetMoveType(Enumerators.MoveType.GattlingGun.ToString(), Enumerators.BirdType.SmallBird));
+            bodyAttacks.Add(Move.GetMoveType(Enumerators.MoveType.MachineGun.ToString(), Enumerators.BirdType.SmallBird));
+            bodyAttacks.Add(Move.GetMoveType(Enumerators.MoveType.Melee.ToString(), Enumerators.BirdType.SmallBird));
 
-            foreach (var item in nearBullet)
+            foreach (var item in bodyAttacks)
             {
                 item.targetType = Enumerators.TargetType.BODY;
             }
@@ -190,15 +189,15 @@ namespace CockFighter
             #region Player
             if (!isFirst)
             {
-                playersMovesBird.Add(Move.GetMoveType(Enumerators.MoveType.Cannon.ToString(), Enumerators.BirdType.SmallBird));
-                playersMovesBird.Add(Move.GetMoveType(Enumerators.MoveType.Missiles.ToString(), Enumerators.BirdType.SmallBird));
+                headAttacks.Add(Move.GetMoveType(Enumerators.MoveType.Cannon.ToString(), Enumerators.BirdType.SmallBird));
+                headAttacks.Add(Move.GetMoveType(Enumerators.MoveType.Missiles.ToString(), Enumerators.BirdType.SmallBird));
             }
 
-            playersMovesBird.Add(Move.GetMoveType(Enumerators.MoveType.GattlingGun.ToString(), Enumerators.BirdType.SmallBird));
-            playersMovesBird.Add(Move.GetMoveType(Enumerators.MoveType.MachineGun.ToString(), Enumerators.BirdType.SmallBird));
-            playersMovesBird.Add(Move.GetMoveType(Enumerators.MoveType.Melee.ToString(), Enumerators.BirdType.SmallBird));
+            headAttacks.Add(Move.GetMoveType(Enumerators.MoveType.GattlingGun.ToString(), Enumerators.BirdType.SmallBird));
+            headAttacks.Add(Move.GetMoveType(Enumerators.MoveType.MachineGun.ToString(), Enumerators.BirdType.SmallBird));
+            headAttacks.Add(Move.GetMoveType(Enumerators.MoveType.Melee.ToString(), Enumerators.BirdType.SmallBird));
 
-            foreach (var item in playersMovesBird)
+            foreach (var item in headAttacks)
             {
                 item.targetType = Enumerators.TargetType.HEAD;
             }
@@ -213,24 +212,24 @@ namespace CockFighter
             defenseType[0].targetType = Enumerators.TargetType.BODY;
             defenseType[1].targetType = Enumerators.TargetType.HEAD;
 
-            spMoves.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss1));
-            spMoves.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss2));
-            spMoves.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss3));
-            spMoves.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss4));
-            spMoves.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss5));
+            bodySpecials.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss1));
+            bodySpecials.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss2));
+            bodySpecials.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss3));
+            bodySpecials.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss4));
+            bodySpecials.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss5));
 
-            foreach (var item in spMoves)
+            foreach (var item in bodySpecials)
             {
                 item.targetType = Enumerators.TargetType.BODY;
             }
 
-            spMoves2.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss1));
-            spMoves2.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss2));
-            spMoves2.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss3));
-            spMoves2.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss4));
-            spMoves2.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss5));
+            headSpecials.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss1));
+            headSpecials.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss2));
+            headSpecials.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss3));
+            headSpecials.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss4));
+            headSpecials.Add(Move.GetMoveType(Enumerators.MoveType.Special.ToString(), Enumerators.BirdType.Boss5));
 
-            foreach (var item in spMoves2)
+            foreach (var item in headSpecials)
             {
                 item.targetType = Enumerators.TargetType.HEAD;
             }
@@ -297,16 +296,16 @@ namespace CockFighter
 
 
             for (int i = 0; i < randomprog.AttackBodyCount; i++)
-                optional.Add(nearBullet[random.Next(0, nearBullet.Count)]);
+                optional.Add(bodyAttacks[random.Next(0, bodyAttacks.Count)]);
             for (int i = 0; i < randomprog.AttackHeadCount; i++)
-                optional.Add(playersMovesBird[random.Next(0, playersMovesBird.Count)]);
+                optional.Add(headAttacks[random.Next(0, headAttacks.Count)]);
             for (int i = 0; i < randomprog.DefenceCount; i++)
                 optional.Add(defenseType[random.Next(0, defenseType.Count)]);
             for (int i = 0; i < randomprog.SpecialCount; i++)
                 if (random.Next(0, 3) != 0)
-                    optional.Add(spMoves[randomprog.SpecialType]);
+                    optional.Add(bodySpecials[randomprog.SpecialType]);
                 else
-                    optional.Add(spMoves2[randomprog.SpecialType]);
+                    optional.Add(headSpecials[randomprog.SpecialType]);
 
             Move[] resultMoves = new Move[optional.Count];
 

@@ -103,7 +103,7 @@ namespace CockFighter.Client
         void ChangeMessages(List<GlobalMessage> messages);
         void SetCurrentBirdMaterial();
         // value (isMatchup) = true: the 2-argument call (VsScreenPopUp "view matchup stats") shows matchup stats before a fight
-        void ShowMatchupStuts(Bird bird1, Bird bird2, bool value = true, BirdFightStuts bfs1 = null, BirdFightStuts bfs2 = null, int fightLength = 0, int winer = 0, bool draw = false, bool isReserved = false);
+        void ShowMatchupStuts(Bird bird1, Bird bird2, bool isMatchup = true, BirdFightStuts bfs1 = null, BirdFightStuts bfs2 = null, int fightLength = 0, int winnerX = 0, bool draw = false, bool isReserved = false);
         void ShowStandingMatchupStuts(TournStandingPlayer standingsPlayer, TournStandingPlayer standingsOpponent);
         void GotListOfMessagesForRemove(List<string> ids);
     }

@@ -793,8 +793,7 @@ namespace CockFighter.Client
 
             panelArrowTutorial.SetActive(false);
 
-            var text9 = _robotText8;
-            FillTextField(_textInfoTutorial[10], text9, () =>
+            FillTextField(_textInfoTutorial[10], _robotText8, () =>
             {
                 panelArrowTutorial.GetComponent<RectTransform>().anchoredPosition = new Vector2(-681f, -250f);
                 panelArrowTutorial.GetComponent<RectTransform>().localScale = new Vector2(0.5f, 0.5f);
@@ -835,8 +834,7 @@ namespace CockFighter.Client
 
             MM_Client.PlayerManager.GetPlayerData.tutorPart = 13;
 
-            var text10 = _robotText9;
-            FillTextField(_textInfoTutorial[11], text10, () =>
+            FillTextField(_textInfoTutorial[11], _robotText9, () =>
             {
 
             });
@@ -909,8 +907,7 @@ namespace CockFighter.Client
             MM_Client.PlayerManager.GetPlayerData.tutorPart = 15;
             panelArrowTutorial.gameObject.SetActive(false);
 
-            var text12 = _robotText12;
-            FillTextField(_textInfoTutorial[13], text12, () =>
+            FillTextField(_textInfoTutorial[13], _robotText12, () =>
             {
                 panelArrowTutorial.GetComponent<RectTransform>().anchorMin = new Vector2(1, 1);
                 panelArrowTutorial.GetComponent<RectTransform>().anchorMax = new Vector2(1, 1);
@@ -964,8 +961,7 @@ namespace CockFighter.Client
             MM_Client.PlayerManager.GetPlayerData.tutorPart = 16;
             panelArrowTutorial.gameObject.SetActive(false);
 
-            var text13 = _robotText13;
-            FillTextField(_textInfoTutorial[14], text13, () =>
+            FillTextField(_textInfoTutorial[14], _robotText13, () =>
             {
                 panelArrowTutorial.GetComponent<RectTransform>().localScale = new Vector2(1, 1);
                 panelArrowTutorial.GetComponent<RectTransform>().anchoredPosition = new Vector2(-288f, -700f);

@@ -123,7 +123,7 @@ namespace CockFighter.Client
 			_textWinner.SetActive(false);
 		}
 
-		public void CheckInfo(bool draw, Bird b1, Bird b2, bool isMatchup, BirdFightStuts bfs1, BirdFightStuts bfs2, int fightLength, int winer, bool isReserved = false)
+		public void CheckInfo(bool draw, Bird b1, Bird b2, bool isMatchup, BirdFightStuts bfs1, BirdFightStuts bfs2, int fightLength, int winnerX, bool isReserved = false)
 		{
 			MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_MUTCHUP_STATS);
 			_panelBirdYou.SetBirdStat(b1, -1, false, isReserved);
@@ -153,7 +153,7 @@ namespace CockFighter.Client
 				_textWinner.SetActive(false);
 			}
 
-			_textWinner.transform.localPosition = new Vector3(winer, _textWinner.transform.localPosition.y, 0);
+			_textWinner.transform.localPosition = new Vector3(winnerX, _textWinner.transform.localPosition.y, 0);
 		}
 
 		private void SetParameters(Bird b1, Bird b2, bool isMatchup, BirdFightStuts bfs1, BirdFightStuts bfs2)

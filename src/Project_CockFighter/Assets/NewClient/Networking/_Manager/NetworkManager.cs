@@ -1842,8 +1842,8 @@ namespace CockFighter.Client
             {
                 return;
             }
-            int canType = int.Parse(data[0]);
-            MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournametCashID = canType;
+            int tournamentCashId = int.Parse(data[0]);
+            MM_Client.PlayerManager.GetPlayerData.Colonies[MM_Client.GameManager.EnteredColonyID].tournametCashID = tournamentCashId;
             MM_Client.DebugManager.Log("Can Enter Another tourn");
             ClientWait(false);
             MM_Client.UIManager.ShowPopup(Enumerators.UIElementEnum.POPUP_FULL_TOURNAMENT);
