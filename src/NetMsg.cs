@@ -1,5 +1,5 @@
-using RUDPNetworking;
-using RUDPNetworking.NetworkingUtilites;
+using LiteNetLib;
+using LiteNetLib.Utils;
 using System;
 
 namespace CockFighter
@@ -185,7 +185,7 @@ namespace CockFighter
         SET_FC = S_TournChangeFC_C,
         SET_MONEY = S_TournChangeDollars_C
     }
-        public static void SendMsg(NetMsg.MsgType msgType, RUDPNetworking.NetPeer reciever, params string[] data)
+        public static void SendMsg(NetMsg.MsgType msgType, LiteNetLib.NetPeer reciever, params string[] data)
         {
             NetMsg.Package pack = PrepearePackage(msgType, data);
 
@@ -266,7 +266,7 @@ namespace CockFighter
         }
     }
 
-    public static void SendMsg(NetMsg.MsgType msgType, RUDPNetworking.NetPeer exceptPeer, NetPlayer player, params string[] data)
+    public static void SendMsg(NetMsg.MsgType msgType, LiteNetLib.NetPeer exceptPeer, NetPlayer player, params string[] data)
     {
         if (player != null && player.isBot)
         {

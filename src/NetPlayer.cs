@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using RUDPNetworking;
+using LiteNetLib;
 using SQLite;
 
 namespace CockFighter

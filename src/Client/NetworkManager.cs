@@ -1,6 +1,6 @@
 using JsonFx.Json;
-using RUDPNetworking;
-using RUDPNetworking.NetworkingUtilites;
+using LiteNetLib;
+using LiteNetLib.Utils;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -37,7 +37,7 @@ namespace CockFighter.Client
         public event ClientNetworkEvent Event_CheckIsCanPlay;
 
         EventBasedNetListener _listener = new EventBasedNetListener();
-        Networker _client;
+        NetManager _client;
         NetPeer _serverPeer;
         public bool IsConnected { get; set; }
         public bool IsCanPlay { get; set; }
@@ -50,7 +50,7 @@ namespace CockFighter.Client
         bool isIPv6 = true;
         int connectCount;
 
-        public Networker Client
+        public NetManager Client
         {
             get { return _client; }
         }
@@ -86,7 +86,7 @@ namespace CockFighter.Client
 
             if (Main.IsUseSever)
             {
-                _client = new Networker(_listener, "Cockfighter");
+                _client = new NetManager(_listener, "Cockfighter");
                 MM_Client.TimerManager.AddTimer(TimerToSendUnsendedRequests, null, 0.2f, true);
                 StartClient();
             }
@@ -139,8 +139,8 @@ namespace CockFighter.Client
             _client.UpdateTime = 15;
             _client.Connect(Main.ResolveIPversion(Main.GetIP, true), Main.GetPort);
 
-            _listener.ConnectEvent += OnConnect;
-            _listener.DisconnectEvent += OnDisconnect;
+            _listener.PeerConnectedEvent += OnConnect;
+            _listener.PeerDisconnectedEvent += OnDisconnect;
             _listener.NetworkReceiveEvent += OnGetMsg;
         }
 
@@ -157,8 +157,8 @@ namespace CockFighter.Client
             }
             _client.Stop();
 
-            _listener.ConnectEvent -= OnConnect;
-            _listener.DisconnectEvent -= OnDisconnect;
+            _listener.PeerConnectedEvent -= OnConnect;
+            _listener.PeerDisconnectedEvent -= OnDisconnect;
             _listener.NetworkReceiveEvent -= OnGetMsg;
         }
 
@@ -175,13 +175,13 @@ namespace CockFighter.Client
                     IsConnected = false;
                     _client.Stop();
 
-                    _listener.ConnectEvent -= OnConnect;
-                    _listener.DisconnectEvent -= OnDisconnect;
+                    _listener.PeerConnectedEvent -= OnConnect;
+                    _listener.PeerDisconnectedEvent -= OnDisconnect;
                     _listener.NetworkReceiveEvent -= OnGetMsg;
 
                     _client = null;
 
-                    _client = new Networker(_listener, "Cockfighter");
+                    _client = new NetManager(_listener, "Cockfighter");
 
                     _client.Start();
                     _client.UpdateTime = 15;
@@ -200,8 +200,8 @@ namespace CockFighter.Client
                         isIPv6 = !isIPv6;
                         _client.Connect(Main.ResolveIPversion(Main.GetIP, isIPv6), Main.GetPort);
                     }
-                    _listener.ConnectEvent += OnConnect;
-                    _listener.DisconnectEvent += OnDisconnect;
+                    _listener.PeerConnectedEvent += OnConnect;
+                    _listener.PeerDisconnectedEvent += OnDisconnect;
                     _listener.NetworkReceiveEvent += OnGetMsg;
 
                 }

@@ -7,8 +7,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using CockFighter;
-using RUDPNetworking;
-using RUDPNetworking.NetworkingUtilites;
+using LiteNetLib;
+using LiteNetLib.Utils;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -152,23 +152,23 @@ public class SharedServer : IDisposable
     public void Dispose() { Host.Dispose(); }
 }
 
-// A client speaking the game's own NetMsg over RUDPNetworking, as the phone does.
+// A client speaking the game's own NetMsg over LiteNetLib, as the phone does.
 public sealed class RawClient : IDisposable
 {
-    readonly Networker _client;
+    readonly NetManager _client;
     NetPeer _server;
     readonly List<(NetMsg.MsgType type, string[] data)> _received = new List<(NetMsg.MsgType, string[])>();
 
     public RawClient(int port)
     {
         var listener = new EventBasedNetListener();
-        listener.ConnectEvent += peer => _server = peer;
+        listener.PeerConnectedEvent += peer => _server = peer;
         listener.NetworkReceiveEvent += (peer, reader) =>
         {
             var msg = NetMsg.ReadMsg(reader);
             _received.Add(((NetMsg.MsgType)Enum.Parse(typeof(NetMsg.MsgType), (string)msg[0]), (string[])msg[1]));
         };
-        _client = new Networker(listener, "Cockfighter");
+        _client = new NetManager(listener, "Cockfighter");
         _client.Start();
         _client.Connect("127.0.0.1", port);
         Poll(() => _server != null, 20);

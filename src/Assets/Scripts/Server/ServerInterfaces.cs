@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using RUDPNetworking;
+using LiteNetLib;
 using static CockFighter.Server.DataBaseManager;
 
 namespace CockFighter.Server
@@ -55,7 +55,7 @@ namespace CockFighter.Server
     public interface INetworkManager : IService
     {
         Dictionary<string, object> IDLock { get; }
-        Networker GetServer { get; }
+        NetManager GetServer { get; }
         int GetConnectionsCount { get; }
         event ServerEvent Event_ServerStart;
         event ServerEvent Event_ServerStop;

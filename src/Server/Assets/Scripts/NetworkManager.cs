@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RUDPNetworking;
+using LiteNetLib;
 using UnityEngine;
 using Ionic.Zlib;
 using Ionic.Zip;
@@ -12,7 +12,7 @@ namespace CockFighter.Server
 	{
 		#region PRIVATE VARS
 
-		Networker _server;
+		NetManager _server;
 
 		EventBasedNetListener _listener = new EventBasedNetListener();
 
@@ -47,7 +47,7 @@ namespace CockFighter.Server
 			}
 		}
 
-		public Networker GetServer
+		public NetManager GetServer
 		{
 			get
 			{
@@ -167,17 +167,17 @@ namespace CockFighter.Server
 			}
 
 			//RUDP
-			_server = new Networker(_listener, 10000, "Cockfighter");
+			_server = new NetManager(_listener, 10000, "Cockfighter");
 			_server.Start(Main.GetPort);
 			_server.DiscoveryEnabled = true;
 			_server.UpdateTime = 15;
 
 			//EVENTS
-			_listener.ConnectEvent -= OnClientConnect;
-			_listener.DisconnectEvent -= OnClientDisconnect;
+			_listener.PeerConnectedEvent -= OnClientConnect;
+			_listener.PeerDisconnectedEvent -= OnClientDisconnect;
 			_listener.NetworkReceiveEvent -= OnGetMsg;
-			_listener.ConnectEvent += OnClientConnect;
-			_listener.DisconnectEvent += OnClientDisconnect;
+			_listener.PeerConnectedEvent += OnClientConnect;
+			_listener.PeerDisconnectedEvent += OnClientDisconnect;
 			_listener.NetworkReceiveEvent += OnGetMsg;
 
 			if (Event_ServerStart != null)
@@ -203,8 +203,8 @@ namespace CockFighter.Server
 			_server.Stop();
 
 			//EVENTS
-			_listener.ConnectEvent -= OnClientConnect;
-			_listener.DisconnectEvent -= OnClientDisconnect;
+			_listener.PeerConnectedEvent -= OnClientConnect;
+			_listener.PeerDisconnectedEvent -= OnClientDisconnect;
 			_listener.NetworkReceiveEvent -= OnGetMsg;
 
 			if (Event_ServerStop != null)
@@ -1209,7 +1209,7 @@ namespace CockFighter.Server
 		/// </summary>
 		/// <param name="peer"></param>
 		/// <param name="reader"></param>
-		private void OnGetMsg(NetPeer peer, RUDPNetworking.NetworkingUtilites.NetDataReader reader)
+		private void OnGetMsg(NetPeer peer, LiteNetLib.Utils.NetDataReader reader)
 		{
 			object[] getData = NetMsg.ReadMsg(reader);
 

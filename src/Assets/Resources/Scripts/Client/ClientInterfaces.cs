@@ -140,7 +140,7 @@ namespace CockFighter.Client
         bool IsConnected { get; }
         bool IsCanPlay { get; }
         bool IsUpdateAllPlayerData { get; }
-        RUDPNetworking.Networker Client { get; }
+        LiteNetLib.NetManager Client { get; }
 
         void RunNetworking();
         void StopClient();

@@ -1,11 +1,13 @@
-// Stand-in for the RUDPNetworking library's API as this game calls it, handing on to LiteNetLib.
+// Stand-in for an older LiteNetLib API (NetManager, NetPeer.ConnectId, SendOptions, LiteNetLib.Utils) as this game
+// calls it, handing on to the served LiteNetLib 2.1.5 (extern alias Served): only the members the game calls.
+extern alias Served;
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using RUDPNetworking.NetworkingUtilites;
-using L = LiteNetLib;
+using LiteNetLib.Utils;
+using L = Served::LiteNetLib;
 
-namespace RUDPNetworking
+namespace LiteNetLib
 {
     public enum SendOptions : byte { ReliableOrdered = L.DeliveryMethod.ReliableOrdered }
 
@@ -13,12 +15,12 @@ namespace RUDPNetworking
 
     public class EventBasedNetListener
     {
-        public event Action<NetPeer> ConnectEvent;
-        public event Action<NetPeer, DisconnectInfo> DisconnectEvent;
+        public event Action<NetPeer> PeerConnectedEvent;
+        public event Action<NetPeer, DisconnectInfo> PeerDisconnectedEvent;
         public event Action<NetPeer, NetDataReader> NetworkReceiveEvent;
 
-        internal void Connected(NetPeer peer) => ConnectEvent?.Invoke(peer);
-        internal void Disconnected(NetPeer peer) => DisconnectEvent?.Invoke(peer, new DisconnectInfo());
+        internal void Connected(NetPeer peer) => PeerConnectedEvent?.Invoke(peer);
+        internal void Disconnected(NetPeer peer) => PeerDisconnectedEvent?.Invoke(peer, new DisconnectInfo());
         internal void Received(NetPeer peer, NetDataReader reader) => NetworkReceiveEvent?.Invoke(peer, reader);
     }
 
@@ -39,14 +41,14 @@ namespace RUDPNetworking
         public void Send(NetDataWriter writer, SendOptions options) => _peer.Send(writer.Inner, (L.DeliveryMethod)options);
     }
 
-    public class Networker
+    public class NetManager
     {
         readonly L.NetManager _manager;
         readonly string _connectKey;
 
-        public Networker(EventBasedNetListener listener, string connectKey) : this(listener, 1, connectKey) { }
+        public NetManager(EventBasedNetListener listener, string connectKey) : this(listener, 1, connectKey) { }
 
-        public Networker(EventBasedNetListener listener, int maxConnections, string connectKey)
+        public NetManager(EventBasedNetListener listener, int maxConnections, string connectKey)
         {
             _connectKey = connectKey;
             var events = new L.EventBasedNetListener();
@@ -83,20 +85,20 @@ namespace RUDPNetworking
     }
 }
 
-namespace RUDPNetworking.NetworkingUtilites
+namespace LiteNetLib.Utils
 {
     public class NetDataWriter
     {
-        internal readonly LiteNetLib.Utils.NetDataWriter Inner = new LiteNetLib.Utils.NetDataWriter();
+        internal readonly L.Utils.NetDataWriter Inner = new L.Utils.NetDataWriter();
 
         public void Put(string value) => Inner.PutLargeString(value);
     }
 
     public class NetDataReader
     {
-        readonly LiteNetLib.Utils.NetDataReader _reader;
+        readonly L.Utils.NetDataReader _reader;
 
-        internal NetDataReader(LiteNetLib.Utils.NetDataReader reader) { _reader = reader; }
+        internal NetDataReader(L.Utils.NetDataReader reader) { _reader = reader; }
 
         public string GetString(int maxLength)
         {
