@@ -4578,42 +4578,34 @@ namespace CockFighter.Server
 							//USE FOR CHANGE BIRD CUSTOMIZE DATA
 							//
 							case Enumerators.DataSyncBirdStatType.CHANGE_CUSTOMIZE_PRIMARY:
-								Color32 birdClr32 = item.dataSyncBirdStatColor32;
-								bird.mainColor = birdClr32;
+								bird.mainColor = item.dataSyncBirdStatColor32;
 								break;
 
 							case Enumerators.DataSyncBirdStatType.CHANGE_CUSTOMIZE_SECONDARY:
-								Color32 birdClr322 = item.dataSyncBirdStatColor32;
-								bird.secondaryColor = birdClr322;
+								bird.secondaryColor = item.dataSyncBirdStatColor32;
 								break;
 
 							case Enumerators.DataSyncBirdStatType.CHANGE_CUSTOMIZE_SKINTYPE:
-								int birdSt = (int)item.dataSyncBirdStatLong;
-								bird.skinType = birdSt;
+								bird.skinType = (int)item.dataSyncBirdStatLong;
 								break;
 
 							case Enumerators.DataSyncBirdStatType.CHANGE_SPONSOR_CARDS_ADD:
-								Sponsor birdSpn = item.dataSyncBirdStatSponsor;
-								bird.sponosrs.Add(birdSpn);
+								bird.sponosrs.Add(item.dataSyncBirdStatSponsor);
 								break;
 
 							case Enumerators.DataSyncBirdStatType.CHANGE_SPONSOR_CARDS_REMOVE:
-								int birdSpnInt = (int)item.dataSyncBirdStatLong;
-								bird.sponosrs.RemoveAt(birdSpnInt);
+								bird.sponosrs.RemoveAt((int)item.dataSyncBirdStatLong);
 								break;
 							case Enumerators.DataSyncBirdStatType.CHANGE_FIGHTPROGRAM:
-								FightProgramm birdPrg = item.dataSyncBirdStatFightProgram;
-								bird.program = birdPrg;
+								bird.program = item.dataSyncBirdStatFightProgram;
 								break;
 
 							case Enumerators.DataSyncBirdStatType.CHANGE_BIRD_NAME:
-								string birdName = item.dataSyncBirdStatString;
-								bird.birdName = birdName;
+								bird.birdName = item.dataSyncBirdStatString;
 								break;
 
 							case Enumerators.DataSyncBirdStatType.CHANGE_BIRD_RESERV:
-								Enumerators.Reserved birdRes = (Enumerators.Reserved)((int)item.dataSyncBirdStatLong);
-								bird.isReserved = birdRes;
+								bird.isReserved = (Enumerators.Reserved)(int)item.dataSyncBirdStatLong;
 								break;
 
 							case Enumerators.DataSyncBirdStatType.CHANGE_CURRENT_HEALTH:

@@ -480,10 +480,10 @@ namespace CockFighter.Client
                     _panelUpgrade.SetActive(true);
                     _upgrageTExtLabel.text = "UPGRADE BIRD CHASSIS";
                     _textLevel.text = "TO LEVEL " + (bird.birdLevel + 1) + "!";
-                    _textSpeed.text = "<b>SPEED</b> NEW MAX <b><color=#2AF50AFF>" + (bird.speedToTrain + 3).ToString() + "</color></b>";
-                    _textPower.text = "<b>POWER</b> NEW MAX <b><color=#2AF50AFF>" + (bird.powerToTrain + 3).ToString() + "</color></b>";
-                    _textEndurance.text = "<b>ENDURANCE</b>  <b><color=#2AF50AFF>" + (bird.endurToTrain + 3).ToString() + "</color></b>";
-                    _textAccuracy.text = "<b>ACCURACY</b> NEW MAX <b><color=#2AF50AFF>" + (bird.accuracyToTrain + 3).ToString() + "</color></b>";
+                    _textSpeed.text = "<b>SPEED</b> NEW MAX <b><color=#2AF50AFF>" + (bird.speedToTrain + Main.birdTrainStep).ToString() + "</color></b>";
+                    _textPower.text = "<b>POWER</b> NEW MAX <b><color=#2AF50AFF>" + (bird.powerToTrain + Main.birdTrainStep).ToString() + "</color></b>";
+                    _textEndurance.text = "<b>ENDURANCE</b>  <b><color=#2AF50AFF>" + (bird.endurToTrain + Main.birdTrainStep).ToString() + "</color></b>";
+                    _textAccuracy.text = "<b>ACCURACY</b> NEW MAX <b><color=#2AF50AFF>" + (bird.accuracyToTrain + Main.birdTrainStep).ToString() + "</color></b>";
 
                     _buttonClear.gameObject.SetActive(false);
                     _buttonStartTraining.gameObject.SetActive(false);
@@ -517,10 +517,10 @@ namespace CockFighter.Client
                 _panelUpgrade.SetActive(true);
                 _upgrageTExtLabel.text = "UPGRADE BIRD CHASSIS";
                 _textLevel.text = "TO LEVEL " + (bird.birdLevel + 1) + "!";
-                _textSpeed.text = "<b>SPEED</b> NEW MAX <b><color=#2AF50AFF>" + (bird.speedToTrain + 3).ToString() + "</color></b>";
-                _textPower.text = "<b>POWER</b> NEW MAX <b><color=#2AF50AFF>" + (bird.powerToTrain + 3).ToString() + "</color></b>";
-                _textEndurance.text = "<b>ENDURANCE</b>  <b><color=#2AF50AFF>" + (bird.endurToTrain + 3).ToString() + "</color></b>";
-                _textAccuracy.text = "<b>ACCURACY</b> NEW MAX <b><color=#2AF50AFF>" + (bird.accuracyToTrain + 3).ToString() + "</color></b>";
+                _textSpeed.text = "<b>SPEED</b> NEW MAX <b><color=#2AF50AFF>" + (bird.speedToTrain + Main.birdTrainStep).ToString() + "</color></b>";
+                _textPower.text = "<b>POWER</b> NEW MAX <b><color=#2AF50AFF>" + (bird.powerToTrain + Main.birdTrainStep).ToString() + "</color></b>";
+                _textEndurance.text = "<b>ENDURANCE</b>  <b><color=#2AF50AFF>" + (bird.endurToTrain + Main.birdTrainStep).ToString() + "</color></b>";
+                _textAccuracy.text = "<b>ACCURACY</b> NEW MAX <b><color=#2AF50AFF>" + (bird.accuracyToTrain + Main.birdTrainStep).ToString() + "</color></b>";
 
                 _buttonClear.gameObject.SetActive(false);
                 _buttonStartTraining.gameObject.SetActive(false);
