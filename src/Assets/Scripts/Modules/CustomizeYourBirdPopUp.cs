@@ -95,7 +95,7 @@ namespace CockFighter.Client
         {
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonPaintSkins.GetComponent<ButtonClickAnim>().enabled = true;
-            MM_Client.TimerManager.AddTimer(new OnTimerHandler(OnClickPaintSkinsCont), null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickPaintSkinsCont, null, 0.2f);
         }
 
         private void OnClickPaintSkinsCont(object[] param)
@@ -108,7 +108,7 @@ namespace CockFighter.Client
         {
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonVictoryTaunt.GetComponent<ButtonClickAnim>().enabled = true;
-            MM_Client.TimerManager.AddTimer(new OnTimerHandler(OnClickVictoryTauntCont), null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickVictoryTauntCont, null, 0.2f);
         }
 
         private void OnClickVictoryTauntCont(object[] param)
@@ -121,7 +121,7 @@ namespace CockFighter.Client
         {
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonFightMusic.GetComponent<ButtonClickAnim>().enabled = true;
-            MM_Client.TimerManager.AddTimer(new OnTimerHandler(OnClickFightMusicCont), null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickFightMusicCont, null, 0.2f);
         }
 
         private void OnClickFightMusicCont(object[] param)
@@ -134,7 +134,7 @@ namespace CockFighter.Client
         {
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonRenameBird.GetComponent<ButtonClickAnim>().enabled = true;
-            MM_Client.TimerManager.AddTimer(new OnTimerHandler(OnClickRenameBirdCont), null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickRenameBirdCont, null, 0.2f);
         }
 
         private void OnClickRenameBirdCont(object[] param)
@@ -146,10 +146,10 @@ namespace CockFighter.Client
 
         public void Dispose()
         {
-            MM_Client.TimerManager.StopTimer(new OnTimerHandler(OnClickFightMusicCont));
-            MM_Client.TimerManager.StopTimer(new OnTimerHandler(OnClickVictoryTauntCont));
-            MM_Client.TimerManager.StopTimer(new OnTimerHandler(OnClickPaintSkinsCont));
-            MM_Client.TimerManager.StopTimer(new OnTimerHandler(OnClickRenameBirdCont));
+            MM_Client.TimerManager.StopTimer(OnClickFightMusicCont);
+            MM_Client.TimerManager.StopTimer(OnClickVictoryTauntCont);
+            MM_Client.TimerManager.StopTimer(OnClickPaintSkinsCont);
+            MM_Client.TimerManager.StopTimer(OnClickRenameBirdCont);
         }
 
         #endregion

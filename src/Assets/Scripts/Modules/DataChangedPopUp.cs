@@ -71,7 +71,7 @@ namespace CockFighter.Client
         {
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonLogIn.GetComponent<ButtonClickAnim>().enabled = true;
-            MM_Client.TimerManager.AddTimer(new OnTimerHandler(RestartCont), null, 0.2f);
+            MM_Client.TimerManager.AddTimer(RestartCont, null, 0.2f);
         }
 
         private void RestartCont(object[] param)
@@ -83,7 +83,7 @@ namespace CockFighter.Client
 
         public void Dispose()
         {
-            MM_Client.TimerManager.StopTimer(new OnTimerHandler(RestartCont));
+            MM_Client.TimerManager.StopTimer(RestartCont);
         }
 
         #endregion

@@ -79,7 +79,7 @@ namespace CockFighter.Client
         {
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonOk.GetComponent<ButtonClickAnim>().enabled = true;
-            MM_Client.TimerManager.AddTimer(new OnTimerHandler(OnClickButtonOkCont), null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickButtonOkCont, null, 0.2f);
         }
 
         private void OnClickButtonOkCont(object[] param)
@@ -99,7 +99,7 @@ namespace CockFighter.Client
 
         public void Dispose()
         {
-            MM_Client.TimerManager.StopTimer(new OnTimerHandler(OnClickButtonOkCont));
+            MM_Client.TimerManager.StopTimer(OnClickButtonOkCont);
         }
 
         #endregion

@@ -72,7 +72,7 @@ namespace CockFighter.Client
         {
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.Cancel_CloseoutNavigation);
             _buttonCancel.GetComponent<ButtonClickAnim>().enabled = true;
-            MM_Client.TimerManager.AddTimer(new OnTimerHandler(OnClickCancelCont), null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickCancelCont, null, 0.2f);
           
         }
 
@@ -85,7 +85,7 @@ namespace CockFighter.Client
         {
             MM_Client.SoundManager.PlaySound(Enumerators.SFXCode.NavigationButtonV1);
             _buttonDelete.GetComponent<ButtonClickAnim>().enabled = true;
-            MM_Client.TimerManager.AddTimer(new OnTimerHandler(OnClickDeleteCont), null, 0.2f);
+            MM_Client.TimerManager.AddTimer(OnClickDeleteCont, null, 0.2f);
             
         }
 
@@ -99,8 +99,8 @@ namespace CockFighter.Client
 
         public void Dispose()
         {
-            MM_Client.TimerManager.StopTimer(new OnTimerHandler(OnClickCancelCont));
-            MM_Client.TimerManager.StopTimer(new OnTimerHandler(OnClickDeleteCont));
+            MM_Client.TimerManager.StopTimer(OnClickCancelCont);
+            MM_Client.TimerManager.StopTimer(OnClickDeleteCont);
         }
 
         #endregion

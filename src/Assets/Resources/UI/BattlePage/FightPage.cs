@@ -278,7 +278,7 @@ namespace CockFighter.Client
 				((DataManager)MM_Client.DataManager).isTutorFightStart = true;
 				((TutorialPopUp)MM_Client.UIManager.GetElement(Enumerators.UIElementEnum.POPUP_TUTORIAL)).SetFightTutor();
 			}
-			MM_Client.TimerManager.AddTimer(new OnTimerHandler(this.MusicDaley), null, 0.5f, true, false, 0, 0, false);
+			MM_Client.TimerManager.AddTimer(this.MusicDaley, null, 0.5f, true, false, 0, 0, false);
 		}
 
 		private void MusicDaley(object obj)
@@ -291,7 +291,7 @@ namespace CockFighter.Client
 				{
 					MM_Client.DebugManager.Log("Colony 1 music");
 					MM_Client.SoundManager.PlayMusic(Enumerators.MusicCode.Colony1, true, 0f);
-					MM_Client.TimerManager.StopTimer(new OnTimerHandler(this.MusicDaley));
+					MM_Client.TimerManager.StopTimer(this.MusicDaley);
 					break;
 				}
 				break;
@@ -300,7 +300,7 @@ namespace CockFighter.Client
 				{
 					MM_Client.DebugManager.Log("Colony 2 music");
 					MM_Client.SoundManager.PlayMusic(Enumerators.MusicCode.Colony2, true, 0f);
-					MM_Client.TimerManager.StopTimer(new OnTimerHandler(this.MusicDaley));
+					MM_Client.TimerManager.StopTimer(this.MusicDaley);
 					break;
 				}
 				break;
@@ -309,7 +309,7 @@ namespace CockFighter.Client
 				{
 					MM_Client.DebugManager.Log("Colony 3 music");
 					MM_Client.SoundManager.PlayMusic(Enumerators.MusicCode.Colony3, true, 0f);
-					MM_Client.TimerManager.StopTimer(new OnTimerHandler(this.MusicDaley));
+					MM_Client.TimerManager.StopTimer(this.MusicDaley);
 					break;
 				}
 				break;
@@ -318,7 +318,7 @@ namespace CockFighter.Client
 				{
 					MM_Client.DebugManager.Log("Colony 4 music");
 					MM_Client.SoundManager.PlayMusic(Enumerators.MusicCode.Colony4, true, 0f);
-					MM_Client.TimerManager.StopTimer(new OnTimerHandler(this.MusicDaley));
+					MM_Client.TimerManager.StopTimer(this.MusicDaley);
 					break;
 				}
 				break;
@@ -327,7 +327,7 @@ namespace CockFighter.Client
 				{
 					MM_Client.DebugManager.Log("Colony 5 music");
 					MM_Client.SoundManager.PlayMusic(Enumerators.MusicCode.Garuda, true, 0f);
-					MM_Client.TimerManager.StopTimer(new OnTimerHandler(this.MusicDaley));
+					MM_Client.TimerManager.StopTimer(this.MusicDaley);
 					break;
 				}
 				break;
@@ -413,15 +413,15 @@ namespace CockFighter.Client
 			this._imagebles1.gameObject.SetActive(false);
 			this._textNextMove.gameObject.SetActive(true);
 			float single = 5f * (100f / (float)this._birdPlayer.speed) / 16f;
-			MM_Client.TimerManager.StopTimer(new OnTimerHandler(this.EnergyFill));
-			MM_Client.TimerManager.AddTimer(new OnTimerHandler(this.EnergyFill), new object[] { single, moveType.EnergyCost }, 0f, true, false, 0, 0, false);
+			MM_Client.TimerManager.StopTimer(this.EnergyFill);
+			MM_Client.TimerManager.AddTimer(this.EnergyFill, new object[] { single, moveType.EnergyCost }, 0f, true, false, 0, 0, false);
 		}
 
 		private void EnergyFill(object[] param)
 		{
 			if (MM_Client.GameManager.isDestroy || !MM_Client.GameManager.IsFighting)
 			{
-				MM_Client.TimerManager.StopTimer(new OnTimerHandler(this.EnergyFill));
+				MM_Client.TimerManager.StopTimer(this.EnergyFill);
 				return;
 			}
 			if (!MM_Client.GameManager.IsStunPlayer)
@@ -437,7 +437,7 @@ namespace CockFighter.Client
 					this._imageEnergyOn.fillAmount = 0f;
 					if (this.numEnergy >= (int)param[1])
 					{
-						MM_Client.TimerManager.StopTimer(new OnTimerHandler(this.EnergyFill));
+						MM_Client.TimerManager.StopTimer(this.EnergyFill);
 						this._textNextMove.gameObject.SetActive(false);
 						this._imagebles.gameObject.SetActive(true);
 						this._imagebles1.gameObject.SetActive(true);
@@ -538,7 +538,7 @@ namespace CockFighter.Client
 			this._panelCountdown.GetComponent<AnimEvent>().onStartGame -= new AnimEvent.ChangeAnimationEvent(MM_Client.GameManager.StartBattle);
 			MM_Client.GameManager.onNextMove -= new ChangeEvents(this.StartEnergy);
 			this._page.SetActive(false);
-			MM_Client.TimerManager.StopTimer(new OnTimerHandler(this.MusicDaley));
+			MM_Client.TimerManager.StopTimer(this.MusicDaley);
 		}
 
 		private void OnClickButtonSkipToResults()
@@ -813,8 +813,8 @@ namespace CockFighter.Client
 
 		public void Dispose()
 		{
-			MM_Client.TimerManager.StopTimer(new OnTimerHandler(this.EnergyFill));
-			MM_Client.TimerManager.StopTimer(new OnTimerHandler(this.MusicDaley));
+			MM_Client.TimerManager.StopTimer(this.EnergyFill);
+			MM_Client.TimerManager.StopTimer(this.MusicDaley);
 			MM_Client.GameManager.onNextMove -= new ChangeEvents(this.StartEnergy);
 			MM_Client.GameManager.onDamage -= new DamageEvents(this.SetHP);
 			if (this._panelCountdown)
