@@ -11,16 +11,19 @@ public class TriggererEvent : MonoBehaviour
 
 	void OnTriggerEnter (Collider other)
 	{
-		if (onTriggerEnter != null) onTriggerEnter(other);
+		if (onTriggerEnter != null)
+			onTriggerEnter(other);
 	}
 
 	void OnTriggerStay (Collider other)
 	{
-		if (onTriggerStay != null) onTriggerStay(other);
+		if (onTriggerStay != null)
+			onTriggerStay(other);
 	}
 
 	void OnTriggerExit (Collider other)
 	{
-		if (onTriggerExit != null) onTriggerExit(other);
+		if (onTriggerExit != null)
+			onTriggerExit(other);
 	}
 }
