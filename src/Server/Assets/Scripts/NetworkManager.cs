@@ -321,6 +321,15 @@ namespace CockFighter.Server
 		}
 
 		/// <summary>
+		/// Two player IDs in the one order in which a pair is always locked, so two threads locking the same
+		/// pair cannot each hold one and wait for the other.
+		/// </summary>
+		private static (string, string) LockOrder(string a, string b)
+		{
+			return string.CompareOrdinal(a, b) <= 0 ? (a, b) : (b, a);
+		}
+
+		/// <summary>
 		/// Lock by ID.
 		/// </summary>
 		/// <param name="ID"></param>
@@ -2222,8 +2231,7 @@ namespace CockFighter.Server
 				if (data == null)
 					return;
 
-				string firstLockId = string.CompareOrdinal(data[0], data[1]) <= 0 ? data[0] : data[1];
-				string secondLockId = string.CompareOrdinal(data[0], data[1]) <= 0 ? data[1] : data[0];
+				var (firstLockId, secondLockId) = LockOrder(data[0], data[1]);
 
 				LockID(firstLockId, () =>
 				{
@@ -2358,8 +2366,7 @@ namespace CockFighter.Server
 				//Send to server game invite msg.
 				GlobalInviteMessage inviteMsg = Parser.DeParse<GlobalInviteMessage>(data[0]);
 
-				string firstLockId = string.CompareOrdinal(inviteMsg.creatorId, inviteMsg.opponentId) <= 0 ? inviteMsg.creatorId : inviteMsg.opponentId;
-				string secondLockId = string.CompareOrdinal(inviteMsg.creatorId, inviteMsg.opponentId) <= 0 ? inviteMsg.opponentId : inviteMsg.creatorId;
+				var (firstLockId, secondLockId) = LockOrder(inviteMsg.creatorId, inviteMsg.opponentId);
 
 				LockID(firstLockId, () =>
 				{
@@ -3044,8 +3051,7 @@ namespace CockFighter.Server
 				string msg = data[2];
 				string opponentID = data[3];
 
-				string firstLockId = string.CompareOrdinal(senderId, opponentID) <= 0 ? senderId : opponentID;
-				string secondLockId = string.CompareOrdinal(senderId, opponentID) <= 0 ? opponentID : senderId;
+				var (firstLockId, secondLockId) = LockOrder(senderId, opponentID);
 
 				LockID(firstLockId, () =>
 				{
@@ -3335,8 +3341,7 @@ namespace CockFighter.Server
 
 				FightProgramm programm = Parser.DeParse<FightProgramm>(data[2]);
 
-				string firstLockId = string.CompareOrdinal(senderID, recieverID) <= 0 ? senderID : recieverID;
-				string secondLockId = string.CompareOrdinal(senderID, recieverID) <= 0 ? recieverID : senderID;
+				var (firstLockId, secondLockId) = LockOrder(senderID, recieverID);
 
 				LockID(firstLockId, () =>
 				{
@@ -3942,8 +3947,7 @@ namespace CockFighter.Server
 				PlayerLight defHolder = Parser.DeParse<PlayerLight>(data[3]);
 				PlayerLight attackHolder = Parser.DeParse<PlayerLight>(data[4]);
 
-				string firstLockId = string.CompareOrdinal(attackHolder.uniqID, defHolder.uniqID) <= 0 ? attackHolder.uniqID : defHolder.uniqID;
-				string secondLockId = string.CompareOrdinal(attackHolder.uniqID, defHolder.uniqID) <= 0 ? defHolder.uniqID : attackHolder.uniqID;
+				var (firstLockId, secondLockId) = LockOrder(attackHolder.uniqID, defHolder.uniqID);
 
 				LockID(firstLockId, () =>
 				{
