@@ -3536,6 +3536,16 @@ namespace CockFighter.Server
 
 				LockID(playerID, () =>
 				{
+					//ONLY A CONNECTION OF THIS PLAYER SYNCS HIS DATA
+					string connectedID = null;
+					lock (_startLock)
+					{
+						_connections.TryGetValue(peer.ConnectId, out connectedID);
+					}
+
+					if (connectedID != playerID)
+						return;
+
 					NetPlayer player = MM_Server.DataBaseManager.GetPlayerByID(playerID);
 
 					for (int i = 1; i < data.Length; i++)
